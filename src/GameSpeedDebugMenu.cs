@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty debug-menu component with no fields or behaviour.
+/// </summary>
+public class GameSpeedDebugMenu : MonoBehaviour
+{
+
+}

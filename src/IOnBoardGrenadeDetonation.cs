@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class IOnBoardGrenadeDetonation : MonoBehaviour {
+
+    public abstract void Detonate(DamageInformation.DamageTeam team);
+}

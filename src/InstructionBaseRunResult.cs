@@ -1,0 +1,8 @@
+/// <summary>
+/// The default value, zero, is IsStillRunning.
+/// </summary>
+public enum InstructionBaseRunResult
+{
+  IsStillRunning,
+  IsFinished,
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Landed exterior camera; it uses only the base zoom and level-shift behaviour.
+/// </summary>
+public class ShipCameraExteriorLanded : ShipCamera
+{
+}
