@@ -5,8 +5,6 @@ using System;
 using System.IO;
 using UnityEngine.AI;
 using UnityEngine.SceneManagement;
-using Kite;
-using KiteUtilities;
 using JalreFen;
 using UnityEngine.Rendering.PostProcessing;
 using System.Security.Cryptography;

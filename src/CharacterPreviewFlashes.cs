@@ -2,7 +2,6 @@ using Rewired;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
-using Util;
 
 /// <summary>
 /// Flashes equipment slots on the crew model: a tracked flash per slot while previewing, and a

@@ -1,6 +1,5 @@
 using JalreFen;
 using UnityEngine;
-using Util;
 
 public class CharacterRifleAttack : MonoBehaviour
 {

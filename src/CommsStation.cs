@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using BaseHelpers;
 using UnityEngine.AI;
-using ArnoldSystem;
-using ShipEvents;
 
 /// <summary>
 /// Comms station skills: calling in friendly fighters or a cruiser, scanning, auto-tagging enemies

@@ -1,7 +1,6 @@
 using JalreFen;
 using UnityEngine;
 using Common;
-using JalreFen.PlayerData;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using JalreFen;
+using JalreFen.Persistence;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using ProcessedLanguageData;
+using static ProcessedLanguageData;
 using JalreFen;
 using UnityEngine;
 

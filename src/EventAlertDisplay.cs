@@ -1,5 +1,5 @@
 using Common;
-using ProcessedLanguageDataHelpers;
+using static ProcessedLanguageDataHelpers;
 using UnityEngine;
 
 /// <summary>

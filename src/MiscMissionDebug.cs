@@ -2,7 +2,6 @@ using JalreFen;
 using UnityEngine;
 using Rewired;
 using WingroveAudio;
-using IZen.Core.Tweening;
 using UnityEngine.Rendering.PostProcessing;
 
 /// <summary>

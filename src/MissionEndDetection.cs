@@ -4,7 +4,6 @@ using Rewired;
 using WingroveAudio;
 using System.Collections.Generic;
 using System.Collections;
-using IZen.Core.Tweening;
 using System.Linq;
 
 /// <summary>

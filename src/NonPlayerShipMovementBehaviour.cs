@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarvoFenCore;
 
 /// <summary>
 /// Handles the movement functionality of NPCs - enable / disable as necessary

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarvoFenCore;
 
 /// <summary>
 /// An example implementation of a 'stock' playlist which an NPC follows when undertaking combat with the player.

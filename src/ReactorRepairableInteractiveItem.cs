@@ -1,6 +1,5 @@
 using UnityEngine;
 using FullInspector;
-using RedBlueGames.Tools;
 using JalreFen;
 using WingroveAudio;
 

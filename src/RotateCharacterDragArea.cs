@@ -1,6 +1,4 @@
 using JalreFen;
-using Space.UI;
-using Space.Ship.UI;
 using UnityEngine;
 
 public class RotateCharacterDragArea : UISelectable

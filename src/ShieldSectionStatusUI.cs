@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using ProcessedLanguageData;
-using ProcessedLanguageDataHelpers;
+using static ProcessedLanguageData;
+using static ProcessedLanguageDataHelpers;
 using UnityEngine;
 
 /// <summary>

@@ -3,13 +3,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Assertions;
 using Rewired;
-using BaseHelpers;
-using RootMotion.FinalIK;
-using ShipEvents;
-using FMBT;
 using System.Linq;
-using partner;
-using NodeCanvas.Tasks.Actions;
 using static WingroveAudio.WingroveAudioVoice;
 
 //////////////////////////////

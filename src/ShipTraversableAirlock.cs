@@ -1,4 +1,3 @@
-using BaseHelpers;
 using UnityEngine;
 
 public class ShipTraversableAirlock : InteractiveItem

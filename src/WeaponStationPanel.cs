@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RDLocalisation;
 using JalreFen;
 using UnityEngine;
 

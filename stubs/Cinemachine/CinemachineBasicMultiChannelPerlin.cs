@@ -1,0 +1,13 @@
+// Stand-in for the Cinemachine camera package's CinemachineBasicMultiChannelPerlin: camera noise
+// settings (amplitude and frequency gains) that are kept but not applied.
+using UnityEngine;
+
+namespace Cinemachine
+{
+    public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase
+    {
+        public float m_AmplitudeGain = 1f;
+
+        public float m_FrequencyGain = 1f;
+    }
+}

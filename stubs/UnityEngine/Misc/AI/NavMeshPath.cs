@@ -1,0 +1,38 @@
+// Stand-in for the Unity engine's NavMeshPath: the corners and status that NavMesh.CalculatePath fills in.
+namespace UnityEngine.AI
+{
+    public enum NavMeshPathStatus
+    {
+        PathComplete = 0,
+        PathPartial = 1,
+        PathInvalid = 2
+    }
+
+    public sealed class NavMeshPath
+    {
+        private Vector3[] m_corners = new Vector3[0];
+
+        public Vector3[] corners { get { return (Vector3[])m_corners.Clone(); } }
+
+        public NavMeshPathStatus status { get; private set; } = NavMeshPathStatus.PathInvalid;
+
+        internal void SetCorners(Vector3[] points, NavMeshPathStatus pathStatus)
+        {
+            m_corners = points;
+            status = pathStatus;
+        }
+
+        public int GetCornersNonAlloc(Vector3[] results)
+        {
+            int n = System.Math.Min(results.Length, m_corners.Length);
+            System.Array.Copy(m_corners, results, n);
+            return n;
+        }
+
+        public void ClearCorners()
+        {
+            m_corners = new Vector3[0];
+            status = NavMeshPathStatus.PathInvalid;
+        }
+    }
+}
