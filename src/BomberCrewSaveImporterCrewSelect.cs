@@ -13,7 +13,7 @@ public class BomberCrewSaveImporterCrewSelect : JalreFen.Singleton<BomberCrewSav
 		for(int i=0;i<m_maxSlots;i++)
 		{
 			BomberCrewSaveImporter bomberCrewSaveImporter=new BomberCrewSaveImporter(i);
-			if(bomberCrewSaveImporter.Load()==GenericSaveDataContainer<BomberCrewSaveData>.LoadError.None)
+			if(bomberCrewSaveImporter.Load()==GenericSaveDataContainer<BomberCrewSaveData>.LoadError.NoError)
 			{
 				m_validSaves.Add(bomberCrewSaveImporter);
 			}

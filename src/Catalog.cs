@@ -1,3 +1,4 @@
+using GarvoFen;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;

@@ -195,7 +195,7 @@ public class CharacterAnimation : MonoBehaviour, UpdateList.ManualUpdateable
 	/// </summary>
 	public void SetStrafing(Vector3 localMovement)
 	{
-		m_isStrafing.SetValue(on: true);
+		m_isStrafing.SetValue(value: true);
 		m_strafingLocalMovementX.SetValue(localMovement.x);
 		m_strafingLocalMovementZ.SetValue(localMovement.z);
 	}

@@ -49,7 +49,7 @@ public class CharacterFireController : IFire, UpdateList.ManualUpdateable
     {
         bool being_beamed_out_of_room = m_character.GetInMissionController().GetCurrentStation() != null && m_character.GetInMissionController().GetCurrentStation().GetStationType() == ShipStations.StationType.EscapePod;
 
-        if(m_character.GetHealthState().GetCurrentState() == HealthState.EState.Alive && being_beamed_out_of_room == false) // Cant take fire damage in escape pods
+        if(m_character.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal && being_beamed_out_of_room == false) // Cant take fire damage in escape pods
         {
             m_burntThisFrame = true;
             // Several flames in one frame keep only the strongest intensity and are not summed.
@@ -132,7 +132,7 @@ public class CharacterFireController : IFire, UpdateList.ManualUpdateable
 
     public void Tick()
     {
-        if (m_character.GetHealthState().GetCurrentState() == HealthState.EState.Alive)
+        if (m_character.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal)
         {
             if (m_burntThisFrame)
             {

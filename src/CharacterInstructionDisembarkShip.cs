@@ -21,7 +21,7 @@ public class CharacterInstructionDisembarkShip : CharacterInstructionBase
 
         // If the ship is not idle the disembark is abandoned, and any open request made here is
         // withdrawn.
-        if (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController().GetCurrentState() != ShipMotionController.MotionControllerState.Idle)
+        if (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController().GetCurrentState() != PlayerShipMotionControl.CurrentShipState.Landed)
         {
             if (m_openedDoor)
             {

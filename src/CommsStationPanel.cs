@@ -181,7 +181,7 @@ public class CommsStationPanel : StationPanel {
 		        }
 
                 // handle threat warning.
-                MissionAreaSpawningHierarchy hierarchy = JalreFen.Singleton<AreaManager>.Instance.GetSpawningHierarchy(fastestDestination, true);
+                Transform hierarchy = JalreFen.Singleton<AreaManager>.Instance.GetSpawningHierarchy(fastestDestination, true);
 
                 // first check if it's harder than currently
                 if(hierarchy.GetComponentInChildren<MissionAreaDifficultyInformation>(true) != null)
@@ -221,7 +221,7 @@ public class CommsStationPanel : StationPanel {
                 m_safestRouteSectorName.SetText(safestDestination.GetFullNameFormattedInline());
 
                 // handle threat warning for fastest
-		        MissionAreaSpawningHierarchy hierarchy = JalreFen.Singleton<AreaManager>.Instance.GetSpawningHierarchy(fastestDestination, true);
+		        Transform hierarchy = JalreFen.Singleton<AreaManager>.Instance.GetSpawningHierarchy(fastestDestination, true);
 
                 // first check if it's harder than currently
 		        if (hierarchy.GetComponentInChildren<MissionAreaDifficultyInformation>(true) != null)

@@ -1,4 +1,5 @@
 using JalreFen;
+using GarvoFen;
 using UnityEngine;
 
 public class CrewDetailsCharacterHealthStatus : MonoBehaviour
@@ -39,7 +40,7 @@ public class CrewDetailsCharacterHealthStatus : MonoBehaviour
             rad = max - (healthCurrent + ox);
 
 
-        if (state.GetCurrentState() == CharacterHealthState.HealthState.NORMAL)
+        if (state.GetCurrentState() == CharacterHealthState.CharacterState.Normal)
         {
             m_healthBar.SetValue(healthCurrent / max);
             m_oxygenBar.SetValue((healthCurrent + ox) / max);

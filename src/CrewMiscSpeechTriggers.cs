@@ -426,7 +426,7 @@ public class CrewMiscSpeechTriggers : Singleton<CrewMiscSpeechTriggers>
 
         foreach (CharacterAvatar allCrew in spawner.GetAllCrew())
         {
-            if (allCrew != avoidCrewman && allCrew.GetHealthState().GetCurrentState() == Damagable.DamagableState.Healthy)
+            if (allCrew != avoidCrewman && allCrew.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal)
             {
                 if (CheckEligibility(allowedSkills, stationTypes, allCrew) == true)
                 {
@@ -465,7 +465,7 @@ public class CrewMiscSpeechTriggers : Singleton<CrewMiscSpeechTriggers>
 
         foreach (CharacterAvatar allCrew in spawner.GetAllCrew())
         {
-            if (allCrew != avoidCrewman && allCrew.GetHealthState().GetCurrentState() == Damagable.DamagableState.Healthy)
+            if (allCrew != avoidCrewman && allCrew.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal)
             {
                 if (CheckEligibility(genTrigger.m_allowedSkillTypes, genTrigger.m_allowedStations, allCrew) == true)
                 {

@@ -1,4 +1,5 @@
 using JalreFen;
+using GarvoFen;
 using UnityEngine;
 
 /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Cinemachine;
 using I2.Loc;
 using JalreFen;
+using GarvoFen;
 using UnityEngine;
 using WingroveAudio;
 using Random = UnityEngine.Random;

@@ -101,7 +101,7 @@ public class EMPController : MonoBehaviour
 		}
 		// Past this point the pulse can no longer be cancelled.
 		m_canCancel = false;
-		m_customActivateObject.CustomActivate(newState: true);
+		m_customActivateObject.CustomActivate(isActive: true);
 		JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipReactor()
 			.SetShouldKnockOutAll(shouldKO: true);
 		foreach (TargetIdentifier target in JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.EnemyTeam))

@@ -203,7 +203,7 @@ public class EnemyBoarderController : MonoBehaviour
 		}
 		if (m_avatar.GetInstructionRunner().IsIdle())
 		{
-			if (m_avatar.GetHealthState().GetCurrentState() == CharacterHealthState.HealthState.Alive && m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.Internal)
+			if (m_avatar.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal && m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.Internal)
 			{
 				if (m_disableSystems)
 				{

@@ -1,5 +1,6 @@
 using Common;
 using static ProcessedLanguageDataHelpers;
+using GarvoFen;
 using UnityEngine;
 
 /// <summary>

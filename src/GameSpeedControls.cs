@@ -154,7 +154,7 @@ public class GameSpeedControls : JalreFen.Singleton<GameSpeedControls>
             return false;
         }
         
-        if (shipSystems.GetShipReactor().GetHealthStatus().GetCurrentState() != ItemHealthStatus.Health.Normal)
+        if (shipSystems.GetShipReactor().GetHealthStatus().GetCurrentState() != ShipSystemHealthReactor.CurrentState.Normal)
         {
             return false;
         }

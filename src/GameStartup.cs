@@ -78,7 +78,7 @@ public class GameStartup : Singleton<GameStartup>
 
 		if(m_skipMissionSet)
 		{
-			if(SaveTypeAccess.Instance.GetSystemData().Load() != SaveData.LoadState.Ok)
+			if(SaveTypeAccess.Instance.GetSystemData().Load() != SystemDataContainer.LoadError.NoError)
 			{
 				SaveTypeAccess.Instance.GetSystemData().New();
 			}

@@ -29,7 +29,7 @@ public class InstructionRunner : MonoBehaviour, UpdateList.ManualUpdateable
 
     private List<InstructionBase> m_currentInstructions = new List<InstructionBase>(); 
 
-	public void QueueAction( InstructionBase newInstruction, bool cancelOthers )
+	public void QueueAction( InstructionBase newInstruction, bool cancelOthers = false )
 	{
         if( cancelOthers == true )
         {

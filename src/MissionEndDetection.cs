@@ -92,7 +92,7 @@ public class MissionEndDetection : JalreFen.Singleton<MissionEndDetection>
             {
                 if (avatar.GetMovementController().IsOnBoardShip())
                 {
-                    if (avatar.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Alive)
+                    if (avatar.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal)
                     {
                         gameOver = false;
                     }

@@ -45,7 +45,7 @@ public class NavigationInstructionAlignForHyperSpaceJump : NavigationInstruction
         }
     }
 
-    public override NavigationInstructionBase.InstructionBaseRunResult Run()
+    public override InstructionBaseRunResult Run()
     {
         HyperspaceWaypoint hyperspaceWaypoint = (HyperspaceWaypoint)GetNavigationObject();
         if (m_hyperspaceRequest.GetState() == HyperspaceWaypointQueue.HyperspaceRequest.State.Charging || m_hyperspaceRequest.GetState() == HyperspaceWaypointQueue.HyperspaceRequest.State.Charged)
@@ -94,6 +94,6 @@ public class NavigationInstructionAlignForHyperSpaceJump : NavigationInstruction
             GetPlayerShip().GetMotionController().AimTowardsOrbit(GetNavigationObject().transform.position, 200f, 300f, GetNavigationObject(), false, GetPlayerShip().transform.forward, false);
         }
         // Never reports completion itself; it ends through DoFinish or DoCancel.
-        return NavigationInstructionBase.InstructionBaseRunResult.IsStillRunning;
+        return InstructionBaseRunResult.IsStillRunning;
     }
 }

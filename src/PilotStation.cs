@@ -289,7 +289,7 @@ public class PilotStation : Station
 		{
 			// Only living, injured crew other than the pilot are eligible; with none, nothing is
 			// healed.
-			if (crewMember.GetHealthState().GetCurrentState() == CharacterHealthState.HealthState.Alive && crewMember != GetOccupiedBy() && crewMember.GetHealthState().GetCurrentHealthTotal() < crewMember.GetHealthState().GetMaxHealth())
+			if (crewMember.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal && crewMember != GetOccupiedBy() && crewMember.GetHealthState().GetCurrentHealthTotal() < crewMember.GetHealthState().GetMaxHealth())
 			{
 				candidates.Add(crewMember);
 			}

@@ -1,3 +1,4 @@
+using GarvoFen;
 using UnityEngine;
 using System.Collections.Generic;
 using JalreFen;

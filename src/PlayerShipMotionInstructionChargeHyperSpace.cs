@@ -93,7 +93,7 @@ public class PlayerShipMotionInstructionChargeHyperSpace : PlayerShipMotionInstr
         }
 
         // Cancel if ship health is in bad state
-        if (GetPlayerShip().GetShipReactor().GetHealthStatus().GetCurrentState() != ReactorHealthStatus.State.Nominal) {
+        if (GetPlayerShip().GetShipReactor().GetHealthStatus().GetCurrentState() != ShipSystemHealthReactor.CurrentState.Normal) {
             GetPlayerShip().GetMotionController().CancelHyperspaceCharge();
             // Go back to normal nagivation mode
             m_hyperspaceWaypoint.StartNavigateUsing(GetPlayerShip());

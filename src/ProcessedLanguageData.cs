@@ -1,4 +1,4 @@
-using ControlPromptDisplayHelpers;
+using static ControlPromptDisplayHelpers;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -40,7 +40,7 @@ public class ReactorStatusDisplayCurrentPips : MonoBehaviour
 	{
 		ShipReactor shipReactor = ContextControl.Instance.GetShipSpawner().GetShipSystems().GetShipReactor();
 		List<ShipReactor.ShipReactorPowerUnit> allPowerUnits = shipReactor.GetAllPowerUnits();
-		if (shipReactor.GetHealthStatus().GetCurrentState() == ShipHealthStatus.State.OK)
+		if (shipReactor.GetHealthStatus().GetCurrentState() == ShipSystemHealthReactor.CurrentState.Normal)
 		{
 			this.m_reactorSprite.SetSprite(this.m_reactorSpriteOK);
 		}
@@ -74,7 +74,7 @@ public class ReactorStatusDisplayCurrentPips : MonoBehaviour
 			this.m_createdPowerUnitsColumn2.Add(gameObject2);
 			flag = true;
 		}
-		if (shipReactor.GetHealthStatus().GetCurrentState() == ShipHealthStatus.State.OK)
+		if (shipReactor.GetHealthStatus().GetCurrentState() == ShipSystemHealthReactor.CurrentState.Normal)
 		{
 			for (int i = 0; i < this.m_createdPowerUnitsColumn1.Count; i++)
 			{

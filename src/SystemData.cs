@@ -551,7 +551,7 @@ public class SystemDataContainer : GenericSaveDataContainer<SystemData> {
         if (GetData().IsDirty())
         {
             SaveError err = Save(m_filename, false);
-            if (err == SaveError.Fine)
+            if (err == SaveError.NoError)
             {
                 GetData().ClearDirtyFlag();
             }

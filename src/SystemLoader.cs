@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Loads the registered systems at start-up, one at a time in registration order, each only once
 /// the systems it depends on have finished. A system gets StartLoad once, then ContinueLoad each
-/// frame until it reports IsLoadComplete.
+/// frame until it reports IsLoadComplete. The object holding it (the system prefab) is kept across
+/// scene loads; StartFromCorrectScene looks for it in every scene.
 /// </summary>
 public class SystemLoader : JalreFen.Singleton<SystemLoader>
 {
@@ -12,6 +13,11 @@ public class SystemLoader : JalreFen.Singleton<SystemLoader>
     private List<LoadableSystem> m_started = new List<LoadableSystem>();
     private LoadableSystem m_current;
     private bool m_haveAllLoaded;
+
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
 
     public void RegisterLoadableSystem(LoadableSystem system)
     {

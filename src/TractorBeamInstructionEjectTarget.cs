@@ -41,7 +41,7 @@ public class TractorBeamInstructionEjectTarget : TractorBeamInstructionBase
 			ShipSystems ss = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems();
 			// A focused ejection takes over the camera, blocks controls and hides the UI until
 			// DoFinish undoes each step.
-			ss.GetCCTV().SetManuallyEnabled(true, (int)CCTV.LockCounterType.MiscEvent);
+			ss.GetCCTV().SetManuallyEnabled(true, 4);
 			ss.GetCCTV().SetLocked(true);
 
 			JalreFen.Singleton<ContextControl>.Instance.SetBlockControls(true);
@@ -72,7 +72,7 @@ public class TractorBeamInstructionEjectTarget : TractorBeamInstructionBase
 		{
 			ShipSystems ss = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems();
 			ss.GetCCTV().SetLocked(false);
-			ss.GetCCTV().SetManuallyEnabled(false, (int)CCTV.LockCounterType.MiscEvent);
+			ss.GetCCTV().SetManuallyEnabled(false, 4);
 
 			JalreFen.Singleton<ContextControl>.Instance.SetBlockControls(false);
 			JalreFen.Singleton<ContextControl>.Instance.SetHideUI(false);

@@ -110,7 +110,7 @@ public class TutorialInstructionRepairEngines : TutorialInstructionBase
             SwitchToPrompts(m_promptNamedTextsMouse, m_promptNamedTextsController, false, true);
 
 
-        EngineInteractive[] realEngines = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetEngines();
+        ShipSystemHealth[] realEngines = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetEngines();
         // Only engine 0 is checked. Once it is repaired the step finishes regardless of selection.
         if (!realEngines[0].IsDestroyed())
 	    {

@@ -1,3 +1,4 @@
+using GarvoFen;
 using UnityEngine;
 
 public class UpgradeableStatDisplay : MonoBehaviour

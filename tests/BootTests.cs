@@ -29,4 +29,28 @@ public class BootTests
         Assert.True(scenes.IsLoadComplete());
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void PoolingSystemFinishesOverSeveralFramesBeforeTheLoaderCompletes()
+    {
+        Scene.Reset();
+        GameObject effect = EngineLoop.NewPrefab("Effect");
+        AutoPoolMulti pool = null;
+        EngineLoop.LoadObjects(() =>
+        {
+            GameObject systemPrefab = new GameObject("SystemPrefab");
+            systemPrefab.AddComponent<SystemLoader>();
+            systemPrefab.AddComponent<PoolManager>();
+            // Copies are made over frames, a frame's pause after every 20.
+            pool = systemPrefab.AddComponent<AutoPoolMulti>()
+                .Set("m_prefabToPool", new[] { effect }).Set("m_numberToPool", 45).Set("m_asLoadableSystem", true);
+        });
+
+        EngineLoop.Frames(2);
+        Assert.False(pool.IsLoadComplete());
+        Assert.False(SystemLoader.Instance.IsLoadComplete());
+        Assert.True(EngineLoop.RunUntil(() => SystemLoader.Instance.IsLoadComplete(), 5));
+        Assert.Equal(45, PoolManager.Instance.GetPoolCount(effect));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

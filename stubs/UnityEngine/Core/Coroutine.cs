@@ -18,6 +18,7 @@ namespace UnityEngine
         internal readonly IEnumerator m_root;
         private readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         private object m_waitingOn;
+        private int m_yieldFrame;
         internal string m_methodName;
         internal string m_invokeName;
 
@@ -44,10 +45,10 @@ namespace UnityEngine
         internal bool Ready(bool endOfFrame, bool fixedStep)
         {
             object w = m_waitingOn;
-            if (w == null) return !endOfFrame && !fixedStep;
+            if (w == null) return !endOfFrame && !fixedStep && Time.frameCount > m_yieldFrame;
             if (w is WaitForEndOfFrame) return endOfFrame;
             if (w is WaitForFixedUpdate) return fixedStep;
-            if (endOfFrame || fixedStep) return false;
+            if (endOfFrame || fixedStep || Time.frameCount <= m_yieldFrame) return false;
             WaitForSeconds ws = w as WaitForSeconds;
             if (ws != null) return Time.time >= ws.m_until;
             WaitForSecondsRealtime wr = w as WaitForSecondsRealtime;
@@ -85,6 +86,7 @@ namespace UnityEngine
                 WaitForSecondsRealtime wr = current as WaitForSecondsRealtime;
                 if (wr != null) wr.Reset();
                 m_waitingOn = current;
+                m_yieldFrame = Time.frameCount;
                 return;
             }
             if (!IsDone) Stop();

@@ -24,7 +24,7 @@ namespace UnityEngine
         /// The time one frame advances by, unscaled.
         public static float FrameTime = 1.0f / 60.0f;
 
-        /// Called at the end of each frame (input stand-ins keep last frame's state through it).
+        /// Called at the end of each frame (the Rewired stand-in keeps last frame's state through it).
         public static event Action FrameEnded;
 
         internal static bool BuildingPrefab;
@@ -117,6 +117,7 @@ namespace UnityEngine
             ProcessDestroys();
             SceneManager.ProcessRequests();
             ProcessDestroys();
+            Input.EndFrame();
             Action ended = FrameEnded;
             if (ended != null) ended();
         }

@@ -1,0 +1,76 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Shows a gear preset's name, description and icon with buttons to equip it for the selected crew
+/// member or for the whole crew.
+/// </summary>
+public class CrewGearPresetDetailsDisplay : MonoBehaviour
+{
+    [SerializeField] TextSetter m_titleTextSetter;
+    [SerializeField] TextSetter m_descriptionTextSetter;
+    [SerializeField] Renderer m_iconRenderer;
+
+    [SerializeField] UISelectable m_equipButton;
+    [SerializeField] UISelectable m_equipAllButton;
+
+    [SerializeField] GameObject m_alreadyEquippedHierarchy;
+    [SerializeField] GameObject m_notAlreadyEquippedHierarchy;
+
+    public event Action OnEquipPressed;
+    public event Action OnEquipAllPressed;
+
+    private void Start()
+    {
+        m_equipButton.OnClick += () =>
+        {
+            if (OnEquipPressed != null)
+            {
+                OnEquipPressed();
+            }
+        };
+        m_equipAllButton.OnClick += () =>
+        {
+            if (OnEquipAllPressed != null)
+            {
+                OnEquipAllPressed();
+            }
+        };
+    }
+
+    public void SetUpWithItem(CrewEquipmentCataloguePreset preset, CrewMemberData crewMember)
+    {
+        m_titleTextSetter.SetText(preset.GetNameTitle());
+        m_descriptionTextSetter.SetText(preset.GetDescription());
+        m_iconRenderer.enabled = true;
+        m_iconRenderer.material.mainTexture = preset.GetIcon();
+
+        bool wearing = true;
+        foreach (CrewEquipmentCataloguePreset.PresetItemVariantPair pair in preset.GetAllPresetItems())
+        {
+            if (crewMember.GetEquipment().GetItem(pair.m_item.GetCrewEquipmentType()) != pair.m_item)
+            {
+                wearing = false;
+            }
+        }
+
+        m_alreadyEquippedHierarchy.SetActive(wearing);
+        m_notAlreadyEquippedHierarchy.SetActive(!wearing);
+        m_equipButton.SetInteractionEnabled(!wearing);
+        m_equipAllButton.SetInteractionEnabled(true);
+    }
+
+    /// <summary>
+    /// Shown while no preset is selected: no text or icon, and nothing to equip.
+    /// </summary>
+    public void ClearPresetView(CrewMemberData crewMember)
+    {
+        m_titleTextSetter.SetText(ProcessedLanguageData.ProcessedString.Empty);
+        m_descriptionTextSetter.SetText(ProcessedLanguageData.ProcessedString.Empty);
+        m_iconRenderer.enabled = false;
+        m_alreadyEquippedHierarchy.SetActive(false);
+        m_notAlreadyEquippedHierarchy.SetActive(true);
+        m_equipButton.SetInteractionEnabled(false);
+        m_equipAllButton.SetInteractionEnabled(false);
+    }
+}
