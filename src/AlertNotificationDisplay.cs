@@ -11,7 +11,7 @@ public class AlertNotificationDisplay : MonoBehaviour
     [SerializeField]
     bool m_changeSpriteByIndex;
 
-    public void ShowAlert(bool show, int index)
+    public void ShowAlert(bool show, int index = 0)
     {
         // Shows or hides the alert regardless of index. The index is only read when sprites change
         // by index, and then it must be within m_spriteNames.

@@ -525,9 +525,9 @@ public class AreaManager : Singleton<AreaManager>
         return m_missionPrefab.GetAreaHierarchy(ad, permanent);
     }
 
-    public Transform GetCurrentSpawningHierarchy(bool permanent)
+    public Transform GetCurrentSpawningHierarchy(bool isPickup = true)
     {
-        return m_missionPrefab.GetAreaHierarchy(m_currentAreaInfo.GetAreaData(), permanent);
+        return m_missionPrefab.GetAreaHierarchy(m_currentAreaInfo.GetAreaData(), isPickup);
     }
 
     private void OnDestroy()

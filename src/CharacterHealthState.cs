@@ -172,10 +172,10 @@ public class CharacterHealthState : MonoBehaviour
 
     private bool m_oneShotStraightToDead;
 
-    public void InstantIncapacitate(bool straightToDead)
+    public void InstantIncapacitate(bool external)
     {
         m_currentHealth = 0f;
-        m_oneShotStraightToDead = straightToDead;
+        m_oneShotStraightToDead = external;
         CheckForIncapacitated(null);
     }
 

@@ -442,7 +442,7 @@ public class CharacterInMissionController : MonoBehaviour
     /// Does nothing if the station forbids leaving or a non-immediate leave is already running,
     /// which prevents double exit animations.
     /// </summary>
-    public void LeaveStation(Station s, bool immediate, bool doReturnTo = false)
+    public void LeaveStation(Station s, bool immediate = false, bool doReturnTo = false)
     {
         if (s.CanLeaveStation() && !m_isLeavingStation)
         {

@@ -13,7 +13,7 @@ public class CharacterInstructioEnterFromDocked : CharacterInstructionBase
 	private int m_index;
 	private float m_timer;
 
-	public CharacterInstructioEnterFromDocked(CharacterAvatar avatar,  Vector3 navMeshLocationEnd, Vector3 offNavMeshLocationStart, Quaternion rotationEnd, Quaternion rotationStart, int index) : base(avatar)
+	public CharacterInstructioEnterFromDocked(CharacterAvatar avatar,  Vector3 navMeshLocationEnd, Vector3 offNavMeshLocationStart, Quaternion rotationEnd, Quaternion rotationStart, int index = 0) : base(avatar)
 	{
 		m_index = index;
 		m_rotationEnd = rotationEnd;

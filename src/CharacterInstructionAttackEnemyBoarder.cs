@@ -14,7 +14,7 @@ public class CharacterInstructionAttackEnemyBoarder : CharacterInstructionBase
     private bool m_selfDefenseOnly;
     private float m_timeSinceLosBroken;
 
-    public CharacterInstructionAttackEnemyBoarder(CharacterAvatar avatar, bool selfDefenseOnly) : base(avatar)
+    public CharacterInstructionAttackEnemyBoarder(CharacterAvatar avatar, bool selfDefenseOnly = false) : base(avatar)
     {
         m_selfDefenseOnly = selfDefenseOnly;
         // Randomises which hand the first punch uses; it alternates after every punch.

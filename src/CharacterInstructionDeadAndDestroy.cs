@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Collapses or, with doPop, spawns the explode effect after 0.5 seconds, then destroys the avatar
+/// Collapses or, with waitForEffect, spawns the explode effect after 0.5 seconds, then destroys the avatar
 /// once destroyTime passes.
 /// </summary>
 public class CharacterInstructionDeadAndDestroy : CharacterInstructionBase
@@ -16,11 +16,11 @@ public class CharacterInstructionDeadAndDestroy : CharacterInstructionBase
     private GameObject m_explodeFXInstance;
     private bool m_hasExplodeFXInstance = false;
 
-    public CharacterInstructionDeadAndDestroy(CharacterAvatar avatar, bool doPop, float destroyTime, GameObject explodeFX, int explodeFXOR) : base(avatar)
+    public CharacterInstructionDeadAndDestroy(CharacterAvatar avatar, bool waitForEffect, float destroyTime, GameObject explodeFX = null, int explodeFXOR = 0) : base(avatar)
     {
         m_explodeFX = explodeFX;
         m_explodeFXOR = explodeFXOR;
-        m_shouldDoPop = doPop;
+        m_shouldDoPop = waitForEffect;
         m_destroyTime = destroyTime;
     }
 

@@ -12,7 +12,7 @@ public class CharacterInstructionDoGrenadeThrow : CharacterInstructionBase {
     /// The callback only fires if the ThrowingGrenade animation state exits while the exit handler
     /// is still subscribed.
     /// </summary>
-    public CharacterInstructionDoGrenadeThrow(CharacterAvatar ca, CharacterGrenadeAttack grenadeAttackTMP, System.Action onAnimComplete) : base(ca) {
+    public CharacterInstructionDoGrenadeThrow(CharacterAvatar ca, CharacterGrenadeAttack grenadeAttackTMP, System.Action onAnimComplete = null) : base(ca) {
         m_grenadeAttackTMP = grenadeAttackTMP;
         m_onComplete = onAnimComplete;
         m_isDone = false;

@@ -11,7 +11,7 @@ public class CharacterInstructionDoRifleAttack : CharacterInstructionBase {
     /// enter events don't end the attack early.
     /// </summary>
     private int m_isDone;
-    public CharacterInstructionDoRifleAttack(CharacterAvatar ca, System.Action onAnimComplete) : base(ca) {
+    public CharacterInstructionDoRifleAttack(CharacterAvatar ca, System.Action onAnimComplete = null) : base(ca) {
         m_onComplete = onAnimComplete;
     }
     public override bool CanCancel() {

@@ -10,7 +10,7 @@ public class CharacterInstructionLaunchEscapePod : CharacterInstructionBase
     private bool m_startedEjection;
     private Station m_returnToStation;
 
-    public CharacterInstructionLaunchEscapePod(CharacterAvatar ca, EscapePodStation eps, Station returnToStation)
+    public CharacterInstructionLaunchEscapePod(CharacterAvatar ca, EscapePodStation eps, Station returnToStation = null)
         : base(ca)
     {
         m_escapePod = eps;

@@ -7,7 +7,7 @@ using UnityEngine;
 public class CharacterInstructionWalkToLocation : CharacterInstructionBase
 {
 	// Token: 0x06000F02 RID: 3842 RVA: 0x00049320 File Offset: 0x00047520
-	public CharacterInstructionWalkToLocation(CharacterAvatar avatar, Vector3 navMeshLocation, NavMeshArea targetNavMeshArea, bool doSoftWalk) : base(avatar)
+	public CharacterInstructionWalkToLocation(CharacterAvatar avatar, Vector3 navMeshLocation, NavMeshArea targetNavMeshArea, bool doSoftWalk = false) : base(avatar)
 	{
 		this.m_isSoft = doSoftWalk;
 		this.m_navMeshLocation = navMeshLocation;

@@ -217,14 +217,14 @@ public class ContextControl : Singleton<ContextControl>
         return m_isInSelectionMode;
     }
 
-    public void SetIsInSelectionMode(bool inSelectionMode)
+    public void SetIsInSelectionMode(bool isInSelectionMode)
     {
-        m_isInSelectionMode = inSelectionMode;
+        m_isInSelectionMode = isInSelectionMode;
     }
 
-    public void SetIsInMovementMode(bool inMovementMode)
+    public void SetIsInMovementMode(bool isInMovementMode)
     {
-        m_isInMovementMode = inMovementMode;
+        m_isInMovementMode = isInMovementMode;
     }
 
     public void SetShouldShowOutlines(bool enabled)
@@ -376,23 +376,23 @@ public class ContextControl : Singleton<ContextControl>
     /// <summary>
     /// Requests that arrive while locked are dropped, not queued.
     /// </summary>
-    public void SetTaggingMode(bool taggingMode)
+    public void SetTaggingMode(bool to)
     {
         if (m_lockTaggingRequests != 0)
             return;
 
-        if (taggingMode != m_isInTaggingMode)
+        if (to != m_isInTaggingMode)
         {
             // Tagging mode hides both the selected and the not-selected nodes. Leaving it restores
             // whichever matches the current selection.
-            m_taggingModeEnableHierarchy.CustomActivate(taggingMode);
+            m_taggingModeEnableHierarchy.CustomActivate(to);
 
-            m_taggingModeDisableHierarchy.SetActive(!taggingMode);
+            m_taggingModeDisableHierarchy.SetActive(!to);
 
-            m_isInTaggingMode = taggingMode;
-            m_taggingModeEnable.SetActive(taggingMode);
+            m_isInTaggingMode = to;
+            m_taggingModeEnable.SetActive(to);
 
-            if (!taggingMode)
+            if (!to)
             {
                 var isSelected = (m_currentlySelectedAvatar != null);
 
@@ -405,9 +405,9 @@ public class ContextControl : Singleton<ContextControl>
                 m_noCrewmanIsSelectedNode.SetActive(false);
             }
 
-            m_tagManager.SetTaggingMode(taggingMode);
+            m_tagManager.SetTaggingMode(to);
 
-            if (taggingMode)
+            if (to)
             {
                 // The camera mode is saved only when entering tagging, then restored on exit. The
                 // earlier check for an actual change stops a repeated call from overwriting the
@@ -422,9 +422,9 @@ public class ContextControl : Singleton<ContextControl>
         }
     }
 
-    public void LockTaggingMode(bool lockTagMode)
+    public void LockTaggingMode(bool locked)
     {
-        if (lockTagMode)
+        if (locked)
         {
             ++m_lockTaggingRequests;
         }

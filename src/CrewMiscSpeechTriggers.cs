@@ -293,7 +293,7 @@ public class CrewMiscSpeechTriggers : Singleton<CrewMiscSpeechTriggers>
     /// <summary>
     /// Does nothing for triggers that have no registered counters.
     /// </summary>
-    public void DoExternalTrigger(SpeechExternalTrigger set, [CanBeNull] CharacterAvatar fromCrewmanOptional, [CanBeNull] ProcessedLanguageData.ProcessedString insertText = null)
+    public void DoExternalTrigger(SpeechExternalTrigger set, [CanBeNull] CharacterAvatar fromCrewmanOptional = null, [CanBeNull] ProcessedLanguageData.ProcessedString insertText = null)
     {
         List<SpeechExternalTriggerCtr> forTrigger = null;
         m_fastLookUp.TryGetValue(set, out forTrigger);

@@ -68,7 +68,7 @@ public class DamageInformation
 
 	private bool m_suppressHitAudio;
 
-	public DamageInformation(DamageType dt, DamageSource ds, float splashSize, float maxDamage, float minDamage, DamageTeam team, EffectHintType effectHintType, CharacterAvatar fromCharacterOptional)
+	public DamageInformation(DamageType dt, DamageSource ds, float splashSize, float maxDamage, float minDamage, DamageTeam team, EffectHintType effectHintType, CharacterAvatar fromCharacterOptional = null)
 	{
 		this.m_effectHintType = effectHintType;
 		this.m_damageTeam = team;

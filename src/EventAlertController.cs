@@ -24,7 +24,7 @@ public class EventAlertController : Singleton<EventAlertController>
         public ProcessedLanguageData.ProcessedString m_barText;
         public bool m_isRegistered;
 
-        public ActiveEventAlert(ProcessedLanguageData.ProcessedString text, EventAlertDisplay.BackgroundType backgroundType, bool useTimer, bool useProgress, int priority, ProcessedLanguageData.ProcessedString barText)
+        public ActiveEventAlert(ProcessedLanguageData.ProcessedString text, EventAlertDisplay.BackgroundType backgroundType, bool useTimer, bool useProgress = false, int priority = 0, ProcessedLanguageData.ProcessedString barText = null)
         {
             m_text = text;
             m_backgroundType = backgroundType;

@@ -13,7 +13,7 @@ public class GameDifficultySettings : ScriptableObject
     /// yet reached and keeps the last reached. With thresholds 0, 100, 300 and research 150, the
     /// match is 1, and offset +5 clamps to 2. Below the first threshold the match is still 0.
     /// </summary>
-    public DifficultySetting GetCurrentDifficultySetting(int offset)
+    public DifficultySetting GetCurrentDifficultySetting(int offset = 0)
     {
         int activeResearch = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetResearch();
         int matchingIndex = 0;

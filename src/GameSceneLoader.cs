@@ -18,7 +18,7 @@ public class GameSceneLoader : JalreFen.Singleton<GameSceneLoader>
 
     private string m_currentlyLoadedScene;
     
-    public void LoadToScene(string sceneToLoad, Action onComplete)
+    public void LoadToScene(string sceneToLoad, Action onComplete = null)
     {
         StartCoroutine(LoadLevel(sceneToLoad, onComplete, 0));
     }

@@ -8,9 +8,9 @@ public abstract class IShipSystemHealth : MonoBehaviour
     public abstract bool IsTargetable();
 
     bool m_isDisabled = false;
-    public void SetDisabled(bool disabled)
+    public void SetDisabled(bool disable)
     {
-        m_isDisabled = disabled;
+        m_isDisabled = disable;
     }
 
     public bool IsDisabled()

@@ -42,9 +42,9 @@ public abstract class InteractiveItem : MonoBehaviour
     {
         public bool m_isInstant;
 
-        public InteractionOption(bool instant)
+        public InteractionOption(bool useSecondaryTransform)
         {
-            m_isInstant = instant;
+            m_isInstant = useSecondaryTransform;
         }
     }
 

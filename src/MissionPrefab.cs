@@ -95,7 +95,7 @@ public class MissionPrefab : MonoBehaviour
     /// permanent = true returns the area root. false returns a lazily created temporary child under
     /// it. Returns null if the area has no entry.
     /// </summary>
-    public Transform GetAreaHierarchy(AreaData ad, bool permanent)
+    public Transform GetAreaHierarchy(AreaData ad, bool permanent = true)
     {
         foreach (MissionPrefabArea mpa in m_allAreas)
         {

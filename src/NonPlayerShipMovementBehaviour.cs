@@ -21,7 +21,7 @@ public class NonPlayerShipMovementBehaviour : MonoBehaviour, UpdateList.ManualUp
     /// <summary>
     /// Fly in the direction of the target position, lerping velocity and heading as it gets closer.
     /// </summary>
-    public void DoFlyTowards(Vector3 target, float speedMultiplier)
+    public void DoFlyTowards(Vector3 target, float speedMultiplier = 1f)
     {
         Vector3 delta = (target - transform.position);
         // A target at the ship's own position gives a zero delta, so velocity and heading come out
@@ -80,13 +80,13 @@ public class NonPlayerShipMovementBehaviour : MonoBehaviour, UpdateList.ManualUp
     /// <summary>
     /// Align with the target
     /// </summary>
-    public void DoAlign(Vector3 target, Vector3 velocityOfTarget, float toleranceDistance, float toleranceAngle, float getNearDist, Vector3 fwdOfTarget, TargetIdentifier targetIdentifier, bool noAlignCheck, float alignStrength)
+    public void DoAlign(Vector3 target, Vector3 velocityOfTarget, float toleranceDistance, float toleranceAngle, float getNearDist, Vector3 fwdOfTarget, TargetIdentifier targetIdentifier, bool pushToPlayerAtTheEnd, float alignStrength)
     {
         Vector3 dockPos = target;
         Vector3 delta = dockPos - transform.position;
-        // With noAlignCheck the value is 0, so destination collapses to dockPos and the late
+        // With pushToPlayerAtTheEnd the value is 0, so destination collapses to dockPos and the late
         // position correction is never applied.
-        float initialAlignmentWithTarget = noAlignCheck ? 0.0f : Vector3.Dot(transform.forward, fwdOfTarget.normalized);
+        float initialAlignmentWithTarget = pushToPlayerAtTheEnd ? 0.0f : Vector3.Dot(transform.forward, fwdOfTarget.normalized);
 
         // Outside getNearDist the ship simply approaches; blending starts only once inside that
         // radius.

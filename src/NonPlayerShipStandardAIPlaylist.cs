@@ -136,7 +136,7 @@ public class NonPlayerShipStandardAIPlaylist : MonoBehaviour, UpdateList.ManualU
     /// Causes the ship to become destroyed, and stop targeting/attacking 
     /// </summary>
     /// <param name="di"></param>
-    public void DoDestroy(DamageInformation di)
+    public void DoDestroy(DamageInformation di = null)
     {
         m_instructionRunner.CancelAll();
         m_currentState = CurrentState.Destroyed;

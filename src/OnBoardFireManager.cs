@@ -81,7 +81,7 @@ public class OnBoardFireManager : MonoBehaviour
     /// after the first success. A square that is inaccessible or already burning returns false with
     /// no change.
     /// </summary>
-    public bool SpawnFire(int x, int z, int level)
+    public bool SpawnFire(int x, int z, int level = 0)
     {
         var gridSquare = m_onBoardGrid.GetGridSquare(x, z);
 

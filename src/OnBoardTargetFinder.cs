@@ -19,9 +19,9 @@ public class OnBoardTargetFinder : MonoBehaviour
 
     private bool m_ignoreSeated;
 
-    public void SetIgnoreSeated(bool ignoreSeated)
+    public void SetIgnoreSeated(bool ignore)
     {
-        m_ignoreSeated = ignoreSeated;
+        m_ignoreSeated = ignore;
     }
 
     public void UpdateTarget()

@@ -42,7 +42,7 @@ public class PlayerShipMotionInstructionStartHyperSpace : PlayerShipMotionInstru
 		WingroveAudio.WingroveRoot.Instance.PostEvent("HYPERSPACE_START");
 		GetPlayerShip().GetMotionController().SetHyperspaceRunning();
 		JalreFen.Singleton<ContextControl>.Instance.SetBlockControls(block: true);
-		JalreFen.Singleton<ContextControl>.Instance.SetTaggingMode(setEnabled: false);
+		JalreFen.Singleton<ContextControl>.Instance.SetTaggingMode(to: false);
 		JalreFen.Singleton<ContextControl>.Instance.LockTaggingMode(locked: true);
 		JalreFen.Singleton<ContextControl>.Instance.SetHideUI(hide: true);
 		// The warp must come before the hyperjump animation starts, because StartAnim rebases its

@@ -358,7 +358,7 @@ public class SaveData : GenericDataSaveable
         return m_currentTVItems;
     }
 
-    public void AddTVItem(TVStudioCatalogueItem item, CrewMemberData crew, PhasmidChampionData pcd, int expiry, bool storeFullCrew)
+    public void AddTVItem(TVStudioCatalogueItem item, CrewMemberData crew = null, PhasmidChampionData pcd = null, int expiry = 1, bool storeFullCrew = false)
     {
         SerialisedTVItem i = new SerialisedTVItem();
 

@@ -116,9 +116,9 @@ public class ShipAlignmentSlotBooking : MonoBehaviour
 		return null;
 	}
 
-	public ShipAlignmentSlotBooking.ShipAlignment BookShipAlignment(List<ShipAlignmentSlotBooking.ShipAlignmentHintType> sht, bool alignmentLimit)
+	public ShipAlignmentSlotBooking.ShipAlignment BookShipAlignment(List<ShipAlignmentSlotBooking.ShipAlignmentHintType> sht, bool useAlignmentLimit)
 	{
-		if (alignmentLimit && this.m_currentlyBookedAligns >= Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_maxGroupAlign)
+		if (useAlignmentLimit && this.m_currentlyBookedAligns >= Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_maxGroupAlign)
 		{
 			return null;
 		}

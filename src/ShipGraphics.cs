@@ -20,7 +20,7 @@ public class ShipGraphics : MonoBehaviour
 	}
 
 	// Token: 0x0600DCC5 RID: 56517 RVA: 0x004299D4 File Offset: 0x00427DD4
-	public void OverrideWith(ShipUpgradeData upgradeData, bool isPhotobooth, int photoBoothlayer)
+	public void OverrideWith(ShipUpgradeData upgradeData, bool isPhotobooth = false, int photoBoothlayer = 0)
 	{
 		this.m_livery.SetFromShipUpgrade(upgradeData);
 		foreach (ShipUpgradeSystemReference shipUpgradeSystemReference in this.m_refs)

@@ -95,9 +95,9 @@ public class ShipNavigationSystem : MonoBehaviour
 		}
 	}
 
-	public void AddInstruction(NavigationInstructionBase nib, bool andClearAll)
+	public void AddInstruction(NavigationInstructionBase nib, bool interrupt)
 	{
-		m_instructionRunner.QueueAction(nib, andClearAll);
+		m_instructionRunner.QueueAction(nib, interrupt);
 	}
 
 	public void PilotUsingInstructions()

@@ -94,7 +94,7 @@ public class ShipProjectileMine : ShipProjectile
 		// An EMP leaves at most one second of life, unless less remains already.
 		m_currentTime = Mathf.Max(m_maxLifetime - 1f, m_currentTime);
 		// Unparenting frees a stuck mine from the ship it clung to.
-		m_transform.parent = JalreFen.Singleton<AreaManager>.Instance.GetCurrentSpawningHierarchy(autoAttach: false);
+		m_transform.parent = JalreFen.Singleton<AreaManager>.Instance.GetCurrentSpawningHierarchy(isPickup: false);
 	}
 
 	public override ShipProjectileBatch.RayInformation DoPreUpdate()

@@ -122,9 +122,9 @@ public class ShipReactor : MonoBehaviour
 	/// Counter rather than flag so overlapping knock-out sources each need their own release; any
 	/// nonzero count disables every unit.
 	/// </summary>
-	public void SetShouldKnockOutAll(bool knockOutAll)
+	public void SetShouldKnockOutAll(bool shouldKO)
 	{
-		if (knockOutAll)
+		if (shouldKO)
 			m_shouldKnockOutAllCounter ++;
 		else
 			m_shouldKnockOutAllCounter --;
@@ -375,7 +375,7 @@ public class ShipReactor : MonoBehaviour
 		return false;
 	}
 
-	public bool IncreasePowerToSystem(ReactorDrivenSystem sys, bool allowSteal)
+	public bool IncreasePowerToSystem(ReactorDrivenSystem sys, bool playSound)
 	{
 		bool success = false;
 
@@ -419,7 +419,7 @@ public class ShipReactor : MonoBehaviour
 			}
 		}
         
-		if (!success && allowSteal && sys.GetCurrentAllocatedUnits() < sys.GetMaxUnits())
+		if (!success && playSound && sys.GetCurrentAllocatedUnits() < sys.GetMaxUnits())
 		{
 			// Starting at 1 means a donor must have at least two functional units, so stealing
 			// never takes a system's last unit.

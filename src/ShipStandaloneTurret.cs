@@ -105,11 +105,11 @@ public class ShipStandaloneTurret : MonoBehaviour, UpdateList.ManualUpdateable
 	/// <summary>
 	/// Changing state restarts the wait so the turret holds still while its enable animation plays.
 	/// </summary>
-	public void SetAttackEnabled(bool attackEnabled)
+	public void SetAttackEnabled(bool enabled)
 	{
-		if (m_enabled != attackEnabled)
+		if (m_enabled != enabled)
 		{
-			m_enabled = attackEnabled;
+			m_enabled = enabled;
 			if (m_doEnableAnimation)
 			{
 				m_animationCountdown = m_waitForAnimationLength;

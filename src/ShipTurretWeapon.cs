@@ -165,7 +165,7 @@ public class ShipTurretWeapon : MonoBehaviour, UpdateList.ManualUpdateable
 		this.m_focusSpeedMultiplier = mult;
 	}
 
-	public void SetIsFiring(bool firing, CharacterAvatar gunnerOptional)
+	public void SetIsFiring(bool firing, CharacterAvatar gunnerOptional = null)
 	{
 		this.m_isFiring = firing;
 		this.m_gunnerOptional = gunnerOptional;

@@ -146,7 +146,7 @@ public class ShipUpgradeData
 	}
 
 	// Token: 0x0600D240 RID: 53824 RVA: 0x003ECC97 File Offset: 0x003EB097
-	public void SetUpgrade(string slotReference, ShipUpgradeEquippableCatalogueItem item, bool defaultFlip)
+	public void SetUpgrade(string slotReference, ShipUpgradeEquippableCatalogueItem item, bool defaultFlip = false)
 	{
 		// Every assignment marks both livery and photo for rebuild, even when the item is not a
 		// livery.

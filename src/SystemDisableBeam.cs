@@ -50,8 +50,8 @@ public class SystemDisableBeam : MonoBehaviour
 	private bool m_enabled;
 	private int m_currentUses;
 
-	public void SetEnabled(bool enabled) {
-		m_enabled = enabled;
+	public void SetEnabled(bool isEnabled) {
+		m_enabled = isEnabled;
 	}
 
 	/// <summary>

@@ -108,7 +108,7 @@ public class TractorBeamGrabbableObject : ITractorBeamAlignmentTarget
         }
     }
 
-    public void SetGrabbable(bool grabbable, bool andRelease)
+    public void SetGrabbable(bool grabbable, bool andRelease = false)
     {
         // Only a change of state acts, so a repeat call with the same value does nothing.
         if (grabbable != m_isGrabbable)
@@ -167,7 +167,7 @@ public class TractorBeamGrabbableObject : ITractorBeamAlignmentTarget
 		return m_rootTransform;
 	}
 
-    public void SetReleased(Transform newParent, bool isInShip)
+    public void SetReleased(Transform newParent, bool isInShip = false)
     {
 		if (newParent != null)
 		{
