@@ -422,9 +422,8 @@ public class AsteroidBeltGrid : MonoBehaviour
 
             switch (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController().GetCurrentState())
             {
-                case PlayerShipMotionControl.CurrentShipState.EvasiveManoeuvres:
-                case PlayerShipMotionControl.CurrentShipState.Normal:
-                case PlayerShipMotionControl.CurrentShipState.Boost:
+                case PlayerShipMotionControl.CurrentShipState.EvasiveMan:
+                case PlayerShipMotionControl.CurrentShipState.NormalFlight:
                         anyJetsActive = true;
                         break;
                 default:

@@ -127,18 +127,18 @@ public class BattleStationCrewInfoPanel : MonoBehaviour {
     /// </summary>
     public void SetComparisonItem(CrewEquipmentCataloguePreset preset)
     {
+        int armourValue = m_currentCrewMember.CalculateArmourValue();
+        int movementValue = m_currentCrewMember.CalculateMovementValue();
+        int radiationValue = m_currentCrewMember.CalculateRadiationResistanceValue();
+        int vacuumValue = m_currentCrewMember.CalculateVacuumResistanceValue();
         if (preset == null)
         {
-            int armourValue = m_currentCrewMember.CalculateArmourValue();
             m_armourStat.SetStat(armourValue);
 
-            int movementValue = m_currentCrewMember.CalculateMovementValue();
             m_movementStat.SetStat(movementValue);
 
-            int radiationValue = m_currentCrewMember.CalculateRadiationResistanceValue();
             m_radiationStat.SetStat(radiationValue);
 
-            int vacuumValue = m_currentCrewMember.CalculateVacuumResistanceValue();
             m_vacuumResistStat.SetStat(vacuumValue);
 
             return;
@@ -196,11 +196,6 @@ public class BattleStationCrewInfoPanel : MonoBehaviour {
             vacuumBoost += presetItemVacuumValue - currentItemVacuumValue;
         }
 
-        int armourValue = m_currentCrewMember.CalculateArmourValue();
-        int movementValue = m_currentCrewMember.CalculateMovementValue();
-        int radiationValue = m_currentCrewMember.CalculateRadiationResistanceValue();
-        int vacuumValue = m_currentCrewMember.CalculateVacuumResistanceValue();
-
         m_armourStat.SetStat(armourValue, armourValue + armourBoost);
         // The movement comparison is the multiplier as a rounded percentage, not current movement
         // plus a delta like the other three stats.
@@ -215,18 +210,18 @@ public class BattleStationCrewInfoPanel : MonoBehaviour {
     /// </summary>
     public void SetComparisonItem(CrewEquipmentCatalogueItem item)
     {
+        int armourValue = m_currentCrewMember.CalculateArmourValue();
+        int movementValue = m_currentCrewMember.CalculateMovementValue();
+        int radiationValue = m_currentCrewMember.CalculateRadiationResistanceValue();
+        int vacuumValue = m_currentCrewMember.CalculateVacuumResistanceValue();
         if (item == null)
         {
-            int armourValue = m_currentCrewMember.CalculateArmourValue();
             m_armourStat.SetStat(armourValue);
 
-            int movementValue = m_currentCrewMember.CalculateMovementValue();
             m_movementStat.SetStat(movementValue);
 
-            int radiationValue = m_currentCrewMember.CalculateRadiationResistanceValue();
             m_radiationStat.SetStat(radiationValue);
 
-            int vacuumValue = m_currentCrewMember.CalculateVacuumResistanceValue();
             m_vacuumResistStat.SetStat(vacuumValue);
 
             return;
@@ -270,11 +265,6 @@ public class BattleStationCrewInfoPanel : MonoBehaviour {
         int armourBoost = presetItemArmourValue - currentItemArmourValue;
         int radiationBoost = presetItemRadiationValue - currentItemRadiationValue;
         int vacuumBoost = presetItemVacuumValue - currentItemVacuumValue;
-
-        int armourValue = m_currentCrewMember.CalculateArmourValue();
-        int movementValue = m_currentCrewMember.CalculateMovementValue();
-        int radiationValue = m_currentCrewMember.CalculateRadiationResistanceValue();
-        int vacuumValue = m_currentCrewMember.CalculateVacuumResistanceValue();
 
         m_armourStat.SetStat(armourValue, armourValue + armourBoost);
         m_movementStat.SetStat(movementValue, Mathf.RoundToInt(movementBoost * 100f));

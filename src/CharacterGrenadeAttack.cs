@@ -21,7 +21,7 @@ public class CharacterGrenadeAttack : MonoBehaviour
     {
         GameObject throwable = Instantiate(m_grenadePrefab);
         throwable.transform.parent = ContextControl.Instance.GetShipSpawner().GetShipSystems().transform;
-        DamageInformation.DamageTeam team = m_isEnemyBoarder ? DamageInformation.DamageTeam.Boarders : DamageInformation.DamageTeam.Crew;
+        DamageInformation.DamageTeam team = m_isEnemyBoarder ? DamageInformation.DamageTeam.EnemySource : DamageInformation.DamageTeam.PlayerSource;
         // The launch vector is the throw point's forward direction scaled by m_throwForce.
         throwable.GetComponent<OnBoardGrenade>().Throw(team, m_throwParent.position, m_throwParent.forward * m_throwForce);
     }

@@ -332,7 +332,7 @@ public class CharacterHealthState : MonoBehaviour
     private void OnDamage(DamageInformation di, float amt, Vector3 position, Vector3 normal, bool isDirect)
     {
         // Player-sourced fire never harms this character through the damage receiver.
-        if (((di.GetDamageTeam() == DamageInformation.DamageTeam.PlayerSource) && (di.GetDamageType() == DamageInformation.DamageType.Fire)))
+        if (((di.GetDamageTeam() == DamageInformation.DamageTeam.PlayerSource) && (di.GetDamageSource() == DamageInformation.DamageSource.Fire)))
             return;
 
         if (m_currentState == CharacterState.Normal)

@@ -329,7 +329,7 @@ public class CharacterInMissionController : MonoBehaviour
 
         if (m_currentlyCarriedItem != null)
         {
-            if (m_currentlyCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.Rifle)
+            if (m_currentlyCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.ProjectileWeapon)
             {
                 m_avatar.GetAnimation().SetIsHoldingRifle();
             }
@@ -373,7 +373,7 @@ public class CharacterInMissionController : MonoBehaviour
 
         foreach (EscapePodStation eps in JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipStations().GetEscapePodStations())
         {
-            if (eps.GetState() == InteractiveItem.InteractiveItemState.Idle &&
+            if (eps.GetState() == EscapePodStation.State.Normal &&
                 eps.GetInteraction(m_avatar) != null)
             {
                 float distToThis = Vector3.Distance(m_avatar.transform.position, eps.transform.position);

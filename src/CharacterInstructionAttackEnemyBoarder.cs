@@ -45,7 +45,7 @@ public class CharacterInstructionAttackEnemyBoarder : CharacterInstructionBase
     {
         bool holdingRifle = false;
         CarryableItem c = GetAvatar().GetInMissionController().GetCurrentCarriedItem();
-        if (c != null && c.GetItemCategory() == CarryableItem.CarryableItemCategory.Rifle)
+        if (c != null && c.GetItemCategory() == CarryableItem.CarryableItemCategory.ProjectileWeapon)
         {
             holdingRifle = true;
         }
@@ -54,7 +54,7 @@ public class CharacterInstructionAttackEnemyBoarder : CharacterInstructionBase
         CrewEquipmentCatalogueItem holsterItem = GetAvatar().GetCrewMemberData().GetEquipment().GetItem(CrewEquipmentCatalogueItem.CrewEquipmentType.HolsterItem);
         if (holsterItem != null && holsterItem.GetHolsterItemDetails() != null)
         {
-            if (holsterItem.GetHolsterItemDetails().GetHolsterItemType() == HolsteredItemCatalogueItem.ItemType.Pistol)
+            if (holsterItem.GetHolsterItemDetails().GetHolsterItemType() == CrewEquipmentHolsterItemDetails.HolsterType.PhasePistol)
             {
                 holdingHolsteredWeapon = true;
             }

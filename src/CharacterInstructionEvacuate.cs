@@ -51,7 +51,7 @@ public class CharacterInstructionEvacuate : CharacterInstructionBase
         var pods = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipStations().GetEscapePodStations();
         foreach (var pod in pods)
         {
-            if(pod.GetState() == EscapePodStation.State.NotOwned && pod.GetNumCurrentContracts() == 0)
+            if(pod.GetState() == EscapePodStation.State.Normal && pod.GetNumCurrentContracts() == 0)
             {
                 if(pod.GetInteraction(avatar) != null)
                 {

@@ -41,7 +41,7 @@ public class CharacterInstructionLaunchEscapePod : CharacterInstructionBase
     {
         this.GetAvatar().GetAnimation().SetAtStation();
         // Ejection starts once, only when the pod is unowned and the avatar is at this pod.
-        if(!m_startedEjection && m_escapePod.GetState() == EscapePodStation.State.NotOwned && GetAvatar().GetInMissionController().GetCurrentStation() == m_escapePod)
+        if(!m_startedEjection && m_escapePod.GetState() == EscapePodStation.State.Normal && GetAvatar().GetInMissionController().GetCurrentStation() == m_escapePod)
         {
             m_startedEjection = true;
             m_escapePod.EjectPod();

@@ -32,11 +32,11 @@ public class CrewmemberDefaultBehaviour : MonoBehaviour, UpdateList.ManualUpdate
             // branches from queuing a second action this tick.
             if (m_avatar.GetInMissionController().GetShouldEvacuate())
             {
-                // Launch only when already seated in an escape pod whose state is Empty; otherwise
+                // Launch only when already seated in an escape pod whose state is Normal; otherwise
                 // look for another free pod.
                 if (m_avatar.GetInMissionController().GetCurrentStation() != null
                     && m_avatar.GetInMissionController().GetCurrentStation().GetStationType() == ShipStations.StationType.EscapePod
-                    && ((EscapePodStation)m_avatar.GetInMissionController().GetCurrentStation()).GetState() == EscapePodStation.EscapePodState.Empty)
+                    && ((EscapePodStation)m_avatar.GetInMissionController().GetCurrentStation()).GetState() == EscapePodStation.State.Normal)
                 {
                     queuedInstruction = true;
                     m_avatar.GetInstructionRunner().QueueAction(new CharacterInstructionLaunchEscapePod(m_avatar, (EscapePodStation)m_avatar.GetInMissionController().GetCurrentStation()));
@@ -123,13 +123,13 @@ public class CrewmemberDefaultBehaviour : MonoBehaviour, UpdateList.ManualUpdate
                     && carriedItem != null
                     && carriedItem.GetItemCategory() ==  CarryableItem.CarryableItemCategory.FireExtinguisher)
                 {
-                    m_avatar.GetInstructionRunner().QueueAction(new CharacterInstructionExtinguishFire(m_avatar));
+                    m_avatar.GetInstructionRunner().QueueAction(new CharacterInstructionExtinguishFire(m_avatar, true));
                 }
                 else if (m_avatar.GetFireController().IsOnFire())
                 {
                     if (carriedItem != null && carriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.FireExtinguisher)
                     {
-                        m_avatar.GetInstructionRunner().QueueAction(new CharacterInstructionExtinguishFire(m_avatar));
+                        m_avatar.GetInstructionRunner().QueueAction(new CharacterInstructionExtinguishFire(m_avatar, true));
                     }
                     else
                     {

@@ -22,11 +22,11 @@ public class DamageableEngine : DamageableCollider
         if ( DoDamage != null )
         {
             // Direct hits report the full maximum damage. The effects and audio below play only
-            // for NORMAL damage.
+            // for InitialDoSplash damage.
             DoDamage(di, di.GetMaxDamage(), dhi.m_sourcePosition, dhi.m_surfaceNormal, true );
         }
 
-        if ( di.GetDamageType() == DamageInformation.DamageType.NORMAL )
+        if ( di.GetDamageType() == DamageInformation.DamageType.InitialDoSplash )
         {
             if ( di.GetEffectHintType() != DamageInformation.EffectHintType.NoEffect )
             {

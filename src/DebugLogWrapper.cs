@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /*
  * Wrapper around unity debug logs to let them be easily removed from final builds

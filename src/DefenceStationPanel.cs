@@ -103,7 +103,7 @@ public class DefenceStationPanel : StationPanel
     }
 
     private ProcessedLanguageDataHelpers.ProcessedLanguageFloat m_cachedCountdownValue = new ProcessedLanguageDataHelpers.ProcessedLanguageFloat(1);
-    private ProcessedLanguageDataHelpers.ProcessedLanguageInt m_shieldEffectiveness = new ProcessedLanguageDataHelpers.ProcessedLanguageInt("{0}%");
+    private ProcessedLanguageDataHelpers.ProcessedLanguageInt m_shieldEffectiveness = new ProcessedLanguageDataHelpers.ProcessedLanguageInt("{0}%", false);
 
     protected override void SetUpInternal(CharacterAvatar forCharacter, Station forStation)
     {

@@ -21,7 +21,7 @@ public class EngineerStationPanel : StationPanel
     [SerializeField] private TextSetter m_reactorEfficiencyText = null;
     [SerializeField] private ValueToTextColour m_reactorEfficiencyColor = null;
 
-    private ProcessedLanguageDataHelpers.ProcessedLanguageInt m_percentValue = new ProcessedLanguageDataHelpers.ProcessedLanguageInt("{0}%");
+    private ProcessedLanguageDataHelpers.ProcessedLanguageInt m_percentValue = new ProcessedLanguageDataHelpers.ProcessedLanguageInt("{0}%", false);
 
     protected override void SetUpInternal(CharacterAvatar forCharacter, Station forStation)
     {
@@ -62,20 +62,19 @@ public class EngineerStationPanel : StationPanel
     {
         PlayerShipMotionControl.CurrentShipState state = Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController().GetCurrentState();
 
-        // Self-destruct is disabled while stopped, landing or external. Every other state,
+        // Self-destruct is disabled while landed, taking off or landing. Every other state,
         // including any value not listed here, enables it.
         switch (state)
         {
-            case PlayerShipMotionControl.CurrentShipState.NeutralStopped:
-            case PlayerShipMotionControl.CurrentShipState.External:
+            case PlayerShipMotionControl.CurrentShipState.Landed:
+            case PlayerShipMotionControl.CurrentShipState.TakingOff:
             case PlayerShipMotionControl.CurrentShipState.Landing:
                 m_selfDestructButton.SetInteractionEnabled(false);
                 break;
 
-            case PlayerShipMotionControl.CurrentShipState.InTransitLaunching:
-            case PlayerShipMotionControl.CurrentShipState.InTransitTargetAcquired:
-            case PlayerShipMotionControl.CurrentShipState.InTransitSkippingToTarget:
-            case PlayerShipMotionControl.CurrentShipState.NeutralMoving:
+            case PlayerShipMotionControl.CurrentShipState.NormalFlight:
+            case PlayerShipMotionControl.CurrentShipState.EvasiveMan:
+            case PlayerShipMotionControl.CurrentShipState.Stealth:
             default:
                 m_selfDestructButton.SetInteractionEnabled(true);
                 break;

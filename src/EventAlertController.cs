@@ -198,7 +198,7 @@ public class EventAlertController : Singleton<EventAlertController>
         }
 
         // Offered only when no jump is under way and a charge is allowed to start.
-        if (pmc.GetHyperspaceState() == PlayerShipMotionControl.HyperspaceState.None && pmc.CanStartHyperspaceCharge())
+        if (pmc.GetHyperspaceState() == PlayerShipMotionControl.HyperspaceState.Off && pmc.CanStartHyperspaceCharge())
         {
             RegisterActiveAlert(m_hyperJumpReadyToCharge);
         }
@@ -209,7 +209,7 @@ public class EventAlertController : Singleton<EventAlertController>
 
         // Shown while a charge has been requested but the waypoint request is still pending.
         if (pmc.GetHyperspaceState() == PlayerShipMotionControl.HyperspaceState.ChargeRequested && 
-            pmc.GetHyperspaceWaypointRequest().GetState() == HyperspaceWaypointRequest.State.Requested)
+            pmc.GetHyperspaceWaypointRequest().GetState() == HyperspaceWaypointQueue.HyperspaceRequest.State.Queued)
         {
             RegisterActiveAlert(m_hyperJumpWaitingInQueue);
         }

@@ -153,7 +153,7 @@ public class ExternalRepairableObjectModuleInteractive : InteractiveItem
 		// A carried tool is moved to the left hand while repairing; the finish and cancel paths
 		// put it back.
 		CarryableItem currentCarriedItem = ic.m_forCharacter.GetInMissionController().GetCurrentCarriedItem();
-		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.ItemCategory.Tool)
+		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
 		{
 			currentCarriedItem.SetHandOverride(ic.m_forCharacter.GetCharacterGraphics(), CarryableItem.CarryingHand.Left);
 		}
@@ -206,7 +206,7 @@ public class ExternalRepairableObjectModuleInteractive : InteractiveItem
 		m_repairOverlay.SetNotProgressing();
 		m_repairOverlay.SetEnabled(false);
 		CarryableItem currentCarriedItem = ic.m_forCharacter.GetInMissionController().GetCurrentCarriedItem();
-		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.ItemCategory.Tool)
+		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
 		{
 			currentCarriedItem.SetHandToDefault(ic.m_forCharacter.GetCharacterGraphics());
 		}
@@ -217,7 +217,7 @@ public class ExternalRepairableObjectModuleInteractive : InteractiveItem
 		base.CancelContract(ic);
 		m_repairOverlay.SetNotProgressing();
 		CarryableItem currentCarriedItem = ic.m_forCharacter.GetInMissionController().GetCurrentCarriedItem();
-		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.ItemCategory.Tool)
+		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
 		{
 			currentCarriedItem.SetHandToDefault(ic.m_forCharacter.GetCharacterGraphics());
 		}

@@ -40,7 +40,7 @@ public class FighterSpawner : MissionEventAction
     /// </summary>
     public override void PerformAction(float amt)
     {
-        bool ourHyperState = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController().GetHyperspaceState();
+        PlayerShipMotionControl.HyperspaceState ourHyperState = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController().GetHyperspaceState();
 
         m_lastActionSpawnedFighters.Clear();
         int maxLengthOfSpawn = 1;

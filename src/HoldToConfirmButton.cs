@@ -67,7 +67,7 @@ public class HoldToConfirmButton : UIInteractionFilter
 				m_hasBeenPressed = false;
 				m_heldCounter = 0f;
 			}
-			else if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Down)
+			else if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 			{
 				// A press on a non-interactable button starts no hold, but the event is still
 				// blocked below.

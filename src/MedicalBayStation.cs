@@ -118,7 +118,7 @@ public class MedicalBayStation : Station
 		CharacterAvatar occupiedBy = GetOccupiedBy();
 		if ((bool)occupiedBy)
 		{
-			occupiedBy.GetInMissionController().LeaveStation(this, returnToLastPosition: false, doRewind: false);
+			occupiedBy.GetInMissionController().LeaveStation(this, false, false);
 			occupiedBy.GetHealthState().GetDamageFlash().StopHealingFlash(immediate: false);
 			m_flashIsStarted = false;
 			if ((bool)m_returnToStation)
@@ -169,7 +169,7 @@ public class MedicalBayStation : Station
 				// Read before LeaveStation, which may change it; if the crew member was already
 				// leaving, no return order is issued.
 				bool num2 = occupiedBy.GetInMissionController().IsLeavingStation();
-				occupiedBy.GetInMissionController().LeaveStation(this, returnToLastPosition: false, doRewind: false);
+				occupiedBy.GetInMissionController().LeaveStation(this, false, false);
 				component.GetDamageFlash().StopHealingFlash(immediate: false);
 				m_flashIsStarted = false;
 				bool flag = false;

@@ -19,8 +19,8 @@ public class MissionEventActionFreighterDepart : MissionEventAction
 	}
 
 	private IEnumerator DoFreighterDepart() {
-		// Queued with priority so navigation runs before other queued instructions.
-		m_freighter.GetInstructionRunner().QueueAction(m_navigateToWaypointStandalone, hasPriority: true);
+		// Other cancellable instructions are cancelled so navigation runs first.
+		m_freighter.GetInstructionRunner().QueueAction(m_navigateToWaypointStandalone, cancelOthers: true);
 
 		// Skips a frame so the runner has picked up the queued action before idleness is checked.
 		yield return null;

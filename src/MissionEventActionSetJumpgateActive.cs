@@ -12,8 +12,8 @@ public class MissionEventActionSetJumpgateActive : MissionEventAction
 	public override void PerformAction() {
 		AreaInformation ai = JalreFen.Singleton<AreaManager>.Instance.GetAreaInformation(m_jumpgateArea);
 
-		// Active maps to NotDestroyed, inactive to Destroyed on the waypoint from this area to the
+		// Active maps to Available, inactive to Disabled on the waypoint from this area to the
 		// target area.
-		ai.FindWaypoint(m_jumpgateTargetArea).SetState(m_setActive ?  HyperspaceWaypoint.State.NotDestroyed : HyperspaceWaypoint.State.Destroyed);
+		ai.FindWaypoint(m_jumpgateTargetArea).SetState(m_setActive ?  HyperspaceWaypoint.State.Available : HyperspaceWaypoint.State.Disabled);
 	}
 }

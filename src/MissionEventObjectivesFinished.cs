@@ -38,7 +38,7 @@ public class MissionEventObjectivesFinished : MissionEvent
         {
             bool shouldComplete = true;
             bool hasStarted = true;
-            // Waits until no monitored objective is Not_Yet_Active. With m_completeOnly every one
+            // Waits until no monitored objective is InProgress. With m_completeOnly every one
             // must be Complete; otherwise any started state, Failed included, fires. An empty
             // array fires at once.
             foreach (MissionObjectiveBase missionObjective in m_missionObjectivesToMonitor)
@@ -46,7 +46,7 @@ public class MissionEventObjectivesFinished : MissionEvent
                 // The raw state ignores abort and destruction handling.
                 ObjectiveManager.MissionObjectiveState state = missionObjective.GetCurrentObjectiveStateRaw();
 
-                if (state == ObjectiveManager.MissionObjectiveState.Not_Yet_Active)
+                if (state == ObjectiveManager.MissionObjectiveState.InProgress)
                 {
                     hasStarted = false;
                 }

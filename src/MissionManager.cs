@@ -202,11 +202,11 @@ public class MissionManager : Singleton<MissionManager>
         if(isReachable)
         {
             AreaData currentArea = Singleton<AreaManager>.Instance.GetCurrentAreaInformation().GetAreaData();
-            MissionObjective[] allObjectives = Singleton<ObjectiveManager>.Instance.GetAllObjectives();
+            List<MissionObjective> allObjectives = Singleton<ObjectiveManager>.Instance.GetAllObjectives();
 
             foreach(MissionObjective obj in allObjectives)
             {
-                if(obj.GetCurrentObjectiveState() == MissionObjective.ObjectiveState.Pending)
+                if(obj.GetCurrentObjectiveState() == ObjectiveManager.MissionObjectiveState.InProgress)
                 {
                     AreaData objAssocArea = obj.GetAssociatedArea();
     

@@ -40,7 +40,7 @@ public abstract class MissionObjectiveBase : MonoBehaviour, MissionObjective
     public ObjectiveManager.MissionObjectiveState GetCurrentObjectiveState()
     {
         // On abort a complete objective stays Complete and anything else becomes Failed. A
-        // destroyed objective that never became active counts as Failed.
+        // destroyed objective still in progress counts as Failed.
         ObjectiveManager.MissionObjectiveState state = GetCurrentObjectiveStateInternal();
 
         if (JalreFen.Singleton<ContextControl>.Instance.HasRequestedAbortMission())
@@ -55,7 +55,7 @@ public abstract class MissionObjectiveBase : MonoBehaviour, MissionObjective
 
         if (m_isDestroyed)
         {
-            if (state == ObjectiveManager.MissionObjectiveState.Not_Yet_Active){
+            if (state == ObjectiveManager.MissionObjectiveState.InProgress){
                 return ObjectiveManager.MissionObjectiveState.Failed;
             }
         }

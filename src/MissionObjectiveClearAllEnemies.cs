@@ -44,10 +44,10 @@ public class MissionObjectiveClearAllEnemies : MissionObjectiveBase
 
     public override void RunUpdateCheck()
     {
-        if (m_state == ObjectiveManager.MissionObjectiveState.Not_Yet_Active)
+        if (m_state == ObjectiveManager.MissionObjectiveState.InProgress)
         {
 
-            // The minimum-time counter runs in any area while the objective is not yet active.
+            // The minimum-time counter runs in any area while the objective is in progress.
             m_timer += Time.deltaTime;
 
             if (!m_waitForEnemiesToExist)

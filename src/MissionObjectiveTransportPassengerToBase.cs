@@ -27,7 +27,7 @@ public class MissionObjectiveTransportPassengerToBase : MissionObjectiveBase
 			LandableStation landedAt = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetNavigationSystem().GetLandedAt();
 			// The outcome is judged only while the ship is still and landed at a mission-end
 			// station; until then the objective stays in progress.
-			if (currentState == PlayerShipMotionControl.CurrentShipState.STILL && landedAt != null && landedAt.IsMissionEnd())
+			if (currentState == PlayerShipMotionControl.CurrentShipState.Landed && landedAt != null && landedAt.IsMissionEnd())
 			{
 				if (num2 >= this.m_rescueMinimum)
 				{

@@ -155,7 +155,7 @@ public class NonPlayerShipInstructionIdle : NonPlayerShipInstructionBase
                 }
             }
 
-            if (m_targetFinder.GetTargetState() == TargetFinderFighter.CurrentState.NeverFound)
+            if (m_targetFinder.GetTargetState() == TargetFinderFighter.CurrentState.NeverSeen)
             {
                 if (m_idleTime > m_fleeAfterNeverTargeted)
                 {

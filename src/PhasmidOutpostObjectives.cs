@@ -24,8 +24,8 @@ public class PhasmidOutpostObjectives : MonoBehaviour
 		this.m_destroyReactorCore.SetDisplayType(ObjectiveManager.MissionObjectiveInProgressDisplayType.HealthBar);
 		this.m_destroyShieldGenerators.SetDisplayType(ObjectiveManager.MissionObjectiveInProgressDisplayType.ObjectCount);
 		// Progress counts destroyed generators, e.g. 4 total with 3 alive shows 1 of 4.
-		this.m_destroyShieldGenerators.m_progressValue = (float)(this.m_outpost.GetNumberShieldGeneratorsTotal() - this.m_outpost.GetNumberShieldGeneratorsAlive());
-		this.m_destroyShieldGenerators.m_progressMaxValue = (float)this.m_outpost.GetNumberShieldGeneratorsTotal();
+		this.m_destroyShieldGenerators.m_progressValue = this.m_outpost.GetNumberShieldGeneratorsTotal() - this.m_outpost.GetNumberShieldGeneratorsAlive();
+		this.m_destroyShieldGenerators.m_progressMaxValue = this.m_outpost.GetNumberShieldGeneratorsTotal();
 		this.m_outpost.OnReactorExposed += this.OnReactorExposed;
 		this.m_outpost.OnDestroyed += this.OnOutpostDestroyed;
 	}
@@ -50,8 +50,8 @@ public class PhasmidOutpostObjectives : MonoBehaviour
 		if (this.m_objectiveToMonitor.GetCurrentObjectiveState() == ObjectiveManager.MissionObjectiveState.Complete)
 		{
 			this.m_destroyShieldGenerators.SetObjectiveRegistered(true);
-			this.m_destroyShieldGenerators.m_progressValue = (float)(this.m_outpost.GetNumberShieldGeneratorsTotal() - this.m_outpost.GetNumberShieldGeneratorsAlive());
-			this.m_destroyShieldGenerators.m_progressMaxValue = (float)this.m_outpost.GetNumberShieldGeneratorsTotal();
+			this.m_destroyShieldGenerators.m_progressValue = this.m_outpost.GetNumberShieldGeneratorsTotal() - this.m_outpost.GetNumberShieldGeneratorsAlive();
+			this.m_destroyShieldGenerators.m_progressMaxValue = this.m_outpost.GetNumberShieldGeneratorsTotal();
 			this.m_destroyReactorCore.m_progressBarValue = this.m_outpost.GetNormalisedReactorHealth();
 		}
 	}

@@ -214,7 +214,7 @@ public class PilotStationPanel : StationPanel
 
 		foreach (EscapePodStation pod in ContextControl.Instance.GetShipSpawner().GetShipSystems().GetShipStations().GetEscapePodStations())
 		{
-			if (pod.GetState() == EscapePodStation.State.Closed && pod.GetNumCurrentContracts() == 0)
+			if (pod.GetState() == EscapePodStation.State.Normal && pod.GetNumCurrentContracts() == 0)
 			{
 				if (pod.GetInteraction(null) != null)
 				{
@@ -312,7 +312,7 @@ public class PilotStationPanel : StationPanel
 
 		// The post-take-off controls also appear when the ship is landed at a mission end after
 		// having taken off, not only while it is in flight.
-		if (motionControl.GetCurrentState() != PlayerShipMotionControl.TakeOffState.OffGround || (systems.GetNavigationSystem().HasEverTakenOff() && systems.GetNavigationSystem().GetLandedAt().IsMissionEnd()))
+		if (motionControl.GetCurrentState() != PlayerShipMotionControl.CurrentShipState.Landed || (systems.GetNavigationSystem().HasEverTakenOff() && systems.GetNavigationSystem().GetLandedAt().IsMissionEnd()))
 		{
 			m_takeOffHierarchy.SetActiveFast(false);
 			m_postTakeOffHierarchy.SetActiveFast(true);

@@ -47,7 +47,7 @@ public class PlayerShipMotionInstructionChargeHyperSpace : PlayerShipMotionInstr
 
     public override InstructionBaseRunResult Run() {
         // If the thing is not charging, drop the instruction
-        if (GetPlayerShip().GetMotionController().GetHyperspaceState() == PlayerShipMotionControl.HyperspaceState.IDLE || 
+        if (GetPlayerShip().GetMotionController().GetHyperspaceState() == PlayerShipMotionControl.HyperspaceState.Off || 
             GetPlayerShip().GetMotionController().GetHyperspaceState() == PlayerShipMotionControl.HyperspaceState.JumpRequested) { 
             return InstructionBaseRunResult.IsFinished;
         }

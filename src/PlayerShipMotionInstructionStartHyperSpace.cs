@@ -58,7 +58,7 @@ public class PlayerShipMotionInstructionStartHyperSpace : PlayerShipMotionInstru
 		{
 			foreach (MissionObjective allObjective in JalreFen.Singleton<ObjectiveManager>.Instance.GetAllObjectives())
 			{
-				if (allObjective.GetCurrentObjectiveState() == MissionObjective.ObjectiveState.Incomplete)
+				if (allObjective.GetCurrentObjectiveState() == ObjectiveManager.MissionObjectiveState.InProgress)
 				{
 					AreaData associatedArea = allObjective.GetAssociatedArea();
 					if (associatedArea != null && associatedArea == targetArea)
@@ -113,7 +113,7 @@ public class PlayerShipMotionInstructionStartHyperSpace : PlayerShipMotionInstru
 	{
 		if (m_triedDetachCountdown < 0f)
 		{
-			CharacterAvatar[] allCrew = JalreFen.Singleton<ContextControl>.Instance.GetCrewSpawner().GetAllCrew();
+			var allCrew = JalreFen.Singleton<ContextControl>.Instance.GetCrewSpawner().GetAllCrew();
 			foreach (CharacterAvatar characterAvatar in allCrew)
 			{
 				characterAvatar.GetMovementController().DetachIfOutside(ignoreConstraintRooms: true);

@@ -70,7 +70,7 @@ public class PurchaseEquipButton : UIInteractionFilter
                 m_heldCounter = 0;
                 m_radialSpriteActive.SetActiveFast(false);
             }
-            else if(buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Down)
+            else if(buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
             {
                 if (m_clickButton.IsInteractionEnabled())
                 {

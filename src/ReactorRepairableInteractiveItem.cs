@@ -111,7 +111,7 @@ public class ReactorRepairableInteractiveItem : InteractiveItem
         {
             // Generic carried items move to the left hand during the repair. Finish and Cancel put
             // them back, so both exits need to keep doing so.
-            if (itemInHand.GetItemCategory() == CarryableItem.ItemCategory.Generic)
+            if (itemInHand.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
             {
                 itemInHand.SetHandOverride(ic.m_forCharacter.GetCharacterGraphics(), CarryableItem.CarryingHand.Left);
             }
@@ -127,7 +127,7 @@ public class ReactorRepairableInteractiveItem : InteractiveItem
         CarryableItem itemInHand = ic.m_forCharacter.GetInMissionController().GetCurrentCarriedItem();
         if (itemInHand != null)
         {
-            if (itemInHand.GetItemCategory() == CarryableItem.ItemCategory.Generic)
+            if (itemInHand.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
             {
                 itemInHand.SetHandToDefault(ic.m_forCharacter.GetCharacterGraphics());
             }
@@ -180,7 +180,7 @@ public class ReactorRepairableInteractiveItem : InteractiveItem
         CarryableItem itemInHand = ic.m_forCharacter.GetInMissionController().GetCurrentCarriedItem();
         if (itemInHand != null)
         {
-            if (itemInHand.GetItemCategory() == CarryableItem.ItemCategory.Generic)
+            if (itemInHand.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
             {
                 itemInHand.SetHandToDefault(ic.m_forCharacter.GetCharacterGraphics());
             }

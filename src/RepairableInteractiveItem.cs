@@ -74,7 +74,7 @@ public class RepairableInteractiveItem : InteractiveItem, UpdateList.ManualUpdat
 		// 0.2 tool gives 1.5 * 1.2 = 1.8.
 		m_currentContractSpeedMultiplier = 1f + JalreFen.Singleton<CrewRoleCatalogue>.Instance.GetBoostForSkill(m_repairSkill, ic.m_forCharacter);
 		m_useHolster = false;
-		CrewEquipmentCatalogueItem[] allItems = ic.m_forCharacter.GetCrewMemberData().GetEquipment().GetAllItems();
+		var allItems = ic.m_forCharacter.GetCrewMemberData().GetEquipment().GetAllItems();
 		foreach (CrewEquipmentCatalogueItem crewEquipmentCatalogueItem in allItems)
 		{
 			m_currentContractSpeedMultiplier *= 1f + crewEquipmentCatalogueItem.GetRepairSpeedBoost();
@@ -89,9 +89,9 @@ public class RepairableInteractiveItem : InteractiveItem, UpdateList.ManualUpdat
 		// not the 1 used for progress.
 		ic.m_forCharacter.GetAnimation().SetRepairSpeedMultiplier(1f + m_currentContractSpeedMultiplier);
 		CarryableItem currentCarriedItem = ic.m_forCharacter.GetInMissionController().GetCurrentCarriedItem();
-		// Heavy or grapple items are moved to the left hand while repairing;
+		// A carried medical kit is moved to the left hand while repairing;
 		// FinishContractInternal and CancelContract restore the default hand.
-		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.Category.HorizontalHeavyOrGrapple)
+		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
 		{
 			currentCarriedItem.SetHandOverride(ic.m_forCharacter.GetCharacterGraphics(), CarryableItem.CarryingHand.Left);
 		}
@@ -106,7 +106,7 @@ public class RepairableInteractiveItem : InteractiveItem, UpdateList.ManualUpdat
 		m_healthSystem.Repair();
 		JalreFen.Singleton<AchievementSystem>.Instance.GetUserStat("NumberOfRepairs").ModifyValue(1);
 		CarryableItem currentCarriedItem = ic.m_forCharacter.GetInMissionController().GetCurrentCarriedItem();
-		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.Category.HorizontalHeavyOrGrapple)
+		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
 		{
 			currentCarriedItem.SetHandToDefault(ic.m_forCharacter.GetCharacterGraphics());
 		}
@@ -197,7 +197,7 @@ public class RepairableInteractiveItem : InteractiveItem, UpdateList.ManualUpdat
 		// Cancelling discards progress; the next contract starts from zero.
 		m_repairTime = 0f;
 		CarryableItem currentCarriedItem = ic.m_forCharacter.GetInMissionController().GetCurrentCarriedItem();
-		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.Category.HorizontalHeavyOrGrapple)
+		if (currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit)
 		{
 			currentCarriedItem.SetHandToDefault(ic.m_forCharacter.GetCharacterGraphics());
 		}

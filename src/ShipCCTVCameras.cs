@@ -179,11 +179,11 @@ public class ShipCCTVCameras : UIInteractionFilter
         // confirmed.
         if (m_wasManuallyActive)
         {
-            if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Pushed && buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.KeyboardLeftOrA)
+            if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown && buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.KeyboardLeftOrA)
             {
                 PrevCamera();
             }
-            else if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Pushed && buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.KeyboardRightOrD)
+            else if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown && buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.KeyboardRightOrD)
             {
                 NextCamera();
             }

@@ -15,7 +15,7 @@ public class ShipLiveryPhotobooth : Singleton<ShipLiveryPhotobooth>
     [SerializeField]
     string m_baseTextureSlotName;
     [SerializeField]
-    TextSetter[] m_textMeshes;
+    tk2dTextMesh[] m_textMeshes;
     [SerializeField]
     string[] m_textMeshSlotNames;
     [SerializeField]

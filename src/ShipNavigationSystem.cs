@@ -114,7 +114,7 @@ public class ShipNavigationSystem : MonoBehaviour
 				// The previous idle instruction is replaced and the queue cleared. Outside normal
 				// flight or stealth the runner still updates with nothing new queued.
 				m_currentSectorIdleInstruction = new NavigationInstructionSectorIdle(m_shipSystems, m_currentIdleMode);
-				m_instructionRunner.QueueAction(m_currentSectorIdleInstruction, andClearAll: true);
+				m_instructionRunner.QueueAction(m_currentSectorIdleInstruction, cancelOthers: true);
 			}
 			m_instructionRunner.DoUpdate();
 		}

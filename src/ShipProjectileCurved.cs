@@ -61,7 +61,7 @@ public class ShipProjectileCurved : ShipProjectile
         // 5 s. It then blasts at the raised point.
         if (m_currentTime > 250f / m_weaponDefinition.GetMovementSpeed())
         {
-            Singleton<DamageUtils>.Instance.DoSphereDamageSecondary(m_offsetTransform.position, m_damageInformation, 1f);
+            Singleton<DamageUtils>.Instance.DoSphereDamageSecondary(m_offsetTransform.position, m_damageInformation, 1f, null);
             Singleton<CommonObjectPoolReferences>.Instance.DoFxExplosion(m_hitEffect, base.transform.position);
             Singleton<PoolManager>.Instance.ReturnToPool(base.gameObject);
         }

@@ -96,6 +96,13 @@ public class ShipShieldDamageable : DamageableStandard, UpdateList.ManualUpdatea
 
     private float m_timeSinceStart;
 
+    public enum Direction
+    {
+        Strongpoint,
+        Port,
+        Starboard
+    }
+
     void Start()
 	{
 		m_hitEffectName = m_hitEffect.name;
@@ -265,7 +272,7 @@ public class ShipShieldDamageable : DamageableStandard, UpdateList.ManualUpdatea
                 amt *= f;
             }
 
-            if(di.GetEffectHintType() != DamageInformation.EffectHintType.None)
+            if(di.GetEffectHintType() != DamageInformation.EffectHintType.NoEffect)
             {
                 if(di.GetEffectHintType() == DamageInformation.EffectHintType.PulseType)
                 {

@@ -112,7 +112,7 @@ public class ShipSystemHealth : IShipSystemHealth, UpdateList.ManualUpdateable
 	{
 		// Unreliability is suspended while the ship is flying or a tutorial blocks it; Tick clears
 		// any active unreliable state when this turns false.
-		return m_doReliability && !JalreFen.Singleton<GameFeatureBlockSettings>.Instance.GetTutorialBlockSettingDetails().m_blockUnreliableSystems && m_motionControl.GetCurrentState() != PlayerShipMotionControl.CurrentState.Flying;
+		return m_doReliability && !JalreFen.Singleton<GameFeatureBlockSettings>.Instance.GetTutorialBlockSettingDetails().m_blockUnreliableSystems && m_motionControl.GetCurrentState() != PlayerShipMotionControl.CurrentShipState.NormalFlight;
 	}
 
 	private void OnEnable()

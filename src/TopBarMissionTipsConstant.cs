@@ -593,7 +593,7 @@ public class TopBarMissionTipsConstant : Singleton<TopBarMissionTipsConstant>
     {
         if (DoNormalChecks(false))
         {
-            if (Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipReactor().GetHealthStatus().GetCurrentState() == ShipSystemHealthReactor.CurrentState.HasDamage
+            if (Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipReactor().GetHealthStatus().GetCurrentState() == ShipSystemHealthReactor.CurrentState.Normal
                 && Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipReactor().GetHealthStatus().GetFullHealthBarSections() < 2)
             {
                 return true;
@@ -622,10 +622,10 @@ public class TopBarMissionTipsConstant : Singleton<TopBarMissionTipsConstant>
         bool systemsDamage;
         PlayerShipMotionControl motion = Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController();
         // "can" is the overall verdict and the two out values are specific reasons. The hint fires
-        // only when the jump is Ready, power is enough and systems are undamaged, yet charging
+        // only when hyperspace is Off, power is enough and systems are undamaged, yet charging
         // still cannot start.
         var can = motion.CanStartHyperspaceCharge(out enoughPower, out systemsDamage);
-        if(motion.GetHyperspaceState() == PlayerShipMotionControl.HyperspaceState.Ready)
+        if(motion.GetHyperspaceState() == PlayerShipMotionControl.HyperspaceState.Off)
         {
             if(enoughPower && !systemsDamage && !can)
             {

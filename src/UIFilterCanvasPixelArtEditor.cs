@@ -72,11 +72,11 @@ public class UIFilterCanvasPixelArtEditor : UIInteractionFilter
 	{
 		// Any button other than Confirm goes to lower filters; Confirm is always consumed, even
 		// when it changes nothing.
-		if (buttonEvent.m_buttonPressed != JalreFen.DuckInput.InputActionButtons.Confirm)
+		if (buttonEvent.m_buttonPressed != UIInteractionStack.PressedButton.ConfirmButton)
 		{
 			return UIInteractionStack.EventResponse.PassEventThrough;
 		}
-		if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Press)
+		if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 		{
 			// The m_isDown guard keeps a repeated Press from issuing a second PressDown without a
 			// PressUp.

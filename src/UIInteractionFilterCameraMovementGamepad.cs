@@ -66,7 +66,7 @@ public class UIInteractionFilterCameraMovementGamepad : UIInteractionFilter
 	{
 		if (buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.SideActionButton)
 		{
-			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Press)
+			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 			{
 				this.m_zoomDownTime = 0f;
 				this.m_zoomIsDown = true;

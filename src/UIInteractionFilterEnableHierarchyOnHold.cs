@@ -135,7 +135,7 @@ public class UIInteractionFilterEnableHierarchyOnHold : UIInteractionFilter
     {
         if (buttonEvent.m_buttonPressed == m_gamepadButton && m_useGamepadButton)
         {
-            if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Press)
+            if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
             {
                 m_hierarchyToEnable.SetActive(true);
                 m_gamepadIsDown = true;

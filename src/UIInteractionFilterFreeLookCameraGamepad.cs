@@ -39,7 +39,7 @@ public class UIInteractionFilterFreeLookCameraGamepad : UIInteractionFilter
 			this.m_freeLook.AddToMoveDeltaLocal(Vector3.down);
 		}
 		// Move buttons act on every event; these one-shot actions act only on press.
-		if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Press)
+		if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 		{
 			if (buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.LeftBumper)
 			{

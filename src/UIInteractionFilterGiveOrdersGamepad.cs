@@ -254,9 +254,9 @@ public class UIInteractionFilterGiveOrdersGamepad : UIInteractionFilter
 
 	public override UIInteractionStack.EventResponse SendButtonEvent(UIInteractionStack.ButtonInputEvent buttonEvent)
 	{
-		if (buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.LeftActionButton)
+		if (buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.ConfirmButton)
 		{
-			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressedDown)
+			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 			{
 				m_actionIsPressedDown = true;
 				if (m_currentTarget != null)
@@ -302,7 +302,7 @@ public class UIInteractionFilterGiveOrdersGamepad : UIInteractionFilter
 				if (item is InteractiveItemUISelectable && item.IsInteractionEnabled())
 				{
 					InteractiveItemUISelectable candidate = (InteractiveItemUISelectable)item;
-					System.Collections.Generic.List<UIInteractionStack.PressedButton> hotkeyButtons = candidate.GetHotkeyButtons();
+					UIInteractionStack.PressedButton[] hotkeyButtons = candidate.GetHotkeyButtons();
 					foreach (UIInteractionStack.PressedButton hotkeyButton in hotkeyButtons)
 					{
 						if (hotkeyButton == buttonEvent.m_buttonPressed)
@@ -319,7 +319,7 @@ public class UIInteractionFilterGiveOrdersGamepad : UIInteractionFilter
 			}
 			if (hotkeyItem != null)
 			{
-				if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressedDown)
+				if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 				{
 					Camera mainCamera = JalreFen.Singleton<ContextControl>.Instance.GetMainCamera();
 					SwitchToPointAt(hotkeyItem, new UISelectable.InteractionData(hotkeyItem.transform.position));

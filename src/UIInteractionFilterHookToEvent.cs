@@ -116,7 +116,7 @@ public class UIInteractionFilterHookToEvent : UIInteractionFilter
     {
         if (buttonEvent.m_buttonPressed == m_gamepadButton && m_useGamepadButton)
         {
-            if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Press)
+            if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
             {
                 // A press alone does nothing; the action waits for the matching release.
                 m_gamepadIsDown = true;

@@ -26,7 +26,7 @@ public class UIInteractionFilterSelectCrewGamepadBattlestation : UIInteractionFi
 	{
 		if (buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.BackButton)
 		{
-			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressedDown)
+			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 			{
 				m_hasMoved = false;
 				m_isDown = true;

@@ -28,11 +28,11 @@ public class UIInteractionFilterStandardController : UIInteractionFilter
         {
             // A press moves the hovered item to the down state; a release restores hover on that
             // same item and calls PressUp.
-            case UIInteractionStack.PressedButton.MouseLeft:
+            case UIInteractionStack.PressedButton.ConfirmButton:
                 {
                     if (m_hoveredItem != null &&
                         m_hoveredItem.IsInteractionEnabled() &&
-                        buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Press)
+                        buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
                     {
                         m_hoveredItem.HoverOff();
                         m_hoveredItem.PressDown();
@@ -74,7 +74,7 @@ public class UIInteractionFilterStandardController : UIInteractionFilter
     {
         switch (axisInput.m_axis)
         {
-            case UIInteractionStack.InputAxis.NavigateAxis:
+            case UIInteractionStack.StandardAxis.LeftStick:
                 {
                     // A disabled down item is dropped so that navigation is not stuck behind it.
                     if (m_downItem != null && m_downItem.IsInteractionEnabled() == false)

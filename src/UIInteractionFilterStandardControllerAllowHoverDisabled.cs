@@ -22,7 +22,7 @@ public class UIInteractionFilterStandardControllerAllowHoverDisabled : UIInterac
 	{
 		switch (buttonEvent.m_buttonPressed)
 		{
-		case UIInteractionStack.PressedButton.PrimaryButton:
+		case UIInteractionStack.PressedButton.ConfirmButton:
 			// Without the highlight pass the primary button is still swallowed, so it never
 			// reaches filters further down the stack.
 			if (!m_currentHighlightPass)
@@ -31,7 +31,7 @@ public class UIInteractionFilterStandardControllerAllowHoverDisabled : UIInterac
 			}
 			// Press and release are separate events; the item stays in m_downItem between them,
 			// with hover turned off while it is held down.
-			if (m_hoveredItem != null && m_hoveredItem.IsInteractionEnabled() && buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Press)
+			if (m_hoveredItem != null && m_hoveredItem.IsInteractionEnabled() && buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 			{
 				m_hoveredItem.HoverOff();
 				m_hoveredItem.PressDown();
@@ -64,7 +64,7 @@ public class UIInteractionFilterStandardControllerAllowHoverDisabled : UIInterac
 	{
 		switch (axisInput.m_axis)
 		{
-		case UIInteractionStack.InputAxis.Navigation:
+		case UIInteractionStack.StandardAxis.LeftStick:
 		{
 			if (!m_currentHighlightPass)
 			{

@@ -21,7 +21,7 @@ public class UIInteractionFilterStandardControllerAutopress : UIInteractionFilte
 	{
 		switch (axisInput.m_axis)
 		{
-		case UIInteractionStack.InputAxis.Navigation:
+		case UIInteractionStack.StandardAxis.LeftStick:
 		{
 			// A hovered item that becomes disabled is swapped for the mask default, which is
 			// pressed right away too.

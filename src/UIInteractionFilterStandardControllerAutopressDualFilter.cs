@@ -43,8 +43,8 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 		{
 			switch (buttonEvent.m_buttonPressed)
 			{
-			case UIInteractionStack.PressedButton.PrimaryButton:
-				if (m_hoveredItem != null && m_hoveredItem.IsInteractionEnabled() && buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Press)
+			case UIInteractionStack.PressedButton.ConfirmButton:
+				if (m_hoveredItem != null && m_hoveredItem.IsInteractionEnabled() && buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 				{
 					m_hoveredItem.HoverOff();
 					m_hoveredItem.PressDown();
@@ -77,7 +77,7 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 	{
 		switch (axisInput.m_axis)
 		{
-		case UIInteractionStack.InputAxis.Navigation:
+		case UIInteractionStack.StandardAxis.LeftStick:
 		{
 			if ((bool)m_hoveredItem && !m_hoveredItem.IsInteractionEnabled())
 			{

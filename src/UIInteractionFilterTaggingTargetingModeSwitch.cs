@@ -30,7 +30,7 @@ public class UIInteractionFilterTaggingTargetingModeSwitch : UIInteractionFilter
 	{
 		if (buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.KeyboardSpace)
 		{
-			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressedDown)
+			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 			{
 				m_toggleButtonDown = true;
 			}
@@ -43,7 +43,7 @@ public class UIInteractionFilterTaggingTargetingModeSwitch : UIInteractionFilter
 		}
 		if (buttonEvent.m_buttonPressed == UIInteractionStack.PressedButton.LeftTriggerDigital)
 		{
-			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressedDown)
+			if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
 			{
 				m_holdButtonDown = true;
 				JalreFen.Singleton<ContextControl>.Instance.SetTaggingMode(to: true);

@@ -72,7 +72,7 @@ public class UIInteractionFilterUIInteractiveHotkeys : UIInteractionFilter
 
                 if (foundSelectable != null)
                 {
-                    if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Pressed)
+                    if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.PressDown)
                     {
                         // A second press before release lets go of the previous button first, so
                         // at most one is ever held.

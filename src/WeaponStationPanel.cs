@@ -93,9 +93,9 @@ public class WeaponStationPanel : StationPanel
 
     private List<GameObject> m_createdObjects = new List<GameObject>();
 
-    private ProcessedLanguageDataHelpers.ProcessedLanguageInt m_effectivenessValue = new ProcessedLanguageDataHelpers.ProcessedLanguageInt("{0}%");
+    private ProcessedLanguageDataHelpers.ProcessedLanguageInt m_effectivenessValue = new ProcessedLanguageDataHelpers.ProcessedLanguageInt("{0}%", false);
 
-    private ProcessedLanguageDataHelpers.ProcessedLanguageInt m_aimValue = new ProcessedLanguageDataHelpers.ProcessedLanguageInt("{0}%");
+    private ProcessedLanguageDataHelpers.ProcessedLanguageInt m_aimValue = new ProcessedLanguageDataHelpers.ProcessedLanguageInt("{0}%", false);
 
     private void Awake()
     {

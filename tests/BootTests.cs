@@ -9,15 +9,15 @@ public class BootTests
     [Fact]
     public void SystemLoaderLoadsEachSystemAfterItsDependencies()
     {
-        Scene.Reset();
+        Host.Reset();
         SystemLoadableLoadSceneAdditive scenes = null;
         AssetBundleManager bundles = null;
         EngineLoop.LoadObjects(() =>
         {
-            Scene.Add<SystemLoader>("SystemPrefab");
+            Host.Add<SystemLoader>("SystemPrefab");
             // Registered first, but it depends on the asset bundle manager, so it loads second.
-            scenes = Scene.Add<SystemLoadableLoadSceneAdditive>("Scenes").Set("m_sceneListToLoad", new string[0]);
-            bundles = Scene.Add<AssetBundleManager>("Bundles")
+            scenes = Host.Add<SystemLoadableLoadSceneAdditive>("Scenes").Set("m_sceneListToLoad", new string[0]);
+            bundles = Host.Add<AssetBundleManager>("Bundles")
                 .Set("m_platformSpecificBuiltIns", new AssetBundleManager.PlatformConfiguration[0]);
         });
 
@@ -33,7 +33,7 @@ public class BootTests
     [Fact]
     public void PoolingSystemFinishesOverSeveralFramesBeforeTheLoaderCompletes()
     {
-        Scene.Reset();
+        Host.Reset();
         GameObject effect = EngineLoop.NewPrefab("Effect");
         AutoPoolMulti pool = null;
         EngineLoop.LoadObjects(() =>
