@@ -543,7 +543,7 @@ public class SystemDataContainer : GenericSaveDataContainer<SystemData> {
     private string m_filename = "SpaceCrew_System.dat";
 
     /// <summary>
-    /// The dirty flag is cleared only on SaveError.Fine, so a failed save is retried on the next
+    /// The dirty flag is cleared only on SaveError.NoError, so a failed save is retried on the next
     /// call. Clean data reports NothingToSave and nothing is written.
     /// </summary>
     public override SaveError Save()
