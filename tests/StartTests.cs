@@ -1,0 +1,149 @@
+using GarvoFen;
+using JalreFen;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using WingroveAudio;
+using Xunit;
+
+[Collection("engine")]
+public class StartTests
+{
+    // The ship-upgrade assets of the campaign's ship: a plain base livery and one livery colour group.
+    private readonly ShipUpgradeEquippableLiveryCatalogueItem m_plainLivery;
+    private readonly ShipUpgradeLiveryBaseTextureColourGroup m_liveryColours;
+
+    // Every test starts a fresh engine before it makes its assets, so the reset does not destroy them.
+    public StartTests()
+    {
+        Host.Reset("InitialLoad");
+        m_plainLivery = ScriptableObject.CreateInstance<ShipUpgradeEquippableLiveryCatalogueItem>().Named("Livery_Plain")
+            .Set("m_category", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture).Set("m_texture", new Texture2D(4, 4));
+        m_liveryColours = ScriptableObject.CreateInstance<ShipUpgradeLiveryBaseTextureColourGroup>().Named("LiveryColours_Plain");
+    }
+
+    // The boot scene: the system prefab with the loader, its systems, the save access, the photo booths and GameStartup.
+    private GameStartup LoadBootScene(GameMode gameMode)
+    {
+        LanguageSelection languages = ScriptableObject.CreateInstance<LanguageSelection>()
+            .Set("m_supportedLanguages", new[] { new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_isDefault = true, m_forLanaguages = new SystemLanguage[0] } });
+        // The game's text: English with no strings, and the font group processed strings look characters up in.
+        ProcessedLanguageData text = ScriptableObject.CreateInstance<ProcessedLanguageData>().Set("m_identifierName", "Language_Main")
+            .Set("m_allLanguages", new[] { new ProcessedLanguageData.ProcessedLanguage("en").Set("m_allStrings", new ProcessedLanguageData.PreProcessedString[0]) })
+            .Set("m_fontGroup", ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new tk2dFontData[0]));
+        GameStartup startup = null;
+        EngineLoop.LoadObjects(() =>
+        {
+            GameObject systemPrefab = new GameObject("SystemPrefab");
+            systemPrefab.AddComponent<SystemLoader>();
+            systemPrefab.AddComponent<WingroveRoot>();
+            systemPrefab.AddComponent<PoolManager>();
+            systemPrefab.AddComponent<TexturePool>();
+            systemPrefab.AddComponent<VersionInfo>().Set("m_doNotReleaseFlags", new string[0]).Set("m_mustForReleaseFlags", new string[0]);
+            systemPrefab.AddComponent<LanguageCatalogue>();
+            systemPrefab.AddComponent<ShipUpgradeEquippableCatalogue>();
+            LoadingIndicator indicator = systemPrefab.AddComponent<LoadingIndicator>();
+            systemPrefab.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", indicator);
+            systemPrefab.AddComponent<SaveTypeAccess>()
+                .Set("m_systemData", systemPrefab.AddComponent<SystemDataContainer>())
+                .Set("m_mainCampaign", systemPrefab.AddComponent<SaveDataContainer>());
+            systemPrefab.AddComponent<CurrentGameState>();
+            systemPrefab.AddComponent<AssetBundleManager>()
+                .Set("m_platformSpecificBuiltIns", new AssetBundleManager.PlatformConfiguration[0]);
+            systemPrefab.AddComponent<CatalogueSystemLoader>()
+                .Set("m_catalogueItemsToLoad", new CatalogueScriptableObject[] { gameMode, text, m_plainLivery, m_liveryColours });
+            systemPrefab.AddComponent<LanguageAutoSelection>().Set("m_languageSelections", languages).Set("m_pcLanguageSelectionFile", "language.txt");
+            systemPrefab.AddComponent<SystemLoadableLoadSceneAdditive>().Set("m_sceneListToLoad", new string[0]);
+            AddPhotoBooths(systemPrefab.transform);
+            startup = systemPrefab.AddComponent<GameStartup>().Set("m_postLoadSceneToLoad", "MainMenu").Set("m_postLoadSceneToLoadSkip", "Mission");
+        });
+        return startup;
+    }
+
+    // The photo booths under the system prefab, each with its own camera. The booth ship is bare
+    // ship graphics whose livery the booth sets; no crew stand in the ship-and-crew booth.
+    private static void AddPhotoBooths(Transform systemPrefab)
+    {
+        GameObject boothShip = EngineLoop.BuildPrefab("PhotoboothShip", ship => ship.AddComponent<ShipGraphics>()
+            .Set("m_livery", ship.AddComponent<SetShipLiveryTexture>().Set("m_isPhotobooth", true).Set("m_materialsToUpdate", new Material[0])));
+        GameObject boothCharacter = EngineLoop.NewPrefab("PhotoboothCharacter");
+        PhotoBoothManager photoBooths = Host.Add<PhotoBoothManager>("PhotoBooths", systemPrefab);
+
+        ShipLiveryPhotobooth livery = Booth<ShipLiveryPhotobooth>(photoBooths.transform);
+        MeshRenderer baseTexture = Host.Add<MeshRenderer>("BaseTexture", livery.transform);
+        baseTexture.sharedMaterial = new Material(Shader.Find("ShipLivery"));
+        livery.Set("m_targetSize", 256).Set("m_baseTextureRenderer", baseTexture).Set("m_baseTextureSlotName", "BaseTexture")
+            .Set("m_textMeshes", new tk2dTextMesh[0]).Set("m_textMeshSlotNames", new string[0])
+            .Set("m_artSlots", new Renderer[0]).Set("m_artSlotsSlotNames", new string[0]);
+
+        ShipAndCrewPhotoBooth shipAndCrew = Booth<ShipAndCrewPhotoBooth>(photoBooths.transform);
+        shipAndCrew.Set("m_shipGraphicsNode", shipAndCrew.transform).Set("m_shipPrefab", boothShip)
+            .Set("m_characterGraphicsNodes", new Transform[0]).Set("m_characterPrefab", boothCharacter)
+            .Set("m_enableWhenCapturing", Host.Add<Light>("CaptureLight", shipAndCrew.transform).gameObject);
+
+        CharacterAvatarPhotoBooth avatar = Booth<CharacterAvatarPhotoBooth>(photoBooths.transform);
+        avatar.Set("m_characterGraphicsNode", avatar.transform).Set("m_characterPrefab", boothCharacter);
+
+        ShipPhotoBooth ship = Booth<ShipPhotoBooth>(photoBooths.transform);
+        ship.Set("m_shipGraphicsNode", ship.transform).Set("m_shipPrefab", boothShip)
+            .Set("m_enableWhenCapturing", Host.Add<Light>("CaptureLight", ship.transform).gameObject);
+
+        photoBooths.Set("m_shipCrewPhotoBooth", shipAndCrew).Set("m_avatarPhotobooth", avatar).Set("m_shipPhotoBooth", ship);
+    }
+
+    // A booth: its script on an object of its own, with the camera it renders through.
+    private static T Booth<T>(Transform parent) where T : Component
+    {
+        T booth = Host.Add<T>(typeof(T).Name, parent);
+        return booth.Set("m_camera", booth.gameObject.AddComponent<Camera>());
+    }
+
+    private GameMode MainCampaign()
+    {
+        return ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign")
+            .Set("m_roleRequirements", new CrewRoleTypeData[0]).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
+            .Set("m_startingCredits", 500).Set("m_campaignData", ScriptableObject.CreateInstance<CampaignData>().Set("m_allMissions", new CampaignMissionData[0]))
+            .Set("m_shipUpgradeSpecification", PlainShip());
+    }
+
+    // The campaign's ship: one slot, the base texture, wearing the plain livery; its livery sets put nothing on it.
+    private ShipUpgradeSpecification PlainShip()
+    {
+        ShipUpgradeSpecification.ShipSlotSpecification baseTexture = new ShipUpgradeSpecification.ShipSlotSpecification
+        {
+            m_slotReferenceName = "BaseTexture", m_category = ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture, m_defaultAdditionalKeys = new string[0]
+        }.Set("m_defaultItem", m_plainLivery);
+        ShipUpgradeSpecification.RandomLiverySetGroup[] nothing = { new ShipUpgradeSpecification.RandomLiverySetGroup
+        {
+            m_slotReferences = new string[0], m_randomItemsMustMatch = new ShipUpgradeEquippableCatalogueItem[0], m_randomItemsNonMatching = new ShipUpgradeEquippableCatalogueItem[0]
+        } };
+        return ScriptableObject.CreateInstance<ShipUpgradeSpecification>()
+            .Set("m_shipUpgradeSlots", new[] { baseTexture }).Set("m_liverySetGroups", nothing).Set("m_liverySetGroupsText", nothing);
+    }
+
+    [Fact]
+    public void BootLoadsEverySystemThenAsksForTheMainMenu()
+    {
+        LoadBootScene(MainCampaign());
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600));
+        Assert.True(SystemLoader.Instance.IsLoadComplete());
+        Assert.Equal(new[] { "MainMenu" }, SceneManager.RequestedScenes.ToArray());
+        Assert.NotNull(CurrentGameState.Instance.GetCurrentGameMode());
+        Assert.Equal("en", LanguageCatalogue.Instance.GetCurrentlyLoadedLanguageToken());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void SkipToMissionBuildsASaveInSlot999ThenAsksForTheMissionScene()
+    {
+        GameStartup startup = LoadBootScene(MainCampaign());
+        MissionData mission = ScriptableObject.CreateInstance<MissionData>();
+        startup.SetSkipMission(mission, null, false, null);
+
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Mission", 600));
+        Assert.Equal(999, SaveTypeAccess.Instance.GetCampaignData().GetCurrentSlot());
+        Assert.True(SaveTypeAccess.Instance.GetCampaignData().IsSlotOccupied(999));
+        Assert.Equal(500, SaveTypeAccess.Instance.GetCampaignData().GetData().GetCredits());
+        Assert.Same(mission, CurrentGameState.Instance.GetCurrentMissionData().m_missionData);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
