@@ -6,6 +6,11 @@ using UnityEngine;
 /// </summary>
 public class PlatformSpecificFlowSwitch : JalreFen.Singleton<PlatformSpecificFlowSwitch>, LoadableSystem
 {
+    void Awake()
+    {
+        JalreFen.Singleton<SystemLoader>.Instance.RegisterLoadableSystem(this);
+    }
+
     /// <summary>
     /// Checks if load is complete: i.e. returns true immediately.
     /// </summary>

@@ -6,6 +6,11 @@ using UnityEngine;
 /// </summary>
 public class PlatformSpecificFlowXboxOne : JalreFen.Singleton<PlatformSpecificFlowXboxOne>, LoadableSystem
 {
+    void Awake()
+    {
+        JalreFen.Singleton<SystemLoader>.Instance.RegisterLoadableSystem(this);
+    }
+
     [SerializeField]
     private GameObject m_signedOutPrompt;
 
