@@ -10,6 +10,8 @@ public class BomberCrewSaveImporterCrewSelect : JalreFen.Singleton<BomberCrewSav
 
 	public void Load()
 	{
+		// Loading again reads the files afresh rather than offering the same saves twice.
+		m_validSaves.Clear();
 		for(int i=0;i<m_maxSlots;i++)
 		{
 			BomberCrewSaveImporter bomberCrewSaveImporter=new BomberCrewSaveImporter(i);
