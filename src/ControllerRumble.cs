@@ -49,5 +49,12 @@ public class ControllerRumble : JalreFen.Singleton<ControllerRumble>
     {
         float mixed = JalreFen.Singleton<RumbleMixer>.Instance != null ? JalreFen.Singleton<RumbleMixer>.Instance.GetCurrentIntensity() : 0f;
         m_motorLevel = Mathf.Clamp01(Mathf.Max(m_ambientRumble, mixed) * m_intensityScale);
+
+        // Both motors of every pad player 0 holds run at the mixed level.
+        foreach (Rewired.Joystick joystick in Rewired.ReInput.players.GetPlayer(0).controllers.Joysticks)
+        {
+            joystick.SetVibration(0, m_motorLevel);
+            joystick.SetVibration(1, m_motorLevel);
+        }
     }
 }

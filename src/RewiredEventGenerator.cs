@@ -212,9 +212,6 @@ public class RewiredEventGenerator : MonoBehaviour
         SendButtonEventsFor(UIInteractionStack.PressedButton.KeyboardZ, 35);
         SendButtonEventsFor(UIInteractionStack.PressedButton.KeyboardDownOrS, 10);
         SendButtonEventsFor(UIInteractionStack.PressedButton.KeyboardUpOrW, 9);
-        // KeyboardDownOrS is polled twice with the same index; on a down frame the second call
-        // sees Held and can send a second event.
-        SendButtonEventsFor(UIInteractionStack.PressedButton.KeyboardDownOrS, 10);
         SendButtonEventsFor(UIInteractionStack.PressedButton.KeyboardSpace, 19);
         SendButtonEventsFor(UIInteractionStack.PressedButton.KeyboardCtrl, 20);
         SendButtonEventsFor(UIInteractionStack.PressedButton.KeyboardTab, 21);

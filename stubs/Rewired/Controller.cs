@@ -1,7 +1,8 @@
 // Stand-in for the Rewired input package's Controller: an input device with an id, name, type,
-// connection state and any extensions (such as a DualShock 4's light and motion) a host attaches.
+// connection state, any extensions (such as a DualShock 4's light and motion) a host attaches, and a pad's vibration levels.
 using System.Collections.Generic;
 using Rewired.ControllerExtensions;
+using UnityEngine;
 
 namespace Rewired
 {
@@ -55,11 +56,39 @@ namespace Rewired
         }
     }
 
-    /// A gamepad or other joystick-type device.
+    /// A gamepad or other joystick-type device, with two vibration motors whose levels it keeps.
     public class Joystick : Controller
     {
+        private readonly float[] m_vibration = new float[2];
+
         public Joystick(int id, string name) : base(id, name, ControllerType.Joystick)
         {
+        }
+
+        public bool supportsVibration { get { return true; } }
+
+        public int vibrationMotorCount { get { return m_vibration.Length; } }
+
+        /// Sets a motor's level, 0 to 1 (out-of-range motors are ignored).
+        public void SetVibration(int motorIndex, float motorLevel)
+        {
+            if (motorIndex >= 0 && motorIndex < m_vibration.Length)
+            {
+                m_vibration[motorIndex] = Mathf.Clamp01(motorLevel);
+            }
+        }
+
+        public float GetVibration(int motorIndex)
+        {
+            return motorIndex >= 0 && motorIndex < m_vibration.Length ? m_vibration[motorIndex] : 0f;
+        }
+
+        public void StopVibration()
+        {
+            for (int i = 0; i < m_vibration.Length; i++)
+            {
+                m_vibration[i] = 0f;
+            }
         }
     }
 
