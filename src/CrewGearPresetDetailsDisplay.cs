@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Shows a gear preset's name, description and icon with buttons to equip it for the selected crew
-/// member or for the whole crew.
+/// member or for the whole crew, and previews it on the crew info panel's stats and the avatar.
 /// </summary>
 public class CrewGearPresetDetailsDisplay : MonoBehaviour
 {
@@ -16,6 +16,8 @@ public class CrewGearPresetDetailsDisplay : MonoBehaviour
 
     [SerializeField] GameObject m_alreadyEquippedHierarchy;
     [SerializeField] GameObject m_notAlreadyEquippedHierarchy;
+
+    [SerializeField] BattleStationCrewInfoPanel m_crewInfoPanel;
 
     public event Action OnEquipPressed;
     public event Action OnEquipAllPressed;
@@ -58,6 +60,18 @@ public class CrewGearPresetDetailsDisplay : MonoBehaviour
         m_notAlreadyEquippedHierarchy.SetActive(!wearing);
         m_equipButton.SetInteractionEnabled(!wearing);
         m_equipAllButton.SetInteractionEnabled(true);
+
+        m_crewInfoPanel.SetComparisonItem(preset);
+
+        // As for a single item: the avatar is reset to its real equipment, then wears the preset.
+        CharacterGraphics graphics = BattleStationCrewSpawner.Instance.GetCrewLinkFor(crewMember).m_spawnedAvatar.GetCharacterGraphics();
+        graphics.SetFromEquipment(crewMember.GetEquipment());
+        foreach (CrewEquipmentCataloguePreset.PresetItemVariantPair pair in preset.GetAllPresetItems())
+        {
+            graphics.SetItem(pair.m_item, pair.m_variantIndex);
+        }
+        graphics.SetModel();
+        graphics.GetPreviewFlashes().Preview(preset);
     }
 
     /// <summary>

@@ -2,13 +2,16 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The crew gear screen: follows which crew member is picked in the crew list and refreshes the
-/// list's portraits after gear changes.
+/// The crew gear screen: follows which crew member is picked in the crew list, shows them in the
+/// crew info panel (whose stats the gear details compare against) and refreshes the list's
+/// portraits after gear changes.
 /// </summary>
 public class CrewGearScreenController : MonoBehaviour
 {
     [SerializeField]
     private BattleStationCrewSelectList m_crewSelectList;
+    [SerializeField]
+    private BattleStationCrewInfoPanel m_crewInfoPanel;
 
     private CrewMemberData m_currentCrewMember;
 
@@ -22,6 +25,10 @@ public class CrewGearScreenController : MonoBehaviour
     private void SelectCrewMember(CrewMemberData cmd)
     {
         m_currentCrewMember = cmd;
+        if (cmd != null)
+        {
+            m_crewInfoPanel.SetDisplayedCrewMemberDefault(cmd, BattleStationCrewSpawner.Instance.GetCrewLinkFor(cmd).m_spawnedAvatar);
+        }
         if (OnCrewMemberChange != null)
         {
             OnCrewMemberChange();
