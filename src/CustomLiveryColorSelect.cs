@@ -70,6 +70,7 @@ public class CustomLiveryColorSelect : MonoBehaviour
 
 	public void SelectColor(Color c)
 	{
+		m_canvasState.SelectColor(c);
 		m_colorPicker.FromColor(c);
 	}
 
