@@ -50,9 +50,13 @@ public class MissionObjectiveTutorial : MissionObjective
         return m_maxValue;
     }
 
+    /// <summary>
+    /// The area the ship is in: a tutorial objective is done where the player is, so it never adds
+    /// jumps to the mission's route.
+    /// </summary>
     public AreaData GetAssociatedArea()
     {
-        return null;
+        return AreaManager.Instance.GetCurrentAreaInformation().GetAreaData();
     }
 
     public int GetProgressValue()
