@@ -61,6 +61,19 @@ public class ShipUpgradeSystemReference : MonoBehaviour
     }
 
     /// <summary>
+    /// The ship in a mission fits the upgrades of the campaign save before its systems start and
+    /// read them; the upgrade screen and photo booths set their slots again through SetUp.
+    /// </summary>
+    private void Awake()
+    {
+        SaveTypeAccess saves = JalreFen.Singleton<SaveTypeAccess>.Instance;
+        if (m_upgrade == null && saves != null)
+        {
+            SetUp(saves.GetCampaignData().GetData().GetShipUpgradeData().GetUpgrade(m_slotReference));
+        }
+    }
+
+    /// <summary>
     /// Replaces whatever an earlier SetUp spawned. Prefab i goes on spawn node i, and everything
     /// spawned is marked as spawned by this slot.
     /// </summary>
