@@ -144,36 +144,11 @@ public class NewCampaignTests
             systems.AddComponent<TVStudioCatalogue>();
             systems.AddComponent<UIPopupManager>();
             systems.AddComponent<StandardPopupHelper>().Set("m_standardPopupPrefab", PopupPrefab());
-            AddPhotoBooths(systems.transform);
+            Host.AddPhotoBooths(systems.transform);
             menu = MenuScene();
         });
         Assert.True(EngineLoop.RunUntil(() => SystemLoader.Instance.IsLoadComplete(), 100));
         return menu;
-    }
-
-    // The photo booths under the system prefab (as in StartTests): a save asks the ship-and-crew booth for its picture.
-    private static void AddPhotoBooths(Transform systemPrefab)
-    {
-        GameObject boothShip = EngineLoop.BuildPrefab("PhotoboothShip", ship => ship.AddComponent<ShipGraphics>()
-            .Set("m_livery", ship.AddComponent<SetShipLiveryTexture>().Set("m_isPhotobooth", true).Set("m_materialsToUpdate", new Material[0])));
-        PhotoBoothManager photoBooths = Host.Add<PhotoBoothManager>("PhotoBooths", systemPrefab);
-        ShipLiveryPhotobooth livery = Booth<ShipLiveryPhotobooth>(photoBooths.transform);
-        MeshRenderer baseTexture = Host.Add<MeshRenderer>("BaseTexture", livery.transform);
-        baseTexture.sharedMaterial = new Material(Shader.Find("ShipLivery"));
-        livery.Set("m_targetSize", 256).Set("m_baseTextureRenderer", baseTexture).Set("m_baseTextureSlotName", "BaseTexture")
-            .Set("m_textMeshes", new tk2dTextMesh[0]).Set("m_textMeshSlotNames", new string[0])
-            .Set("m_artSlots", new Renderer[0]).Set("m_artSlotsSlotNames", new string[0]);
-        ShipAndCrewPhotoBooth shipAndCrew = Booth<ShipAndCrewPhotoBooth>(photoBooths.transform);
-        shipAndCrew.Set("m_shipGraphicsNode", shipAndCrew.transform).Set("m_shipPrefab", boothShip)
-            .Set("m_characterGraphicsNodes", new Transform[0]).Set("m_characterPrefab", EngineLoop.NewPrefab("PhotoboothCharacter"))
-            .Set("m_enableWhenCapturing", Host.Add<Light>("CaptureLight", shipAndCrew.transform).gameObject);
-        photoBooths.Set("m_shipCrewPhotoBooth", shipAndCrew);
-    }
-
-    private static T Booth<T>(Transform parent) where T : Component
-    {
-        T booth = Host.Add<T>(typeof(T).Name, parent);
-        return booth.Set("m_camera", booth.gameObject.AddComponent<Camera>());
     }
 
     // The standard pop-up: header and body texts, confirm and cancel buttons.

@@ -59,41 +59,8 @@ public class OtherScreensTests
             systems.AddComponent<CrewRoleCatalogue>().Set("m_xpRequiredPerLevel", new[] { 100, 200 });
             systems.AddComponent<UIInteractionStack>();
             systems.AddComponent<UIScreenManager>();
-            AddPhotoBooths(systems.transform);
+            Host.AddPhotoBooths(systems.transform);
         });
-    }
-
-    // As in StartTests: the photo booths, each with its own camera; the booth ship is bare ship graphics.
-    private static void AddPhotoBooths(Transform systemPrefab)
-    {
-        GameObject boothShip = EngineLoop.BuildPrefab("PhotoboothShip", ship => ship.AddComponent<ShipGraphics>()
-            .Set("m_livery", ship.AddComponent<SetShipLiveryTexture>().Set("m_isPhotobooth", true).Set("m_materialsToUpdate", new Material[0])));
-        GameObject boothCharacter = EngineLoop.NewPrefab("PhotoboothCharacter");
-        PhotoBoothManager photoBooths = Host.Add<PhotoBoothManager>("PhotoBooths", systemPrefab);
-
-        ShipLiveryPhotobooth livery = Booth<ShipLiveryPhotobooth>(photoBooths.transform);
-        MeshRenderer baseTexture = Host.Add<MeshRenderer>("BaseTexture", livery.transform);
-        baseTexture.sharedMaterial = new Material(Shader.Find("ShipLivery"));
-        livery.Set("m_targetSize", 256).Set("m_baseTextureRenderer", baseTexture).Set("m_baseTextureSlotName", "BaseTexture")
-            .Set("m_textMeshes", new tk2dTextMesh[0]).Set("m_textMeshSlotNames", new string[0])
-            .Set("m_artSlots", new Renderer[0]).Set("m_artSlotsSlotNames", new string[0]);
-
-        ShipAndCrewPhotoBooth shipAndCrew = Booth<ShipAndCrewPhotoBooth>(photoBooths.transform);
-        shipAndCrew.Set("m_shipGraphicsNode", shipAndCrew.transform).Set("m_shipPrefab", boothShip)
-            .Set("m_characterGraphicsNodes", new Transform[0]).Set("m_characterPrefab", boothCharacter)
-            .Set("m_enableWhenCapturing", Host.Add<Light>("CaptureLight", shipAndCrew.transform).gameObject);
-        CharacterAvatarPhotoBooth avatar = Booth<CharacterAvatarPhotoBooth>(photoBooths.transform);
-        avatar.Set("m_characterGraphicsNode", avatar.transform).Set("m_characterPrefab", boothCharacter);
-        ShipPhotoBooth ship = Booth<ShipPhotoBooth>(photoBooths.transform);
-        ship.Set("m_shipGraphicsNode", ship.transform).Set("m_shipPrefab", boothShip)
-            .Set("m_enableWhenCapturing", Host.Add<Light>("CaptureLight", ship.transform).gameObject);
-        photoBooths.Set("m_shipCrewPhotoBooth", shipAndCrew).Set("m_avatarPhotobooth", avatar).Set("m_shipPhotoBooth", ship);
-    }
-
-    private static T Booth<T>(Transform parent) where T : Component
-    {
-        T booth = Host.Add<T>(typeof(T).Name, parent);
-        return booth.Set("m_camera", booth.gameObject.AddComponent<Camera>());
     }
 
     // What the catalogue loader and language selection leave: the campaign (no crew required, its

@@ -53,48 +53,10 @@ public class StartTests
                 .Set("m_catalogueItemsToLoad", new CatalogueScriptableObject[] { gameMode, text, m_plainLivery, m_liveryColours });
             systemPrefab.AddComponent<LanguageAutoSelection>().Set("m_languageSelections", languages).Set("m_pcLanguageSelectionFile", "language.txt");
             systemPrefab.AddComponent<SystemLoadableLoadSceneAdditive>().Set("m_sceneListToLoad", new string[0]);
-            AddPhotoBooths(systemPrefab.transform);
+            Host.AddPhotoBooths(systemPrefab.transform);
             startup = systemPrefab.AddComponent<GameStartup>().Set("m_postLoadSceneToLoad", "MainMenu").Set("m_postLoadSceneToLoadSkip", "Mission");
         });
         return startup;
-    }
-
-    // The photo booths under the system prefab, each with its own camera. The booth ship is bare
-    // ship graphics whose livery the booth sets; no crew stand in the ship-and-crew booth.
-    private static void AddPhotoBooths(Transform systemPrefab)
-    {
-        GameObject boothShip = EngineLoop.BuildPrefab("PhotoboothShip", ship => ship.AddComponent<ShipGraphics>()
-            .Set("m_livery", ship.AddComponent<SetShipLiveryTexture>().Set("m_isPhotobooth", true).Set("m_materialsToUpdate", new Material[0])));
-        GameObject boothCharacter = EngineLoop.NewPrefab("PhotoboothCharacter");
-        PhotoBoothManager photoBooths = Host.Add<PhotoBoothManager>("PhotoBooths", systemPrefab);
-
-        ShipLiveryPhotobooth livery = Booth<ShipLiveryPhotobooth>(photoBooths.transform);
-        MeshRenderer baseTexture = Host.Add<MeshRenderer>("BaseTexture", livery.transform);
-        baseTexture.sharedMaterial = new Material(Shader.Find("ShipLivery"));
-        livery.Set("m_targetSize", 256).Set("m_baseTextureRenderer", baseTexture).Set("m_baseTextureSlotName", "BaseTexture")
-            .Set("m_textMeshes", new tk2dTextMesh[0]).Set("m_textMeshSlotNames", new string[0])
-            .Set("m_artSlots", new Renderer[0]).Set("m_artSlotsSlotNames", new string[0]);
-
-        ShipAndCrewPhotoBooth shipAndCrew = Booth<ShipAndCrewPhotoBooth>(photoBooths.transform);
-        shipAndCrew.Set("m_shipGraphicsNode", shipAndCrew.transform).Set("m_shipPrefab", boothShip)
-            .Set("m_characterGraphicsNodes", new Transform[0]).Set("m_characterPrefab", boothCharacter)
-            .Set("m_enableWhenCapturing", Host.Add<Light>("CaptureLight", shipAndCrew.transform).gameObject);
-
-        CharacterAvatarPhotoBooth avatar = Booth<CharacterAvatarPhotoBooth>(photoBooths.transform);
-        avatar.Set("m_characterGraphicsNode", avatar.transform).Set("m_characterPrefab", boothCharacter);
-
-        ShipPhotoBooth ship = Booth<ShipPhotoBooth>(photoBooths.transform);
-        ship.Set("m_shipGraphicsNode", ship.transform).Set("m_shipPrefab", boothShip)
-            .Set("m_enableWhenCapturing", Host.Add<Light>("CaptureLight", ship.transform).gameObject);
-
-        photoBooths.Set("m_shipCrewPhotoBooth", shipAndCrew).Set("m_avatarPhotobooth", avatar).Set("m_shipPhotoBooth", ship);
-    }
-
-    // A booth: its script on an object of its own, with the camera it renders through.
-    private static T Booth<T>(Transform parent) where T : Component
-    {
-        T booth = Host.Add<T>(typeof(T).Name, parent);
-        return booth.Set("m_camera", booth.gameObject.AddComponent<Camera>());
     }
 
     private GameMode MainCampaign()
