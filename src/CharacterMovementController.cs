@@ -652,7 +652,9 @@ public class CharacterMovementController : MonoBehaviour
 
 	private void ApplyToTransform()
 	{
-		if (m_mode == MovementMode.Locked || m_mode == MovementMode.EscapePod)
+		// A locked body still shows its walk in from off the nav mesh (boarders entering locked),
+		// unless it is held on a transform.
+		if ((m_mode == MovementMode.Locked && (m_lockedTo != null || !m_isOffNavMesh)) || m_mode == MovementMode.EscapePod)
 		{
 			return;
 		}

@@ -586,6 +586,11 @@ public class ContextControl : Singleton<ContextControl>
                 ii.SetNotInteractive();
             }
 
+            foreach(var nma in m_shipSpawner.GetShipSystems().GetWalkColliders())
+            {
+                nma.SetCanWalk(false);
+            }
+
             m_stationPanelDisplay.SetCurrentStationPanel(null, m_currentlySelectedAvatar);
         }
     }

@@ -1,5 +1,5 @@
 // Part of the Unity engine stand-in: the frame loop a host (the example or a test) calls, doing the
-// engine's part. Each frame: Start for new scripts, FixedUpdate, Update, coroutines, LateUpdate,
+// engine's part. Each frame: Start for new scripts, FixedUpdate, Update, coroutines, animators, LateUpdate,
 // end-of-frame coroutines, then pending destroys and scene loads.
 using System;
 using System.Collections.Generic;
@@ -111,6 +111,7 @@ namespace UnityEngine
             }
             Broadcast("Update");
             RunCoroutines(false, false);
+            Animator.StepAll();
             Broadcast("LateUpdate");
             RunCoroutines(true, false);
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's StateMachineBehaviour: a script attached to an animator state.
-// The callbacks are here to be overridden; with no state machine running, nothing calls them.
+// The callbacks are here to be overridden; an Animator running a controller calls both overloads of
+// OnStateEnter and OnStateExit (the others are not called).
 using UnityEngine.Animations;
 
 namespace UnityEngine
