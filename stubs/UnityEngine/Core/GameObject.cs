@@ -153,6 +153,8 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (m_destroyed) return;
+            // As in Unity, every script in the hierarchy is disabled before any is destroyed.
+            Lifecycle.DisableForDestroy(this);
             foreach (Transform child in m_transform.Children.ToList()) child.gameObject.DestroyNow();
             bool wasActive = activeInHierarchy;
             foreach (Component c in m_components.ToList()) Lifecycle.DestroyComponent(c, wasActive);

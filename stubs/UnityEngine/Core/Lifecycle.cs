@@ -178,6 +178,21 @@ namespace UnityEngine
             }
         }
 
+        internal static void DisableForDestroy(GameObject go)
+        {
+            foreach (Transform t in go.transform.SelfAndDescendantsOf(true).ToList())
+            {
+                foreach (Component c in t.gameObject.m_components.ToList())
+                {
+                    Behaviour b = c as Behaviour;
+                    if (b == null || b.m_destroyed) continue;
+                    GoDark(b);
+                    MonoBehaviour mb = b as MonoBehaviour;
+                    if (mb != null) mb.StopAllCoroutines();
+                }
+            }
+        }
+
         internal static void DestroyComponent(Component c, bool wasActive)
         {
             if (c.m_destroyed) return;
