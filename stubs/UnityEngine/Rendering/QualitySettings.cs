@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's QualitySettings: the quality level and shadow settings, kept so
-// they can be read back. ShadowQuality and ShadowResolution go with them.
+// they can be read back. The project's quality levels (one, "Default", unless a host sets them) are
+// project settings, which a host may set. ShadowQuality and ShadowResolution go with them.
 using System;
 
 namespace UnityEngine
@@ -8,7 +9,14 @@ namespace UnityEngine
     {
         private static int s_level = 0;
 
-        public static string[] names { get; } = { "Default" };
+        public static string[] names { get; private set; } = { "Default" };
+
+        // Host-facing: the project's quality levels, as its settings list them; the level is kept in range.
+        public static void SetQualityLevelNames(params string[] levelNames)
+        {
+            names = levelNames;
+            s_level = Math.Max(0, Math.Min(s_level, names.Length - 1));
+        }
 
         public static int GetQualityLevel() { return s_level; }
 
