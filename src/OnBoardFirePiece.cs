@@ -277,12 +277,13 @@ public class OnBoardFirePiece : IFire, UpdateList.ManualUpdateable
     }
 
     /// <summary>
-    /// Returns true once the amount goes below zero. Exactly zero still returns false, though Tick
-    /// will treat it as out.
+    /// Returns true only on the call that takes the amount below zero, so a spray on a fire already
+    /// out counts nothing more. Exactly zero still returns false, though Tick will treat it as out.
     /// </summary>
     public override bool PartExtinguish(float extinguishAmount)
     {
+        bool wasAlight = m_fireAmount >= 0f;
         m_fireAmount -= extinguishAmount;
-        return m_fireAmount < 0f;
+        return wasAlight && m_fireAmount < 0f;
     }
 }

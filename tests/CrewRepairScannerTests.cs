@@ -1,0 +1,759 @@
+using System.Collections.Generic;
+using System.Linq;
+using GarvoFen;
+using JalreFen;
+using Rewired;
+using UnityEngine;
+using WingroveAudio;
+using Xunit;
+
+/// Issue #14's remaining parts of jobs 23–26: a crewman ordered by a click to repair a broken
+/// system or to put out a fire with an extinguisher he takes from a rack; a crewman catching fire;
+/// the proximity scanner at the comms station; hazardous areas and area radiation acting on the
+/// spawned crew. The mission scene of CrewStationsItemsTests (copied: the crew spawned from the
+/// save, clicks through the camera and the mouse filter), its ship also holding a room, a fire grid
+/// and what each test adds.
+[Collection("engine")]
+public class CrewRepairScannerTests : System.IDisposable
+{
+    private readonly AreaData m_startArea;
+    private readonly CrewRoleTypeData m_pilot, m_engineer;
+    private Camera m_camera;
+    private ShipSystems m_ship;
+    private NavMeshArea m_deck;
+    private GameObject m_atRest;
+    private OnBoardCombatShipTacticalGrid m_grid;
+    private OnBoardCombatShipTacticalGrid.ShipGridSquare[] m_squares;
+    private ContextControl m_context;
+    private System.Action m_sceneExtras; // what the scene holds besides the crew (created last)
+    private WalkCollider m_floor;
+
+    public CrewRepairScannerTests()
+    {
+        Host.Reset("Mission");
+        Input.Reset();
+        ReInput.Reset();
+        WingroveRoot.ClearLog();
+        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
+        AreaData area = m_startArea;
+        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
+            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))
+            .Set("m_environmentalObject", Planet(go.transform))));
+        m_pilot = Role("CrewRole_Pilot");
+        m_engineer = Role("CrewRole_Engineer");
+    }
+
+    // The area's main environmental object, far along +x.
+    private static GameObject Planet(Transform area)
+    {
+        GameObject planet = Empty("Planet", area);
+        planet.transform.localPosition = new Vector3(100, 0, 0);
+        return planet;
+    }
+
+    public void Dispose()
+    {
+        Input.Reset();
+        ReInput.Reset();
+    }
+
+    private static CrewRoleTypeData Role(string id)
+    {
+        return ScriptableObject.CreateInstance<CrewRoleTypeData>().Named(id).Set("m_roleIdentifier", id)
+            .Set("m_skillAbilities", new CrewSkillAbilityBool[0]).Set("m_skillImprovements", new CrewSkillAbilityFloat[0]);
+    }
+
+    private static T Child<T>(string name, Transform parent) where T : Component
+    {
+        return Host.Add<T>(name, parent);
+    }
+
+    private static GameObject Empty(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    private static SkinnedMeshRenderer Skin(string name, Transform parent)
+    {
+        SkinnedMeshRenderer r = Child<SkinnedMeshRenderer>(name, parent);
+        r.sharedMaterial = new Material(Shader.Find("Character"));
+        return r;
+    }
+
+    // ---- The crew's catalogues: a name, backstories, one look and no gear. ----
+    private void RegisterCrewCatalogueItems()
+    {
+        m_pilot.AddToCatalogue();
+        m_engineer.AddToCatalogue();
+        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign")
+            .Set("m_roleRequirements", new[] { m_pilot, m_engineer }).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
+            .Set("m_shipUpgradeSpecification", ScriptableObject.CreateInstance<ShipUpgradeSpecification>().Set("m_shipUpgradeSlots", new ShipUpgradeSpecification.ShipSlotSpecification[0])
+                .Set("m_liverySetGroups", new ShipUpgradeSpecification.RandomLiverySetGroup[0]).Set("m_liverySetGroupsText", new ShipUpgradeSpecification.RandomLiverySetGroup[0]))
+            .AddToCatalogue();
+        ScriptableObject.CreateInstance<ProcessedLanguageData>().Set("m_identifierName", "Text_Crew")
+            .Set("m_allLanguages", new[] { new ProcessedLanguageData.ProcessedLanguage("en").Set("m_allStrings", new ProcessedLanguageData.PreProcessedString[0]) })
+            .Set("m_fontGroup", ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new tk2dFontData[0])).AddToCatalogue();
+        ScriptableObject.CreateInstance<CrewNamesCatalogueItem>().Set("m_surnamesText", new TextAsset("Okafor"))
+            .Set("m_firstNamesMaleText", new TextAsset("Tomas")).Set("m_firstNamesFemaleText", new TextAsset("Ada")).AddToCatalogue();
+        foreach (string group in new[] { "upbringing", "hobby" })
+        {
+            ScriptableObject.CreateInstance<CrewMemberBackstoryGroupType>().Set("m_backstoryIdentifier", group).Set("m_namedText", group)
+                .Set("m_allItems", new List<string> { group + "_a" }).AddToCatalogue();
+        }
+        // Standard gear for every slot. No trigger physics puts the crew in a room's air here, so the
+        // suit's vacuum resistance keeps them breathing.
+        foreach (CrewEquipmentCatalogueItem.CrewEquipmentType type in System.Enum.GetValues(typeof(CrewEquipmentCatalogueItem.CrewEquipmentType)))
+        {
+            ScriptableObject.CreateInstance<CrewEquipmentCatalogueItem>().Named("CrewEquipment_" + type + "_Standard").Set("m_equipmentType", type)
+                .Set("m_isDefaultItem", true).Set("m_vacuumResistanceValue", type == CrewEquipmentCatalogueItem.CrewEquipmentType.Clothing ? 100000 : 0).Set("m_icon", new Texture2D(1, 1)).Set("m_texture", new Texture2D(1, 1)).AddToCatalogue();
+        }
+        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemModelType>().Named("Model_A").Set("m_modelTypeIndex", 0)
+            .Set("m_jabberVoices", new[] { "JABBER" }).Set("m_jabberYelps", new[] { "YELP" }).AddToCatalogue();
+        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemSkin>().Named("Skin_A").Set("m_potentialHairColours", new int[0]).AddToCatalogue();
+        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairMesh>().Named("Hair_A").AddToCatalogue();
+        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairMesh>().Named("Beard_None").Set("m_isFacialHair", true).AddToCatalogue();
+        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemEyeVariant>().Named("Eyes_A").Set("m_colourVariants", new[]
+        {
+            new CharacterAppearanceCatalogueItemEyeVariant.VariantColour { m_skinColourTextures = new[] { new Texture2D(1, 1) } },
+        }).AddToCatalogue();
+        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemMouthVariant>().Named("Mouth_A").Set("m_skinColourTextures", new[] { new Texture2D(1, 1) }).AddToCatalogue();
+        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairColour>().Named("HairColour_A").Set("m_possibleOtherFacialHairColours", new int[0]).AddToCatalogue();
+    }
+
+    // ---- The crew avatar prefab: every character part the mission's crew code reads. ----
+    private static void DressGraphics(GameObject root, CharacterAvatar avatar, bool battlestation)
+    {
+        CharacterGraphics graphics = root.AddComponent<CharacterGraphics>();
+        SkinnedMeshRenderer male = Skin("Male", root.transform), female = Skin("Female", root.transform), suit = Skin("Suit", root.transform);
+        graphics.Set("m_renderer", new[] { male, female }).Set("m_rendererSpaceSuit", new[] { suit }).Set("m_gearRenderer", new[] { Skin("Gear", root.transform) })
+            .Set("m_modelMale", male.gameObject).Set("m_modelFemale", female.gameObject).Set("m_modelSpaceSuit", suit.gameObject)
+            .Set("m_avatar", avatar).Set("m_hairMesh", Skin("Hair", root.transform)).Set("m_facialHairMesh", Skin("Beard", root.transform))
+            .Set("m_hairEnable", Empty("HairOn", root.transform)).Set("m_facialHairEnable", Empty("BeardOn", root.transform))
+            .Set("m_bootsRenderer", Skin("Boots", root.transform)).Set("m_glovesRenderer", Skin("Gloves", root.transform))
+            .Set("m_headgearRenderer", Skin("Headgear", root.transform)).Set("m_holsterRenderer", Skin("Holster", root.transform))
+            .Set("m_holdItemTransform", Empty("HoldRight", root.transform).transform).Set("m_holdItemTransformLeft", Empty("HoldLeft", root.transform).transform)
+            .Set("m_battlestationMode", battlestation);
+        avatar.Set("m_characterGraphics", graphics);
+    }
+
+    private static GameObject CrewAvatarPrefab()
+    {
+        return EngineLoop.BuildPrefab("Crewman", root =>
+        {
+            CharacterAvatar avatar = root.AddComponent<CharacterAvatar>();
+            DressGraphics(root, avatar, false);
+            FlashManager flashes = root.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0]);
+            CharacterMovementController movement = root.AddComponent<CharacterMovementController>().Set("m_avatar", avatar);
+            InstructionRunner runner = root.AddComponent<InstructionRunner>();
+            Animator animator = root.AddComponent<Animator>();
+            CharacterAnimation animation = root.AddComponent<CharacterAnimation>().Set("m_animator", animator);
+            CharacterOutlines outlines = root.AddComponent<CharacterOutlines>().Set("m_outlineFlashManager", Child<FlashManager>("Outline", root.transform).Set("m_renderers", new Renderer[0]));
+            CharacterHealthState health = root.AddComponent<CharacterHealthState>();
+            CharacterInMissionController inMission = root.AddComponent<CharacterInMissionController>();
+            GameObject clickable = Empty("Selectable", root.transform);
+            clickable.transform.localPosition = new Vector3(0, 1, 0);
+            clickable.AddComponent<BoxCollider>().size = new Vector3(0.6f, 2f, 0.6f);
+            CharacterSelectable selectable = clickable.AddComponent<CharacterSelectable>().Set("m_characterSelf", avatar).Set("m_outlines", outlines);
+            PositionConverter position = root.AddComponent<PositionConverter>().Set("m_transform", root.transform).Set("m_canAssumeFastLocal", true);
+            OnBoardTarget target = root.AddComponent<OnBoardTarget>().Set("m_healthState", health).Set("m_avatar", avatar);
+            TractorBeamGrabbableObject grabbable = Child<TractorBeamGrabbableObject>("Grabbable", root.transform).Set("m_rootTransform", root.transform);
+            grabbable.Set("m_objectLocator", grabbable.gameObject.AddComponent<MissionObjectLocator>());
+            DamageableStandard damage = Child<DamageableStandard>("Hitbox", root.transform);
+            health.Set("m_startingHealth", 100f).Set("m_damageReceiver", damage).Set("m_characterAvatar", avatar).Set("m_incapacitatedTimerLength", 30f)
+                .Set("m_reviveHealthFactor", 0.25f).Set("m_movementController", movement).Set("m_radiationDamageRateMax", 2f)
+                .Set("m_damageFlash", root.AddComponent<DamageFlash>().Set("m_flashManager", flashes)).Set("m_inMissionController", inMission)
+                .Set("m_transformToDisableWhileUndamagaeable", damage.gameObject);
+            inMission.Set("m_avatar", avatar).Set("m_instructions", runner).Set("m_healthState", health).Set("m_tractorBeamGrabbable", grabbable)
+                .Set("m_characterShadow", Empty("Shadow", root.transform));
+            root.AddComponent<HintArrowNamedPointable>();
+            // The crew's own fire, on the trigger a fire's damage collider feels and an extinguisher's spray finds.
+            CharacterTrigger trigger = Child<CharacterTrigger>("Trigger", root.transform).Set("m_characterAvatar", avatar).Set("m_movementController", movement);
+            trigger.gameObject.AddComponent<CapsuleCollider>();
+            avatar.Set("m_fireController", trigger.gameObject.AddComponent<CharacterFireController>().Set("m_character", avatar).Set("m_fireFX", FireEffect(root.transform))
+                .Set("m_fireNode", Empty("FireNode", root.transform).transform).Set("m_firePositionTrack", root.transform));
+            avatar.Set("m_instructionRunner", runner).Set("m_characterMovement", movement).Set("m_characterAnimation", animation)
+                .Set("m_selectableItem", selectable).Set("m_inMissionController", inMission).Set("m_characterOutlines", outlines)
+                .Set("m_healthState", health).Set("m_positionConverter", position).Set("m_thisOnBoardTarget", target).Set("m_tractorBeamObject", grabbable)
+                .Set("m_flashManagerMain", flashes)
+                .Set("m_onboardDefenseSkill", ScriptableObject.CreateInstance<CrewSkillAbilityFloat>().Set("m_identifier", "Skill_OnBoardDefense")).Set("m_softAvoider", root.AddComponent<SoftAvoider>().Set("m_positionConverter", position));
+        });
+    }
+
+    // ---- The crew panel prefab: a card with its bars, texts, portrait and state displays. ----
+    private static SetActiveWrapper Toggle(string name, Transform parent)
+    {
+        return Child<SetActiveWrapper>(name, parent);
+    }
+
+    private static GameObject CrewPanelPrefab()
+    {
+        return EngineLoop.BuildPrefab("CrewPanel", root =>
+        {
+            Transform t = root.transform;
+            root.AddComponent<BoxCollider>().size = new Vector3(2, 1, 0.1f);
+            CrewMemberUISelectable select = root.AddComponent<CrewMemberUISelectable>().Set("m_hoverHierarchy", Empty("Hover", t));
+            MeshRenderer portrait = Child<MeshRenderer>("Portrait", t), portraitDead = Child<MeshRenderer>("PortraitDead", t);
+            portrait.sharedMaterial = new Material(Shader.Find("Portrait"));
+            portraitDead.sharedMaterial = new Material(Shader.Find("Portrait"));
+            root.AddComponent<CrewMemberDisplayUIPanel>()
+                .Set("m_healthBar", Child<ScalingProgressBar>("Health", t)).Set("m_oxygenBar", Child<ScalingProgressBar>("Oxygen", t))
+                .Set("m_radiationBar", Child<ScalingProgressBar>("Radiation", t)).Set("m_selectedHighlight", Empty("Selected", t))
+                .Set("m_selectButton", select).Set("m_currentStationIcons", new tk2dBaseSprite[] { Child<tk2dSprite>("StationIcon", t) })
+                .Set("m_speechHierarchy", Empty("Speech", t)).Set("m_speechTextMesh", Child<tk2dTextMeshMulti>("SpeechText", t))
+                .Set("m_numberTextMesh", Child<tk2dTextMeshMulti>("Number", t)).Set("m_nameTextMesh", Child<tk2dTextMeshMulti>("Name", t))
+                .Set("m_portraitRenderer", portrait).Set("m_portraitRendererDead", portraitDead)
+                .Set("m_roleDisplay", Child<CrewMemberRoleDisplay>("Role", t).Set("m_singleSkillHierarchy", Empty("Single", t)).Set("m_dualSkillHierarchy", Empty("Dual", t))
+                    .Set("m_primarySkillSprites", new tk2dSprite[0]).Set("m_secondarySkillSprite", new tk2dSprite[0])
+                    .Set("m_primarySkillLevels", new tk2dTextMeshMulti[0]).Set("m_secondarySkillLevels", new tk2dTextMeshMulti[0]))
+                .Set("m_progressSprite", Child<tk2dRadialSprite>("Progress", t)).Set("m_flashManager", Child<FlashManager>("Flash", t).Set("m_renderers", new Renderer[0]))
+                .Set("m_incapacitatedCountdown", Empty("Countdown", t)).Set("m_incapacitatedCountdownNumberText", Child<tk2dTextMeshMulti>("CountdownText", t))
+                .Set("m_deadDisplay", Empty("Dead", t)).Set("m_radiationDamageActive", Toggle("Radiation", t)).Set("m_oxygenDamageActive", Toggle("NoOxygen", t))
+                .Set("m_looseInSpaceActive", Toggle("Loose", t)).Set("m_oxygenDamageTimerActive", Toggle("OxygenTimer", t))
+                .Set("m_oxygenTimer", Child<tk2dTextMeshMulti>("OxygenTimerText", t)).Set("m_actionProgress", Toggle("Action", t))
+                .Set("m_actionProgressIcons", new tk2dBaseSprite[0]).Set("m_selectedSetActive", Toggle("SelectedOn", t))
+                .Set("m_stationIconSetActive", Toggle("StationOn", t)).Set("m_deadDisplaySetActive", Toggle("DeadOn", t))
+                .Set("m_incapacitatedSetActive", Toggle("IncapacitatedOn", t)).Set("m_backgroundDefault", Toggle("Back", t))
+                .Set("m_backgroundInDanger", Toggle("BackDanger", t))
+                .Set("m_skillIconsSelectable", new SetActiveWrapper[0]).Set("m_skillIconsNotSelectable", new SetActiveWrapper[0]);
+            root.AddComponent<HintArrowNamedPointable>();
+        });
+    }
+
+    // ---- The boot systems, the crew in the save, and the mission scene. ----
+    private void LoadSystems()
+    {
+        GameObject systems = new GameObject("SystemPrefab");
+        WingroveRoot root = systems.AddComponent<WingroveRoot>();
+        Empty("Soundtrack", Empty("MusicMixer", Empty("MainMixer", root.transform).transform).transform).AddComponent<WingroveGroupInformation>();
+        systems.AddComponent<PoolManager>();
+        systems.AddComponent<TexturePool>();
+        systems.AddComponent<LanguageCatalogue>();
+        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
+        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>())
+            .Set("m_systemData", systems.AddComponent<SystemDataContainer>());
+        systems.AddComponent<CurrentGameState>();
+        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        systems.AddComponent<CrewRoleCatalogue>().Set("m_xpRequiredPerLevel", new[] { 100, 200 });
+        systems.AddComponent<CrewNamesCatalogue>();
+        systems.AddComponent<CrewMemberBackstoryCatalogue>().Set("m_minAge", 21).Set("m_maxAge", 50);
+        systems.AddComponent<CharacterAppearanceCatalogue>();
+        systems.AddComponent<CrewEquipmentCatalogue>();
+        FlashCatalogue flashes = systems.AddComponent<FlashCatalogue>();
+        foreach (string flash in new[] { "m_damageHitFlash", "m_damageHitFlashAlreadyDestroyed", "m_lowHealthFlash", "m_lowHealthFlashSystem", "m_criticalHealthFlash",
+            "m_destroyedFlash", "m_irradiatedState", "m_beingIrradiatedFlash", "m_healingFlash", "m_healCompleteFlash", "m_oxygenDamageFlash", "m_frozenDeathFlash" })
+        {
+            flashes.Set(flash, ScriptableObject.CreateInstance<FlashManagerFlashSetting>().Named(flash).Set("m_duration", 0.5f).Set("m_maxColor", Color.white));
+        }
+        systems.AddComponent<UIInteractionStack>();
+        systems.AddComponent<MouseEventGenerator>();
+        systems.AddComponent<RewiredEventGenerator>();
+        systems.AddComponent<AchievementSystem>();
+        systems.AddComponent<RumbleMixer>();
+        systems.AddComponent<ControllerRumble>().Set("m_rumbleMixerHit", Child<Rumbler>("RumbleHit", systems.transform));
+        // The portrait booth the crew panels take their pictures from.
+        CharacterAvatarPhotoBooth booth = Child<CharacterAvatarPhotoBooth>("AvatarBooth", systems.transform);
+        booth.Set("m_camera", booth.gameObject.AddComponent<Camera>()).Set("m_characterGraphicsNode", booth.transform)
+            .Set("m_characterPrefab", EngineLoop.BuildPrefab("BoothCharacter", root => DressGraphics(root, root.AddComponent<CharacterAvatar>(), true)));
+        Object.DontDestroyOnLoad(systems);
+    }
+
+    private MissionData OneAreaMission()
+    {
+        GameObject prefab = EngineLoop.BuildPrefab("Mission_Test", go =>
+        {
+            GameObject area = Empty("Area_Start", go.transform);
+            area.SetActive(false);
+            go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>
+            {
+                new MissionPrefab.MissionPrefabArea { m_areaToggleHierarchy = area, m_forArea = m_startArea }
+            });
+        });
+        return ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea).Set("m_missionObjectsPrefab", prefab)
+            .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
+    }
+
+    /// The mission scene, the ship's deck a 10 x 10 floor at the origin seen from a camera above.
+    private void LoadMission()
+    {
+        MissionData mission = OneAreaMission();
+        EngineLoop.LoadObjects(LoadSystems);
+        RegisterCrewCatalogueItems();
+        SaveTypeAccess.Instance.GetCampaignData().New();
+        SaveTypeAccess.Instance.GetSystemData().New();
+        // The briefing's crew: one of each role.
+        SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(m_pilot));
+        SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(m_engineer));
+        EngineLoop.LoadObjects(() =>
+        {
+            Host.Add<AreaManager>("Areas").Set("m_areasParent", new GameObject("AreasParent").transform);
+            Host.Add<ObjectiveManager>("Objectives");
+            Host.Add<BalanceReactionState>("Balance");
+            Host.Add<OnBoardTargetManager>("Targets");
+            Host.Add<SpeechPrioritiser>("Speech");
+            Host.Add<GameFeatureBlockSettings>("FeatureBlocks");
+            Host.Add<GameSpeedTimeManager>("GameSpeed");
+
+            GameObject cameraObject = new GameObject("MainCamera");
+            cameraObject.transform.position = new Vector3(0, 20, 0);
+            cameraObject.transform.rotation = Quaternion.LookRotation(Vector3.down, Vector3.forward);
+            m_camera = cameraObject.AddComponent<Camera>();
+            m_camera.orthographic = true;
+            m_camera.orthographicSize = 5;
+            cameraObject.AddComponent<UIInteractionCamera>().Set("m_camera", m_camera).Set("m_raycastLayers", (LayerMask)~0);
+            cameraObject.AddComponent<UIInteractionFilterStandardMouse>().Set("m_autoAddRemoveMouse", true)
+                .Set("m_filterMask", cameraObject.AddComponent<UIInteractionFilterMaskAll>());
+
+            m_ship = Host.Add<ShipSystems>("Ship");
+            m_deck = Child<NavMeshArea>("Deck", m_ship.transform);
+            m_floor = Child<WalkCollider>("Floor", m_ship.transform).Set("m_navMeshArea", m_deck);
+            m_floor.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 0.1f, 10);
+            m_grid = Child<OnBoardCombatShipTacticalGrid>("TacticalGrid", m_ship.transform);
+            m_grid.Set("m_grid", m_squares = Grid()).Set("m_gridSpaceSize", 1f)
+                .Set("m_gridStartPositionShipLocal", new Vector3(-5, 0, -5)).Set("m_gridEndPositionShipLocal", new Vector3(6, 0, 6));
+            GameObject atRest = Empty("SystemsAtRest", m_ship.transform);
+            atRest.SetActive(false);
+            ShipSystemHealthReactor reactorHealth = atRest.AddComponent<ShipSystemHealthReactor>();
+            ShipStations stations = atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]);
+            m_ship.Set("m_walkColliders", new[] { m_floor }).Set("m_allRacks", new EquipmentRack[0]).Set("m_defaultNavMeshArea", m_deck)
+                .Set("m_shipNavigation", Child<ShipNavigationSystem>("Navigation", m_ship.transform).Set("m_shipSystems", m_ship))
+                .Set("m_playerShipMotion", atRest.AddComponent<PlayerShipMotionControl>().Set("m_controller", atRest.AddComponent<GenericShipMotionController>()))
+                .Set("m_reactor", atRest.AddComponent<ShipReactor>().Set("m_shipReactorHealth", reactorHealth))
+                .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))
+                .Set("m_stations", stations).Set("m_allPowerConduits", new PowerConduitInteractive[0])
+                .Set("m_gravityGenerator", atRest.AddComponent<ShipGravityGenerator>().Set("m_shipSystemHealth", atRest.AddComponent<ShipSystemHealth>()))
+                .Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>());
+            m_atRest = atRest;
+
+            PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", m_ship)
+                .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
+            GameObject ui = new GameObject("CrewUI");
+            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_crewmanPrefab", CrewAvatarPrefab()).Set("m_crewUIPanelPrefab", CrewPanelPrefab())
+                .Set("m_uiHierarchy", ui.transform)
+                .Set("m_crewLost", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("CrewLost"))
+                .Set("m_crewLostMultiple", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("CrewLostMultiple")).Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
+                .Set("m_shortcutButtons", new[] { Host.Add<UIInteractionFilterButtonPressForUISelectable>("Crew1"), Host.Add<UIInteractionFilterButtonPressForUISelectable>("Crew2") });
+
+            m_context = Host.Add<ContextControl>("ContextControl");
+            m_context
+                .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew).Set("m_mainCamera", m_camera).Set("m_main2DUICamera", Host.Add<Camera>("UICamera"))
+                .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
+                .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
+                .Set("m_pathPreview", PathPreview("PathPreview")).Set("m_pathPreviewOther", PathPreview("PathPreviewOther"))
+                .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
+                .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
+                .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
+
+            MusicSelectionRules rules = Host.Add<MusicSelectionRules>("Music");
+            foreach (string trigger in new[] { "m_areaIsAlien", "m_areaIsMysterious", "m_areaIsHazardous", "m_areaIsSafe", "m_onReturnJourneyGood", "m_goingBadly", "m_areaIsHuman" })
+            {
+                rules.Set(trigger, ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(trigger));
+            }
+            Host.Add<TopBarInfoQueue>("TopBar");
+            Host.Add<Jabberer>("Jabberer").Set("m_standardSetting", new JabberSpeechSetting().Set("m_syllablesMin", 2).Set("m_syllablesMax", 3))
+                .Set("m_yelpSetting", new JabberSpeechSetting().Set("m_syllablesMin", 1).Set("m_syllablesMax", 2));
+
+            CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
+            Host.Add<MissionManager>("MissionManager");
+            if (m_sceneExtras != null) m_sceneExtras();
+        });
+    }
+
+    // An 11 x 11 grid of 1 m squares over the deck, from (-5, 0, -5).
+    private static OnBoardCombatShipTacticalGrid.ShipGridSquare[] Grid()
+    {
+        List<OnBoardCombatShipTacticalGrid.ShipGridSquare> squares = new List<OnBoardCombatShipTacticalGrid.ShipGridSquare>();
+        for (int x = 0; x <= 10; x++)
+        {
+            for (int z = 0; z <= 10; z++)
+            {
+                squares.Add(new OnBoardCombatShipTacticalGrid.ShipGridSquare
+                {
+                    m_gridX = x, m_gridZ = z, m_accessible = true, m_shipLocalCentrePosition = new Vector3(x - 5, 0, z - 5), m_damageableColliders = new List<DamageableCollider>(),
+                    m_lineOfSightToThisPositions = new Vector2Int[0], m_goodCoverFromThisPositions = new Vector2Int[0], m_supportThisPositions = new Vector2Int[0],
+                });
+            }
+        }
+        return squares.ToArray();
+    }
+
+    private static PathPreview PathPreview(string name)
+    {
+        PathPreview preview = Host.Add<PathPreview>(name);
+        LineRenderer line = preview.gameObject.AddComponent<LineRenderer>();
+        line.sharedMaterial = new Material(Shader.Find("Path"));
+        return preview.Set("m_lineRenderer", line).Set("m_tileTime", 1f).Set("m_animator", preview.gameObject.AddComponent<Animator>())
+            .Set("m_endCursorRenderer", Cursor(preview.transform)).Set("m_endCursorDangerIcon", Empty("Danger", preview.transform));
+    }
+
+    private static MeshRenderer Cursor(Transform parent)
+    {
+        MeshRenderer cursor = Child<MeshRenderer>("Cursor", parent);
+        cursor.sharedMaterial = new Material(Shader.Find("Cursor"));
+        return cursor;
+    }
+
+    private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
+
+    // A click on the deck at a world point, through the main camera and the mouse filter.
+    private void ClickAt(Vector3 world)
+    {
+        Input.SetMousePosition(m_camera.WorldToScreenPoint(world));
+        EngineLoop.Frame();
+        Input.SetMouseButton(0, true);
+        EngineLoop.Frame();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Frame();
+    }
+
+
+
+    private static FireEffectController FireEffect(Transform parent)
+    {
+        FireEffectController fx = Child<FireEffectController>("FireFX", parent);
+        return fx.Set("m_smoulderEffect", Child<ParticleSystem>("Smoulder", fx.transform)).Set("m_bigFireEffect", Child<ParticleSystem>("Big", fx.transform))
+            .Set("m_putOutEffect", Child<ParticleSystem>("PutOut", fx.transform)).Set("m_audioVoice", fx.gameObject.AddComponent<WingroveAudioVoice>());
+    }
+
+    // A clickable item on the deck, with the spot the crewman walks to beside it.
+    private T Clickable<T>(string name, Vector3 at) where T : InteractiveItem
+    {
+        T item = Child<T>(name, m_ship.transform);
+        item.transform.localPosition = at;
+        item.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 0.8f);
+        InteractionPosition spot = Child<InteractionPosition>("Spot", item.transform);
+        spot.transform.localPosition = new Vector3(0, 0, -1);
+        return item.Set("m_selectableItem", Selectable(item.gameObject)).Set("m_interactionStartPositions", new[] { spot });
+    }
+
+    private static InteractiveItemUISelectable Selectable(GameObject go)
+    {
+        return go.AddComponent<InteractiveItemUISelectable>().Set("m_outlineMesh", Child<FlashManager>("Outline", go.transform).Set("m_renderers", new Renderer[0]))
+            .Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
+    }
+
+    private CharacterAvatar SpawnAndSelect(int index)
+    {
+        LoadMission();
+        // The crew spawn in the first frame and start in the next.
+        EngineLoop.Frames(2);
+        ContextControl.Instance.SelectCrewCharacter(Crew[index]);
+        return Crew[index];
+    }
+
+    // ---- Job 24: a broken system and its repair point. ----
+    private static readonly CrewSkillAbilityFloat RepairSkill = ScriptableObject.CreateInstance<CrewSkillAbilityFloat>().Set("m_identifier", "Skill_Repair");
+
+    private ShipSystemHealth ShipSystem(string name)
+    {
+        ShipSystemHealth health = Child<ShipSystemHealth>(name, m_ship.transform);
+        health.Set("m_maxHealth", 100f).Set("m_damageable", health.gameObject.AddComponent<DamageableStandard>())
+            .Set("m_damageFlash", health.gameObject.AddComponent<DamageFlash>().Set("m_flashManager", health.gameObject.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0])))
+            .Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]).Set("m_destroyAudioEvent", name.ToUpper() + "_DESTROYED")
+            .Set("m_voice", health.gameObject.AddComponent<WingroveAudioVoice>()).Set("m_motionControl", m_ship.GetComponentInChildren<PlayerShipMotionControl>(true));
+        return health;
+    }
+
+    private RepairableInteractiveItem RepairPoint(ShipSystemHealth system, Vector3 at)
+    {
+        GameObject overlay = EngineLoop.BuildPrefab("RepairOverlay", go =>
+        {
+            go.AddComponent<ShipSystemOverlayWithProgress>().Set("m_enabledHierarchy", Child<SetActiveWrapper>("Enabled", go.transform))
+                .Set("m_normalHierarchy", Child<SetActiveWrapper>("Normal", go.transform)).Set("m_isBeingRepairedHierarchy", Child<SetActiveWrapper>("Repairing", go.transform))
+                .Set("m_progressBar", Child<tk2dRadialSprite>("Progress", go.transform));
+            go.AddComponent<TrackUIElementToWorldObject>();
+        });
+        return Clickable<RepairableInteractiveItem>(system.name + "Repair", at).Set("m_healthSystem", system).Set("m_repairTimeSecondsStandard", 2f)
+            .Set("m_repairOverlayPrefab", overlay).Set("m_repairSkill", RepairSkill);
+    }
+
+    // A hit as a projectile's impact passes it on to the collider it struck.
+    private static void Hit(ShipSystemHealth system, float damage)
+    {
+        DamageableCollider collider = system.GetComponent<DamageableStandard>();
+        DamageableCollider.DamageHitInfo hit = new DamageableCollider.DamageHitInfo { m_sourcePosition = collider.transform.position, m_surfaceNormal = Vector3.up };
+        collider.DoDirectDamage(ref hit, new DamageInformation(DamageInformation.DamageType.DirectOnly, DamageInformation.DamageSource.ShipWeaponStandard, 0f, damage, damage,
+            DamageInformation.DamageTeam.All, DamageInformation.EffectHintType.NoEffect));
+    }
+
+    [Fact]
+    public void ACrewmanClickedOntoABrokenSystemWalksToItRepairsItAndTheRepairPointGoesQuiet()
+    {
+        ShipSystemHealth oxygen = null;
+        RepairableInteractiveItem repair = null;
+        m_sceneExtras = () => repair = RepairPoint(oxygen = ShipSystem("Oxygen"), new Vector3(3, 0, 3));
+        CharacterAvatar engineer = SpawnAndSelect(1);
+        Hit(oxygen, 150f);
+        EngineLoop.Frame();
+        Assert.True(oxygen.IsDestroyed());
+
+        ClickAt(new Vector3(3, 0.5f, 3));
+        Assert.False(engineer.GetInstructionRunner().IsIdle());
+        Assert.Equal(1, repair.GetNumCurrentContracts());
+        // He walks to the spot and works: the panel shows the repair's progress.
+        Assert.True(EngineLoop.RunUntil(() => engineer.GetInMissionController().IsActionInProgress(), 600));
+        Assert.True(EngineLoop.RunUntil(() => !oxygen.IsDestroyed(), 60 * 3));
+        EngineLoop.Frame();
+        Assert.True(engineer.GetInstructionRunner().IsIdle());
+        Assert.False(engineer.GetInMissionController().IsActionInProgress());
+        Assert.Equal(0, repair.GetNumCurrentContracts());
+        Assert.Null(repair.GetInteraction(engineer));
+        Assert.Equal(1, AchievementSystem.Instance.GetUserStat("NumberOfRepairs").GetValue());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+
+
+    // ---- Job 25: one room over the whole deck, its fires, and an extinguisher on a rack. ----
+    private OnBoardFireManager Fires()
+    {
+        ShipRoomArea room = Child<ShipRoomArea>("Room", m_ship.transform);
+        room.gameObject.AddComponent<BoxCollider>().size = new Vector3(10f, 2f, 10f);
+        ShipRoomAtmosphere air = Child<ShipRoomAtmosphere>("RoomAir", room.transform).Set("m_room", room);
+        room.Set("m_atmosphere", air).Set("m_connections", new ShipRoomArea.ShipRoomConnection[0]).Set("m_externalDoors", new ShipExternalDoor[0])
+            .Set("m_roomPosition", room.transform);
+        foreach (OnBoardCombatShipTacticalGrid.ShipGridSquare square in m_squares)
+        {
+            square.m_relatedRoom = room;
+        }
+        ShipEnvironmentalControlSystem environment = Child<ShipEnvironmentalControlSystem>("Environment", m_ship.transform).Set("m_shipSystems", m_ship)
+            .Set("m_systemHealth", ShipSystem("Oxygen"));
+        // A fire grows slowly (full in 5 s) and does not spread; it can be clicked, with the spot
+        // to stand at beside it.
+        GameObject firePrefab = EngineLoop.BuildPrefab("FirePiece", go =>
+        {
+            OnBoardFirePiece piece = go.AddComponent<OnBoardFirePiece>();
+            go.AddComponent<SphereCollider>();
+            InteractionPosition spot = Child<InteractionPosition>("Spot", go.transform);
+            spot.transform.localPosition = new Vector3(0, 0, -1);
+            piece.Set("m_fireIncreaseAmount", 0.2f).Set("m_fireDecreaseOxygenSpeed", 2f).Set("m_timeToSpawnOtherFire", 1000f)
+                .Set("m_fireInteractive", go.AddComponent<FireInteractive>().Set("m_firePiece", piece).Set("m_selectableItem", Selectable(go)).Set("m_interactionStartPositions", new[] { spot }))
+                .Set("m_effectController", FireEffect(go.transform));
+        });
+        OnBoardFireManager fires = Child<OnBoardFireManager>("Fires", m_ship.transform).Set("m_onBoardGrid", m_grid).Set("m_environmentalControl", environment)
+            .Set("m_fireFX", firePrefab).Set("m_audioVoice", Host.Add<WingroveAudioVoice>("FireVoice")).Set("m_balance", Host.Add<BalanceReactionInfluencer>("FireBalance"));
+        // The crew's speech triggers answer "fire spotted"; their own checks of the whole ship are at rest.
+        Host.Add<CrewMiscSpeechTriggers>("SpeechTriggers").enabled = false;
+        m_ship.Set("m_fireManager", fires).Set("m_environmentControls", environment).Set("m_roomLookup", Child<ShipRoomLookup>("Rooms", m_ship.transform).Set("m_allRooms", new[] { room }));
+        return fires;
+    }
+
+    // An extinguisher as its ship upgrade slot spawns it: onto the slot's rack, in the first of its
+    // two places.
+    private CarryableItem ExtinguisherOnRack(Vector3 at)
+    {
+        ShipUpgradeSystemReference slot = Child<ShipUpgradeSystemReference>("RackSlot", m_ship.transform).Set("m_slotReference", "Rack");
+        slot.transform.localPosition = at;
+        InteractionPosition rackSpot = Child<InteractionPosition>("Spot", slot.transform);
+        rackSpot.transform.localPosition = new Vector3(0, 0, -1);
+        slot.gameObject.AddComponent<EquipmentRack>().Set("m_equipmentPositions", new[] { Empty("Place1", slot.transform).transform, Empty("Place2", slot.transform).transform })
+            .Set("m_selectableTransformMove", Empty("RackHighlight", slot.transform).transform).Set("m_interactionStartPositions", new[] { rackSpot });
+
+        CarryableItem item = Child<CarryableItem>("Extinguisher", m_ship.transform);
+        Transform t = item.transform;
+        item.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1f, 0.5f);
+        Rigidbody body = item.gameObject.AddComponent<Rigidbody>();
+        ShipUpgradeSpawnedBySystem spawnedBy = item.gameObject.AddComponent<ShipUpgradeSpawnedBySystem>();
+        spawnedBy.SetSpawnedBy(slot); // what the slot does for what it spawns
+        MeshRenderer look = Child<MeshRenderer>("Look", t);
+        InteractionPosition itemSpot = Child<InteractionPosition>("Spot", t);
+        itemSpot.transform.localPosition = new Vector3(0, 0, -1);
+        item.Set("m_category", CarryableItem.CarryableItemCategory.FireExtinguisher).Set("m_selectableItem", Selectable(item.gameObject))
+            .Set("m_interactionStartPositions", new[] { itemSpot }).Set("m_renderer", look).Set("m_sharedMaterial", new Material(Shader.Find("Item"))).Set("m_rigidBody", body)
+            .Set("m_physicsEnabledTransform", Empty("Physics", t)).Set("m_hoverWithinCylinderTransform", Empty("Hover", t).transform)
+            .Set("m_handOffsetTransform", Empty("HandOffset", t).transform).Set("m_rackAttackTransform", Empty("RackOffset", t).transform)
+            .Set("m_spawnedBySystem", spawnedBy).Set("m_itemDroppedOnBoardHierarchy", Empty("Dropped", t)).Set("m_softColliderHierarchy", Empty("Soft", t))
+            .Set("m_namedPointable", item.gameObject.AddComponent<HintArrowNamedPointable>()).Set("m_flashManager", Child<FlashManager>("Flash", t).Set("m_renderers", new Renderer[0]))
+            .Set("m_yDropCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f)).Set("m_dropBounceTime", 0.5f).Set("m_rotationCompleteAt", 1f);
+        item.gameObject.AddComponent<FireExtinguisher>().Set("m_carryable", item).Set("m_particleSystem", Child<ParticleSystem>("Spray", t))
+            .Set("m_nozzlePosition", Empty("Nozzle", t).transform).Set("m_coneAngleDeg", 30f).Set("m_fireExtinguishTime", 0.5f).Set("m_spawnedBySystem", spawnedBy)
+            .Set("m_audioVoice", item.gameObject.AddComponent<WingroveAudioVoice>()).Set("m_audioEventStart", "EXTINGUISHER_START").Set("m_audioEventStop", "EXTINGUISHER_STOP");
+        return item;
+    }
+
+    [Fact]
+    public void ACrewmanTakesAnExtinguisherFromTheRackAndClickedOntoAFireSpraysItOut()
+    {
+        OnBoardFireManager fires = null;
+        CarryableItem extinguisher = null;
+        m_sceneExtras = () =>
+        {
+            fires = Fires();
+            extinguisher = ExtinguisherOnRack(new Vector3(-3, 0, 3));
+        };
+        CharacterAvatar engineer = SpawnAndSelect(1);
+        Assert.NotNull(extinguisher.GetComponentInParent<ShipUpgradeSystemReference>());
+
+        ClickAt(new Vector3(-3, 0.5f, 3));
+        Assert.True(EngineLoop.RunUntil(() => engineer.GetInstructionRunner().IsIdle(), 600));
+        Assert.Same(extinguisher, engineer.GetInMissionController().GetCurrentCarriedItem());
+
+        // A fire at (3, 0, 0); clicked, he walks beside it and sprays until it is out.
+        Assert.True(fires.SpawnFire(8, 5));
+        OnBoardFirePiece fire = fires.GetFireAt(8, 5);
+        EngineLoop.Frame();
+        ClickAt(new Vector3(3, 0.2f, 0));
+        Assert.False(engineer.GetInstructionRunner().IsIdle());
+        Assert.True(EngineLoop.RunUntil(() => WingroveRoot.PostedEventNames.Contains("EXTINGUISHER_START"), 600));
+        Assert.True(EngineLoop.RunUntil(() => !fire.IsOnFire(), 60 * 5));
+        // He keeps spraying the dying fire until it is cleared (2 s), then stops.
+        Assert.True(EngineLoop.RunUntil(() => engineer.GetInstructionRunner().IsIdle(), 60 * 3));
+        Assert.Equal(0, fires.GetFireCount());
+        Assert.Contains("EXTINGUISHER_STOP", WingroveRoot.PostedEventNames);
+        Assert.Equal(1, AchievementSystem.Instance.GetUserStat("FiresExtinguished").GetValue());
+        Assert.Equal(1, engineer.GetCrewMemberData().GetStats().GetFiresExtinguished().Get());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // A full fire's damage collider burning a crewman standing in it, for a number of seconds.
+    private static void StandInFire(params CharacterAvatar[] crew)
+    {
+        foreach (CharacterAvatar crewman in crew)
+        {
+            crewman.GetFireController().TakeFireDamage(1f);
+        }
+        EngineLoop.Frame();
+    }
+
+    [Fact]
+    public void ACrewmanInFlamesCatchesFireAndOneCarryingAnExtinguisherDoesNotButPutsHimOut()
+    {
+        CarryableItem extinguisher = null;
+        m_sceneExtras = () =>
+        {
+            Fires();
+            extinguisher = ExtinguisherOnRack(new Vector3(-3, 0, 3));
+        };
+        CharacterAvatar engineer = SpawnAndSelect(1), pilot = Crew[0];
+        ClickAt(new Vector3(-3, 0.5f, 3));
+        Assert.True(EngineLoop.RunUntil(() => engineer.GetInstructionRunner().IsIdle(), 600));
+        Assert.Same(extinguisher, engineer.GetInMissionController().GetCurrentCarriedItem());
+
+        // Both stand in flames: at full intensity the pilot catches fire after 5 s and burns; the
+        // engineer, holding the extinguisher, does not.
+        for (int frame = 0; frame < 60 * 5 + 5; frame++)
+        {
+            StandInFire(pilot, engineer);
+        }
+        Assert.True(pilot.GetFireController().IsOnFire());
+        Assert.False(engineer.GetFireController().IsOnFire());
+        float burning = pilot.GetHealthState().GetCurrentHealthTotal();
+        EngineLoop.Frames(60);
+        Assert.True(pilot.GetHealthState().GetCurrentHealthTotal() < burning);
+
+        // The extinguisher panel's button: the engineer goes to the nearest fire, the pilot, and
+        // sprays him out.
+        engineer.GetInstructionRunner().QueueAction(new CharacterInstructionExtinguishFire(engineer, false), true);
+        Assert.True(EngineLoop.RunUntil(() => !pilot.GetFireController().IsOnFire(), 60 * 5));
+        Assert.Equal(1, SaveTypeAccess.Instance.GetCampaignData().GetData().GetStats().GetCrewExtinguished().Get());
+        Assert.True(EngineLoop.RunUntil(() => engineer.GetInstructionRunner().IsIdle(), 60));
+        Assert.Contains("EXTINGUISHER_STOP", WingroveRoot.PostedEventNames);
+        Assert.Equal(CharacterHealthState.CharacterState.Normal, pilot.GetHealthState().GetCurrentState());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // ---- Jobs 23 and 26: hazards of the area acting on every crewman the spawner lists. ----
+    [Fact]
+    public void AHazardousAreaTearsACrewmanOffTheHullAndAreaRadiationHurtsEveryCrewmanWhileEnabled()
+    {
+        AreaRadiationSource radiation = null;
+        m_sceneExtras = () =>
+        {
+            Host.Add<HazardousArea>("Hazard").Set("m_detachCrewmembersFromEngines", true).Set("m_pullTowardEnvironmentObject", true).Set("m_pullAcceleration", 2f);
+            radiation = Host.Add<AreaRadiationSource>("Radiation").Set("m_strength", 1f).Set("m_damageEnabled", false);
+        };
+        LoadMission();
+        EngineLoop.Frames(2);
+        CharacterAvatar pilot = Crew[0], engineer = Crew[1];
+
+        // The engineer climbs out on the hull, as an external repair puts him: he is torn off and
+        // drifts towards the planet; 3 s later he is lost, dead outright.
+        engineer.GetMovementController().SetExternalLaddering();
+        EngineLoop.Frame();
+        Assert.Equal(CharacterMovementController.MovementMode.ExternalLoose, engineer.GetMovementController().GetCurrentMovementMode());
+        Assert.True(pilot.GetMovementController().IsOnBoardShip());
+        float startX = engineer.transform.position.x;
+        Assert.True(EngineLoop.RunUntil(() => engineer.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Dead, 60 * 4));
+        Assert.True(engineer.transform.position.x > startX + 5f, engineer.transform.position.ToString());
+        Assert.Equal(CharacterHealthState.CharacterState.Normal, pilot.GetHealthState().GetCurrentState());
+        Assert.Equal(100f, pilot.GetHealthState().GetCurrentHealthTotal());
+
+        // Radiation switched on reaches the pilot wherever he stands: 1 a second at a rate of 2.
+        radiation.SetDamageEnabled(true);
+        EngineLoop.Frames(60);
+        Assert.InRange(pilot.GetHealthState().GetCurrentHealthTotal(), 97.9f, 98.1f);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // ---- Job 23: the proximity scanner over the comms station. ----
+    private static object ScannerValues(float range)
+    {
+        object values = System.Activator.CreateInstance(typeof(ShipProximityScanner).GetNestedType("ProximityScannerValues", System.Reflection.BindingFlags.NonPublic));
+        return values.Set("m_maxRadarRange", range).Set("m_detectionDistance", range).Set("m_pingDelay", 1f).Set("m_pingSpreadTime", 1f).Set("m_fadeDelay", 2f);
+    }
+
+    private static ShipProximityScannerObject Blippable(string name, Vector3 at)
+    {
+        ShipProximityScannerObject thing = Host.Add<ShipProximityScannerObject>(name);
+        thing.transform.position = at;
+        return thing.Set("m_pulseGradient", ScriptableObject.CreateInstance<ReusableGradient>().Set("m_gradient", new Gradient()));
+    }
+
+    [Fact]
+    public void TheProximityScannerRunsWhileTheCommsStationIsMannedAndPingsWhatIsInRange()
+    {
+        CommsStation comms = null;
+        ShipProximityScanner scanner = null;
+        Transform blips = null;
+        GameObject active = null, inactive = null;
+        m_sceneExtras = () =>
+        {
+            comms = Child<CommsStation>("Comms", m_atRest.transform).Set("m_stationType", ShipStations.StationType.Comms).Set("m_skillEffects", new SkillEffectEnabler[0]);
+            m_atRest.GetComponent<ShipStations>().Set("m_commsStation", comms);
+            Host.Add<TargetManager>("TargetManager");
+            m_camera.gameObject.AddComponent<Cinemachine.CinemachineBrain>();
+            GameObject blip = EngineLoop.BuildPrefab("Blip", go => go.AddComponent<ShipProximityScannerBlip>().Set("m_transform", go.transform)
+                .Set("m_lineTransform", Empty("Line", go.transform).transform).Set("m_sprite", Child<tk2dSprite>("Sprite", go.transform)).Set("m_line", Child<tk2dSlicedSprite>("Stalk", go.transform)));
+            Mesh disc = new Mesh { vertices = new[] { new Vector3(-0.5f, 0, -0.5f), new Vector3(0.5f, 0, 0.5f) } };
+            disc.RecalculateBounds(); // as imported
+            MeshFilter display = Host.Add<MeshFilter>("RadarDisc");
+            display.sharedMesh = disc;
+            scanner = Host.Add<ShipProximityScanner>("Scanner");
+            Transform t = scanner.transform;
+            blips = Empty("Blips", t).transform;
+            active = Empty("Active", t);
+            inactive = Empty("Inactive", t);
+            scanner.Set("m_activeHierarchy", active).Set("m_inactiveHierarchy", inactive).Set("m_alertBorder", Empty("Alert", t)).Set("m_blipPrefab", blip)
+                .Set("m_shipModelTransform", Empty("ShipModel", t).transform).Set("m_blipParent", blips).Set("m_proximityMeshFilter", display)
+                .Set("m_pingTransform", Empty("Ping", t).transform).Set("m_enemiesIncoming", Child<SetActiveWrapper>("Incoming", t))
+                .Set("m_minSkillValues", ScannerValues(50f)).Set("m_maxSkillValues", ScannerValues(50f))
+                .Set("m_scannerSkill", ScriptableObject.CreateInstance<CrewSkillAbilityFloat>().Set("m_identifier", "Skill_Scanner"));
+            m_context.Set("m_scanner", scanner);
+            Blippable("Derelict", new Vector3(0, 0, 20));
+            Blippable("FarAway", new Vector3(0, 0, 80));
+        };
+        LoadMission();
+        EngineLoop.Frames(2);
+        Assert.False(active.activeSelf);
+        Assert.True(inactive.activeSelf);
+
+        // Manned: the display is on; within the first ping (1 s wait, 1 s sweep) the derelict 20
+        // ahead shows, a fifth of the way out on the disc of radius 0.5; the far one is out of range.
+        comms.SetImmediateInStation(Crew[0]);
+        EngineLoop.Frame();
+        Assert.True(active.activeSelf);
+        Assert.False(inactive.activeSelf);
+        Assert.Equal(1, blips.childCount);
+        Transform derelictBlip = blips.GetChild(0);
+        Assert.True(EngineLoop.RunUntil(() => derelictBlip.Find("Sprite").gameObject.activeSelf, 60 * 3));
+        Assert.True(Vector3.Distance(new Vector3(0, 0, 0.2f), derelictBlip.localPosition) < 0.01f, derelictBlip.localPosition.ToString());
+
+        comms.StartLeavingStation(Crew[0]);
+        comms.FinishLeavingStation(Crew[0]);
+        EngineLoop.Frame();
+        Assert.False(active.activeSelf);
+        Assert.True(inactive.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
