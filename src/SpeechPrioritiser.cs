@@ -32,9 +32,13 @@ public class SpeechPrioritiser : JalreFen.Singleton<SpeechPrioritiser>
             return m_namedTexts[Random.Range(0, m_namedTexts.Length)];
         }
 
+        /// <summary>
+        /// The templates are static and outlive a run; a time fired later than now is from an earlier
+        /// run of the clock and does not hold this one back.
+        /// </summary>
         public bool IsCoolingDown(float time)
         {
-            return time - m_lastFiredTime < m_cooldown;
+            return time >= m_lastFiredTime && time - m_lastFiredTime < m_cooldown;
         }
 
         public void SetFired(float time)
