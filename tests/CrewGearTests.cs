@@ -125,21 +125,7 @@ public class CrewGearTests
         Resources.Register("MainBuildInfo", new TextAsset("9000\nTest\nRELEASE"));
         EngineLoop.LoadObjects(() =>
         {
-            GameObject systems = new GameObject("SystemPrefab");
-            systems.AddComponent<SystemLoader>();
-            systems.AddComponent<WingroveRoot>();
-            systems.AddComponent<PoolManager>();
-            systems.AddComponent<TexturePool>();
-            systems.AddComponent<VersionInfo>().Set("m_doNotReleaseFlags", new string[0]).Set("m_mustForReleaseFlags", new string[0]);
-            systems.AddComponent<LanguageCatalogue>();
-            systems.AddComponent<LoadingIndicator>();
-            systems.AddComponent<SaveTypeAccess>().Set("m_systemData", systems.AddComponent<SystemDataContainer>())
-                .Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>());
-            systems.AddComponent<CurrentGameState>();
-            systems.AddComponent<AssetBundleManager>().Set("m_platformSpecificBuiltIns", new AssetBundleManager.PlatformConfiguration[0]);
-            systems.AddComponent<CatalogueSystemLoader>().Set("m_catalogueItemsToLoad", items.ToArray());
-            systems.AddComponent<LanguageAutoSelection>().Set("m_languageSelections", languages).Set("m_pcLanguageSelectionFile", "language.txt");
-            systems.AddComponent<ShipUpgradeEquippableCatalogue>();
+            GameObject systems = BootScene.LoaderSystems(items.ToArray(), languages);
             systems.AddComponent<CrewEquipmentCatalogue>();
             systems.AddComponent<CharacterAppearanceCatalogue>();
             systems.AddComponent<CrewRoleCatalogue>().Set("m_xpRequiredPerLevel", new[] { 100, 200 });
@@ -171,18 +157,8 @@ public class CrewGearTests
 
     private static ShipUpgradeSpecification PlainShip(out ShipUpgradeEquippableCatalogueItem livery)
     {
-        livery = Asset<ShipUpgradeEquippableLiveryCatalogueItem>("Livery_Plain")
-            .Set("m_category", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture).Set("m_texture", new Texture2D(4, 4));
-        ShipUpgradeSpecification.ShipSlotSpecification baseTexture = new ShipUpgradeSpecification.ShipSlotSpecification
-        {
-            m_slotReferenceName = "BaseTexture", m_category = ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture, m_defaultAdditionalKeys = new string[0]
-        }.Set("m_defaultItem", livery);
-        ShipUpgradeSpecification.RandomLiverySetGroup[] nothing = { new ShipUpgradeSpecification.RandomLiverySetGroup
-        {
-            m_slotReferences = new string[0], m_randomItemsMustMatch = new ShipUpgradeEquippableCatalogueItem[0], m_randomItemsNonMatching = new ShipUpgradeEquippableCatalogueItem[0]
-        } };
-        return ScriptableObject.CreateInstance<ShipUpgradeSpecification>()
-            .Set("m_shipUpgradeSlots", new[] { baseTexture }).Set("m_liverySetGroups", nothing).Set("m_liverySetGroupsText", nothing);
+        livery = BootScene.PlainLivery();
+        return BootScene.PlainShip(livery);
     }
 
     // The photo booths a save asks for its picture: a bare booth ship, portraits of the avatar.

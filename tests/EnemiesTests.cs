@@ -16,10 +16,7 @@ public class EnemiesTests
         Host.Reset("Mission");
         WingroveRoot.ClearLog();
         Random.InitState(15);
-        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
-        AreaData area = m_startArea;
-        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
-            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        m_startArea = MissionSetup.StartArea();
     }
 
     private static MusicSelectionRuleTriggerName Trigger(string name)
@@ -30,22 +27,7 @@ public class EnemiesTests
     // The systems the boot scene left behind, as in MissionFlowTests.
     private static void LoadSystems()
     {
-        GameObject systems = new GameObject("SystemPrefab");
-        WingroveRoot root = systems.AddComponent<WingroveRoot>();
-        Transform mixer = new GameObject("MainMixer").transform;
-        mixer.SetParent(root.transform, false);
-        Transform music = new GameObject("MusicMixer").transform;
-        music.SetParent(mixer, false);
-        GameObject soundtrack = new GameObject("Soundtrack");
-        soundtrack.transform.SetParent(music, false);
-        soundtrack.AddComponent<WingroveGroupInformation>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        GameObject systems = MissionSetup.MissionSystems();
         Object.DontDestroyOnLoad(systems);
     }
 
@@ -80,17 +62,7 @@ public class EnemiesTests
                 .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]));
             ship.gameObject.AddComponent<PlayerShipTargetIdentifier>().Set("m_shipSystems", ship).Set("m_shipMotionController", motion)
                 .Set("m_targetType", TargetManager.TargetType.PlayerTeam).Set("m_eggScale", new Vector3(10f, 5f, 10f));
-            PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", ship)
-                .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
-            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
-                .Set("m_shortcutButtons", new UIInteractionFilterButtonPressForUISelectable[0]);
-            Host.Add<ContextControl>("ContextControl")
-                .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew)
-                .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
-                .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
-                .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
-                .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
-                .Set("m_uiHideHierarchy", new GameObject("HideableUI")).Set("m_mainCamera", Host.Add<Camera>("MainCamera"));
+            MissionSetup.AddContextControl(ship).Set("m_mainCamera", Host.Add<Camera>("MainCamera"));
             // Crew speech (other jobs') takes the asteroid warning; its checks of ship systems stay off.
             Host.Add<CrewMiscSpeechTriggers>("CrewSpeech").enabled = false;
 
@@ -110,24 +82,6 @@ public class EnemiesTests
             .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
         ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
         return ship;
-    }
-
-    // A mission whose one area holds the given objects, inactive until the ship arrives.
-    private MissionData OneAreaMission(System.Action<Transform> fillArea)
-    {
-        GameObject prefab = EngineLoop.BuildPrefab("Mission_Test", go =>
-        {
-            GameObject area = new GameObject("Area_Start");
-            area.transform.SetParent(go.transform, false);
-            area.SetActive(false);
-            fillArea(area.transform);
-            go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>
-            {
-                new MissionPrefab.MissionPrefabArea { m_areaToggleHierarchy = area, m_forArea = m_startArea }
-            });
-        });
-        return ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea).Set("m_missionObjectsPrefab", prefab)
-            .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
     }
 
     // An enemy fighter as its prefab holds it: ship core, target identifier, motion, hull, wing
@@ -178,7 +132,7 @@ public class EnemiesTests
     public void WaveSpawnerSendsAWingThatFindsThePlayerAttacksInFormationAndDiesWhenItsHullIsDestroyed()
     {
         GameObject fighter = FighterPrefab("Fighter");
-        MissionData mission = OneAreaMission(area =>
+        MissionData mission = MissionSetup.OneAreaMission(m_startArea, area =>
         {
             FighterSpawner spawner = Host.Add<FighterSpawner>("Spawner", area).Set("m_orderedPresets", new[] { Preset(fighter, fighter) }).Set("m_wavesToSpawn", new int[0]);
             Host.Add<FighterWaveSpawner>("Waves", area).Set("m_wavesToSpawn", new[]
@@ -252,7 +206,7 @@ public class EnemiesTests
     public void AsteroidBeltFillsTheSquaresAroundTheShipAndThrowsAsteroidsAtItInFlight()
     {
         AsteroidArea();
-        ShipSystems ship = LoadMission(OneAreaMission(area => { }));
+        ShipSystems ship = LoadMission(MissionSetup.OneAreaMission(m_startArea, area => { }));
         EngineLoop.Frame();
 
         // Physics asteroids in the squares round the ship: the belt's 27 squares but the (+1,+1,+1) one.
@@ -277,7 +231,7 @@ public class EnemiesTests
     public void FreighterOrbitsTheStationUntilItsHullIsDestroyedAndAmbientCraftArriveInWings()
     {
         GameObject ambient = FighterPrefab("AmbientFighter");
-        MissionData mission = OneAreaMission(area =>
+        MissionData mission = MissionSetup.OneAreaMission(m_startArea, area =>
         {
             // The station the mission starts at, and a freighter by it, its route ending here.
             Host.Add<LandableStation>("Athena", area).Set("m_isMissionStart", true).transform.position = new Vector3(0f, 0f, 0f);
@@ -354,7 +308,7 @@ public class EnemiesTests
     public void MothershipLaunchesFightersOnItsTimerAndWhenItsEngineCoreFallsEverythingGoesAndTheFightersFlee()
     {
         GameObject fighter = FighterPrefab("Fighter");
-        MissionData mission = OneAreaMission(area =>
+        MissionData mission = MissionSetup.OneAreaMission(m_startArea, area =>
         {
             EnemyMothership mothership = Host.Add<EnemyMothership>("Mothership", area);
             mothership.transform.position = new Vector3(0f, 0f, 2000f);

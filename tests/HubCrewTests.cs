@@ -20,7 +20,6 @@ public class HubCrewText : TextSetter
 public class HubCrewTests : System.IDisposable
 {
     private readonly CrewRoleTypeData m_captain, m_engineer;
-    private static Camera s_uiCamera;
 
     public HubCrewTests()
     {
@@ -28,20 +27,14 @@ public class HubCrewTests : System.IDisposable
         Input.Reset();
         ReInput.Reset();
         WingroveRoot.ClearLog();
-        m_captain = Role("CrewRole_Captain");
-        m_engineer = Role("CrewRole_Engineer");
+        m_captain = CrewScene.Role("CrewRole_Captain");
+        m_engineer = CrewScene.Role("CrewRole_Engineer");
     }
 
     public void Dispose()
     {
         Input.Reset();
         ReInput.Reset();
-    }
-
-    private static CrewRoleTypeData Role(string id)
-    {
-        return ScriptableObject.CreateInstance<CrewRoleTypeData>().Named(id).Set("m_roleIdentifier", id)
-            .Set("m_skillAbilities", new CrewSkillAbilityBool[0]).Set("m_skillImprovements", new CrewSkillAbilityFloat[0]);
     }
 
     private static T Child<T>(string name, Transform parent) where T : Component
@@ -66,13 +59,6 @@ public class HubCrewTests : System.IDisposable
     private static HubCrewText Label(string name, Transform parent)
     {
         return Child<HubCrewText>(name, parent);
-    }
-
-    private static SkinnedMeshRenderer Skin(string name, Transform parent)
-    {
-        SkinnedMeshRenderer r = Child<SkinnedMeshRenderer>(name, parent);
-        r.sharedMaterial = new Material(Shader.Find("Character"));
-        return r;
     }
 
     // ---- The boot systems, the crew catalogues (one name, one look, standard gear) and a new campaign. ----
@@ -100,42 +86,9 @@ public class HubCrewTests : System.IDisposable
             // No Bomber Crew saves to import.
             systems.AddComponent<BomberCrewSaveImporterCrewSelect>();
         });
-        m_captain.AddToCatalogue();
-        m_engineer.AddToCatalogue();
         GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
             .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_newRecruitStartingLevel0Based = 1 } });
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign")
-            .Set("m_roleRequirements", new[] { m_captain, m_engineer }).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
-            .Set("m_difficultySettings", difficulty)
-            .Set("m_shipUpgradeSpecification", ScriptableObject.CreateInstance<ShipUpgradeSpecification>().Set("m_shipUpgradeSlots", new ShipUpgradeSpecification.ShipSlotSpecification[0])
-                .Set("m_liverySetGroups", new ShipUpgradeSpecification.RandomLiverySetGroup[0]).Set("m_liverySetGroupsText", new ShipUpgradeSpecification.RandomLiverySetGroup[0]))
-            .AddToCatalogue();
-        ScriptableObject.CreateInstance<ProcessedLanguageData>().Set("m_identifierName", "Text_Crew")
-            .Set("m_allLanguages", new[] { new ProcessedLanguageData.ProcessedLanguage("en").Set("m_allStrings", new ProcessedLanguageData.PreProcessedString[0]) })
-            .Set("m_fontGroup", ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new tk2dFontData[0])).AddToCatalogue();
-        ScriptableObject.CreateInstance<CrewNamesCatalogueItem>().Set("m_surnamesText", new TextAsset("Okafor"))
-            .Set("m_firstNamesMaleText", new TextAsset("Tomas")).Set("m_firstNamesFemaleText", new TextAsset("Ada")).AddToCatalogue();
-        foreach (string group in new[] { "upbringing", "hobby" })
-        {
-            ScriptableObject.CreateInstance<CrewMemberBackstoryGroupType>().Set("m_backstoryIdentifier", group).Set("m_namedText", group)
-                .Set("m_allItems", new List<string> { group + "_a" }).AddToCatalogue();
-        }
-        foreach (CrewEquipmentCatalogueItem.CrewEquipmentType type in System.Enum.GetValues(typeof(CrewEquipmentCatalogueItem.CrewEquipmentType)))
-        {
-            ScriptableObject.CreateInstance<CrewEquipmentCatalogueItem>().Named("CrewEquipment_" + type + "_Standard").Set("m_equipmentType", type)
-                .Set("m_isDefaultItem", true).Set("m_icon", new Texture2D(1, 1)).Set("m_texture", new Texture2D(1, 1)).AddToCatalogue();
-        }
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemModelType>().Named("Model_A").Set("m_modelTypeIndex", 0)
-            .Set("m_jabberVoices", new[] { "JABBER" }).Set("m_jabberYelps", new[] { "YELP" }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemSkin>().Named("Skin_A").Set("m_potentialHairColours", new int[0]).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairMesh>().Named("Hair_A").AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairMesh>().Named("Beard_None").Set("m_isFacialHair", true).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemEyeVariant>().Named("Eyes_A").Set("m_colourVariants", new[]
-        {
-            new CharacterAppearanceCatalogueItemEyeVariant.VariantColour { m_skinColourTextures = new[] { new Texture2D(1, 1) } },
-        }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemMouthVariant>().Named("Mouth_A").Set("m_skinColourTextures", new[] { new Texture2D(1, 1) }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairColour>().Named("HairColour_A").Set("m_possibleOtherFacialHairColours", new int[0]).AddToCatalogue();
+        CrewScene.RegisterCrewCatalogues(new[] { m_captain, m_engineer }, () => difficulty);
 
         SaveTypeAccess.Instance.GetCampaignData().New();
         foreach (CrewRoleTypeData role in crew)
@@ -151,13 +104,13 @@ public class HubCrewTests : System.IDisposable
         {
             CharacterAvatar avatar = root.AddComponent<CharacterAvatar>();
             CharacterGraphics graphics = root.AddComponent<CharacterGraphics>();
-            SkinnedMeshRenderer male = Skin("Male", root.transform), female = Skin("Female", root.transform), suit = Skin("Suit", root.transform);
-            graphics.Set("m_renderer", new[] { male, female }).Set("m_rendererSpaceSuit", new[] { suit }).Set("m_gearRenderer", new[] { Skin("Gear", root.transform) })
+            SkinnedMeshRenderer male = CrewScene.Skin("Male", root.transform), female = CrewScene.Skin("Female", root.transform), suit = CrewScene.Skin("Suit", root.transform);
+            graphics.Set("m_renderer", new[] { male, female }).Set("m_rendererSpaceSuit", new[] { suit }).Set("m_gearRenderer", new[] { CrewScene.Skin("Gear", root.transform) })
                 .Set("m_modelMale", male.gameObject).Set("m_modelFemale", female.gameObject).Set("m_modelSpaceSuit", suit.gameObject)
-                .Set("m_avatar", avatar).Set("m_hairMesh", Skin("Hair", root.transform)).Set("m_facialHairMesh", Skin("Beard", root.transform))
+                .Set("m_avatar", avatar).Set("m_hairMesh", CrewScene.Skin("Hair", root.transform)).Set("m_facialHairMesh", CrewScene.Skin("Beard", root.transform))
                 .Set("m_hairEnable", Empty("HairOn", root.transform)).Set("m_facialHairEnable", Empty("BeardOn", root.transform))
-                .Set("m_bootsRenderer", Skin("Boots", root.transform)).Set("m_glovesRenderer", Skin("Gloves", root.transform))
-                .Set("m_headgearRenderer", Skin("Headgear", root.transform)).Set("m_holsterRenderer", Skin("Holster", root.transform))
+                .Set("m_bootsRenderer", CrewScene.Skin("Boots", root.transform)).Set("m_glovesRenderer", CrewScene.Skin("Gloves", root.transform))
+                .Set("m_headgearRenderer", CrewScene.Skin("Headgear", root.transform)).Set("m_holsterRenderer", CrewScene.Skin("Holster", root.transform))
                 .Set("m_holdItemTransform", Empty("HoldRight", root.transform).transform).Set("m_holdItemTransformLeft", Empty("HoldLeft", root.transform).transform)
                 .Set("m_battlestationMode", true);
             Animator animator = root.AddComponent<Animator>();
@@ -311,30 +264,6 @@ public class HubCrewTests : System.IDisposable
     }
 
     // ---- Job 8: the recruiting room. ----
-    private static void AddUICameraAndMouseFilter()
-    {
-        GameObject cam = new GameObject("UICamera");
-        cam.transform.position = new Vector3(0, 0, -10);
-        s_uiCamera = cam.AddComponent<Camera>();
-        s_uiCamera.orthographic = true;
-        cam.AddComponent<UIInteractionCamera>().Set("m_camera", s_uiCamera).Set("m_raycastLayers", (LayerMask)~0);
-        cam.AddComponent<UIInteractionFilterStandardMouse>().Set("m_autoAddRemoveMouse", true)
-            .Set("m_filterMask", cam.AddComponent<UIInteractionFilterMaskAll>());
-    }
-
-    private static void Click(Component button)
-    {
-        // The pointer comes from elsewhere, so a button clicked before is entered afresh.
-        Input.SetMousePosition(new Vector3(-1000, -1000, 0));
-        EngineLoop.Frame();
-        Input.SetMousePosition(s_uiCamera.WorldToScreenPoint(button.transform.position));
-        Input.SetMouseButton(0, true);
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Frame();
-        EngineLoop.Frame();
-    }
-
     private static T Button<T>(GameObject on, Vector3 size) where T : UISelectable
     {
         on.AddComponent<BoxCollider>().size = size;
@@ -403,7 +332,7 @@ public class HubCrewTests : System.IDisposable
         GameObject recruit = HubAvatarPrefab("Recruit"), hubCrewman = HubAvatarPrefab("HubCrewman"), card = RecruitCardPrefab();
         EngineLoop.LoadObjects(() =>
         {
-            AddUICameraAndMouseFilter();
+            HubScene.AddUICameraAndMouseFilter();
             Transform room = new GameObject("RecruitmentScreen").transform;
             NavMeshArea floor = BattleStationFloor("Floor");
             r.Stands = Enumerable.Range(0, 4).Select(i => Node("Stand" + i, room, new Vector3(i * 2 - 3, 0, 10))).ToArray();
@@ -483,7 +412,7 @@ public class HubCrewTests : System.IDisposable
 
         // Picking the second card brings its recruit forward and shows their details.
         CrewMemberData chosen = offered[1];
-        Click(cards[1]);
+        HubScene.Click(cards[1]);
         Assert.True(cards[1].transform.Find("Highlight").gameObject.activeSelf);
         Assert.True(r.Info.gameObject.activeSelf);
         Assert.Equal("Okafor", r.Info.transform.Find("SecondName").GetComponent<HubCrewText>().Text);
@@ -492,7 +421,7 @@ public class HubCrewTests : System.IDisposable
         // Hired: the crew gains them, their recruit walks off to the success point and is gone.
         SaveData save = SaveTypeAccess.Instance.GetCampaignData().GetData();
         save.ModifyCredits(500);
-        Click(r.Recruit);
+        HubScene.Click(r.Recruit);
         Assert.Equal(new[] { chosen }, save.GetAllCrew());
         Assert.Equal(500, save.GetCredits());
         Assert.False(r.Info.gameObject.activeSelf);
@@ -519,7 +448,7 @@ public class HubCrewTests : System.IDisposable
 
         SaveData save = SaveTypeAccess.Instance.GetCampaignData().GetData();
         save.ModifyCredits(500);
-        Click(r.AutoRecruit);
+        HubScene.Click(r.AutoRecruit);
         Assert.Equal(new[] { "CrewRole_Captain", "CrewRole_Engineer" }, save.GetAllCrew().Select(c => c.GetRolePrimary().GetRoleType()));
         Assert.Equal(1, CrewRoleCatalogue.Instance.GetLevelZeroBased(save.GetAllCrew()[1].GetRolePrimary().GetXP()));
         Assert.Equal(500, save.GetCredits());
@@ -541,14 +470,14 @@ public class HubCrewTests : System.IDisposable
         EngineLoop.Frame();
         Assert.Equal(new[] { rescued }, r.ShownCards().Select(c => c.GetCrewMember()));
 
-        Click(r.ShownCards()[0]);
-        Click(r.Recruit);
+        HubScene.Click(r.ShownCards()[0]);
+        HubScene.Click(r.Recruit);
         SaveData save = SaveTypeAccess.Instance.GetCampaignData().GetData();
         Assert.Equal(new[] { rescued }, save.GetAllCrew());
         Assert.Empty(save.GetRescuedList());
         Assert.Empty(r.ShownCards());
 
-        Click(r.Screen.transform.Find("Tab0"));
+        HubScene.Click(r.Screen.transform.Find("Tab0"));
         Assert.Equal(4, r.ShownCards().Length);
         Assert.All(r.ShownCards(), c => Assert.Equal("CrewRole_Engineer", c.GetCrewMember().GetRolePrimary().GetRoleType()));
         Assert.Empty(EngineLoop.Exceptions);

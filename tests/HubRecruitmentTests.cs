@@ -50,32 +50,16 @@ public class HubRecruitmentTests
         }
         GameMode mode = ScriptableObject.CreateInstance<GameMode>()
             .Set("m_roleRequirements", requiredRoles).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
-            .Set("m_shipUpgradeSpecification", ScriptableObject.CreateInstance<ShipUpgradeSpecification>().Set("m_shipUpgradeSlots", new ShipUpgradeSpecification.ShipSlotSpecification[0])
-                .Set("m_liverySetGroups", new ShipUpgradeSpecification.RandomLiverySetGroup[0]).Set("m_liverySetGroupsText", new ShipUpgradeSpecification.RandomLiverySetGroup[0]));
+            .Set("m_shipUpgradeSpecification", BootScene.BareShip());
         mode.name = "GameMode_MainCampaign";
         mode.AddToCatalogue();
         SaveTypeAccess.Instance.GetCampaignData().New();
     }
 
-    // ---- input, as the player gives it ----
-
-    private static Camera s_uiCamera;
-
-    // The UI camera the mouse filter casts through, looking down +z at buttons laid out on z = 0.
-    private static void AddUICameraAndMouseFilter()
-    {
-        GameObject cam = new GameObject("UICamera");
-        cam.transform.position = new Vector3(0, 0, -10);
-        s_uiCamera = cam.AddComponent<Camera>();
-        s_uiCamera.orthographic = true;
-        cam.AddComponent<UIInteractionCamera>().Set("m_camera", s_uiCamera).Set("m_raycastLayers", (LayerMask)~0);
-        cam.AddComponent<UIInteractionFilterStandardMouse>().Set("m_autoAddRemoveMouse", true)
-            .Set("m_filterMask", cam.AddComponent<UIInteractionFilterMaskAll>());
-    }
-
+    // ---- input, as the player gives it, through the hub's UI camera ----
     private static void Click(Component button)
     {
-        Input.SetMousePosition(s_uiCamera.WorldToScreenPoint(button.transform.position));
+        Input.SetMousePosition(HubScene.UICamera.WorldToScreenPoint(button.transform.position));
         Input.SetMouseButton(0, true);
         EngineLoop.Frame();
         Input.SetMouseButton(0, false);
@@ -146,7 +130,7 @@ public class HubRecruitmentTests
         GameObject[] navButtons = { NavButtonPrefab("NavFirst"), NavButtonPrefab("NavMiddle"), NavButtonPrefab("NavLast") };
         EngineLoop.LoadObjects(() =>
         {
-            AddUICameraAndMouseFilter();
+            HubScene.AddUICameraAndMouseFilter();
             GameObject screens = new GameObject("Screens");
             screens.AddComponent<UIScreenManager>();
             hub.Recruitment = Area(screens, "Recruitment", 1, 0, new GameObject("RecruitAlert").AddComponent<BattlestationRecruitAlertDisplay>());
@@ -171,7 +155,7 @@ public class HubRecruitmentTests
                 .Set("m_hookToEvent", nav.AddComponent<UIInteractionFilterHookToEvent>().Set("m_autoAddRemoveMouse", true)
                     .Set("m_useGamepadButton", true).Set("m_gamepadButton", UIInteractionStack.PressedButton.KeyboardSpace))
                 .Set("m_ambientAudioRefresh", nav.AddComponent<SetParameterDegradeOverTime>().Set("m_parameterName", "BATTLESTATION_MOVE"))
-                .Set("m_navigationBar", navigationBar).Set("m_uiCamera", s_uiCamera);
+                .Set("m_navigationBar", navigationBar).Set("m_uiCamera", HubScene.UICamera);
         });
         return hub;
     }
@@ -309,7 +293,7 @@ public class HubRecruitmentTests
         RecruitmentCrewInfoPanel panel = null;
         EngineLoop.LoadObjects(() =>
         {
-            AddUICameraAndMouseFilter();
+            HubScene.AddUICameraAndMouseFilter();
             GameObject go = new GameObject("RecruitmentSummary");
             RecruitmentCrewRoleSlotInfo[] slots = slotRoles.Select((role, i) => Child(go, "Slot" + i).AddComponent<RecruitmentCrewRoleSlotInfo>()
                 .Set("m_roleToFill", role).Set("m_roleIndex", slotRoles.Take(i).Count(r => r == role))

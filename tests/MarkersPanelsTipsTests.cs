@@ -18,10 +18,7 @@ public class MarkersPanelsTipsTests
     {
         Host.Reset("Mission");
         WingroveRoot.ClearLog();
-        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
-        AreaData area = m_startArea;
-        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
-            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        m_startArea = MissionSetup.StartArea();
     }
 
     private class Scene
@@ -49,43 +46,18 @@ public class MarkersPanelsTipsTests
     // The game's texts in English, as the language catalogue holds them once loaded.
     private static void English(params (string key, string text)[] strings)
     {
-        FontGlyphSubstitutionTable table = ScriptableObject.CreateInstance<FontGlyphSubstitutionTable>()
-            .Set("m_substitutions", new FontGlyphSubstitutionTable.FontGlyphSubstitution[0])
-            .Set("m_colorSubstitutions", new FontGlyphSubstitutionTable.FontColorSubstitution[0]);
-        FontGroup fonts = ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new[] { EngineLoop.NewPrefab("Font").AddComponent<tk2dFontData>() });
-        ProcessedLanguageData data = ScriptableObject.CreateInstance<ProcessedLanguageData>()
-            .Set("m_identifierName", "Mission").Set("m_allLanguages", new ProcessedLanguageData.ProcessedLanguage[0]).Set("m_fontGroup", fonts);
-        RawLanguageData raw = ScriptableObject.CreateInstance<RawLanguageData>().Set("m_allLanguageStrings",
-            strings.Select(s => new RawLanguageData.RawLanguageString { m_languageKey = s.key, m_containedText = s.text }).ToArray());
-        data.GetLanguageCreate("en").SetFromRaw(raw, table, fonts);
-        data.AddToCatalogue();
-        LanguageCatalogue.Instance.SetLanguage("en", new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_cultureInfoString = "en-US" });
+        BootScene.Texts("Mission", strings).AddToCatalogue();
+        BootScene.UseEnglish();
     }
 
     private static void LoadSystems()
     {
-        GameObject systems = new GameObject("SystemPrefab");
-        WingroveRoot root = systems.AddComponent<WingroveRoot>();
-        Empty("Soundtrack", Empty("MusicMixer", Empty("MainMixer", root.transform).transform).transform).AddComponent<WingroveGroupInformation>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>())
-            .Set("m_systemData", systems.AddComponent<SystemDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        GameObject systems = MissionSetup.MissionSystems(withSystemData: true);
         systems.AddComponent<ShipUpgradeEquippableCatalogue>();
         systems.AddComponent<CrewRoleCatalogue>();
         systems.AddComponent<UIInteractionStack>();
         systems.AddComponent<AchievementSystem>();
-        FlashCatalogue flashes = systems.AddComponent<FlashCatalogue>();
-        FlashManagerFlashSetting flash = ScriptableObject.CreateInstance<FlashManagerFlashSetting>();
-        foreach (string setting in new[] { "m_damageHitFlash", "m_damageHitFlashAlreadyDestroyed", "m_lowHealthFlash", "m_lowHealthFlashSystem", "m_criticalHealthFlash",
-            "m_destroyedFlash", "m_irradiatedState", "m_beingIrradiatedFlash", "m_healingFlash", "m_healCompleteFlash", "m_oxygenDamageFlash", "m_frozenDeathFlash" })
-        {
-            flashes.Set(setting, flash);
-        }
+        MissionSetup.AddFlashCatalogue(systems);
         Object.DontDestroyOnLoad(systems);
     }
 
@@ -188,9 +160,7 @@ public class MarkersPanelsTipsTests
             Host.Add<CrewMiscSpeechTriggers>("CrewSpeech").enabled = false;
             add?.Invoke(s);
 
-            MissionData mission = ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea)
-                .Set("m_missionObjectsPrefab", EngineLoop.BuildPrefab("Mission_Test", go => go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>())))
-                .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
+            MissionData mission = MissionSetup.NoAreaMission(m_startArea);
             CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
             Host.Add<MissionManager>("MissionManager");
 

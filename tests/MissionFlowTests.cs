@@ -18,11 +18,7 @@ public class MissionFlowTests
     {
         Host.Reset("Mission");
         WingroveRoot.ClearLog();
-        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
-        // The area's own prefab: its information and sky, no exits.
-        AreaData area = m_startArea;
-        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
-            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        m_startArea = MissionSetup.StartArea();
         m_humanArea = ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("Area_Human");
     }
 
@@ -38,21 +34,7 @@ public class MissionFlowTests
     // scene loader), the campaign save the briefing made (no crew) and the mission it chose.
     private static void LoadSystems(GameObject soundtrack)
     {
-        GameObject systems = new GameObject("SystemPrefab");
-        WingroveRoot root = systems.AddComponent<WingroveRoot>();
-        Transform mixer = new GameObject("MainMixer").transform;
-        mixer.SetParent(root.transform, false);
-        Transform music = new GameObject("MusicMixer").transform;
-        music.SetParent(mixer, false);
-        soundtrack.transform.SetParent(music, false);
-        soundtrack.AddComponent<WingroveGroupInformation>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        GameObject systems = MissionSetup.MissionSystems(soundtrack: soundtrack);
         Object.DontDestroyOnLoad(systems);
     }
 
@@ -115,25 +97,6 @@ public class MissionFlowTests
         return scene;
     }
 
-    // A mission whose prefab holds, in its one area, what the area's hierarchy would: the given
-    // objects, inactive until the ship arrives.
-    private MissionData OneAreaMission(System.Action<Transform> fillArea)
-    {
-        GameObject prefab = EngineLoop.BuildPrefab("Mission_Test", go =>
-        {
-            GameObject area = new GameObject("Area_Start");
-            area.transform.SetParent(go.transform, false);
-            area.SetActive(false);
-            fillArea(area.transform);
-            go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>
-            {
-                new MissionPrefab.MissionPrefabArea { m_areaToggleHierarchy = area, m_forArea = m_startArea }
-            });
-        });
-        return ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea).Set("m_missionObjectsPrefab", prefab)
-            .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
-    }
-
     private static T Child<T>(Transform parent, string name) where T : Component
     {
         return Host.Add<T>(name, parent);
@@ -143,7 +106,7 @@ public class MissionFlowTests
     public void MissionStartsInItsAreaFiresItsEventCompletesItsObjectiveAndEndsOnce()
     {
         GameObject reinforcements = null;
-        MissionData mission = OneAreaMission(area =>
+        MissionData mission = MissionSetup.OneAreaMission(m_startArea, area =>
         {
             reinforcements = new GameObject("Reinforcements");
             reinforcements.transform.SetParent(area, false);
@@ -180,7 +143,7 @@ public class MissionFlowTests
     public void EventSpeechIsShownOnTheTopBarAndJabberedFromStartToStop()
     {
         MissionEventActionSpeech speech = null;
-        MissionData mission = OneAreaMission(area =>
+        MissionData mission = MissionSetup.OneAreaMission(m_startArea, area =>
         {
             speech = Child<MissionEventActionSpeech>(area, "Speech").Set("m_delay", 1f).Set("m_namedTextForSpeech", new[] { "commander_line" })
                 .Set("m_speaker", Child<TopBarSpeakerStandard>(area, "Commander")).Set("m_jabberMain", "JABBER_COMMANDER");
@@ -206,7 +169,7 @@ public class MissionFlowTests
         MusicSelection humanTheme = ScriptableObject.CreateInstance<MusicSelection>().Named("Music_Human");
         humanTheme.m_cueToFire = "MUSIC_HUMAN";
         humanTheme.m_respondToTriggers = new[] { new MusicSelection.TriggerNamePair { m_triggerName = m_humanArea, m_requiredToStart = true, m_requiredToContinue = true } };
-        MissionScene scene = LoadMission(OneAreaMission(area => { }), false, humanTheme);
+        MissionScene scene = LoadMission(MissionSetup.OneAreaMission(m_startArea, area => { }), false, humanTheme);
 
         EngineLoop.Frames(120);
         Assert.DoesNotContain("MUSIC_HUMAN", WingroveRoot.PostedEventNames);
@@ -221,7 +184,7 @@ public class MissionFlowTests
     [Fact]
     public void FailedRequiredObjectivePlaysTheFailStingUnlessTheMissionIsBeingAborted()
     {
-        LoadMission(OneAreaMission(area => { }), withEndDetection: false);
+        LoadMission(MissionSetup.OneAreaMission(m_startArea, area => { }), withEndDetection: false);
         EngineLoop.Frame();
         MissionObjectiveCustomScripted escort = new MissionObjectiveCustomScripted(null, m_startArea);
         escort.SetObjectiveRegistered(true);

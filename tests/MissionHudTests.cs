@@ -17,10 +17,7 @@ public class MissionHudTests
     {
         Host.Reset("Mission");
         WingroveRoot.ClearLog();
-        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
-        AreaData area = m_startArea;
-        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
-            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        m_startArea = MissionSetup.StartArea();
     }
 
     private class Hud
@@ -48,42 +45,17 @@ public class MissionHudTests
     // The game's texts in English, as the language catalogue holds them once loaded.
     private static void English(params (string key, string text)[] strings)
     {
-        FontGlyphSubstitutionTable table = ScriptableObject.CreateInstance<FontGlyphSubstitutionTable>()
-            .Set("m_substitutions", new FontGlyphSubstitutionTable.FontGlyphSubstitution[0])
-            .Set("m_colorSubstitutions", new FontGlyphSubstitutionTable.FontColorSubstitution[0]);
-        FontGroup fonts = ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new[] { EngineLoop.NewPrefab("Font").AddComponent<tk2dFontData>() });
-        ProcessedLanguageData data = ScriptableObject.CreateInstance<ProcessedLanguageData>()
-            .Set("m_identifierName", "Mission").Set("m_allLanguages", new ProcessedLanguageData.ProcessedLanguage[0]).Set("m_fontGroup", fonts);
-        RawLanguageData raw = ScriptableObject.CreateInstance<RawLanguageData>().Set("m_allLanguageStrings",
-            strings.Select(s => new RawLanguageData.RawLanguageString { m_languageKey = s.key, m_containedText = s.text }).ToArray());
-        data.GetLanguageCreate("en").SetFromRaw(raw, table, fonts);
-        data.AddToCatalogue();
-        LanguageCatalogue.Instance.SetLanguage("en", new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_cultureInfoString = "en-US" });
+        BootScene.Texts("Mission", strings).AddToCatalogue();
+        BootScene.UseEnglish();
     }
 
     private static void LoadSystems()
     {
-        GameObject systems = new GameObject("SystemPrefab");
-        WingroveRoot root = systems.AddComponent<WingroveRoot>();
-        // The music mixer's soundtrack group, which the music rules listen to.
-        Empty("Soundtrack", Empty("MusicMixer", Empty("MainMixer", root.transform).transform).transform).AddComponent<WingroveGroupInformation>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>())
-            .Set("m_systemData", systems.AddComponent<SystemDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        // With the music mixer's soundtrack group, which the music rules listen to.
+        GameObject systems = MissionSetup.MissionSystems(withSystemData: true);
         systems.AddComponent<ShipUpgradeEquippableCatalogue>();
         systems.AddComponent<UIInteractionStack>();
-        FlashCatalogue flashes = systems.AddComponent<FlashCatalogue>();
-        FlashManagerFlashSetting flash = ScriptableObject.CreateInstance<FlashManagerFlashSetting>();
-        foreach (string setting in new[] { "m_damageHitFlash", "m_damageHitFlashAlreadyDestroyed", "m_lowHealthFlash", "m_lowHealthFlashSystem", "m_criticalHealthFlash",
-            "m_destroyedFlash", "m_irradiatedState", "m_beingIrradiatedFlash", "m_healingFlash", "m_healCompleteFlash", "m_oxygenDamageFlash", "m_frozenDeathFlash" })
-        {
-            flashes.Set(setting, flash);
-        }
+        MissionSetup.AddFlashCatalogue(systems);
         Object.DontDestroyOnLoad(systems);
     }
 
@@ -158,17 +130,7 @@ public class MissionHudTests
                 .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0])
                     .Set("m_engineerStation", atRest.AddComponent<EngineerStation>()).Set("m_defenceStation", atRest.AddComponent<DefenseStation>()));
 
-            PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", ship)
-                .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
-            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
-                .Set("m_shortcutButtons", new UIInteractionFilterButtonPressForUISelectable[0]);
-            Host.Add<ContextControl>("ContextControl")
-                .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew)
-                .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
-                .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
-                .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
-                .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
-                .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
+            MissionSetup.AddContextControl(ship);
 
             hud.TopBar = Host.Add<TopBarInfoQueue>("TopBar");
             hud.TopBarText = On<Label>("TopBarText", hud.TopBar.transform);
@@ -186,9 +148,7 @@ public class MissionHudTests
             }
             addHud?.Invoke(hud);
 
-            MissionData mission = ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea)
-                .Set("m_missionObjectsPrefab", EngineLoop.BuildPrefab("Mission_Test", go => go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>())))
-                .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
+            MissionData mission = MissionSetup.NoAreaMission(m_startArea);
             CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
             Host.Add<MissionManager>("MissionManager");
         });

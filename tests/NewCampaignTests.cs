@@ -34,8 +34,7 @@ public class NewCampaignTests
 
         m_captain = Role("CrewRole_Captain");
         m_engineer = Role("CrewRole_Engineer");
-        m_plainLivery = Asset<ShipUpgradeEquippableLiveryCatalogueItem>("Livery_Plain")
-            .Set("m_category", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture).Set("m_texture", new Texture2D(4, 4));
+        m_plainLivery = BootScene.PlainLivery();
         m_launchNews = Asset<TVStudioCatalogueItem>("News_Launch");
         m_firstMission = ScriptableObject.CreateInstance<MissionData>();
         // What a recruit is made from: one body, its looks, a name and two backstory groups.
@@ -114,8 +113,8 @@ public class NewCampaignTests
     private Menu Boot(GameMode mode)
     {
         m_assets.Add(mode);
-        m_assets.Add(Texts(("ui_new_game", "New game"), ("ui_overwrite", "Overwrite this save?"), ("ui_yes", "Yes"), ("ui_no", "No"),
-            ("ui_system_dev_savegame", "Saved by a development build. Start again here?")));
+        m_assets.Add(BootScene.Texts("Menu", new[] { ("ui_new_game", "New game"), ("ui_overwrite", "Overwrite this save?"), ("ui_yes", "Yes"), ("ui_no", "No"),
+            ("ui_system_dev_savegame", "Saved by a development build. Start again here?") }));
         LanguageSelection english = ScriptableObject.CreateInstance<LanguageSelection>().Set("m_supportedLanguages", new[]
             { new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_isDefault = true, m_forLanaguages = new SystemLanguage[0], m_cultureInfoString = "en-US" } });
         Menu menu = null;
@@ -207,21 +206,6 @@ public class NewCampaignTests
             .Set("m_backButton", Button("Back", slotScreen.transform)).Set("m_mainMenu", mainScreen)
             .Set("m_sceneToLoad", "BattleStation").Set("m_sceneToLoadStraightToMission", "Mission");
         return menu;
-    }
-
-    // English strings, as the editor's import builds them from raw spreadsheet data.
-    private static ProcessedLanguageData Texts(params (string key, string text)[] strings)
-    {
-        FontGlyphSubstitutionTable table = ScriptableObject.CreateInstance<FontGlyphSubstitutionTable>()
-            .Set("m_substitutions", new FontGlyphSubstitutionTable.FontGlyphSubstitution[0])
-            .Set("m_colorSubstitutions", new FontGlyphSubstitutionTable.FontColorSubstitution[0]);
-        FontGroup fonts = ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new[] { EngineLoop.NewPrefab("Font").AddComponent<tk2dFontData>() });
-        ProcessedLanguageData data = ScriptableObject.CreateInstance<ProcessedLanguageData>()
-            .Set("m_identifierName", "Menu").Set("m_allLanguages", new ProcessedLanguageData.ProcessedLanguage[0]).Set("m_fontGroup", fonts);
-        RawLanguageData raw = ScriptableObject.CreateInstance<RawLanguageData>().Set("m_allLanguageStrings",
-            System.Array.ConvertAll(strings, s => new RawLanguageData.RawLanguageString { m_languageKey = s.key, m_containedText = s.text }));
-        data.GetLanguageCreate("en").SetFromRaw(raw, table, fonts);
-        return data;
     }
 
     private static void Click(UISelectable button)

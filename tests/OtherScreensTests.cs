@@ -22,8 +22,7 @@ public class OtherScreensTests
         WingroveRoot.ClearLog();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "scr6b-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Application.persistentDataPath);
-        m_plainLivery = ScriptableObject.CreateInstance<ShipUpgradeEquippableLiveryCatalogueItem>().Named("Livery_Plain")
-            .Set("m_category", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture).Set("m_texture", new Texture2D(4, 4));
+        m_plainLivery = BootScene.PlainLivery();
         m_font = Font();
     }
 
@@ -77,44 +76,13 @@ public class OtherScreensTests
         GameMode mode = ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign")
             .Set("m_roleRequirements", new CrewRoleTypeData[0]).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
             .Set("m_campaignData", ScriptableObject.CreateInstance<CampaignData>().Set("m_allMissions", new[] { m }).Set("m_allChampions", new[] { champion }))
-            .Set("m_shipUpgradeSpecification", PlainShip());
-        foreach (CatalogueScriptableObject item in new CatalogueScriptableObject[] { mode, m_plainLivery, ScriptableObject.CreateInstance<ShipUpgradeLiveryBaseTextureColourGroup>().Named("LiveryColours_Plain"), Texts(strings) })
+            .Set("m_shipUpgradeSpecification", BootScene.PlainShip(m_plainLivery).Set("m_playerShipNameFormat", "ship_name_{0}").Set("m_maxShipNames", 1));
+        foreach (CatalogueScriptableObject item in new CatalogueScriptableObject[] { mode, m_plainLivery, ScriptableObject.CreateInstance<ShipUpgradeLiveryBaseTextureColourGroup>().Named("LiveryColours_Plain"), BootScene.Texts("Language_Main", strings.Concat(new[] { ("ship_name_0", "Endeavour") }).ToArray(), m_font) })
         {
             item.AddToCatalogue();
         }
-        LanguageCatalogue.Instance.SetLanguage("en", new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_cultureInfoString = "en-US" });
+        BootScene.UseEnglish();
         return first;
-    }
-
-    // The campaign's ship: the base texture slot wearing the plain livery, named from one ship name.
-    private ShipUpgradeSpecification PlainShip()
-    {
-        ShipUpgradeSpecification.ShipSlotSpecification baseTexture = new ShipUpgradeSpecification.ShipSlotSpecification
-        {
-            m_slotReferenceName = "BaseTexture", m_category = ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture, m_defaultAdditionalKeys = new string[0]
-        }.Set("m_defaultItem", m_plainLivery);
-        ShipUpgradeSpecification.RandomLiverySetGroup[] nothing = { new ShipUpgradeSpecification.RandomLiverySetGroup
-        {
-            m_slotReferences = new string[0], m_randomItemsMustMatch = new ShipUpgradeEquippableCatalogueItem[0], m_randomItemsNonMatching = new ShipUpgradeEquippableCatalogueItem[0]
-        } };
-        return ScriptableObject.CreateInstance<ShipUpgradeSpecification>()
-            .Set("m_shipUpgradeSlots", new[] { baseTexture }).Set("m_liverySetGroups", nothing).Set("m_liverySetGroupsText", nothing)
-            .Set("m_playerShipNameFormat", "ship_name_{0}").Set("m_maxShipNames", 1);
-    }
-
-    // English strings, as the editor's import builds them from raw spreadsheet data, in the test font.
-    private ProcessedLanguageData Texts((string key, string text)[] strings)
-    {
-        FontGlyphSubstitutionTable table = ScriptableObject.CreateInstance<FontGlyphSubstitutionTable>()
-            .Set("m_substitutions", new FontGlyphSubstitutionTable.FontGlyphSubstitution[0])
-            .Set("m_colorSubstitutions", new FontGlyphSubstitutionTable.FontColorSubstitution[0]);
-        FontGroup fonts = ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new[] { m_font });
-        ProcessedLanguageData data = ScriptableObject.CreateInstance<ProcessedLanguageData>()
-            .Set("m_identifierName", "Language_Main").Set("m_allLanguages", new ProcessedLanguageData.ProcessedLanguage[0]).Set("m_fontGroup", fonts);
-        RawLanguageData raw = ScriptableObject.CreateInstance<RawLanguageData>().Set("m_allLanguageStrings",
-            strings.Concat(new[] { ("ship_name_0", "Endeavour") }).Select(s => new RawLanguageData.RawLanguageString { m_languageKey = s.Item1, m_containedText = s.Item2 }).ToArray());
-        data.GetLanguageCreate("en").SetFromRaw(raw, table, fonts);
-        return data;
     }
 
     private static GameObject Child(string name, Transform parent, bool active = true)

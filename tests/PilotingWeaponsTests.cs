@@ -129,31 +129,10 @@ public class PilotingWeaponsTests
     // The systems the boot scene left behind, as in ShipStationsTests.
     private static void LoadSystems()
     {
-        GameObject systems = new GameObject("SystemPrefab");
-        WingroveRoot root = systems.AddComponent<WingroveRoot>();
-        Transform mixer = new GameObject("MainMixer").transform;
-        mixer.SetParent(root.transform, false);
-        Transform music = new GameObject("MusicMixer").transform;
-        music.SetParent(mixer, false);
-        GameObject soundtrack = new GameObject("Soundtrack");
-        soundtrack.transform.SetParent(music, false);
-        soundtrack.AddComponent<WingroveGroupInformation>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>()).Set("m_systemData", systems.AddComponent<SystemDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        GameObject systems = MissionSetup.MissionSystems(withSystemData: true);
         systems.AddComponent<ShipUpgradeEquippableCatalogue>();
         systems.AddComponent<CrewRoleCatalogue>();
-        FlashCatalogue flashes = systems.AddComponent<FlashCatalogue>();
-        FlashManagerFlashSetting flash = ScriptableObject.CreateInstance<FlashManagerFlashSetting>();
-        foreach (string setting in new[] { "m_damageHitFlash", "m_damageHitFlashAlreadyDestroyed", "m_lowHealthFlash", "m_lowHealthFlashSystem", "m_criticalHealthFlash",
-            "m_destroyedFlash", "m_irradiatedState", "m_beingIrradiatedFlash", "m_healingFlash", "m_healCompleteFlash", "m_oxygenDamageFlash", "m_frozenDeathFlash" })
-        {
-            flashes.Set(setting, flash);
-        }
+        MissionSetup.AddFlashCatalogue(systems);
         systems.AddComponent<ControllerRumble>().Set("m_rumbleMixerHit", Host.Add<Rumbler>("RumbleHit", systems.transform))
             .Set("m_rumbleMixerShock", Host.Add<Rumbler>("RumbleShock", systems.transform)).Set("m_rumbleMixerShockLong", Host.Add<Rumbler>("RumbleShockLong", systems.transform));
         systems.AddComponent<RumbleMixer>();

@@ -80,8 +80,8 @@ public class SaveLanguageSettingsTests
 
     private static void English()
     {
-        Texts(("en", new[] { ("ui_save_slot", "Slot {0}"), ("system_save_data_info", "{1} credits"), ("system_load_error", "Cannot load") })).AddToCatalogue();
-        LanguageCatalogue.Instance.SetLanguage("en", new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_cultureInfoString = "en-US" });
+        BootScene.Texts("Menu", null, ("en", new[] { ("ui_save_slot", "Slot {0}"), ("system_save_data_info", "{1} credits"), ("system_load_error", "Cannot load") })).AddToCatalogue();
+        BootScene.UseEnglish();
     }
 
     private static GameMode CampaignWithFirstMission(MissionData first)
@@ -241,7 +241,7 @@ public class SaveLanguageSettingsTests
     {
         NewRun();
         File.WriteAllText(Path.Combine(m_dir, "language.txt"), "de");
-        ProcessedLanguageData texts = Texts(
+        ProcessedLanguageData texts = BootScene.Texts("Menu", null,
             ("en", new[] { ("menu_title", "Main Menu"), ("credits", "{0} credits"), ("lang_en", "English"), ("lang_de", "German"), ("confirm_en", "OK"), ("confirm_de", "Ja") }),
             ("de", new[] { ("menu_title", "Hauptmenü"), ("credits", "{0} Credits"), ("lang_en", "Englisch"), ("lang_de", "Deutsch"), ("confirm_en", "OK"), ("confirm_de", "Ja") }));
         LanguageSelection languages = ScriptableObject.CreateInstance<LanguageSelection>().Set("m_supportedLanguages", new[]
@@ -316,25 +316,6 @@ public class SaveLanguageSettingsTests
         credits.SetValue(1234567);
         Assert.Equal("1,234,567 credits", LanguageCatalogue.Instance.GetNamedText("credits").GetProcessed(credits.GetProcessed()).GetString());
         Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    // Imported language strings, as the editor's import builds them from raw spreadsheet data.
-    private static ProcessedLanguageData Texts(params (string token, (string key, string text)[] strings)[] languages)
-    {
-        FontGlyphSubstitutionTable table = ScriptableObject.CreateInstance<FontGlyphSubstitutionTable>()
-            .Set("m_substitutions", new FontGlyphSubstitutionTable.FontGlyphSubstitution[0])
-            .Set("m_colorSubstitutions", new FontGlyphSubstitutionTable.FontColorSubstitution[0]);
-        FontGroup fonts = ScriptableObject.CreateInstance<FontGroup>()
-            .Set("m_defaultFonts", new[] { EngineLoop.NewPrefab("Font").AddComponent<tk2dFontData>() });
-        ProcessedLanguageData data = ScriptableObject.CreateInstance<ProcessedLanguageData>()
-            .Set("m_identifierName", "Menu").Set("m_allLanguages", new ProcessedLanguageData.ProcessedLanguage[0]).Set("m_fontGroup", fonts);
-        foreach (var lang in languages)
-        {
-            RawLanguageData raw = ScriptableObject.CreateInstance<RawLanguageData>().Set("m_allLanguageStrings",
-                System.Array.ConvertAll(lang.strings, s => new RawLanguageData.RawLanguageString { m_languageKey = s.key, m_containedText = s.text }));
-            data.GetLanguageCreate(lang.token).SetFromRaw(raw, table, fonts);
-        }
-        return data;
     }
 
     // Job 4: settings from the system save. The saved file is loaded; the mixers follow the music

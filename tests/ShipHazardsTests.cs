@@ -16,10 +16,7 @@ public class ShipHazardsTests
     {
         Host.Reset("Mission");
         WingroveRoot.ClearLog();
-        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
-        AreaData area = m_startArea;
-        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
-            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        m_startArea = MissionSetup.StartArea();
     }
 
     // What the tests look at once the mission scene has loaded.
@@ -40,25 +37,11 @@ public class ShipHazardsTests
     // rumble, achievements, speech triggers, feature blocks).
     private static void LoadSystems()
     {
-        GameObject systems = new GameObject("SystemPrefab");
-        systems.AddComponent<WingroveRoot>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>())
-            .Set("m_systemData", systems.AddComponent<SystemDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        GameObject systems = MissionSetup.MissionSystems(withSystemData: true, musicMixer: false);
         systems.AddComponent<AchievementSystem>();
         systems.AddComponent<RumbleMixer>();
         systems.AddComponent<ControllerRumble>().Set("m_rumbleMixerHit", Host.Add<Rumbler>("RumbleHit", systems.transform));
-        FlashCatalogue flashes = systems.AddComponent<FlashCatalogue>();
-        foreach (string setting in new[] { "m_damageHitFlash", "m_damageHitFlashAlreadyDestroyed", "m_lowHealthFlash", "m_lowHealthFlashSystem", "m_criticalHealthFlash",
-            "m_destroyedFlash", "m_irradiatedState", "m_beingIrradiatedFlash", "m_healingFlash", "m_healCompleteFlash", "m_oxygenDamageFlash", "m_frozenDeathFlash" })
-        {
-            flashes.Set(setting, ScriptableObject.CreateInstance<FlashManagerFlashSetting>().Named(setting));
-        }
+        MissionSetup.AddFlashCatalogue(systems, oneEach: true);
         Object.DontDestroyOnLoad(systems);
     }
 
@@ -200,22 +183,9 @@ public class ShipHazardsTests
             FitRoomAndFires(s);
             fillShip?.Invoke(s);
 
-            PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", ship)
-                .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
-            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
-                .Set("m_shortcutButtons", new UIInteractionFilterButtonPressForUISelectable[0]);
-            Host.Add<ContextControl>("ContextControl")
-                .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew)
-                .Set("m_mainCamera", Host.Add<Camera>("MainCamera")).Set("m_main2DUICamera", Host.Add<Camera>("UICamera"))
-                .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
-                .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
-                .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
-                .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
-                .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
+            MissionSetup.AddContextControl(ship, withCameras: true);
 
-            MissionData mission = ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea)
-                .Set("m_missionObjectsPrefab", EngineLoop.BuildPrefab("Mission_Test", go => go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>())))
-                .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
+            MissionData mission = MissionSetup.NoAreaMission(m_startArea);
             CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
             SaveTypeAccess.Instance.GetCampaignData().New();
             SaveTypeAccess.Instance.GetSystemData().New();

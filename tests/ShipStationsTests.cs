@@ -17,10 +17,7 @@ public class ShipStationsTests
     {
         Host.Reset("Mission");
         WingroveRoot.ClearLog();
-        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
-        AreaData area = m_startArea;
-        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
-            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        m_startArea = MissionSetup.StartArea();
     }
 
     // What the tests look at once the ship is built.
@@ -70,30 +67,9 @@ public class ShipStationsTests
     // The systems the boot scene left behind, as in MissionFlowTests.
     private static void LoadSystems()
     {
-        GameObject systems = new GameObject("SystemPrefab");
-        WingroveRoot root = systems.AddComponent<WingroveRoot>();
-        Transform mixer = new GameObject("MainMixer").transform;
-        mixer.SetParent(root.transform, false);
-        Transform music = new GameObject("MusicMixer").transform;
-        music.SetParent(mixer, false);
-        GameObject soundtrack = new GameObject("Soundtrack");
-        soundtrack.transform.SetParent(music, false);
-        soundtrack.AddComponent<WingroveGroupInformation>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        GameObject systems = MissionSetup.MissionSystems();
         systems.AddComponent<ShipUpgradeEquippableCatalogue>();
-        FlashCatalogue flashes = systems.AddComponent<FlashCatalogue>();
-        FlashManagerFlashSetting flash = ScriptableObject.CreateInstance<FlashManagerFlashSetting>();
-        foreach (string setting in new[] { "m_damageHitFlash", "m_damageHitFlashAlreadyDestroyed", "m_lowHealthFlash", "m_lowHealthFlashSystem", "m_criticalHealthFlash",
-            "m_destroyedFlash", "m_irradiatedState", "m_beingIrradiatedFlash", "m_healingFlash", "m_healCompleteFlash", "m_oxygenDamageFlash", "m_frozenDeathFlash" })
-        {
-            flashes.Set(setting, flash);
-        }
+        MissionSetup.AddFlashCatalogue(systems);
         systems.AddComponent<ControllerRumble>().Set("m_rumbleMixerHit", Host.Add<Rumbler>("RumbleHit", systems.transform))
             .Set("m_rumbleMixerShock", Host.Add<Rumbler>("RumbleShock", systems.transform)).Set("m_rumbleMixerShockLong", Host.Add<Rumbler>("RumbleShockLong", systems.transform));
         systems.AddComponent<RumbleMixer>();
@@ -182,17 +158,7 @@ public class ShipStationsTests
                 .Set("m_allShields", new[] { ship.Shield }).Set("m_shieldRecharger", recharger);
             motion.gameObject.SetActive(false);
 
-            PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", systems)
-                .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
-            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
-                .Set("m_shortcutButtons", new UIInteractionFilterButtonPressForUISelectable[0]);
-            Host.Add<ContextControl>("ContextControl")
-                .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew)
-                .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
-                .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
-                .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
-                .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
-                .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
+            MissionSetup.AddContextControl(systems);
             Host.Add<TopBarInfoQueue>("TopBar");
             Host.Add<SpeechPrioritiser>("Speech");
             Host.Add<CrewMiscSpeechTriggers>("CrewSpeech");
@@ -202,9 +168,7 @@ public class ShipStationsTests
                 rules.Set(trigger, ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(trigger));
             }
 
-            MissionData mission = ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea)
-                .Set("m_missionObjectsPrefab", EngineLoop.BuildPrefab("Mission_Test", go => go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>())))
-                .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
+            MissionData mission = MissionSetup.NoAreaMission(m_startArea);
             CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
             Host.Add<MissionManager>("MissionManager");
 

@@ -102,30 +102,14 @@ public class ShipUpgradeLiveryPhotoTests
             .Set("m_startingCredits", credits).Set("m_shipUpgradeSpecification", Ship());
         LanguageSelection languages = ScriptableObject.CreateInstance<LanguageSelection>()
             .Set("m_supportedLanguages", new[] { new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_isDefault = true, m_forLanaguages = new SystemLanguage[0] } });
-        ProcessedLanguageData text = ScriptableObject.CreateInstance<ProcessedLanguageData>().Set("m_identifierName", "Language_Main")
-            .Set("m_allLanguages", new[] { new ProcessedLanguageData.ProcessedLanguage("en").Set("m_allStrings", new ProcessedLanguageData.PreProcessedString[0]) })
-            .Set("m_fontGroup", ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new tk2dFontData[0]));
+        ProcessedLanguageData text = BootScene.NoTexts("Language_Main");
         // The build's version, which saves carry and loads check.
         Resources.Register("MainBuildInfo", new TextAsset("9000\nTest\nRELEASE"));
         CatalogueScriptableObject[] items = { mode, text, m_plainLivery, m_noArt, m_customArt, m_laser1, m_laser2, m_plating1, m_plating2, m_greyColours, m_redColours };
 
         EngineLoop.LoadObjects(() =>
         {
-            GameObject systems = new GameObject("SystemPrefab");
-            systems.AddComponent<SystemLoader>();
-            systems.AddComponent<WingroveRoot>();
-            systems.AddComponent<PoolManager>();
-            systems.AddComponent<TexturePool>();
-            systems.AddComponent<VersionInfo>().Set("m_doNotReleaseFlags", new string[0]).Set("m_mustForReleaseFlags", new string[0]);
-            systems.AddComponent<LanguageCatalogue>();
-            systems.AddComponent<LoadingIndicator>();
-            systems.AddComponent<SaveTypeAccess>().Set("m_systemData", systems.AddComponent<SystemDataContainer>())
-                .Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>());
-            systems.AddComponent<CurrentGameState>();
-            systems.AddComponent<AssetBundleManager>().Set("m_platformSpecificBuiltIns", new AssetBundleManager.PlatformConfiguration[0]);
-            systems.AddComponent<CatalogueSystemLoader>().Set("m_catalogueItemsToLoad", items);
-            systems.AddComponent<LanguageAutoSelection>().Set("m_languageSelections", languages).Set("m_pcLanguageSelectionFile", "language.txt");
-            systems.AddComponent<ShipUpgradeEquippableCatalogue>();
+            GameObject systems = BootScene.LoaderSystems(items, languages);
             systems.AddComponent<CustomLiveryTextures>();
             systems.AddComponent<ControllerRumble>().Set("m_rumbleMixerStamp", systems.AddComponent<Rumbler>());
             systems.AddComponent<UIPopupManager>();

@@ -16,8 +16,7 @@ public class StartTests
     public StartTests()
     {
         Host.Reset("InitialLoad");
-        m_plainLivery = ScriptableObject.CreateInstance<ShipUpgradeEquippableLiveryCatalogueItem>().Named("Livery_Plain")
-            .Set("m_category", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture).Set("m_texture", new Texture2D(4, 4));
+        m_plainLivery = BootScene.PlainLivery();
         m_liveryColours = ScriptableObject.CreateInstance<ShipUpgradeLiveryBaseTextureColourGroup>().Named("LiveryColours_Plain");
     }
 
@@ -27,9 +26,7 @@ public class StartTests
         LanguageSelection languages = ScriptableObject.CreateInstance<LanguageSelection>()
             .Set("m_supportedLanguages", new[] { new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_isDefault = true, m_forLanaguages = new SystemLanguage[0] } });
         // The game's text: English with no strings, and the font group processed strings look characters up in.
-        ProcessedLanguageData text = ScriptableObject.CreateInstance<ProcessedLanguageData>().Set("m_identifierName", "Language_Main")
-            .Set("m_allLanguages", new[] { new ProcessedLanguageData.ProcessedLanguage("en").Set("m_allStrings", new ProcessedLanguageData.PreProcessedString[0]) })
-            .Set("m_fontGroup", ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new tk2dFontData[0]));
+        ProcessedLanguageData text = BootScene.NoTexts("Language_Main");
         GameStartup startup = null;
         EngineLoop.LoadObjects(() =>
         {
@@ -64,22 +61,7 @@ public class StartTests
         return ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign")
             .Set("m_roleRequirements", new CrewRoleTypeData[0]).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
             .Set("m_startingCredits", 500).Set("m_campaignData", ScriptableObject.CreateInstance<CampaignData>().Set("m_allMissions", new CampaignMissionData[0]))
-            .Set("m_shipUpgradeSpecification", PlainShip());
-    }
-
-    // The campaign's ship: one slot, the base texture, wearing the plain livery; its livery sets put nothing on it.
-    private ShipUpgradeSpecification PlainShip()
-    {
-        ShipUpgradeSpecification.ShipSlotSpecification baseTexture = new ShipUpgradeSpecification.ShipSlotSpecification
-        {
-            m_slotReferenceName = "BaseTexture", m_category = ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture, m_defaultAdditionalKeys = new string[0]
-        }.Set("m_defaultItem", m_plainLivery);
-        ShipUpgradeSpecification.RandomLiverySetGroup[] nothing = { new ShipUpgradeSpecification.RandomLiverySetGroup
-        {
-            m_slotReferences = new string[0], m_randomItemsMustMatch = new ShipUpgradeEquippableCatalogueItem[0], m_randomItemsNonMatching = new ShipUpgradeEquippableCatalogueItem[0]
-        } };
-        return ScriptableObject.CreateInstance<ShipUpgradeSpecification>()
-            .Set("m_shipUpgradeSlots", new[] { baseTexture }).Set("m_liverySetGroups", nothing).Set("m_liverySetGroupsText", nothing);
+            .Set("m_shipUpgradeSpecification", BootScene.PlainShip(m_plainLivery));
     }
 
     [Fact]

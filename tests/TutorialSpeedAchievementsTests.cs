@@ -28,10 +28,7 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
         Host.Reset("Mission");
         ReInput.Reset();
         WingroveRoot.ClearLog();
-        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
-        AreaData area = m_startArea;
-        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
-            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        m_startArea = MissionSetup.StartArea();
     }
 
     public void Dispose()
@@ -167,24 +164,6 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
         return scene;
     }
 
-    // A mission whose one area holds the given objects, inactive until the ship arrives.
-    private MissionData OneAreaMission(System.Action<Transform> fillArea)
-    {
-        GameObject prefab = EngineLoop.BuildPrefab("Mission_Test", go =>
-        {
-            GameObject area = new GameObject("Area_Start");
-            area.transform.SetParent(go.transform, false);
-            area.SetActive(false);
-            fillArea(area.transform);
-            go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>
-            {
-                new MissionPrefab.MissionPrefabArea { m_areaToggleHierarchy = area, m_forArea = m_startArea }
-            });
-        });
-        return ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea).Set("m_missionObjectsPrefab", prefab)
-            .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
-    }
-
     private static void Press(int action)
     {
         ReInput.players.GetPlayer(0).SetButton(action, true);
@@ -203,7 +182,7 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
     [Fact]
     public void BumpersFastForwardThenSlowTimeUntilTheSlowdownBarRunsDry()
     {
-        MissionScene scene = LoadMission(OneAreaMission(area => { }));
+        MissionScene scene = LoadMission(MissionSetup.OneAreaMission(m_startArea, area => { }));
         UIInteractionStack.Instance.ChangeStack(false); // what SwitchControlMethod's gamepad button does
         EngineLoop.Frame();
         // Landed: no fast-forward yet.
@@ -238,7 +217,7 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
         float AccuracyAfter(System.Action<SaveData> record)
         {
             NewScene();
-            LoadMission(OneAreaMission(area => Host.Add<RecentDeathsDifficultyModifier>("RecentDeaths", area)
+            LoadMission(MissionSetup.OneAreaMission(m_startArea, area => Host.Add<RecentDeathsDifficultyModifier>("RecentDeaths", area)
                 .Set("m_influencer", Host.Add<BalanceReactionInfluencer>("Influence", area).Set("m_influence", 1f))), record);
             EngineLoop.Frames(600);
             return MissionManager.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
@@ -263,7 +242,7 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
     [Fact]
     public void ResearchChoosesTheDifficultySettingAndAGoodHistoryMovesItUp()
     {
-        LoadMission(OneAreaMission(area => { }), save =>
+        LoadMission(MissionSetup.OneAreaMission(m_startArea, area => { }), save =>
         {
             save.ModifyResearch(50);
             for (int i = 0; i < 5; i++)
@@ -282,7 +261,7 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
     public void FightersDestroyedReachTheTargetAndTheDebriefStartAwardsTheAchievement()
     {
         List<DamageableFighterShipHull> fighters = new List<DamageableFighterShipHull>();
-        LoadMission(OneAreaMission(area => { }), extra: scene =>
+        LoadMission(MissionSetup.OneAreaMission(m_startArea, area => { }), extra: scene =>
         {
             Host.Add<AchievementMonitor>("Achievements").Set("m_statAchievements", new[]
             {
@@ -323,7 +302,7 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
     public void TutorialCreatesItsObjectiveBlocksSpeedWaitsAndCompletesIt()
     {
         TutorialPlaylist tutorial = null;
-        MissionScene scene = LoadMission(OneAreaMission(area => { }), extra: s =>
+        MissionScene scene = LoadMission(MissionSetup.OneAreaMission(m_startArea, area => { }), extra: s =>
         {
             Transform root = new GameObject("Tutorial").transform;
             root.gameObject.SetActive(false);
@@ -366,7 +345,7 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
     public void CutscenePlaysItsStepsInOrderAndTheInMissionCutsceneHidesTheUIWhileItPlays()
     {
         CutscenePlaylist playlist = null;
-        MissionScene scene = LoadMission(OneAreaMission(area =>
+        MissionScene scene = LoadMission(MissionSetup.OneAreaMission(m_startArea, area =>
         {
             AnimationClip clip = new AnimationClip().Named("Flyby");
             clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0, 0, 2, 1));

@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using GarvoFen;
+using JalreFen;
+using UnityEngine;
+using WingroveAudio;
+
+/// Shared builders for the mission scene's data: the start area and a mission of that one area.
+/// (Named apart from the MissionScene classes some tests keep for what their scene holds.)
+public static class MissionSetup
+{
+    /// The start area, with its own prefab: its information and sky, no exits.
+    public static AreaData StartArea()
+    {
+        AreaData area = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
+        area.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
+            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        return area;
+    }
+
+    /// A mission of the one start area, its objects prefab holding the area's (inactive) hierarchy,
+    /// which fillArea may fill.
+    public static MissionData OneAreaMission(AreaData startArea, System.Action<Transform> fillArea = null)
+    {
+        GameObject prefab = EngineLoop.BuildPrefab("Mission_Test", go =>
+        {
+            GameObject area = new GameObject("Area_Start");
+            area.transform.SetParent(go.transform, false);
+            area.SetActive(false);
+            fillArea?.Invoke(area.transform);
+            go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>
+            {
+                new MissionPrefab.MissionPrefabArea { m_areaToggleHierarchy = area, m_forArea = startArea }
+            });
+        });
+        return ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", startArea).Set("m_missionObjectsPrefab", prefab)
+            .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = startArea } });
+    }
+
+    // ---- the boot systems a mission scene needs ----
+
+    /// The system prefab as the boot scene leaves it for a mission: audio, with the music mixer's
+    /// soundtrack group the music rules listen to (the given object, or a new one; no mixers at all
+    /// without musicMixer), pools, language, the scene loader, the save (withSystemData: its system
+    /// data too), the game state and the music rules' catalogue. The caller adds what its scene
+    /// needs besides, and keeps it over scene loads.
+    public static GameObject MissionSystems(bool withSystemData = false, bool musicMixer = true, GameObject soundtrack = null)
+    {
+        GameObject systems = new GameObject("SystemPrefab");
+        WingroveRoot root = systems.AddComponent<WingroveRoot>();
+        if (musicMixer)
+        {
+            Transform mixer = new GameObject("MainMixer").transform;
+            mixer.SetParent(root.transform, false);
+            Transform music = new GameObject("MusicMixer").transform;
+            music.SetParent(mixer, false);
+            if (soundtrack == null) soundtrack = new GameObject("Soundtrack");
+            soundtrack.transform.SetParent(music, false);
+            soundtrack.AddComponent<WingroveGroupInformation>();
+        }
+        systems.AddComponent<PoolManager>();
+        systems.AddComponent<TexturePool>();
+        systems.AddComponent<LanguageCatalogue>();
+        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
+        SaveTypeAccess save = systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>());
+        if (withSystemData) save.Set("m_systemData", systems.AddComponent<SystemDataContainer>());
+        systems.AddComponent<CurrentGameState>();
+        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        return systems;
+    }
+
+    /// Every flash the flash catalogue holds.
+    public static readonly string[] FlashSettings =
+    {
+        "m_damageHitFlash", "m_damageHitFlashAlreadyDestroyed", "m_lowHealthFlash", "m_lowHealthFlashSystem", "m_criticalHealthFlash",
+        "m_destroyedFlash", "m_irradiatedState", "m_beingIrradiatedFlash", "m_healingFlash", "m_healCompleteFlash", "m_oxygenDamageFlash", "m_frozenDeathFlash",
+    };
+
+    /// The flash catalogue: one plain setting for every flash, or (oneEach) a plain setting of its own
+    /// for each, named after it.
+    public static FlashCatalogue AddFlashCatalogue(GameObject systems, bool oneEach = false)
+    {
+        FlashCatalogue flashes = systems.AddComponent<FlashCatalogue>();
+        FlashManagerFlashSetting flash = oneEach ? null : ScriptableObject.CreateInstance<FlashManagerFlashSetting>();
+        foreach (string setting in FlashSettings)
+        {
+            flashes.Set(setting, oneEach ? ScriptableObject.CreateInstance<FlashManagerFlashSetting>().Named(setting) : flash);
+        }
+        return flashes;
+    }
+
+    // ---- what the mission scene holds around the player's ship ----
+
+    /// The ship spawner (of the given ship, with its cargo bay blocker), a crew spawner with no crew
+    /// shortcuts, and the ContextControl over them with its hooks and UI nodes; withCameras gives it
+    /// a main and a 2D UI camera.
+    public static ContextControl AddContextControl(ShipSystems ship, bool withCameras = false)
+    {
+        PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", ship)
+            .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
+        CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
+            .Set("m_shortcutButtons", new UIInteractionFilterButtonPressForUISelectable[0]);
+        ContextControl context = Host.Add<ContextControl>("ContextControl")
+            .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew);
+        if (withCameras)
+        {
+            context.Set("m_mainCamera", Host.Add<Camera>("MainCamera")).Set("m_main2DUICamera", Host.Add<Camera>("UICamera"));
+        }
+        return context.Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
+            .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
+            .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
+            .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
+            .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
+    }
+
+    /// A mission of the start area alone whose objects prefab holds no areas.
+    public static MissionData NoAreaMission(AreaData startArea)
+    {
+        return ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", startArea)
+            .Set("m_missionObjectsPrefab", EngineLoop.BuildPrefab("Mission_Test", go => go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>())))
+            .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = startArea } });
+    }
+}
