@@ -1,0 +1,177 @@
+using GarvoFen;
+using JalreFen;
+using Rewired;
+using UnityEngine;
+using WingroveAudio;
+using Xunit;
+
+/// Job 28 (issue #12): passengers embark at the station the ship is landed at, and disembark at
+/// their destination. The crew's mission scene (CrewScene) with a cargo bay and its door, the
+/// passenger enter nodes, one passenger seat, the CCTV with its camera controller, and the ship
+/// landed at the mission's start station.
+[Collection("engine")]
+public class EmbarkDisembarkTests : System.IDisposable
+{
+    private const string EnterSeat = "EnterSeat", ExitSeat = "ExitSeat";
+    private CrewScene.MissionObjects m_scene;
+    private PassengerSeatStation m_seat;
+    private LandableStation m_dock;
+    private AreaData m_startArea;
+    private ShipCameraController m_cameras;
+    private GameObject m_controlsBlocked, m_hideableUI;
+
+    public EmbarkDisembarkTests()
+    {
+        Host.Reset("Mission");
+        Input.Reset();
+        ReInput.Reset();
+        WingroveRoot.ClearLog();
+    }
+
+    public void Dispose()
+    {
+        Input.Reset();
+        ReInput.Reset();
+    }
+
+    private static T Child<T>(string name, Transform parent) where T : Component
+    {
+        return Host.Add<T>(name, parent);
+    }
+
+    private static GameObject Empty(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    // Idle, and the seat's enter, seated and exit states, each relaying to CharacterAnimation.
+    private static RuntimeAnimatorController SeatAnimations()
+    {
+        RuntimeAnimatorController controller = new RuntimeAnimatorController();
+        StateMachineBehaviour relay = ScriptableObject.CreateInstance<CharacterAnimationStateBehaviour>();
+        AnimatorControllerLayer layer = controller.AddLayer("Base Layer");
+        layer.AddState("Idle", 1f, true, null, relay);
+        layer.AddState(EnterSeat, 0.5f, false, "Station", relay);
+        layer.AddState("AtStation", 1f, true, "Station", relay);
+        layer.AddState(ExitSeat, 0.5f, false, "Station", relay);
+        layer.AddTransition(null, EnterSeat, AnimatorCondition.If(EnterSeat)).AddTransition(EnterSeat, "AtStation", 1f)
+            .AddTransition(null, ExitSeat, AnimatorCondition.If(ExitSeat)).AddTransition(ExitSeat, "Idle", 1f);
+        return controller;
+    }
+
+    // The cargo bay and its door at (4, 0, 0), the passengers' way in from the dock, a passenger
+    // seat (in the hierarchy the passenger missions switch on) and the ship's cameras.
+    private void FitShip(CrewScene.MissionObjects s)
+    {
+        ShipRoomArea cargoBay = Child<ShipRoomArea>("CargoBay", s.Ship.transform).Set("m_roomPosition", s.Ship.transform);
+        ShipExternalDoor door = Child<ShipExternalDoor>("CargoDoor", s.Ship.transform).Set("m_room", cargoBay).Set("m_openAnimation", new AnimationClip().Named("Open"))
+            .Set("m_closeAnimation", new AnimationClip().Named("Close")).Set("m_audioVoice", Child<WingroveAudioVoice>("DoorVoice", s.Ship.transform))
+            .Set("m_breachPoint", Empty("Breach", s.Ship.transform).transform).Set("m_dragEffectEnable", Empty("Drag", s.Ship.transform));
+        door.transform.localPosition = new Vector3(4, 0, 0);
+        door.Set("m_animation", door.gameObject.AddComponent<Animation>()).Set("m_physicsBlocker", door.gameObject.AddComponent<BoxCollider>());
+        Transform enter = Empty("PassengerEnter", s.Ship.transform).transform, enterTarget = Empty("PassengerEnterTarget", s.Ship.transform).transform;
+        enter.localPosition = new Vector3(4, 0, 0);
+        enterTarget.localPosition = new Vector3(2, 0, 0);
+        s.Ship.Set("m_externalDoor", door).Set("m_roomLookup", Child<ShipRoomLookup>("Rooms", s.Ship.transform).Set("m_allRooms", new[] { cargoBay }).Set("m_cargoBay", cargoBay))
+            .Set("m_purgeSystem", s.SystemsAtRest.AddComponent<ShipPurgeAtmosphereSystem>()).Set("m_looseItemsTransform", Empty("LooseItems", s.Ship.transform).transform)
+            .Set("m_passengerEnterNode", enter).Set("m_passengerEnterTargetNode", enterTarget);
+
+        GameObject seats = Empty("PassengerSeats", s.Ship.transform);
+        m_seat = Child<PassengerSeatStation>("PassengerSeat", seats.transform);
+        m_seat.transform.localPosition = new Vector3(-3, 0, -3);
+        InteractionPosition spot = Child<InteractionPosition>("Spot", m_seat.transform);
+        spot.transform.localPosition = new Vector3(0, 0, -1);
+        m_seat.Set("m_selectableItem", m_seat.gameObject.AddComponent<InteractiveItemUISelectable>()
+                .Set("m_outlineMesh", Child<FlashManager>("Outline", m_seat.transform).Set("m_renderers", new Renderer[0])).Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]))
+            .Set("m_interactionStartPositions", new[] { spot }).Set("m_skillEffects", new SkillEffectEnabler[0]).Set("m_stationType", ShipStations.StationType.PassengerSeat)
+            .Set("m_enterStationTrigger", EnterSeat).Set("m_exitStationTrigger", ExitSeat);
+        s.SystemsAtRest.GetComponent<ShipStations>().Set("m_passengerStations", new[] { m_seat }).Set("m_passengerSeatHierarchy", seats);
+
+        m_cameras = Child<ShipCameraController>("Cameras", s.Ship.transform);
+        foreach (string camera in new[] { "m_interiorCameraCloseUp", "m_interiorCamera", "m_exteriorCameraLanded", "m_exteriorCameraOrbit01", "m_exteriorCameraOrbit02",
+            "m_exteriorCameraOrbit03", "m_exteriorCameraOrbit04", "m_targetingModeCamera", "m_hyperJumpCamera" })
+        {
+            m_cameras.Set(camera, Child<ShipCamera>(camera, m_cameras.transform));
+        }
+        s.Ship.Set("m_cameraController", m_cameras);
+    }
+
+    // The mission with the ship landed at its start station (the dock), one crewman, and the
+    // passenger spawner; more adds what the test needs once the scene stands.
+    private void LoadMission(System.Action more)
+    {
+        CrewRoleTypeData pilot = CrewScene.Role("CrewRole_Pilot");
+        CrewRoleTypeData passenger = CrewScene.Role("CrewRole_Passenger");
+        MissionData mission = MissionSetup.OneAreaMission(m_startArea = MissionSetup.StartArea());
+        EngineLoop.LoadObjects(() => CrewScene.LoadMissionSystems());
+        CrewScene.RegisterCrewCatalogues(new[] { pilot }, () => ScriptableObject.CreateInstance<GameDifficultySettings>()
+            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_passengerHealthMultiplier = 1f } }));
+        SaveTypeAccess.Instance.GetCampaignData().New();
+        SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(pilot));
+        EngineLoop.LoadObjects(() =>
+        {
+            m_scene = CrewScene.AddMissionObjects(mission, fitShip: FitShip);
+            m_scene.Ship.GetCCTV().Set("m_cameraController", m_cameras).Set("m_cctvCameras", new[] { Empty("Cctv", m_scene.Ship.transform) });
+            Host.Add<PassengerSpawner>("Passengers").Set("m_passengerRoleType", passenger).Set("m_passengerAppearences", new CrewMemberDataScriptableObject[0])
+                .Set("m_passengerPrefab", CrewScene.CrewAvatarPrefab(animatorController: SeatAnimations()));
+            m_controlsBlocked = new GameObject("ControlsBlocked");
+            m_hideableUI = GameObject.Find("HideableUI");
+            GameObject.Find("ContextControl").GetComponent<ContextControl>().Set("m_blockGameControls", m_controlsBlocked);
+            m_dock = Host.Add<LandableStation>("Dock").Set("m_isMissionStart", true);
+            more();
+        });
+        EngineLoop.Frames(2);
+    }
+
+    // Job 28: the mission's embark event, with the ship landed at its station, brings a passenger
+    // in through the cargo door, with controls and UI locked, into the free seat.
+    [Fact]
+    public void APassengerEmbarksAtTheDockThroughTheCargoDoorIntoTheFreeSeat()
+    {
+        MissionEventActionEmbarkPassengers embark = null;
+        LoadMission(() => embark = Host.Add<MissionEventActionEmbarkPassengers>("Embark").Set("m_numPassengers", 1).Set("m_station", m_dock)
+            .Set("m_spawnUnder", m_scene.Ship.transform).Set("m_specifyPassengers", new CrewMemberDataScriptableObject[0]));
+        Assert.Same(m_dock, m_scene.Ship.GetNavigationSystem().GetLandedAt());
+
+        embark.PerformAction();
+        CharacterAvatar passenger = PassengerSpawner.Instance.GetAllPassengers()[0];
+        Assert.False(m_dock.IsCurrentlyLandable());
+        EngineLoop.Frames(2); // the order runs, then the door sees the request
+        Assert.True(m_controlsBlocked.activeSelf);
+        Assert.False(m_hideableUI.activeSelf);
+        Assert.True(m_scene.Ship.GetCargoBayDoor().IsOpen());
+
+        Assert.True(EngineLoop.RunUntil(() => m_seat.GetOccupiedBy() == passenger, 20 * 60));
+        Assert.True(EngineLoop.RunUntil(() => !m_controlsBlocked.activeSelf, 60));
+        Assert.True(m_hideableUI.activeSelf);
+        Assert.Equal(CharacterMovementController.MovementMode.Locked, passenger.GetMovementController().GetCurrentMovementMode());
+        Assert.False(m_scene.Ship.GetCargoBayDoor().IsOpen());
+        Assert.Equal(ShipCameraController.CameraMode.Interior, m_cameras.GetMode());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 28: a passenger mission seats its passenger; landed at the destination, the passenger
+    // leaves the seat, walks out through the cargo door onto the station, and the objective is met.
+    [Fact]
+    public void APassengerDisembarksThroughTheCargoDoorAtTheDestinationAndTheObjectiveCompletes()
+    {
+        LoadMission(() => { });
+        MissionObjectiveTransportPassenger objective = null;
+        EngineLoop.LoadObjects(() => objective = Host.Add<MissionObjectiveTransportPassenger>("TransportPassenger")
+            .Set("m_numPassengersTMP", 1).Set("m_rescueMinimum", 1).Set("m_targetLandable", m_dock).Set("m_targetArea", m_startArea));
+        CharacterAvatar passenger = PassengerSpawner.Instance.GetAllPassengers()[0];
+        Assert.Same(m_seat, passenger.GetInMissionController().GetCurrentStation());
+        Assert.True(m_dock.IsCurrentlyLandable());
+
+        Assert.True(EngineLoop.RunUntil(() => m_scene.Ship.GetCargoBayDoor().IsOpen(), 10 * 60));
+        Assert.Null(m_seat.GetOccupiedBy());
+        Assert.True(EngineLoop.RunUntil(() => passenger.GetInstructionRunner().IsIdle(), 10 * 60));
+        Assert.Equal(CharacterMovementController.MovementMode.ExternalLandableStation, passenger.GetMovementController().GetCurrentMovementMode());
+        EngineLoop.Frames(2);
+        Assert.False(m_scene.Ship.GetCargoBayDoor().IsOpen());
+        Assert.Equal(ObjectiveManager.MissionObjectiveState.Complete, objective.GetCurrentObjectiveStateInternal());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
