@@ -222,8 +222,9 @@ public static class CrewScene
     }
 
     // ---- The boot systems for a mission with crew: audio, pools, language, the save (withSystemData:
-    // its system data too), the crew's catalogues, flashes, input and the crew portrait booth. ----
-    public static void LoadMissionSystems(bool withSystemData = false)
+    // its system data too), the crew's catalogues, flashes, input, what addSystems adds besides, and
+    // the crew portrait booth. ----
+    public static void LoadMissionSystems(bool withSystemData = false, System.Action<GameObject> addSystems = null)
     {
         GameObject systems = MissionSetup.MissionSystems(withSystemData);
         systems.AddComponent<CrewRoleCatalogue>().Set("m_xpRequiredPerLevel", new[] { 100, 200 });
@@ -239,6 +240,7 @@ public static class CrewScene
         systems.AddComponent<UIInteractionStack>();
         systems.AddComponent<MouseEventGenerator>();
         systems.AddComponent<RewiredEventGenerator>();
+        addSystems?.Invoke(systems);
         // The portrait booth the crew panels take their pictures from.
         CharacterAvatarPhotoBooth booth = Child<CharacterAvatarPhotoBooth>("AvatarBooth", systems.transform);
         booth.Set("m_camera", booth.gameObject.AddComponent<Camera>()).Set("m_characterGraphicsNode", booth.transform)

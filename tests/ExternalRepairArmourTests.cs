@@ -245,16 +245,7 @@ public class ExternalRepairArmourTests : System.IDisposable
     // The fire manager over the deck's grid, lighting plain fire pieces.
     private static void Fires(CrewScene.MissionObjects s)
     {
-        GameObject firePrefab = EngineLoop.BuildPrefab("FirePiece", go =>
-        {
-            OnBoardFirePiece piece = go.AddComponent<OnBoardFirePiece>();
-            go.AddComponent<SphereCollider>();
-            piece.Set("m_fireIncreaseAmount", 1f).Set("m_fireDecreaseOxygenSpeed", 2f).Set("m_timeToSpawnOtherFire", 1000f)
-                .Set("m_fireInteractive", go.AddComponent<FireInteractive>().Set("m_firePiece", piece))
-                .Set("m_effectController", go.AddComponent<FireEffectController>().Set("m_smoulderEffect", Host.Add<ParticleSystem>("Smoulder", go.transform))
-                    .Set("m_bigFireEffect", Host.Add<ParticleSystem>("Big", go.transform)).Set("m_putOutEffect", Host.Add<ParticleSystem>("PutOut", go.transform))
-                    .Set("m_audioVoice", go.AddComponent<WingroveAudioVoice>()));
-        });
+        GameObject firePrefab = MissionSetup.FirePiecePrefab();
         OnBoardFireManager fires = Host.Add<OnBoardFireManager>("Fires", s.Ship.transform).Set("m_onBoardGrid", s.Ship.GetComponentInChildren<OnBoardCombatShipTacticalGrid>())
             .Set("m_fireFX", firePrefab).Set("m_audioVoice", s.Ship.gameObject.AddComponent<WingroveAudioVoice>()).Set("m_balance", s.Ship.gameObject.AddComponent<BalanceReactionInfluencer>());
         s.Ship.Set("m_fireManager", fires);

@@ -112,6 +112,22 @@ public static class MissionSetup
             .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
     }
 
+    /// A plain fire piece, as the fire manager lights it: slow to spread, put out through its
+    /// interactive, its effects bare particle systems.
+    public static GameObject FirePiecePrefab()
+    {
+        return EngineLoop.BuildPrefab("FirePiece", go =>
+        {
+            OnBoardFirePiece piece = go.AddComponent<OnBoardFirePiece>();
+            go.AddComponent<SphereCollider>();
+            piece.Set("m_fireIncreaseAmount", 1f).Set("m_fireDecreaseOxygenSpeed", 2f).Set("m_timeToSpawnOtherFire", 1000f)
+                .Set("m_fireInteractive", go.AddComponent<FireInteractive>().Set("m_firePiece", piece))
+                .Set("m_effectController", go.AddComponent<FireEffectController>().Set("m_smoulderEffect", Host.Add<ParticleSystem>("Smoulder", go.transform))
+                    .Set("m_bigFireEffect", Host.Add<ParticleSystem>("Big", go.transform)).Set("m_putOutEffect", Host.Add<ParticleSystem>("PutOut", go.transform))
+                    .Set("m_audioVoice", go.AddComponent<WingroveAudioVoice>()));
+        });
+    }
+
     /// A mission of the start area alone whose objects prefab holds no areas.
     public static MissionData NoAreaMission(AreaData startArea)
     {

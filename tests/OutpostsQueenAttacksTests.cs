@@ -50,16 +50,7 @@ public class OutpostsQueenAttacksTests
     // The systems the boot scene left behind, with the pooled huge explosion.
     private static void LoadSystems()
     {
-        GameObject systems = new GameObject("SystemPrefab");
-        WingroveRoot root = systems.AddComponent<WingroveRoot>();
-        Empty("Soundtrack", Empty("MusicMixer", Empty("MainMixer", root.transform).transform).transform).AddComponent<WingroveGroupInformation>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
+        GameObject systems = MissionSetup.MissionSystems();
         CommonObjectPoolReferences effects = systems.AddComponent<CommonObjectPoolReferences>();
         foreach (string fx in new[] { "m_fxEnergyVsHull", "m_fxProjectileVsHull", "m_fxEnergyVsShield", "m_fxProjectileVsShield", "m_fxExplosionExtraHuge",
             "m_fxExplosionHuge", "m_fxExplosionLarge", "m_fxExplosionMed", "m_fxExplosionMegaWeapon", "m_fxExplosionPlasmaLance", "m_fxExplosionMissileImpact" })
@@ -125,23 +116,6 @@ public class OutpostsQueenAttacksTests
             .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
         ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
         return ship;
-    }
-
-    // A mission whose one area holds the given objects, inactive until the ship arrives.
-    private MissionData OneAreaMission(System.Action<Transform> fillArea)
-    {
-        GameObject prefab = EngineLoop.BuildPrefab("Mission_Test", go =>
-        {
-            GameObject area = Empty("Area_Start", go.transform);
-            area.SetActive(false);
-            fillArea(area.transform);
-            go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>
-            {
-                new MissionPrefab.MissionPrefabArea { m_areaToggleHierarchy = area, m_forArea = m_startArea }
-            });
-        });
-        return ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea).Set("m_missionObjectsPrefab", prefab)
-            .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
     }
 
     // ---- The outpost and the queen ----
@@ -220,7 +194,7 @@ public class OutpostsQueenAttacksTests
         });
         PhasmidOutpost outpost = null;
         MissionObjectiveReachArea reach = null;
-        ShipSystems ship = LoadMission(OneAreaMission(area =>
+        ShipSystems ship = LoadMission(MissionSetup.OneAreaMission(m_startArea, area =>
         {
             reach = Host.Add<MissionObjectiveReachArea>("ReachArea", area).Set("m_forArea", m_startArea);
             outpost = Outpost(area);
@@ -361,7 +335,7 @@ public class OutpostsQueenAttacksTests
         PhasmidChampionData grub = Champion(ShipPrefab("Fighter"));
         // A seed whose roll lets the champion show up in this area (an even chance at neutral balance).
         Random.InitState(1);
-        LoadMission(OneAreaMission(area =>
+        LoadMission(MissionSetup.OneAreaMission(m_startArea, area =>
         {
             MissionObjectLocator locator = Host.Add<MissionObjectLocator>("ChampionLocator", area);
             Host.Add<PhasmidChampionSpawner>("ChampionSpawner", area).Set("m_autoStart", true).Set("m_chanceOfSpawn", 1f).Set("m_locator", locator)
@@ -402,90 +376,18 @@ public class OutpostsQueenAttacksTests
     private NavMeshArea m_deck;
     private WalkCollider m_floor;
 
-    private static CrewRoleTypeData Role(string id)
-    {
-        return ScriptableObject.CreateInstance<CrewRoleTypeData>().Named(id).Set("m_roleIdentifier", id)
-            .Set("m_skillAbilities", new CrewSkillAbilityBool[0]).Set("m_skillImprovements", new CrewSkillAbilityFloat[0]);
-    }
-
     private static T Child<T>(string name, Transform parent) where T : Component
     {
         return Host.Add<T>(name, parent);
     }
 
-    private static SkinnedMeshRenderer Skin(string name, Transform parent)
-    {
-        SkinnedMeshRenderer r = Child<SkinnedMeshRenderer>(name, parent);
-        r.sharedMaterial = new Material(Shader.Find("Character"));
-        return r;
-    }
-
-    // ---- The crew's catalogues: a name, backstories, one look and no gear. ----
-    private void RegisterCrewCatalogueItems()
-    {
-        m_pilot.AddToCatalogue();
-        m_engineer.AddToCatalogue();
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign")
-            .Set("m_roleRequirements", new[] { m_pilot, m_engineer }).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
-            .Set("m_difficultySettings", ScriptableObject.CreateInstance<GameDifficultySettings>().Set("m_difficultySettings", new[]
-            {
-                new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable(), m_minBoardersTotal = 1, m_maxBoardersTotal = 1 },
-            }))
-            .Set("m_shipUpgradeSpecification", ScriptableObject.CreateInstance<ShipUpgradeSpecification>().Set("m_shipUpgradeSlots", new ShipUpgradeSpecification.ShipSlotSpecification[0])
-                .Set("m_liverySetGroups", new ShipUpgradeSpecification.RandomLiverySetGroup[0]).Set("m_liverySetGroupsText", new ShipUpgradeSpecification.RandomLiverySetGroup[0]))
-            .AddToCatalogue();
-        ScriptableObject.CreateInstance<ProcessedLanguageData>().Set("m_identifierName", "Text_Crew")
-            .Set("m_allLanguages", new[] { new ProcessedLanguageData.ProcessedLanguage("en").Set("m_allStrings", new ProcessedLanguageData.PreProcessedString[0]) })
-            .Set("m_fontGroup", ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new tk2dFontData[0])).AddToCatalogue();
-        ScriptableObject.CreateInstance<CrewNamesCatalogueItem>().Set("m_surnamesText", new TextAsset("Okafor"))
-            .Set("m_firstNamesMaleText", new TextAsset("Tomas")).Set("m_firstNamesFemaleText", new TextAsset("Ada")).AddToCatalogue();
-        foreach (string group in new[] { "upbringing", "hobby" })
-        {
-            ScriptableObject.CreateInstance<CrewMemberBackstoryGroupType>().Set("m_backstoryIdentifier", group).Set("m_namedText", group)
-                .Set("m_allItems", new List<string> { group + "_a" }).AddToCatalogue();
-        }
-        // Standard gear for every slot. No trigger physics puts the crew in a room's air here, so the
-        // suit's vacuum resistance keeps them breathing.
-        foreach (CrewEquipmentCatalogueItem.CrewEquipmentType type in System.Enum.GetValues(typeof(CrewEquipmentCatalogueItem.CrewEquipmentType)))
-        {
-            ScriptableObject.CreateInstance<CrewEquipmentCatalogueItem>().Named("CrewEquipment_" + type + "_Standard").Set("m_equipmentType", type)
-                .Set("m_isDefaultItem", true).Set("m_vacuumResistanceValue", type == CrewEquipmentCatalogueItem.CrewEquipmentType.Clothing ? 100000 : 0).Set("m_icon", new Texture2D(1, 1)).Set("m_texture", new Texture2D(1, 1)).AddToCatalogue();
-        }
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemModelType>().Named("Model_A").Set("m_modelTypeIndex", 0)
-            .Set("m_jabberVoices", new[] { "JABBER" }).Set("m_jabberYelps", new[] { "YELP" }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemSkin>().Named("Skin_A").Set("m_potentialHairColours", new int[0]).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairMesh>().Named("Hair_A").AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairMesh>().Named("Beard_None").Set("m_isFacialHair", true).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemEyeVariant>().Named("Eyes_A").Set("m_colourVariants", new[]
-        {
-            new CharacterAppearanceCatalogueItemEyeVariant.VariantColour { m_skinColourTextures = new[] { new Texture2D(1, 1) } },
-        }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemMouthVariant>().Named("Mouth_A").Set("m_skinColourTextures", new[] { new Texture2D(1, 1) }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairColour>().Named("HairColour_A").Set("m_possibleOtherFacialHairColours", new int[0]).AddToCatalogue();
-    }
-
     // ---- The crew avatar prefab: every character part the mission's crew code reads. ----
-    private static void DressGraphics(GameObject root, CharacterAvatar avatar, bool battlestation)
-    {
-        CharacterGraphics graphics = root.AddComponent<CharacterGraphics>();
-        SkinnedMeshRenderer male = Skin("Male", root.transform), female = Skin("Female", root.transform), suit = Skin("Suit", root.transform);
-        graphics.Set("m_renderer", new[] { male, female }).Set("m_rendererSpaceSuit", new[] { suit }).Set("m_gearRenderer", new[] { Skin("Gear", root.transform) })
-            .Set("m_modelMale", male.gameObject).Set("m_modelFemale", female.gameObject).Set("m_modelSpaceSuit", suit.gameObject)
-            .Set("m_avatar", avatar).Set("m_hairMesh", Skin("Hair", root.transform)).Set("m_facialHairMesh", Skin("Beard", root.transform))
-            .Set("m_hairEnable", Empty("HairOn", root.transform)).Set("m_facialHairEnable", Empty("BeardOn", root.transform))
-            .Set("m_bootsRenderer", Skin("Boots", root.transform)).Set("m_glovesRenderer", Skin("Gloves", root.transform))
-            .Set("m_headgearRenderer", Skin("Headgear", root.transform)).Set("m_holsterRenderer", Skin("Holster", root.transform))
-            .Set("m_holdItemTransform", Empty("HoldRight", root.transform).transform).Set("m_holdItemTransformLeft", Empty("HoldLeft", root.transform).transform)
-            .Set("m_battlestationMode", battlestation);
-        avatar.Set("m_characterGraphics", graphics);
-    }
-
     private static GameObject CrewAvatarPrefab()
     {
         return EngineLoop.BuildPrefab("Crewman", root =>
         {
             CharacterAvatar avatar = root.AddComponent<CharacterAvatar>();
-            DressGraphics(root, avatar, false);
+            CrewScene.DressGraphics(root, avatar, false);
             FlashManager flashes = root.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0]);
             CharacterMovementController movement = root.AddComponent<CharacterMovementController>().Set("m_avatar", avatar);
             InstructionRunner runner = root.AddComponent<InstructionRunner>();
@@ -525,86 +427,16 @@ public class OutpostsQueenAttacksTests
         });
     }
 
-    // ---- The crew panel prefab: a card with its bars, texts, portrait and state displays. ----
-    private static SetActiveWrapper Toggle(string name, Transform parent)
-    {
-        return Child<SetActiveWrapper>(name, parent);
-    }
-
-    private static GameObject CrewPanelPrefab()
-    {
-        return EngineLoop.BuildPrefab("CrewPanel", root =>
-        {
-            Transform t = root.transform;
-            root.AddComponent<BoxCollider>().size = new Vector3(2, 1, 0.1f);
-            CrewMemberUISelectable select = root.AddComponent<CrewMemberUISelectable>().Set("m_hoverHierarchy", Empty("Hover", t));
-            MeshRenderer portrait = Child<MeshRenderer>("Portrait", t), portraitDead = Child<MeshRenderer>("PortraitDead", t);
-            portrait.sharedMaterial = new Material(Shader.Find("Portrait"));
-            portraitDead.sharedMaterial = new Material(Shader.Find("Portrait"));
-            root.AddComponent<CrewMemberDisplayUIPanel>()
-                .Set("m_healthBar", Child<ScalingProgressBar>("Health", t)).Set("m_oxygenBar", Child<ScalingProgressBar>("Oxygen", t))
-                .Set("m_radiationBar", Child<ScalingProgressBar>("Radiation", t)).Set("m_selectedHighlight", Empty("Selected", t))
-                .Set("m_selectButton", select).Set("m_currentStationIcons", new tk2dBaseSprite[] { Child<tk2dSprite>("StationIcon", t) })
-                .Set("m_speechHierarchy", Empty("Speech", t)).Set("m_speechTextMesh", Child<tk2dTextMeshMulti>("SpeechText", t))
-                .Set("m_numberTextMesh", Child<tk2dTextMeshMulti>("Number", t)).Set("m_nameTextMesh", Child<tk2dTextMeshMulti>("Name", t))
-                .Set("m_portraitRenderer", portrait).Set("m_portraitRendererDead", portraitDead)
-                .Set("m_roleDisplay", Child<CrewMemberRoleDisplay>("Role", t).Set("m_singleSkillHierarchy", Empty("Single", t)).Set("m_dualSkillHierarchy", Empty("Dual", t))
-                    .Set("m_primarySkillSprites", new tk2dSprite[0]).Set("m_secondarySkillSprite", new tk2dSprite[0])
-                    .Set("m_primarySkillLevels", new tk2dTextMeshMulti[0]).Set("m_secondarySkillLevels", new tk2dTextMeshMulti[0]))
-                .Set("m_progressSprite", Child<tk2dRadialSprite>("Progress", t)).Set("m_flashManager", Child<FlashManager>("Flash", t).Set("m_renderers", new Renderer[0]))
-                .Set("m_incapacitatedCountdown", Empty("Countdown", t)).Set("m_incapacitatedCountdownNumberText", Child<tk2dTextMeshMulti>("CountdownText", t))
-                .Set("m_deadDisplay", Empty("Dead", t)).Set("m_radiationDamageActive", Toggle("Radiation", t)).Set("m_oxygenDamageActive", Toggle("NoOxygen", t))
-                .Set("m_looseInSpaceActive", Toggle("Loose", t)).Set("m_oxygenDamageTimerActive", Toggle("OxygenTimer", t))
-                .Set("m_oxygenTimer", Child<tk2dTextMeshMulti>("OxygenTimerText", t)).Set("m_actionProgress", Toggle("Action", t))
-                .Set("m_actionProgressIcons", new tk2dBaseSprite[0]).Set("m_selectedSetActive", Toggle("SelectedOn", t))
-                .Set("m_stationIconSetActive", Toggle("StationOn", t)).Set("m_deadDisplaySetActive", Toggle("DeadOn", t))
-                .Set("m_incapacitatedSetActive", Toggle("IncapacitatedOn", t)).Set("m_backgroundDefault", Toggle("Back", t))
-                .Set("m_backgroundInDanger", Toggle("BackDanger", t))
-                .Set("m_skillIconsSelectable", new SetActiveWrapper[0]).Set("m_skillIconsNotSelectable", new SetActiveWrapper[0]);
-            root.AddComponent<HintArrowNamedPointable>();
-        });
-    }
-
     // ---- The boot systems, the crew in the save, and the mission scene. ----
-    private void LoadCrewSystems()
-    {
-        GameObject systems = new GameObject("SystemPrefab");
-        WingroveRoot root = systems.AddComponent<WingroveRoot>();
-        Empty("Soundtrack", Empty("MusicMixer", Empty("MainMixer", root.transform).transform).transform).AddComponent<WingroveGroupInformation>();
-        systems.AddComponent<PoolManager>();
-        systems.AddComponent<TexturePool>();
-        systems.AddComponent<LanguageCatalogue>();
-        systems.AddComponent<GameSceneLoader>().Set("m_loadingIndicator", systems.AddComponent<LoadingIndicator>());
-        systems.AddComponent<SaveTypeAccess>().Set("m_mainCampaign", systems.AddComponent<SaveDataContainer>()).Set("m_systemData", systems.AddComponent<SystemDataContainer>());
-        systems.AddComponent<CurrentGameState>();
-        systems.AddComponent<MusicSelectionRulesCatalogue>();
-        systems.AddComponent<CrewRoleCatalogue>().Set("m_xpRequiredPerLevel", new[] { 100, 200 });
-        systems.AddComponent<CrewNamesCatalogue>();
-        systems.AddComponent<CrewMemberBackstoryCatalogue>().Set("m_minAge", 21).Set("m_maxAge", 50);
-        systems.AddComponent<CharacterAppearanceCatalogue>();
-        systems.AddComponent<CrewEquipmentCatalogue>();
-        FlashCatalogue flashes = systems.AddComponent<FlashCatalogue>();
-        foreach (string flash in new[] { "m_damageHitFlash", "m_damageHitFlashAlreadyDestroyed", "m_lowHealthFlash", "m_lowHealthFlashSystem", "m_criticalHealthFlash",
-            "m_destroyedFlash", "m_irradiatedState", "m_beingIrradiatedFlash", "m_healingFlash", "m_healCompleteFlash", "m_oxygenDamageFlash", "m_frozenDeathFlash" })
-        {
-            flashes.Set(flash, ScriptableObject.CreateInstance<FlashManagerFlashSetting>().Named(flash).Set("m_duration", 0.5f).Set("m_maxColor", Color.white));
-        }
-        systems.AddComponent<UIInteractionStack>();
-        systems.AddComponent<MouseEventGenerator>();
-        systems.AddComponent<RewiredEventGenerator>();
-        // The portrait booth the crew panels take their pictures from.
-        CharacterAvatarPhotoBooth booth = Child<CharacterAvatarPhotoBooth>("AvatarBooth", systems.transform);
-        booth.Set("m_camera", booth.gameObject.AddComponent<Camera>()).Set("m_characterGraphicsNode", booth.transform)
-            .Set("m_characterPrefab", EngineLoop.BuildPrefab("BoothCharacter", root => DressGraphics(root, root.AddComponent<CharacterAvatar>(), true)));
-        Object.DontDestroyOnLoad(systems);
-    }
-
     /// The mission scene, the ship's deck a 10 x 10 floor at the origin seen from a camera above.
     private void LoadCrewMission(System.Action fill = null, System.Action<Transform> fillArea = null)
     {
-        MissionData mission = OneAreaMission(fillArea ?? (area => { }));
-        EngineLoop.LoadObjects(LoadCrewSystems);
-        RegisterCrewCatalogueItems();
+        MissionData mission = MissionSetup.OneAreaMission(m_startArea, fillArea ?? (area => { }));
+        EngineLoop.LoadObjects(() => CrewScene.LoadMissionSystems(withSystemData: true));
+        CrewScene.RegisterCrewCatalogues(new[] { m_pilot, m_engineer }, () => ScriptableObject.CreateInstance<GameDifficultySettings>().Set("m_difficultySettings", new[]
+        {
+            new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable(), m_minBoardersTotal = 1, m_maxBoardersTotal = 1 },
+        }));
         SaveTypeAccess.Instance.GetCampaignData().New();
         SaveTypeAccess.Instance.GetSystemData().New();
         // The briefing's crew: one of each role.
@@ -643,7 +475,7 @@ public class OutpostsQueenAttacksTests
             m_deck = Child<NavMeshArea>("Deck", m_ship.transform);
             m_floor = Child<WalkCollider>("Floor", m_ship.transform).Set("m_navMeshArea", m_deck);
             m_floor.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 0.1f, 10);
-            Child<OnBoardCombatShipTacticalGrid>("TacticalGrid", m_ship.transform).Set("m_grid", Grid()).Set("m_gridSpaceSize", 1f)
+            Child<OnBoardCombatShipTacticalGrid>("TacticalGrid", m_ship.transform).Set("m_grid", CrewScene.DeckGrid(lineOfSightEverywhere: true)).Set("m_gridSpaceSize", 1f)
                 .Set("m_gridStartPositionShipLocal", new Vector3(-5, 0, -5)).Set("m_gridEndPositionShipLocal", new Vector3(6, 0, 6));
             GameObject atRest = Empty("SystemsAtRest", m_ship.transform);
             atRest.SetActive(false);
@@ -669,7 +501,7 @@ public class OutpostsQueenAttacksTests
             PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", m_ship)
                 .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
             GameObject ui = new GameObject("CrewUI");
-            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_crewmanPrefab", CrewAvatarPrefab()).Set("m_crewUIPanelPrefab", CrewPanelPrefab())
+            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_crewmanPrefab", CrewAvatarPrefab()).Set("m_crewUIPanelPrefab", CrewScene.CrewPanelPrefab())
                 .Set("m_uiHierarchy", ui.transform)
                 .Set("m_crewLost", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("CrewLost"))
                 .Set("m_crewLostMultiple", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("CrewLostMultiple")).Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
@@ -683,7 +515,7 @@ public class OutpostsQueenAttacksTests
                 .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew).Set("m_mainCamera", m_camera).Set("m_main2DUICamera", Host.Add<Camera>("UICamera"))
                 .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
                 .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
-                .Set("m_pathPreview", PathPreview("PathPreview")).Set("m_pathPreviewOther", PathPreview("PathPreviewOther"))
+                .Set("m_pathPreview", CrewScene.PathPreview("PathPreview")).Set("m_pathPreviewOther", CrewScene.PathPreview("PathPreviewOther"))
                 .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
                 .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
                 .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
@@ -700,41 +532,6 @@ public class OutpostsQueenAttacksTests
             CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
             Host.Add<MissionManager>("MissionManager");
         });
-    }
-
-    // An 11 x 11 grid of 1 m squares over the deck, from (-5, 0, -5).
-    private static OnBoardCombatShipTacticalGrid.ShipGridSquare[] Grid()
-    {
-        List<OnBoardCombatShipTacticalGrid.ShipGridSquare> squares = new List<OnBoardCombatShipTacticalGrid.ShipGridSquare>();
-        Vector2Int[] all = Enumerable.Range(0, 121).Select(i => new Vector2Int(i / 11, i % 11)).ToArray();
-        for (int x = 0; x <= 10; x++)
-        {
-            for (int z = 0; z <= 10; z++)
-            {
-                squares.Add(new OnBoardCombatShipTacticalGrid.ShipGridSquare
-                {
-                    m_gridX = x, m_gridZ = z, m_accessible = true, m_shipLocalCentrePosition = new Vector3(x - 5, 0, z - 5),
-                    m_lineOfSightToThisPositions = all, m_goodCoverFromThisPositions = new Vector2Int[0], m_supportThisPositions = new Vector2Int[0],
-                });
-            }
-        }
-        return squares.ToArray();
-    }
-
-    private static PathPreview PathPreview(string name)
-    {
-        PathPreview preview = Host.Add<PathPreview>(name);
-        LineRenderer line = preview.gameObject.AddComponent<LineRenderer>();
-        line.sharedMaterial = new Material(Shader.Find("Path"));
-        return preview.Set("m_lineRenderer", line).Set("m_tileTime", 1f).Set("m_animator", preview.gameObject.AddComponent<Animator>())
-            .Set("m_endCursorRenderer", Cursor(preview.transform)).Set("m_endCursorDangerIcon", Empty("Danger", preview.transform));
-    }
-
-    private static MeshRenderer Cursor(Transform parent)
-    {
-        MeshRenderer cursor = Child<MeshRenderer>("Cursor", parent);
-        cursor.sharedMaterial = new Material(Shader.Find("Cursor"));
-        return cursor;
     }
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
@@ -845,8 +642,8 @@ public class OutpostsQueenAttacksTests
     [Fact]
     public void ABoarderInSightOfTheCrewFiresItsRifleAndTheBoltWoundsACrewman()
     {
-        m_pilot = Role("CrewRole_Pilot");
-        m_engineer = Role("CrewRole_Engineer");
+        m_pilot = CrewScene.Role("CrewRole_Pilot");
+        m_engineer = CrewScene.Role("CrewRole_Engineer");
         LoadCrewMission();
         EngineLoop.Frames(2);
         NonPlayerShipInstructionSpawnBoarders spawn = BoardingCraft(BoarderPrefab(XpOverlayPrefab(), RifleBolt()));

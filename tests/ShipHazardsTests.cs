@@ -94,16 +94,7 @@ public class ShipHazardsTests
         squares[1].m_damageableColliders.Add(s.SystemCollider);
         OnBoardCombatShipTacticalGrid grid = Host.Add<OnBoardCombatShipTacticalGrid>("Grid", live).Set("m_grid", squares);
         Host.Add<OnBoardTargetManager>("Targets");
-        GameObject firePrefab = EngineLoop.BuildPrefab("FirePiece", go =>
-        {
-            OnBoardFirePiece piece = go.AddComponent<OnBoardFirePiece>();
-            go.AddComponent<SphereCollider>();
-            piece.Set("m_fireIncreaseAmount", 1f).Set("m_fireDecreaseOxygenSpeed", 2f).Set("m_timeToSpawnOtherFire", 1000f)
-                .Set("m_fireInteractive", go.AddComponent<FireInteractive>().Set("m_firePiece", piece))
-                .Set("m_effectController", go.AddComponent<FireEffectController>().Set("m_smoulderEffect", Host.Add<ParticleSystem>("Smoulder", go.transform))
-                    .Set("m_bigFireEffect", Host.Add<ParticleSystem>("Big", go.transform)).Set("m_putOutEffect", Host.Add<ParticleSystem>("PutOut", go.transform))
-                    .Set("m_audioVoice", go.AddComponent<WingroveAudioVoice>()));
-        });
+        GameObject firePrefab = MissionSetup.FirePiecePrefab();
         s.Fires = Host.Add<OnBoardFireManager>("Fires", live).Set("m_onBoardGrid", grid).Set("m_environmentalControl", environment).Set("m_fireFX", firePrefab)
             .Set("m_audioVoice", s.Live.AddComponent<WingroveAudioVoice>()).Set("m_balance", s.Live.AddComponent<BalanceReactionInfluencer>());
         s.Systems.Set("m_fireManager", s.Fires).Set("m_environmentControls", environment)

@@ -25,10 +25,7 @@ public class WeaponsTests
         ReInput.Reset();
         WingroveRoot.ClearLog();
         Random.InitState(19);
-        m_startArea = ScriptableObject.CreateInstance<AreaData>().Named("Area_Start").Set("m_paths", new AreaData[0]);
-        AreaData area = m_startArea;
-        m_startArea.Set("m_areaPrefab", EngineLoop.BuildPrefab("AreaPrefab_Start", go => go.AddComponent<AreaInformation>()
-            .Set("m_area", area).Set("m_waypoints", new List<HyperspaceWaypoint>()).Set("m_skyboxMaterial", new Material(Shader.Find("Skybox/Cubemap")))));
+        m_startArea = MissionSetup.StartArea();
     }
 
     private class Ship
@@ -90,17 +87,7 @@ public class WeaponsTests
     private Ship LoadMission(WeaponDefinition weapon, System.Action<Transform> fillArea, bool seatGunner = true)
     {
         Ship ship = new Ship();
-        GameObject missionPrefab = EngineLoop.BuildPrefab("Mission_Test", go =>
-        {
-            GameObject area = new GameObject("Area_Start");
-            area.transform.SetParent(go.transform, false);
-            area.SetActive(false);
-            fillArea(area.transform);
-            go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>
-            {
-                new MissionPrefab.MissionPrefabArea { m_areaToggleHierarchy = area, m_forArea = m_startArea }
-            });
-        });
+        MissionData mission = MissionSetup.OneAreaMission(m_startArea, fillArea);
         GameObject pod = EngineLoop.BuildPrefab("CannonPod", go =>
         {
             Transform barrel = new GameObject("Barrel").transform;
@@ -179,8 +166,6 @@ public class WeaponsTests
             Host.Add<TopBarInfoQueue>("TopBar");
             Host.Add<SpeechPrioritiser>("Speech");
 
-            MissionData mission = ScriptableObject.CreateInstance<MissionData>().Set("m_startArea", m_startArea).Set("m_missionObjectsPrefab", missionPrefab)
-                .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = m_startArea } });
             CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
             Host.Add<MissionManager>("MissionManager");
 

@@ -18,7 +18,6 @@ public class WorldMapLaunchTests
     private readonly AreaData m_home, m_a, m_b, m_c, m_target;
     private readonly GameObject m_plainPrefab;
     private readonly PhasmidChampionData m_champion;
-    private static Camera s_uiCamera;
 
     public WorldMapLaunchTests()
     {
@@ -83,15 +82,8 @@ public class WorldMapLaunchTests
     private static void LoadLanguage(params (string key, string text)[] strings)
     {
         EngineLoop.LoadObjects(() => Host.Add<LanguageCatalogue>("Language"));
-        FontGroup fonts = Asset<FontGroup>("Fonts").Set("m_defaultFonts", new[] { EngineLoop.NewPrefab("Font").AddComponent<tk2dFontData>() });
-        ProcessedLanguageData data = Asset<ProcessedLanguageData>("Texts").Set("m_identifierName", "Language_Main")
-            .Set("m_allLanguages", new ProcessedLanguageData.ProcessedLanguage[0]).Set("m_fontGroup", fonts);
-        RawLanguageData raw = Asset<RawLanguageData>("Raw").Set("m_allLanguageStrings",
-            strings.Select(s => new RawLanguageData.RawLanguageString { m_languageKey = s.key, m_containedText = s.text }).ToArray());
-        data.GetLanguageCreate("en").SetFromRaw(raw, Asset<FontGlyphSubstitutionTable>("Glyphs").Set("m_substitutions", new FontGlyphSubstitutionTable.FontGlyphSubstitution[0])
-            .Set("m_colorSubstitutions", new FontGlyphSubstitutionTable.FontColorSubstitution[0]), fonts);
-        data.AddToCatalogue();
-        LanguageCatalogue.Instance.SetLanguage("en", new LanguageSelection.SupportedLanguage { m_languageToken = "en", m_cultureInfoString = "en-US" });
+        BootScene.Texts("Language_Main", strings).AddToCatalogue();
+        BootScene.UseEnglish();
     }
 
     private static readonly (string, string)[] PatrolStrings =
@@ -185,13 +177,13 @@ public class WorldMapLaunchTests
         LoadLanguage(PatrolStrings);
         int seed = Enumerable.Range(1, 50).First(s => patrol.GetMissionData(s).GetTargetArea() != patrol.GetMissionData(0).GetTargetArea());
         AreaData target = patrol.GetMissionData(seed).GetTargetArea();
-        ShipUpgradeSpecification ship = PlainShip();
+        ShipUpgradeSpecification ship = BootScene.PlainShip(BootScene.PlainLivery()).Named("Ship");
         GameMode mode = Asset<GameMode>("GameMode_MainCampaign").Set("m_roleRequirements", new CrewRoleTypeData[0])
             .Set("m_startingNewsItems", new TVStudioCatalogueItem[0]).Set("m_startingCredits", 100)
             .Set("m_campaignData", Asset<CampaignData>("Campaign").Set("m_allMissions", new[] { patrol }).Set("m_allChampions", new[] { m_champion }))
             .Set("m_shipUpgradeSpecification", ship).Set("m_difficultySettings", Asset<GameDifficultySettings>("Difficulty")
                 .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_defaultShip = ship } }));
-        SceneManager.RegisterScene("InitialLoad", () => BootScene(mode));
+        SceneManager.RegisterScene("InitialLoad", () => LoadBootScene(mode));
         SceneManager.RegisterScene("Mission", () =>
         {
             // The context control holds the gates' tag markers; it is kept from starting, as spawning
@@ -237,9 +229,9 @@ public class WorldMapLaunchTests
         Assert.Equal(1, b.Champions.transform.childCount);
         Assert.Equal("The Mantis", b.Champions.transform.GetChild(0).Find("Name").GetComponent<BriefLabel>().Text);
 
-        Click(b.Missions.transform.GetChild(0));
+        HubScene.Click(b.Missions.transform.GetChild(0));
         Assert.True(b.MissionSelected.activeSelf);
-        Click(b.Champions.transform.GetChild(0));
+        HubScene.Click(b.Champions.transform.GetChild(0));
         Assert.False(b.MissionSelected.activeSelf);
         Assert.False(b.Play.IsInteractionEnabled());
         Assert.True(b.ChampionSelected.activeSelf);
@@ -249,7 +241,7 @@ public class WorldMapLaunchTests
         Assert.Equal("70", b.ChampionResearch.Text);
         Assert.Equal("MantisHologram(Clone)", b.Hologram.GetChild(0).name);
 
-        Click(b.Missions.transform.GetChild(0));
+        HubScene.Click(b.Missions.transform.GetChild(0));
         Assert.False(b.ChampionSelected.activeSelf);
         Assert.True(b.MissionSelected.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
@@ -276,9 +268,7 @@ public class WorldMapLaunchTests
             Host.AddPhotoBooths(systems.transform);
         });
         LoadLanguage(PatrolStrings);
-        ShipUpgradeSpecification ship = PlainShip();
-        ship.GetAllSlots()[0].GetDefaultItem().AddToCatalogue();
-        Asset<ShipUpgradeLiveryBaseTextureColourGroup>("LiveryColours_Plain").AddToCatalogue();
+        ShipUpgradeSpecification ship = BootScene.CataloguedPlainShip();
         Asset<GameMode>("GameMode_MainCampaign").Set("m_roleRequirements", new CrewRoleTypeData[0]).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
             .Set("m_campaignData", campaign).Set("m_shipUpgradeSpecification", ship).AddToCatalogue();
         SaveTypeAccess.Instance.GetSystemData().New();
@@ -317,12 +307,7 @@ public class WorldMapLaunchTests
         });
         EngineLoop.LoadObjects(() =>
         {
-            GameObject cam = new GameObject("UICamera");
-            cam.transform.position = new Vector3(0, 0, -10);
-            s_uiCamera = cam.AddComponent<Camera>();
-            s_uiCamera.orthographic = true;
-            cam.AddComponent<UIInteractionCamera>().Set("m_camera", s_uiCamera).Set("m_raycastLayers", (LayerMask)~0);
-            cam.AddComponent<UIInteractionFilterStandardMouse>().Set("m_autoAddRemoveMouse", true).Set("m_filterMask", cam.AddComponent<UIInteractionFilterMaskAll>());
+            HubScene.AddUICameraAndMouseFilter();
 
             Transform hub = new GameObject("Hub").transform;
             Transform room = Node("BriefingScreen", hub);
@@ -383,22 +368,9 @@ public class WorldMapLaunchTests
             .Set("m_hoverHierarchy", new GameObject("Hover"));
     }
 
-    // A mouse click on what the UI camera sees at the button, as the player gives it.
-    private static void Click(Component button)
-    {
-        Input.SetMousePosition(new Vector3(-1000, -1000, 0));
-        EngineLoop.Frame();
-        Input.SetMousePosition(s_uiCamera.WorldToScreenPoint(button.transform.position));
-        Input.SetMouseButton(0, true);
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Frame();
-        EngineLoop.Frame();
-    }
-
     // The boot scene (as in StartTests), with what a skipped-to campaign mission needs besides:
     // the crew roles and what a crew member is made from, for the captain put up for rescue.
-    private static void BootScene(GameMode mode)
+    private static void LoadBootScene(GameMode mode)
     {
         CrewRoleTypeData captain = Asset<CrewRoleTypeData>("CrewRole_Captain").Set("m_roleIdentifier", "CrewRole_Captain")
             .Set("m_skillAbilities", new CrewSkillAbilityBool[0]).Set("m_skillImprovements", new CrewSkillAbilityFloat[0]);
@@ -443,21 +415,5 @@ public class WorldMapLaunchTests
         systems.AddComponent<SystemLoadableLoadSceneAdditive>().Set("m_sceneListToLoad", new string[0]);
         Host.AddPhotoBooths(systems.transform);
         systems.AddComponent<GameStartup>().Set("m_postLoadSceneToLoad", "MainMenu").Set("m_postLoadSceneToLoadSkip", "Mission");
-    }
-
-    // The campaign's ship: one slot, the base texture, wearing a plain livery; its livery sets put nothing on it.
-    private static ShipUpgradeSpecification PlainShip()
-    {
-        ShipUpgradeEquippableLiveryCatalogueItem livery = Asset<ShipUpgradeEquippableLiveryCatalogueItem>("Livery_Plain")
-            .Set("m_category", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture).Set("m_texture", new Texture2D(4, 4));
-        ShipUpgradeSpecification.ShipSlotSpecification baseTexture = new ShipUpgradeSpecification.ShipSlotSpecification
-        {
-            m_slotReferenceName = "BaseTexture", m_category = ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture, m_defaultAdditionalKeys = new string[0]
-        }.Set("m_defaultItem", livery);
-        ShipUpgradeSpecification.RandomLiverySetGroup[] nothing = { new ShipUpgradeSpecification.RandomLiverySetGroup
-        {
-            m_slotReferences = new string[0], m_randomItemsMustMatch = new ShipUpgradeEquippableCatalogueItem[0], m_randomItemsNonMatching = new ShipUpgradeEquippableCatalogueItem[0]
-        } };
-        return Asset<ShipUpgradeSpecification>("Ship").Set("m_shipUpgradeSlots", new[] { baseTexture }).Set("m_liverySetGroups", nothing).Set("m_liverySetGroupsText", nothing);
     }
 }
