@@ -18,7 +18,6 @@ public class CharacterMovementController : MonoBehaviour
 		ExternalLoose,
 		ExternalLandableStation,
 		EscapePod,
-		CircuitSpace,
 		Locked,
 		Exit
 	}

@@ -66,8 +66,8 @@ public class CrewmemberDefaultBehaviour : MonoBehaviour, UpdateList.ManualUpdate
                 }
             }
 
-            // Targeting and idle handling run only in CircuitSpace or Locked movement modes.
-            if (m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.CircuitSpace
+            // Targeting and idle handling run only in Internal or Locked movement modes.
+            if (m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.Internal
                 || m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.Locked)
             {
                 m_avatar.GetTargetFinder().UpdateTarget();

@@ -37,8 +37,8 @@ public class PassengerDefaultBehaviour : MonoBehaviour
         
         if (m_avatar.GetInstructionRunner().IsIdle())
         {
-            // Decisions are made only when idle and in CircuitSpace or Locked movement modes.
-            if (m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.CircuitSpace
+            // Decisions are made only when idle and in Internal or Locked movement modes.
+            if (m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.Internal
                 || m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.Locked)
             {
                 m_avatar.GetTargetFinder().UpdateTarget();

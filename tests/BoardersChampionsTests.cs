@@ -160,7 +160,7 @@ public class BoardersChampionsTests : System.IDisposable
     }
 
     // The boarding craft, 60 behind the player ship, docking at 20 behind it: it lets its boarders
-    // out at the cargo door (outside the deck's edge) and they walk to (4, 0, 4) on the deck.
+    // out at the cargo door on the deck's edge and they walk to (4, 0, 4).
     private NonPlayerShipInstructionSpawnBoarders BoardingCraft(GameObject boarder)
     {
         NonPlayerShipInstructionSpawnBoarders spawn = null;
@@ -176,7 +176,7 @@ public class BoardersChampionsTests : System.IDisposable
                 .Set("m_balanaceInfluencer", go.AddComponent<BalanceReactionInfluencer>());
             go.AddComponent<InstructionRunner>();
             Transform doorOutside = Empty("DoorOutside", m_ship.transform).transform, walkTo = Empty("WalkTo", m_ship.transform).transform;
-            doorOutside.localPosition = new Vector3(4, 0, 7);
+            doorOutside.localPosition = new Vector3(4, 0, 5);
             walkTo.localPosition = new Vector3(4, 0, 4);
             spawn = go.AddComponent<NonPlayerShipInstructionSpawnBoarders>().Set("m_ship", ship).Set("m_dockVector", new Vector3(0, 0, -20))
                 .Set("m_detachFromOffset", new Vector3(0, 0, -80)).Set("m_dockingAnimator", go.AddComponent<Animator>())
@@ -207,22 +207,23 @@ public class BoardersChampionsTests : System.IDisposable
         Assert.False(m_ship.GetCargoBayDoor().IsOpenWithBreach());
         Assert.Contains("EXTERNAL_DOOR_OPEN", WingroveRoot.PostedEventNames);
 
-        // One boarder (the difficulty's one) comes aboard outside the deck and walks on at the door.
+        // One boarder (the difficulty's one) comes aboard at the door and walks on.
         Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<EnemyBoarderController>() != null, 300));
         CharacterAvatar boarder = Object.FindObjectOfType<EnemyBoarderController>().GetComponent<CharacterAvatar>();
         Assert.Same(m_ship.transform, boarder.transform.parent);
         EngineLoop.Frame();
         Assert.IsType<CharacterInstructioEnterFromDocked>(Current(boarder));
-        Assert.True(Vector3.Distance(new Vector3(4, 0, 7), boarder.transform.localPosition) < 0.5f, boarder.transform.localPosition.ToString());
+        Assert.True(Vector3.Distance(new Vector3(4, 0, 5), boarder.transform.localPosition) < 0.5f, boarder.transform.localPosition.ToString());
         Assert.True(EngineLoop.RunUntil(() => !(Current(boarder) is CharacterInstructioEnterFromDocked), 600));
         Assert.True(Vector3.Distance(new Vector3(4, 0, 4), boarder.transform.localPosition) < 0.5f, boarder.transform.localPosition.ToString());
         Assert.Equal(CharacterMovementController.MovementMode.Internal, boarder.GetMovementController().GetCurrentMovementMode());
 
         // Aboard, it searches; seeing the crew it takes a square in sight of one and raises its rifle
-        // (the shot waits on the animator's fire state). The crew's default behaviour only looks for
-        // boarders in the CircuitSpace or Locked movement modes, which walking crew are never in.
+        // (the shot waits on the animator's fire state). The idle crew's default behaviour sends them at it.
         Assert.True(EngineLoop.RunUntil(() => Current(boarder) is CharacterInstructionDoRifleAttack, 600));
         Assert.Contains(boarder.GetTargetFinder().GetCurrentTarget().GetAvatar(), Crew);
+        Assert.All(Crew, c => Assert.Same(boarder.GetSelfTarget(), c.GetTargetFinder().GetCurrentTarget()));
+        Assert.All(Crew, c => Assert.IsType<CharacterInstructionAttackEnemyBoarder>(Current(c)));
 
         // The craft leaves when its finish delay has passed, and the door shuts.
         Assert.True(EngineLoop.RunUntil(() => spawn.HasCompleted(), 600));

@@ -564,7 +564,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     }
 
     // Job 17: the default behaviour of a crewman at a station: seated he keeps his seat; hit by a
-    // boarder's weapon he gets up.
+    // boarder's weapon he gets up, then returns to it.
     [Fact]
     public void ASeatedCrewmanHitByABoarderWeaponLeavesHisStation()
     {
@@ -579,9 +579,30 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
 
         HurtBy(pilot, 10f, DamageInformation.DamageSource.InternalWeapon);
         Assert.True(EngineLoop.RunUntil(() => pilot.GetInMissionController().GetCurrentStation() == null, 120));
-        // He stands up through the exit state, and the seat is free.
-        Assert.True(EngineLoop.RunUntil(() => seat.GetOccupiedBy() == null && pilot.GetInstructionRunner().IsIdle(), 120));
-        Assert.Equal(CharacterMovementController.MovementMode.Internal, pilot.GetMovementController().GetCurrentMovementMode());
+        // He stands up through the exit state, and the seat is free; with no boarder in sight he
+        // goes back to the station he left.
+        Assert.True(EngineLoop.RunUntil(() => seat.GetOccupiedBy() == null, 120));
+        Assert.True(EngineLoop.RunUntil(() => pilot.GetInMissionController().GetCurrentStation() == seat, 600));
+        Assert.True(EngineLoop.RunUntil(() => seat.GetOccupiedBy() == pilot, 300));
+        Assert.Equal(CharacterMovementController.MovementMode.Locked, pilot.GetMovementController().GetCurrentMovementMode());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // Job 17: idle crew tidy themselves on the deck's grid: of the two that appear on one square
+    // one steps to a free neighbour, and one left off his square's centre walks back to it.
+    [Fact]
+    public void IdleCrewOnOneSquareSplitUpAndOneOffCentreWalksBackToIt()
+    {
+        CharacterAvatar pilot = Spawn(), engineer = Crew[1];
+        Assert.True(EngineLoop.RunUntil(() => Crew.Exists(c => c.GetInstructionRunner().GetCurrentInstruction() is CharacterInstructionDoIdleAvoid), 10));
+        Assert.True(EngineLoop.RunUntil(() => pilot.GetInstructionRunner().IsIdle() && engineer.GetInstructionRunner().IsIdle(), 300));
+        EngineLoop.Frame();
+        Assert.NotSame(pilot.GetSelfTarget().GetCurrentGridSquare(), engineer.GetSelfTarget().GetCurrentGridSquare());
+
+        pilot.GetMovementController().WarpToPosition(new Vector3(2.3f, 0, 2.3f), Quaternion.identity);
+        Assert.True(EngineLoop.RunUntil(() => pilot.GetInstructionRunner().GetCurrentInstruction() is CharacterInstructionDoIdleCentre, 10));
+        Assert.True(EngineLoop.RunUntil(() => pilot.GetInstructionRunner().IsIdle(), 300));
+        Assert.True(Vector3.Distance(new Vector3(2, 0, 2), pilot.GetPositionConverter().GetShipLocalPosition()) < 0.25f);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -586,7 +586,7 @@ public class OutpostsQueenAttacksTests
     }
 
     // The boarding craft, 60 behind the player ship, docking at 20 behind it: it lets its boarders
-    // out at the cargo door (outside the deck's edge) and they walk to (4, 0, 4) on the deck.
+    // out at the cargo door on the deck's edge and they walk to (4, 0, 4).
     private NonPlayerShipInstructionSpawnBoarders BoardingCraft(GameObject boarder)
     {
         NonPlayerShipInstructionSpawnBoarders spawn = null;
@@ -602,7 +602,7 @@ public class OutpostsQueenAttacksTests
                 .Set("m_balanaceInfluencer", go.AddComponent<BalanceReactionInfluencer>());
             go.AddComponent<InstructionRunner>();
             Transform doorOutside = Empty("DoorOutside", m_ship.transform).transform, walkTo = Empty("WalkTo", m_ship.transform).transform;
-            doorOutside.localPosition = new Vector3(4, 0, 7);
+            doorOutside.localPosition = new Vector3(4, 0, 5);
             walkTo.localPosition = new Vector3(4, 0, 4);
             spawn = go.AddComponent<NonPlayerShipInstructionSpawnBoarders>().Set("m_ship", ship).Set("m_dockVector", new Vector3(0, 0, -20))
                 .Set("m_detachFromOffset", new Vector3(0, 0, -80)).Set("m_dockingAnimator", go.AddComponent<Animator>())

@@ -293,9 +293,8 @@ public class SwarmsMeleeTests
         // are 1 apart, so from the next square's centre only an off-centre boarder is in reach.
         EngineLoop.LoadObjects(() => boarder = Boarder(crewman.transform.position + new Vector3(1.6f, 0, 0)));
 
-        // He is sent at the boarder with the attack instruction his default behaviour would queue (it does
-        // not, while idle crew walk in the Internal movement mode); he steps up to it and punches: the Melee01 clip plays and lands.
-        crewman.GetInstructionRunner().QueueAction(new CharacterInstructionAttackEnemyBoarder(crewman));
+        // Idle, his default behaviour sends him at the boarder; he steps up to it and punches: the
+        // Melee01 clip plays and lands.
         Assert.True(EngineLoop.RunUntil(() => Current(crewman) is CharacterInstructionAttackEnemyBoarder, 300));
         Assert.True(EngineLoop.RunUntil(() => Current(crewman) is CharacterInstructionDoMeleeAttack, 600));
         Animator animator = crewman.GetComponent<Animator>();

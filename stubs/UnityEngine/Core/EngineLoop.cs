@@ -29,6 +29,10 @@ namespace UnityEngine
 
         internal static bool BuildingPrefab;
 
+        /// The project's script execution order, which a host fills: scripts of a listed type run
+        /// their messages before (negative) or after (positive) the default 0, others in creation order.
+        public static readonly Dictionary<Type, int> ScriptExecutionOrder = new Dictionary<Type, int>();
+
         /// Drops every object, scene and pending work, and starts again in one empty scene.
         public static void Reset(string firstSceneName = "Boot")
         {
@@ -125,16 +129,22 @@ namespace UnityEngine
 
         private static List<Behaviour> LiveBehaviours()
         {
-            return Object.s_live.OfType<Behaviour>().Where(b => !b.m_destroyed && Lifecycle.IsLive(b)).ToList();
+            return Object.s_live.OfType<Behaviour>().Where(b => !b.m_destroyed && Lifecycle.IsLive(b))
+                .OrderBy(b => { int order; return ScriptExecutionOrder.TryGetValue(b.GetType(), out order) ? order : 0; }).ToList();
         }
 
+        /// Scripts made by another's Start start too, before this frame's updates.
         private static void RunStarts()
         {
-            foreach (Behaviour b in Object.s_live.OfType<Behaviour>().ToList())
+            List<Behaviour> pending;
+            while ((pending = Object.s_live.OfType<Behaviour>().Where(b => !b.m_destroyed && Lifecycle.NeedsStart(b)).ToList()).Count > 0)
             {
-                if (b.m_destroyed || !Lifecycle.NeedsStart(b)) continue;
-                Lifecycle.MarkStarted(b);
-                Lifecycle.Send(b, "Start");
+                foreach (Behaviour b in pending)
+                {
+                    if (b.m_destroyed || !Lifecycle.NeedsStart(b)) continue;
+                    Lifecycle.MarkStarted(b);
+                    Lifecycle.Send(b, "Start");
+                }
             }
         }
 
