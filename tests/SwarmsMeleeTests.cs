@@ -7,7 +7,7 @@ using WingroveAudio;
 using Xunit;
 
 /// Job 29's swarms (a carrier holding drones it releases at the player and recalls) and job 31's
-/// boarder melee attack.
+/// crew fighting a boarder back (a punch, a phase pistol).
 [Collection("engine")]
 public class SwarmsMeleeTests
 {
@@ -210,7 +210,7 @@ public class SwarmsMeleeTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // ---- Job 31: a crewman's punch landing on a boarder ----
+    // ---- Job 31: a crewman's punch and pistol bolt landing on a boarder ----
 
     private const int BoarderHitLayer = 10;
 
@@ -267,8 +267,8 @@ public class SwarmsMeleeTests
         return avatar;
     }
 
-    [Fact]
-    public void ACrewmanWithoutAWeaponPunchesABoarderBesideHimAndThePunchTakesTenFromItsHealth()
+    // The mission with one crewman (a pilot, his holster item given the details) from the prefab.
+    private CharacterAvatar LoadCrewman(System.Func<GameObject> crewmanPrefab, CrewEquipmentHolsterItemDetails holsterItem = null)
     {
         CrewRoleTypeData pilot = CrewScene.Role("CrewRole_Pilot");
         MissionData mission = MissionSetup.OneAreaMission(m_startArea);
@@ -276,8 +276,10 @@ public class SwarmsMeleeTests
         CrewScene.RegisterCrewCatalogues(new[] { pilot });
         SaveTypeAccess.Instance.GetCampaignData().New();
         SaveTypeAccess.Instance.GetSystemData().New();
-        SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(pilot));
-        EngineLoop.LoadObjects(() => CrewScene.AddMissionObjects(mission, PunchingCrewmanPrefab, lineOfSightEverywhere: true, uiCamera: true, addManagers: () =>
+        CrewMemberData data = new CrewMemberData(pilot);
+        data.GetEquipment().GetItem(CrewEquipmentCatalogueItem.CrewEquipmentType.HolsterItem).Set("m_holsterItemDetails", holsterItem);
+        SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(data);
+        EngineLoop.LoadObjects(() => CrewScene.AddMissionObjects(mission, crewmanPrefab, lineOfSightEverywhere: true, uiCamera: true, addManagers: () =>
         {
             Host.Add<TargetManager>("ShipTargets").Set("m_fightersPresentLow", Trigger("FightersLow")).Set("m_fightersPresentMid", Trigger("FightersMid"))
                 .Set("m_fightersPresentHigh", Trigger("FightersHigh")).Set("m_fightersPresentWeird", Trigger("FightersWeird"));
@@ -287,7 +289,13 @@ public class SwarmsMeleeTests
             Host.Add<DamageUtils>("Damage");
         }));
         EngineLoop.Frames(2);
-        CharacterAvatar crewman = ContextControl.Instance.GetCrewSpawner().GetAllCrew().Single();
+        return ContextControl.Instance.GetCrewSpawner().GetAllCrew().Single();
+    }
+
+    [Fact]
+    public void ACrewmanWithoutAWeaponPunchesABoarderBesideHimAndThePunchTakesTenFromItsHealth()
+    {
+        CharacterAvatar crewman = LoadCrewman(PunchingCrewmanPrefab);
         CharacterAvatar boarder = null;
         // The boarder stands off its square's centre: a punch reaches under 1, and the deck's squares
         // are 1 apart, so from the next square's centre only an off-centre boarder is in reach.
@@ -306,6 +314,51 @@ public class SwarmsMeleeTests
 
         // The clip over, the punch is done and he goes on with the fight.
         Assert.True(EngineLoop.RunUntil(() => !(Current(crewman) is CharacterInstructionDoMeleeAttack), 60));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The crewman's animator for his phase pistol: idle, and while IsAttackingPistol the
+    // HolsterItemFire clip, whose event half way fires the pistol.
+    private static RuntimeAnimatorController PistolController()
+    {
+        RuntimeAnimatorController controller = new RuntimeAnimatorController();
+        StateMachineBehaviour relay = ScriptableObject.CreateInstance<CharacterAnimationStateBehaviour>();
+        AnimatorControllerLayer layer = controller.AddLayer("Base Layer");
+        layer.AddState("Idle", 1f, true, null, relay);
+        layer.AddState("HolsterItemFire", 0.5f, false, null, relay).AddEvent(0.5f, "DoPhasePistolAttackFire");
+        layer.AddTransition(null, "HolsterItemFire", AnimatorCondition.If("IsAttackingPistol")).AddTransition("HolsterItemFire", "Idle", 1f);
+        return controller;
+    }
+
+    // The crew's avatar with the pistol's muzzle half a unit in front at chest height.
+    private static GameObject PistolCrewmanPrefab()
+    {
+        GameObject prefab = CrewScene.CrewAvatarPrefab(armed: true, animatorController: PistolController());
+        Transform muzzle = new GameObject("Muzzle").transform;
+        muzzle.SetParent(prefab.transform, false);
+        muzzle.localPosition = new Vector3(0, 1, 0.5f);
+        prefab.AddComponent<CharacterPhasePistolAttack>().Set("m_characterAvatar", prefab.GetComponent<CharacterAvatar>()).Set("m_fireOriginTransform", muzzle)
+            .Set("m_voice", prefab.AddComponent<WingroveAudioVoice>());
+        return prefab;
+    }
+
+    [Fact]
+    public void ACrewmanWithAPhasePistolShootsABoarderInSightAndTheBoltTakesFifteenFromItsHealth()
+    {
+        // The pistol's bolt: 15 damage at 20 m/s, hitting only what is on the boarders' hit layer.
+        OnBoardProjectileType bolt = ScriptableObject.CreateInstance<OnBoardProjectileType>().Set("m_damage", 15).Set("m_speed", 20f)
+            .Set("m_prefab", EngineLoop.BuildPrefab("Bolt", go => go.AddComponent<OnBoardProjectile>().Set("m_playerSourceTeamLayerMask", (LayerMask)(1 << BoarderHitLayer))))
+            .Set("m_impactWallPrefab", EngineLoop.NewPrefab("BoltWall")).Set("m_impactOtherPrefab", EngineLoop.NewPrefab("BoltHit"));
+        CharacterAvatar crewman = LoadCrewman(PistolCrewmanPrefab, ScriptableObject.CreateInstance<CrewEquipmentHolsterItemPhasePistol>().Set("m_projectileType", bolt));
+        CharacterAvatar boarder = null;
+        EngineLoop.LoadObjects(() => boarder = Boarder(crewman.transform.position + new Vector3(3f, 0, 0)));
+
+        // Idle, he turns on the boarder in sight and fires from where he stands: the fire clip's
+        // event sends a bolt, which takes 15 from the boarder.
+        Assert.True(EngineLoop.RunUntil(() => Current(crewman) is CharacterInstructionDoPhasePistolAttack, 600));
+        Assert.True(EngineLoop.RunUntil(() => WingroveRoot.PostedEventNames.Contains("ONBOARD_PHASEPISTOL_SMALL01"), 60));
+        Assert.True(EngineLoop.RunUntil(() => boarder.GetHealthState().GetCurrentHealthTotal() < 50f, 120));
+        Assert.Equal(35f, boarder.GetHealthState().GetCurrentHealthTotal(), 3);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
