@@ -78,7 +78,7 @@ public class BoardersChampionsTests : System.IDisposable
         SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(m_engineer));
         EngineLoop.LoadObjects(() =>
         {
-            CrewScene.MissionObjects scene = CrewScene.AddMissionObjects(mission, () => CrewScene.CrewAvatarPrefab(armed: true),
+            CrewScene.MissionObjects scene = CrewScene.AddMissionObjects(mission, () => CrewScene.CrewAvatarPrefab(armed: true, hitLayer: CrewHitLayer),
                 lineOfSightEverywhere: true, uiCamera: true, addManagers: () =>
                 {
                     Host.Add<TargetManager>("ShipTargets").Set("m_fightersPresentLow", Trigger("FightersLow")).Set("m_fightersPresentMid", Trigger("FightersMid"))
@@ -98,8 +98,8 @@ public class BoardersChampionsTests : System.IDisposable
         });
     }
 
-    // The cargo bay the boarders come in by: a room, its external door and breach point, and the
-    // ship marked as the player's team for targeting.
+    // The cargo bay the boarders come in by: a room, its external door and breach point, the ship
+    // marked as the player's team for targeting, and its gravity generator (a shot's recoil reads it).
     private static void FitCargoBay(CrewScene.MissionObjects s)
     {
         GameObject atRest = s.SystemsAtRest;
@@ -112,17 +112,21 @@ public class BoardersChampionsTests : System.IDisposable
         door.Set("m_animation", door.gameObject.AddComponent<Animation>()).Set("m_physicsBlocker", door.gameObject.AddComponent<BoxCollider>());
         s.Ship.gameObject.AddComponent<PlayerShipTargetIdentifier>().Set("m_shipSystems", s.Ship).Set("m_targetType", TargetManager.TargetType.PlayerTeam);
         s.Ship.Set("m_externalDoor", door).Set("m_roomLookup", Child<ShipRoomLookup>("Rooms", s.Ship.transform).Set("m_allRooms", new[] { cargoBay }).Set("m_cargoBay", cargoBay))
-            .Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>()).Set("m_looseItemsTransform", Empty("LooseItems", s.Ship.transform).transform);
+            .Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>()).Set("m_looseItemsTransform", Empty("LooseItems", s.Ship.transform).transform)
+            .Set("m_gravityGenerator", atRest.AddComponent<ShipGravityGenerator>());
     }
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
 
     // ---- Boarders ----
 
+    private const int CrewHitLayer = 9;
+
     // A boarder as its prefab holds it: an avatar with movement, animation, health (straight to
     // dead; no room air is modelled here, so it takes no oxygen damage), instructions, a finder
-    // looking for the crew, its rifle, voice, and the XP overlay and explosion it leaves.
-    private static GameObject BoarderPrefab(GameObject xpOverlay)
+    // looking for the crew, its rifle, voice, and the XP overlay and explosion it leaves. Given a
+    // projectile, its rifle fires it from chest height as its animator's fire state ends.
+    private static GameObject BoarderPrefab(GameObject xpOverlay, OnBoardProjectileType projectile = null)
     {
         GameObject explosion = EngineLoop.NewPrefab("BoarderExplosion");
         return EngineLoop.BuildPrefab("Boarder", root =>
@@ -131,7 +135,8 @@ public class BoardersChampionsTests : System.IDisposable
             FlashManager flashes = root.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0]);
             CharacterMovementController movement = root.AddComponent<CharacterMovementController>().Set("m_avatar", avatar);
             InstructionRunner runner = root.AddComponent<InstructionRunner>();
-            CharacterAnimation animation = root.AddComponent<CharacterAnimation>().Set("m_animator", root.AddComponent<Animator>());
+            Animator animator = root.AddComponent<Animator>();
+            CharacterAnimation animation = root.AddComponent<CharacterAnimation>().Set("m_animator", animator);
             CharacterHealthState health = root.AddComponent<CharacterHealthState>();
             PositionConverter position = root.AddComponent<PositionConverter>().Set("m_transform", root.transform).Set("m_canAssumeFastLocal", true);
             DamageableStandard damage = Child<DamageableStandard>("Hitbox", root.transform);
@@ -141,6 +146,14 @@ public class BoardersChampionsTests : System.IDisposable
             OnBoardTarget target = root.AddComponent<OnBoardTarget>().Set("m_healthState", health).Set("m_avatar", avatar).Set("m_team", OnBoardTarget.TargetTeam.EnemyTeam);
             WingroveAudioVoice voice = root.AddComponent<WingroveAudioVoice>();
             OnBoardProjectileLauncher rifle = Child<OnBoardProjectileLauncher>("Rifle", root.transform).Set("m_fireOriginTransform", root.transform).Set("m_voice", voice);
+            if (projectile != null)
+            {
+                animator.runtimeAnimatorController = BoarderController();
+                Transform muzzle = Empty("Muzzle", root.transform).transform;
+                muzzle.localPosition = new Vector3(0, 1, 0);
+                rifle.Set("m_fireOriginTransform", muzzle).Set("m_projectileType", projectile);
+                root.AddComponent<CharacterRifleAttack>().Set("m_isEnemyBoarder", true).Set("m_characterAvatar", avatar);
+            }
             EnemyBoarderController controller = root.AddComponent<EnemyBoarderController>().Set("m_instructionRunner", runner).Set("m_avatar", avatar)
                 .Set("m_weapon", rifle).Set("m_healthState", health).Set("m_balanceInfluencer", root.AddComponent<BalanceReactionInfluencer>())
                 .Set("m_voiceAudio", root.AddComponent<EnemyBoarderVoiceAudio>().Set("m_audioVoice", voice)).Set("m_xpGainedOnDeath", 20)
@@ -242,6 +255,52 @@ public class BoardersChampionsTests : System.IDisposable
         // It leaves the crew's enemy list at once.
         EngineLoop.Frame();
         Assert.Empty(OnBoardTargetManager.Instance.GetTargetsFor(OnBoardTarget.TargetTeam.EnemyTeam));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The boarder's animator: idle, and while IsAttackingRifle the FireRifle clip, whose event at
+    // its end fires the rifle. Both states relay enter/exit to CharacterAnimation.
+    private static RuntimeAnimatorController BoarderController()
+    {
+        RuntimeAnimatorController controller = new RuntimeAnimatorController();
+        StateMachineBehaviour relay = ScriptableObject.CreateInstance<CharacterAnimationStateBehaviour>();
+        AnimatorControllerLayer layer = controller.AddLayer("Base Layer");
+        layer.AddState("Idle", 1f, true, null, relay);
+        layer.AddState("FireRifle", 0.5f, false, null, relay).AddEvent(0.9f, "DoRifleAttackFire");
+        layer.AddTransition(null, "FireRifle", AnimatorCondition.If("IsAttackingRifle")).AddTransition("FireRifle", "Idle", 1f);
+        return controller;
+    }
+
+    // A rifle bolt: 10 damage at 20 m/s, hitting only what is on the crew's hit layer.
+    private static OnBoardProjectileType RifleBolt()
+    {
+        return ScriptableObject.CreateInstance<OnBoardProjectileType>().Set("m_damage", 10).Set("m_speed", 20f)
+            .Set("m_prefab", EngineLoop.BuildPrefab("Bolt", go => go.AddComponent<OnBoardProjectile>().Set("m_enemySourceTeamLayerMask", (LayerMask)(1 << CrewHitLayer))))
+            .Set("m_impactWallPrefab", EngineLoop.NewPrefab("BoltWall")).Set("m_impactOtherPrefab", EngineLoop.NewPrefab("BoltHit"));
+    }
+
+    [Fact]
+    public void ABoarderInSightOfTheCrewFiresItsRifleAndTheBoltWoundsACrewman()
+    {
+        LoadMission();
+        EngineLoop.Frames(2);
+        NonPlayerShipInstructionSpawnBoarders spawn = BoardingCraft(BoarderPrefab(XpOverlayPrefab(), RifleBolt()));
+        spawn.GetComponent<InstructionRunner>().QueueAction(spawn);
+        Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<EnemyBoarderController>() != null, 900));
+        CharacterAvatar boarder = Object.FindObjectOfType<EnemyBoarderController>().GetComponent<CharacterAvatar>();
+
+        // In sight of the crew it raises its rifle; the fire state plays and its event fires a bolt.
+        Assert.True(EngineLoop.RunUntil(() => Current(boarder) is CharacterInstructionDoRifleAttack, 1200));
+        Animator animator = boarder.GetComponent<Animator>();
+        Assert.True(EngineLoop.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("FireRifle"), 60));
+        Assert.True(EngineLoop.RunUntil(() => WingroveRoot.PostedEventNames.Contains("ONBOARD_PHASERIFLE_SMALL01"), 60));
+
+        // The bolt flies to the crewman it was aimed at and takes 10 from his health.
+        CharacterAvatar target = boarder.GetTargetFinder().GetCurrentTarget().GetAvatar();
+        Assert.True(EngineLoop.RunUntil(() => target.GetHealthState().GetCurrentHealthTotal() < 100f, 120));
+        Assert.Equal(90f, target.GetHealthState().GetCurrentHealthTotal(), 3);
+        // The fire state over, the attack is done and the boarder goes on with its search.
+        Assert.True(EngineLoop.RunUntil(() => !(Current(boarder) is CharacterInstructionDoRifleAttack), 60));
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -97,8 +97,9 @@ public static class CrewScene
         avatar.Set("m_characterGraphics", graphics);
     }
 
-    // With armed, the crewman fights boarders; animatorController fills his animator.
-    public static GameObject CrewAvatarPrefab(bool armed = false, RuntimeAnimatorController animatorController = null)
+    // With armed, the crewman fights boarders; animatorController fills his animator; with a
+    // hitLayer his hitbox is a collider on that layer, for bolts to hit.
+    public static GameObject CrewAvatarPrefab(bool armed = false, RuntimeAnimatorController animatorController = null, int hitLayer = 0)
     {
         return EngineLoop.BuildPrefab("Crewman", root =>
         {
@@ -121,6 +122,13 @@ public static class CrewScene
             OnBoardTarget target = root.AddComponent<OnBoardTarget>().Set("m_healthState", health).Set("m_avatar", avatar);
             TractorBeamGrabbableObject grabbable = Child<TractorBeamGrabbableObject>("Grabbable", root.transform).Set("m_rootTransform", root.transform);
             DamageableStandard damage = Child<DamageableStandard>("Hitbox", root.transform);
+            if (hitLayer != 0)
+            {
+                damage.gameObject.layer = hitLayer;
+                BoxCollider hitbox = damage.gameObject.AddComponent<BoxCollider>();
+                hitbox.center = new Vector3(0, 1, 0);
+                hitbox.size = new Vector3(0.6f, 2f, 0.6f);
+            }
             health.Set("m_startingHealth", 100f).Set("m_damageReceiver", damage).Set("m_characterAvatar", avatar).Set("m_incapacitatedTimerLength", 30f)
                 .Set("m_reviveHealthFactor", 0.25f).Set("m_movementController", movement).Set("m_radiationDamageRateMax", 2f)
                 .Set("m_damageFlash", root.AddComponent<DamageFlash>().Set("m_flashManager", flashes)).Set("m_inMissionController", inMission)
