@@ -19,71 +19,6 @@ public class EnemiesTests
         m_startArea = MissionSetup.StartArea();
     }
 
-    private static MusicSelectionRuleTriggerName Trigger(string name)
-    {
-        return ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(name);
-    }
-
-    // The systems the boot scene left behind, as in MissionFlowTests.
-    private static void LoadSystems()
-    {
-        GameObject systems = MissionSetup.MissionSystems();
-        Object.DontDestroyOnLoad(systems);
-    }
-
-    // The mission scene of MissionFlowTests (ship systems at rest, no crew), with what enemies use:
-    // the target manager (the player ship registers with it through its target identifier), the
-    // on-board target list, the batch that moves generic ships, and a game mode with one difficulty.
-    private ShipSystems LoadMission(MissionData mission)
-    {
-        ShipSystems ship = null;
-        EngineLoop.LoadObjects(() =>
-        {
-            LoadSystems();
-            Host.Add<AreaManager>("Areas").Set("m_areasParent", new GameObject("AreasParent").transform);
-            Host.Add<ObjectiveManager>("Objectives");
-            Host.Add<BalanceReactionState>("Balance");
-            Host.Add<TargetManager>("Targets").Set("m_fightersPresentLow", Trigger("FightersLow")).Set("m_fightersPresentMid", Trigger("FightersMid"))
-                .Set("m_fightersPresentHigh", Trigger("FightersHigh")).Set("m_fightersPresentWeird", Trigger("FightersWeird"));
-            Host.Add<OnBoardTargetManager>("OnBoardTargets");
-            Host.Add<ShipMotionBatch>("ShipMotion");
-            Host.Add<AchievementSystem>("Achievements");
-
-            ship = Host.Add<ShipSystems>("Ship").Set("m_walkColliders", new WalkCollider[0]).Set("m_allRacks", new EquipmentRack[0]);
-            GameObject atRest = new GameObject("SystemsAtRest");
-            atRest.SetActive(false);
-            atRest.transform.SetParent(ship.transform, false);
-            ShipSystemHealthReactor reactorHealth = atRest.AddComponent<ShipSystemHealthReactor>();
-            PlayerShipMotionControl motion = atRest.AddComponent<PlayerShipMotionControl>().Set("m_controller", atRest.AddComponent<GenericShipMotionController>());
-            ship.Set("m_shipNavigation", Host.Add<ShipNavigationSystem>("Navigation", ship.transform).Set("m_shipSystems", ship))
-                .Set("m_playerShipMotion", motion)
-                .Set("m_reactor", atRest.AddComponent<ShipReactor>().Set("m_shipReactorHealth", reactorHealth))
-                .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))
-                .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]));
-            ship.gameObject.AddComponent<PlayerShipTargetIdentifier>().Set("m_shipSystems", ship).Set("m_shipMotionController", motion)
-                .Set("m_targetType", TargetManager.TargetType.PlayerTeam).Set("m_eggScale", new Vector3(10f, 5f, 10f));
-            MissionSetup.AddContextControl(ship).Set("m_mainCamera", Host.Add<Camera>("MainCamera"));
-            // Crew speech (other jobs') takes the asteroid warning; its checks of ship systems stay off.
-            Host.Add<CrewMiscSpeechTriggers>("CrewSpeech").enabled = false;
-
-            MusicSelectionRules rules = Host.Add<MusicSelectionRules>("Music");
-            foreach (string trigger in new[] { "m_areaIsHuman", "m_areaIsAlien", "m_areaIsMysterious", "m_areaIsHazardous", "m_areaIsSafe", "m_onReturnJourneyGood", "m_goingBadly" })
-            {
-                rules.Set(trigger, Trigger(trigger));
-            }
-            Host.Add<TopBarInfoQueue>("TopBar");
-            Host.Add<Jabberer>("Jabberer").Set("m_standardExternalSetting", new JabberSpeechSetting().Set("m_syllablesMin", 2).Set("m_syllablesMax", 3));
-
-            CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
-            SaveTypeAccess.Instance.GetCampaignData().New();
-            Host.Add<MissionManager>("MissionManager");
-        });
-        GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
-            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
-        return ship;
-    }
-
     // An enemy fighter as its prefab holds it: ship core, target identifier, motion, hull, wing
     // membership, a target finder looking for the player team, and the standard AI playlist
     // (idle until a target is found, then wing attack runs; destroyed: destroy self; fleeing: leave).
@@ -140,7 +75,7 @@ public class EnemiesTests
                 new FighterWaveSpawner.FighterWave { m_waitState = FighterWaveSpawner.WaveWaitState.TimerOnly, m_maxWaitTime = 2f, m_fighterSpawnActions = new[] { spawner } }
             });
         });
-        ShipSystems ship = LoadMission(mission);
+        ShipSystems ship = MissionSetup.LeanMission(mission);
 
         EngineLoop.Frame();
         Assert.True(TargetManager.Instance.GetActiveSpawnersRunning());
@@ -206,7 +141,7 @@ public class EnemiesTests
     public void AsteroidBeltFillsTheSquaresAroundTheShipAndThrowsAsteroidsAtItInFlight()
     {
         AsteroidArea();
-        ShipSystems ship = LoadMission(MissionSetup.OneAreaMission(m_startArea, area => { }));
+        ShipSystems ship = MissionSetup.LeanMission(MissionSetup.OneAreaMission(m_startArea, area => { }));
         EngineLoop.Frame();
 
         // Physics asteroids in the squares round the ship: the belt's 27 squares but the (+1,+1,+1) one.
@@ -260,7 +195,7 @@ public class EnemiesTests
             // Ambient traffic: one group (1 to 2, the top excluded) of a two-craft wing.
             Host.Add<AmbientCraftSpawner>("Ambient", area).Set("m_preset", Preset(ambient, ambient)).Set("m_minGroupsToSpawn", 1).Set("m_maxGroupsToSpawn", 2);
         });
-        LoadMission(mission);
+        MissionSetup.LeanMission(mission);
         EngineLoop.Frame();
         // The mission's copy of the freighter, its route ending where it is.
         NonPlayerShipFreighterBehaviour freighter = Object.FindObjectOfType<NonPlayerShipFreighterBehaviour>();
@@ -318,7 +253,7 @@ public class EnemiesTests
                 .Set("m_movementController", mothership.gameObject.AddComponent<GenericShipMotionController>().Set("m_maxSpeed", 20f))
                 .Set("m_engineExhausts", new EffectEngineExhaustController[0]).Set("m_spawner", launcher).Set("m_spawnerTime", 5f);
         });
-        LoadMission(mission);
+        MissionSetup.LeanMission(mission);
         EngineLoop.Frame();
         EnemyMothership ship = Object.FindObjectOfType<EnemyMothership>();
         Assert.Equal(1, ship.GetActiveShieldGeneratorCount());

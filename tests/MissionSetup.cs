@@ -135,4 +135,66 @@ public static class MissionSetup
             .Set("m_missionObjectsPrefab", EngineLoop.BuildPrefab("Mission_Test", go => go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>())))
             .Set("m_validAreas", new List<MissionData.MissionArea> { new MissionData.MissionArea { m_area = startArea } });
     }
+
+    private static MusicSelectionRuleTriggerName Trigger(string name)
+    {
+        return ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(name);
+    }
+
+    /// The lean mission scene (ship systems at rest, no crew) with what enemies use: the target
+    /// manager (the player ship registers with it through its target identifier), the on-board
+    /// target list, the batch that moves generic ships, and a game mode with one difficulty.
+    /// fillSystems adds to the boot systems; addContext makes the context control (by default one
+    /// with a main camera).
+    public static ShipSystems LeanMission(MissionData mission, System.Action<GameObject> fillSystems = null, System.Func<ShipSystems, ContextControl> addContext = null)
+    {
+        ShipSystems ship = null;
+        EngineLoop.LoadObjects(() =>
+        {
+            GameObject systems = MissionSystems();
+            fillSystems?.Invoke(systems);
+            Object.DontDestroyOnLoad(systems);
+            Host.Add<AreaManager>("Areas").Set("m_areasParent", new GameObject("AreasParent").transform);
+            Host.Add<ObjectiveManager>("Objectives");
+            Host.Add<BalanceReactionState>("Balance");
+            Host.Add<TargetManager>("Targets").Set("m_fightersPresentLow", Trigger("FightersLow")).Set("m_fightersPresentMid", Trigger("FightersMid"))
+                .Set("m_fightersPresentHigh", Trigger("FightersHigh")).Set("m_fightersPresentWeird", Trigger("FightersWeird"));
+            Host.Add<OnBoardTargetManager>("OnBoardTargets");
+            Host.Add<ShipMotionBatch>("ShipMotion");
+            Host.Add<AchievementSystem>("Achievements");
+
+            ship = Host.Add<ShipSystems>("Ship").Set("m_walkColliders", new WalkCollider[0]).Set("m_allRacks", new EquipmentRack[0]);
+            GameObject atRest = new GameObject("SystemsAtRest");
+            atRest.SetActive(false);
+            atRest.transform.SetParent(ship.transform, false);
+            PlayerShipMotionControl motion = atRest.AddComponent<PlayerShipMotionControl>().Set("m_controller", atRest.AddComponent<GenericShipMotionController>());
+            ship.Set("m_shipNavigation", Host.Add<ShipNavigationSystem>("Navigation", ship.transform).Set("m_shipSystems", ship))
+                .Set("m_playerShipMotion", motion)
+                .Set("m_reactor", atRest.AddComponent<ShipReactor>().Set("m_shipReactorHealth", atRest.AddComponent<ShipSystemHealthReactor>()))
+                .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))
+                .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]));
+            ship.gameObject.AddComponent<PlayerShipTargetIdentifier>().Set("m_shipSystems", ship).Set("m_shipMotionController", motion)
+                .Set("m_targetType", TargetManager.TargetType.PlayerTeam).Set("m_eggScale", new Vector3(10f, 5f, 10f));
+            if (addContext != null) addContext(ship);
+            else AddContextControl(ship).Set("m_mainCamera", Host.Add<Camera>("MainCamera"));
+            // Crew speech (other jobs') takes the asteroid warning; its checks of ship systems stay off.
+            Host.Add<CrewMiscSpeechTriggers>("CrewSpeech").enabled = false;
+
+            MusicSelectionRules rules = Host.Add<MusicSelectionRules>("Music");
+            foreach (string trigger in new[] { "m_areaIsHuman", "m_areaIsAlien", "m_areaIsMysterious", "m_areaIsHazardous", "m_areaIsSafe", "m_onReturnJourneyGood", "m_goingBadly" })
+            {
+                rules.Set(trigger, Trigger(trigger));
+            }
+            Host.Add<TopBarInfoQueue>("TopBar");
+            Host.Add<Jabberer>("Jabberer").Set("m_standardExternalSetting", new JabberSpeechSetting().Set("m_syllablesMin", 2).Set("m_syllablesMax", 3));
+
+            CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
+            SaveTypeAccess.Instance.GetCampaignData().New();
+            Host.Add<MissionManager>("MissionManager");
+        });
+        GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
+            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
+        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
+        return ship;
+    }
 }

@@ -8,7 +8,7 @@ using Xunit;
 
 /// Job 30 (the rest): a Phasmid outpost's shields and reactor with their objectives, the queen woken
 /// by its fall, and a champion's taunts, tricks, fighter calls and retreat. The lean mission scene
-/// of EnemiesTests (ship systems at rest, no crew).
+/// of MissionSetup (ship systems at rest, no crew).
 [Collection("engine")]
 public class OutpostsQueenAttacksTests
 {
@@ -47,75 +47,18 @@ public class OutpostsQueenAttacksTests
         }));
     }
 
-    // The systems the boot scene left behind, with the pooled huge explosion.
-    private static void LoadSystems()
+    // The lean mission scene, its boot systems with the pooled explosions and hit effects.
+    private static ShipSystems LoadMission(MissionData mission)
     {
-        GameObject systems = MissionSetup.MissionSystems();
-        CommonObjectPoolReferences effects = systems.AddComponent<CommonObjectPoolReferences>();
-        foreach (string fx in new[] { "m_fxEnergyVsHull", "m_fxProjectileVsHull", "m_fxEnergyVsShield", "m_fxProjectileVsShield", "m_fxExplosionExtraHuge",
-            "m_fxExplosionHuge", "m_fxExplosionLarge", "m_fxExplosionMed", "m_fxExplosionMegaWeapon", "m_fxExplosionPlasmaLance", "m_fxExplosionMissileImpact" })
+        return MissionSetup.LeanMission(mission, systems =>
         {
-            effects.Set(fx, EngineLoop.NewPrefab(fx));
-        }
-        Object.DontDestroyOnLoad(systems);
-    }
-
-    // The mission scene of EnemiesTests: ship systems at rest, the ship and on-board target lists,
-    // the ship motion batch, and a game mode with one difficulty.
-    private ShipSystems LoadMission(MissionData mission)
-    {
-        ShipSystems ship = null;
-        EngineLoop.LoadObjects(() =>
-        {
-            LoadSystems();
-            Host.Add<AreaManager>("Areas").Set("m_areasParent", new GameObject("AreasParent").transform);
-            Host.Add<ObjectiveManager>("Objectives");
-            Host.Add<BalanceReactionState>("Balance");
-            Host.Add<TargetManager>("Targets").Set("m_fightersPresentLow", Trigger("FightersLow")).Set("m_fightersPresentMid", Trigger("FightersMid"))
-                .Set("m_fightersPresentHigh", Trigger("FightersHigh")).Set("m_fightersPresentWeird", Trigger("FightersWeird"));
-            Host.Add<OnBoardTargetManager>("OnBoardTargets");
-            Host.Add<ShipMotionBatch>("ShipMotion");
-            Host.Add<AchievementSystem>("Achievements");
-
-            ship = Host.Add<ShipSystems>("Ship").Set("m_walkColliders", new WalkCollider[0]).Set("m_allRacks", new EquipmentRack[0]);
-            GameObject atRest = Empty("SystemsAtRest", ship.transform);
-            atRest.SetActive(false);
-            PlayerShipMotionControl motion = atRest.AddComponent<PlayerShipMotionControl>().Set("m_controller", atRest.AddComponent<GenericShipMotionController>());
-            ship.Set("m_shipNavigation", Host.Add<ShipNavigationSystem>("Navigation", ship.transform).Set("m_shipSystems", ship))
-                .Set("m_playerShipMotion", motion)
-                .Set("m_reactor", atRest.AddComponent<ShipReactor>().Set("m_shipReactorHealth", atRest.AddComponent<ShipSystemHealthReactor>()))
-                .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))
-                .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]));
-            ship.gameObject.AddComponent<PlayerShipTargetIdentifier>().Set("m_shipSystems", ship).Set("m_shipMotionController", motion)
-                .Set("m_targetType", TargetManager.TargetType.PlayerTeam).Set("m_eggScale", new Vector3(10f, 5f, 10f));
-            PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", ship)
-                .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
-            Host.Add<ContextControl>("ContextControl")
-                .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", Host.Add<CrewSpawner>("Crew").Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
-                    .Set("m_shortcutButtons", new UIInteractionFilterButtonPressForUISelectable[0]))
-                .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
-                .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
-                .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
-                .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
-                .Set("m_uiHideHierarchy", new GameObject("HideableUI")).Set("m_mainCamera", Host.Add<Camera>("MainCamera"));
-            Host.Add<CrewMiscSpeechTriggers>("CrewSpeech").enabled = false;
-
-            MusicSelectionRules rules = Host.Add<MusicSelectionRules>("Music");
-            foreach (string trigger in new[] { "m_areaIsHuman", "m_areaIsAlien", "m_areaIsMysterious", "m_areaIsHazardous", "m_areaIsSafe", "m_onReturnJourneyGood", "m_goingBadly" })
+            CommonObjectPoolReferences effects = systems.AddComponent<CommonObjectPoolReferences>();
+            foreach (string fx in new[] { "m_fxEnergyVsHull", "m_fxProjectileVsHull", "m_fxEnergyVsShield", "m_fxProjectileVsShield", "m_fxExplosionExtraHuge",
+                "m_fxExplosionHuge", "m_fxExplosionLarge", "m_fxExplosionMed", "m_fxExplosionMegaWeapon", "m_fxExplosionPlasmaLance", "m_fxExplosionMissileImpact" })
             {
-                rules.Set(trigger, Trigger(trigger));
+                effects.Set(fx, EngineLoop.NewPrefab(fx));
             }
-            Host.Add<TopBarInfoQueue>("TopBar");
-            Host.Add<Jabberer>("Jabberer").Set("m_standardExternalSetting", new JabberSpeechSetting().Set("m_syllablesMin", 2).Set("m_syllablesMax", 3));
-
-            CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
-            SaveTypeAccess.Instance.GetCampaignData().New();
-            Host.Add<MissionManager>("MissionManager");
         });
-        GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
-            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
-        return ship;
     }
 
     // ---- The outpost and the queen ----

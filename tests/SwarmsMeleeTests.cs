@@ -26,53 +26,17 @@ public class SwarmsMeleeTests
         return ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(name);
     }
 
-    // The lean mission scene of EnemiesTests: ship systems at rest, no crew.
+    // The lean mission scene. Released drones become taggable: the tag manager and the UI camera
+    // their markers use.
     private static ShipSystems LoadMission(MissionData mission)
     {
-        ShipSystems ship = null;
-        EngineLoop.LoadObjects(() =>
+        return MissionSetup.LeanMission(mission, addContext: ship =>
         {
-            Object.DontDestroyOnLoad(MissionSetup.MissionSystems());
-            Host.Add<AreaManager>("Areas").Set("m_areasParent", new GameObject("AreasParent").transform);
-            Host.Add<ObjectiveManager>("Objectives");
-            Host.Add<BalanceReactionState>("Balance");
-            Host.Add<TargetManager>("Targets").Set("m_fightersPresentLow", Trigger("FightersLow")).Set("m_fightersPresentMid", Trigger("FightersMid"))
-                .Set("m_fightersPresentHigh", Trigger("FightersHigh")).Set("m_fightersPresentWeird", Trigger("FightersWeird"));
-            Host.Add<OnBoardTargetManager>("OnBoardTargets");
-            Host.Add<ShipMotionBatch>("ShipMotion");
-            Host.Add<AchievementSystem>("Achievements");
-            ship = Host.Add<ShipSystems>("Ship").Set("m_walkColliders", new WalkCollider[0]).Set("m_allRacks", new EquipmentRack[0]);
-            GameObject atRest = new GameObject("SystemsAtRest");
-            atRest.SetActive(false);
-            atRest.transform.SetParent(ship.transform, false);
-            PlayerShipMotionControl motion = atRest.AddComponent<PlayerShipMotionControl>().Set("m_controller", atRest.AddComponent<GenericShipMotionController>());
-            ship.Set("m_shipNavigation", Host.Add<ShipNavigationSystem>("Navigation", ship.transform).Set("m_shipSystems", ship))
-                .Set("m_playerShipMotion", motion)
-                .Set("m_reactor", atRest.AddComponent<ShipReactor>().Set("m_shipReactorHealth", atRest.AddComponent<ShipSystemHealthReactor>()))
-                .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))
-                .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]));
-            ship.gameObject.AddComponent<PlayerShipTargetIdentifier>().Set("m_shipSystems", ship).Set("m_shipMotionController", motion)
-                .Set("m_targetType", TargetManager.TargetType.PlayerTeam).Set("m_eggScale", new Vector3(10f, 5f, 10f));
-            // Released drones become taggable: the tag manager and the UI camera their markers use.
             ContextControl context = MissionSetup.AddContextControl(ship, true).Set("m_tagManager", Host.Add<TagManager>("TagManager"))
                 .Set("m_tagMarkerHierarchy", new GameObject("TagMarkers").transform);
             context.GetMainUICamera().gameObject.AddComponent<tk2dCamera>();
-            Host.Add<CrewMiscSpeechTriggers>("CrewSpeech").enabled = false;
-            MusicSelectionRules rules = Host.Add<MusicSelectionRules>("Music");
-            foreach (string trigger in new[] { "m_areaIsHuman", "m_areaIsAlien", "m_areaIsMysterious", "m_areaIsHazardous", "m_areaIsSafe", "m_onReturnJourneyGood", "m_goingBadly" })
-            {
-                rules.Set(trigger, Trigger(trigger));
-            }
-            Host.Add<TopBarInfoQueue>("TopBar");
-            Host.Add<Jabberer>("Jabberer").Set("m_standardExternalSetting", new JabberSpeechSetting().Set("m_syllablesMin", 2).Set("m_syllablesMax", 3));
-            CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
-            SaveTypeAccess.Instance.GetCampaignData().New();
-            Host.Add<MissionManager>("MissionManager");
+            return context;
         });
-        GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
-            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
-        return ship;
     }
 
     // ---- Job 29: swarms ----
