@@ -197,4 +197,41 @@ public static class MissionSetup
         ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
         return ship;
     }
+
+    /// An enemy fighter as its prefab holds it: ship core, target identifier, motion, hull (5 XP when
+    /// destroyed), wing membership, a target finder looking for the player team, and the standard
+    /// AI playlist (idle until a target is found, then wing attack runs; destroyed: destroy self;
+    /// fleeing: leave). extra adds to it.
+    public static GameObject FighterPrefab(string name, float health, System.Action<GameObject, NonPlayerShipStandardAIPlaylist, DamageableFighterShipHull> extra = null)
+    {
+        return EngineLoop.BuildPrefab(name, go =>
+        {
+            NonPlayerShip ship = go.AddComponent<NonPlayerShip>();
+            TargetIdentifier target = go.AddComponent<TargetIdentifier>().Set("m_targetType", TargetManager.TargetType.EnemyTeam);
+            GenericShipMotionController motion = go.AddComponent<GenericShipMotionController>().Set("m_maxSpeed", 100f).Set("m_acceleration", 50f)
+                .Set("m_rotateAcceleration", 5f).Set("m_maxRotateVel", 2f).Set("m_slowdown", 1f).Set("m_rotateSlowdown", 1f).Set("m_returnToUpSpeed", 1f);
+            target.Set("m_movementController", motion);
+            DamageableFighterShipHull hull = go.AddComponent<DamageableFighterShipHull>().Set("m_startingHealth", health).Set("m_xpToGiveOnDestroy", 5)
+                .Set("m_audioVoice", go.AddComponent<WingroveAudioVoice>());
+            FighterWingMember wing = go.AddComponent<FighterWingMember>().Set("m_ship", ship);
+            TargetFinderFighter finder = go.AddComponent<TargetFinderFighter>().Set("m_targetTypeToLookFor", TargetManager.TargetType.PlayerTeam).Set("m_wingOptional", wing);
+            ship.Set("m_movement", go.AddComponent<NonPlayerShipMovementBehaviour>().Set("m_controller", motion).Set("m_selfTarget", target).Set("m_skipSoftColliderChecks", true))
+                .Set("m_targetFinder", finder).Set("m_targetIdentifier", target).Set("m_shipHull", hull).Set("m_balanaceInfluencer", go.AddComponent<BalanceReactionInfluencer>());
+            InstructionRunner runner = go.AddComponent<InstructionRunner>();
+            NonPlayerShipStandardAIPlaylist playlist = go.AddComponent<NonPlayerShipStandardAIPlaylist>();
+            playlist.Set("m_idleInstruction", go.AddComponent<NonPlayerShipInstructionIdle>().Set("m_ship", ship).Set("m_targetFinder", finder)
+                    .Set("m_playlist", playlist).Set("m_fighterWing", wing).Set("m_useWingFormation", true))
+                .Set("m_destroyInstruction", go.AddComponent<NonPlayerShipInstructionDestroySelf>().Set("m_ship", ship).Set("m_delayMin", 0.5f).Set("m_delayMax", 0.5f))
+                .Set("m_playlist", new NonPlayerShipInstructionBase[]
+                {
+                    go.AddComponent<NonPlayerShipInstructionWingFormationAttack>().Set("m_ship", ship).Set("m_forwardWeaponsToFire", new ShipTurretWeapon[0])
+                        .Set("m_turretsToToggle", new ShipStandaloneTurret[0]).Set("m_targetIdentifier", finder)
+                        .Set("m_evasivenessHelpers", go.AddComponent<EvasivenessHelpers>()).Set("m_wingDetails", wing),
+                })
+                .Set("m_ship", ship).Set("m_targetFinder", finder).Set("m_instructionRunner", runner).Set("m_damageableHull", hull)
+                .Set("m_fleeInstruction", go.AddComponent<NonPlayerShipInstructionFleeAndDisappear>().Set("m_ship", ship).Set("m_fighterWingDetails", wing))
+                .Set("m_canReturnToIdle", true);
+            extra?.Invoke(go, playlist, hull);
+        });
+    }
 }

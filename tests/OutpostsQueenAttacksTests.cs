@@ -197,41 +197,6 @@ public class OutpostsQueenAttacksTests
 
     // ---- Champions ----
 
-    // A fighter as its prefab holds it (EnemiesTests): ship, motion, hull, wing, a finder looking
-    // for the player, and the standard AI playlist (idle, wing attack, destroy self, flee).
-    private static GameObject ShipPrefab(string name, System.Action<GameObject, NonPlayerShipStandardAIPlaylist, DamageableFighterShipHull> extra = null)
-    {
-        return EngineLoop.BuildPrefab(name, go =>
-        {
-            NonPlayerShip ship = go.AddComponent<NonPlayerShip>();
-            TargetIdentifier target = go.AddComponent<TargetIdentifier>().Set("m_targetType", TargetManager.TargetType.EnemyTeam);
-            GenericShipMotionController motion = go.AddComponent<GenericShipMotionController>().Set("m_maxSpeed", 100f).Set("m_acceleration", 50f)
-                .Set("m_rotateAcceleration", 5f).Set("m_maxRotateVel", 2f).Set("m_slowdown", 1f).Set("m_rotateSlowdown", 1f).Set("m_returnToUpSpeed", 1f);
-            target.Set("m_movementController", motion);
-            DamageableFighterShipHull hull = go.AddComponent<DamageableFighterShipHull>().Set("m_startingHealth", 100f)
-                .Set("m_audioVoice", go.AddComponent<WingroveAudioVoice>());
-            FighterWingMember wing = go.AddComponent<FighterWingMember>().Set("m_ship", ship);
-            TargetFinderFighter finder = go.AddComponent<TargetFinderFighter>().Set("m_targetTypeToLookFor", TargetManager.TargetType.PlayerTeam).Set("m_wingOptional", wing);
-            ship.Set("m_movement", go.AddComponent<NonPlayerShipMovementBehaviour>().Set("m_controller", motion).Set("m_selfTarget", target).Set("m_skipSoftColliderChecks", true))
-                .Set("m_targetFinder", finder).Set("m_targetIdentifier", target).Set("m_shipHull", hull).Set("m_balanaceInfluencer", go.AddComponent<BalanceReactionInfluencer>());
-            InstructionRunner runner = go.AddComponent<InstructionRunner>();
-            NonPlayerShipStandardAIPlaylist playlist = go.AddComponent<NonPlayerShipStandardAIPlaylist>();
-            playlist.Set("m_idleInstruction", go.AddComponent<NonPlayerShipInstructionIdle>().Set("m_ship", ship).Set("m_targetFinder", finder)
-                    .Set("m_playlist", playlist).Set("m_fighterWing", wing).Set("m_useWingFormation", true))
-                .Set("m_destroyInstruction", go.AddComponent<NonPlayerShipInstructionDestroySelf>().Set("m_ship", ship).Set("m_delayMin", 0.5f).Set("m_delayMax", 0.5f))
-                .Set("m_playlist", new NonPlayerShipInstructionBase[]
-                {
-                    go.AddComponent<NonPlayerShipInstructionWingFormationAttack>().Set("m_ship", ship).Set("m_forwardWeaponsToFire", new ShipTurretWeapon[0])
-                        .Set("m_turretsToToggle", new ShipStandaloneTurret[0]).Set("m_targetIdentifier", finder)
-                        .Set("m_evasivenessHelpers", go.AddComponent<EvasivenessHelpers>()).Set("m_wingDetails", wing),
-                })
-                .Set("m_ship", ship).Set("m_targetFinder", finder).Set("m_instructionRunner", runner).Set("m_damageableHull", hull)
-                .Set("m_fleeInstruction", go.AddComponent<NonPlayerShipInstructionFleeAndDisappear>().Set("m_ship", ship).Set("m_fighterWingDetails", wing))
-                .Set("m_canReturnToIdle", true);
-            extra?.Invoke(go, playlist, hull);
-        });
-    }
-
     // A champion as its prefab holds it: a fighter-like ship in a wing of its own that speaks, does a barrel roll (a
     // 2-second clip) as its trick, and calls in a wing of two whenever fewer than two of its
     // fighters are left, checking every 20 seconds.
@@ -242,7 +207,7 @@ public class OutpostsQueenAttacksTests
             .Set("m_tauntSpeech", new[] { "grub_taunts" }).Set("m_jabberEvent", "GRUB_JABBER");
         AnimationClip roll = new AnimationClip().Named("BarrelRoll");
         roll.SetCurve("", typeof(Transform), "localEulerAngles.z", AnimationCurve.Linear(0f, 0f, 2f, 360f));
-        return data.Set("m_inGamePrefab", ShipPrefab("ChampionShip", (go, playlist, hull) =>
+        return data.Set("m_inGamePrefab", MissionSetup.FighterPrefab("ChampionShip", 100f, (go, playlist, hull) =>
         {
             go.AddComponent<AddChildrenToWing>();
             Animation animation = go.AddComponent<Animation>();
@@ -275,7 +240,7 @@ public class OutpostsQueenAttacksTests
     [Fact]
     public void AChampionCallsFightersDoesItsTrickTauntsAndBadlyHurtRetreatsInvincibleWithThem()
     {
-        PhasmidChampionData grub = Champion(ShipPrefab("Fighter"));
+        PhasmidChampionData grub = Champion(MissionSetup.FighterPrefab("Fighter", 100f));
         // A seed whose roll lets the champion show up in this area (an even chance at neutral balance).
         Random.InitState(1);
         LoadMission(MissionSetup.OneAreaMission(m_startArea, area =>

@@ -226,41 +226,16 @@ public class WeaponsTests
             .Set("m_toggleableHierarchies", new GameObject[0]).Set("m_progressSprites", new tk2dRadialSprite[0]));
     }
 
-    // An enemy fighter as its prefab holds it (EnemiesTests' FighterPrefab), with what weapons
-    // need of it: a tag it must be given before turrets aim at it, and a hull collider of radius
-    // 6 on the enemy layer.
+    // An enemy fighter as its prefab holds it, with what weapons need of it: a tag it must be given
+    // before turrets aim at it, and a hull collider of radius 6 on the enemy layer.
     private static GameObject FighterPrefab(string name, GameObject marker, float health)
     {
-        return EngineLoop.BuildPrefab(name, go =>
+        return MissionSetup.FighterPrefab(name, health, (go, playlist, hull) =>
         {
-            NonPlayerShip ship = go.AddComponent<NonPlayerShip>();
             TaggableItem tag = go.AddComponent<TaggableItem>().Set("m_taggableUIItemPrefab", marker).Set("m_initiallyTaggable", true);
-            TargetIdentifier target = go.AddComponent<TargetIdentifier>().Set("m_targetType", TargetManager.TargetType.EnemyTeam).Set("m_requiresTag", true).Set("m_taggableItem", tag);
-            GenericShipMotionController motion = go.AddComponent<GenericShipMotionController>().Set("m_maxSpeed", 100f).Set("m_acceleration", 50f)
-                .Set("m_rotateAcceleration", 5f).Set("m_maxRotateVel", 2f).Set("m_slowdown", 1f).Set("m_rotateSlowdown", 1f).Set("m_returnToUpSpeed", 1f);
-            target.Set("m_movementController", motion);
-            NonPlayerShipMovementBehaviour movement = go.AddComponent<NonPlayerShipMovementBehaviour>().Set("m_controller", motion)
-                .Set("m_selfTarget", target).Set("m_skipSoftColliderChecks", true);
+            go.GetComponent<TargetIdentifier>().Set("m_requiresTag", true).Set("m_taggableItem", tag);
             go.layer = EnemyLayer;
             go.AddComponent<SphereCollider>().radius = 6f;
-            DamageableFighterShipHull hull = go.AddComponent<DamageableFighterShipHull>().Set("m_startingHealth", health).Set("m_xpToGiveOnDestroy", 5)
-                .Set("m_audioVoice", go.AddComponent<WingroveAudioVoice>());
-            FighterWingMember wing = go.AddComponent<FighterWingMember>().Set("m_ship", ship);
-            TargetFinderFighter finder = go.AddComponent<TargetFinderFighter>().Set("m_targetTypeToLookFor", TargetManager.TargetType.PlayerTeam).Set("m_wingOptional", wing);
-            ship.Set("m_movement", movement).Set("m_targetFinder", finder).Set("m_targetIdentifier", target).Set("m_shipHull", hull)
-                .Set("m_balanaceInfluencer", go.AddComponent<BalanceReactionInfluencer>());
-            InstructionRunner runner = go.AddComponent<InstructionRunner>();
-            NonPlayerShipStandardAIPlaylist playlist = go.AddComponent<NonPlayerShipStandardAIPlaylist>();
-            NonPlayerShipInstructionIdle idle = go.AddComponent<NonPlayerShipInstructionIdle>().Set("m_ship", ship).Set("m_targetFinder", finder)
-                .Set("m_playlist", playlist).Set("m_fighterWing", wing).Set("m_useWingFormation", true);
-            NonPlayerShipInstructionWingFormationAttack attack = go.AddComponent<NonPlayerShipInstructionWingFormationAttack>().Set("m_ship", ship)
-                .Set("m_forwardWeaponsToFire", new ShipTurretWeapon[0]).Set("m_turretsToToggle", new ShipStandaloneTurret[0]).Set("m_targetIdentifier", finder)
-                .Set("m_evasivenessHelpers", go.AddComponent<EvasivenessHelpers>()).Set("m_wingDetails", wing);
-            NonPlayerShipInstructionDestroySelf destroy = go.AddComponent<NonPlayerShipInstructionDestroySelf>().Set("m_ship", ship).Set("m_delayMin", 0.5f).Set("m_delayMax", 0.5f);
-            NonPlayerShipInstructionFleeAndDisappear flee = go.AddComponent<NonPlayerShipInstructionFleeAndDisappear>().Set("m_ship", ship).Set("m_fighterWingDetails", wing);
-            playlist.Set("m_idleInstruction", idle).Set("m_destroyInstruction", destroy).Set("m_playlist", new NonPlayerShipInstructionBase[] { attack })
-                .Set("m_ship", ship).Set("m_targetFinder", finder).Set("m_instructionRunner", runner).Set("m_damageableHull", hull)
-                .Set("m_fleeInstruction", flee).Set("m_canReturnToIdle", true);
         });
     }
 
