@@ -195,17 +195,6 @@ public class CrewDebriefHudTests : System.IDisposable
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
 
-    // A click on the deck at a world point, through the main camera and the mouse filter.
-    private void ClickAt(Vector3 world)
-    {
-        Input.SetMousePosition(m_camera.WorldToScreenPoint(world));
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, true);
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Frame();
-    }
-
     private static ReactorDrivenSystem Locked(ReactorDrivenSystem system, bool locked)
     {
         system.SetLocked(locked);

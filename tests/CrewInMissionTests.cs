@@ -60,17 +60,6 @@ public class CrewInMissionTests : System.IDisposable
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
 
-    // A click on the deck at a world point, through the main camera and the mouse filter.
-    private void ClickAt(Vector3 world)
-    {
-        Input.SetMousePosition(m_camera.WorldToScreenPoint(world));
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, true);
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Frame();
-    }
-
     [Fact]
     public void CrewSpawnIsSelectedByMouseAndWalksWhereTheDeckIsClicked()
     {
@@ -83,13 +72,13 @@ public class CrewInMissionTests : System.IDisposable
         Assert.Same(m_ship.transform, pilot.transform.parent);
 
         // Both stand at the ship's origin: a click there picks the first avatar the ray meets.
-        ClickAt(Vector3.zero);
+        CrewScene.ClickAt(m_camera, Vector3.zero);
         CharacterAvatar selected = ContextControl.Instance.GetCurrentlySelectedCrewCharacter();
         Assert.NotNull(selected);
         Assert.Contains("CLICK_SELECT_CREW", WingroveRoot.PostedEventNames);
 
         // A click on the deck sends the selected crewman there, to the centre of its grid square.
-        ClickAt(new Vector3(3.2f, 0, 1.9f));
+        CrewScene.ClickAt(m_camera, new Vector3(3.2f, 0, 1.9f));
         Assert.False(selected.GetInstructionRunner().IsIdle());
         Assert.True(EngineLoop.RunUntil(() => selected.GetInstructionRunner().IsIdle(), 300));
         Assert.True(Vector3.Distance(new Vector3(3, 0, 2), selected.transform.localPosition) <= 0.2f, selected.transform.localPosition.ToString());

@@ -7,9 +7,9 @@ using WingroveAudio;
 using Xunit;
 
 /// Jobs 17, 27 and 28 (issue #12's remaining parts): carrying items, the crew's default behaviour,
-/// medkits, revive, the defibrillator, the medical bay, passengers. The mission scene of
-/// CrewStationsItemsTests (copied), the avatars with the target finder, fire controller,
-/// defibrillator pack and revive point their prefab holds, the deck one room.
+/// medkits, revive, the defibrillator, the medical bay, passengers. The crew's mission scene of
+/// CrewScene, the deck one room; the avatars are CrewScene's armed crew avatar (target finder and
+/// fire controller) with a defibrillator pack and revive point added.
 [Collection("engine")]
 public class CrewItemsMedicinePassengersTests : System.IDisposable
 {
@@ -17,9 +17,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     private readonly CrewRoleTypeData m_pilot, m_engineer, m_passenger;
     private Camera m_camera;
     private ShipSystems m_ship;
-    private NavMeshArea m_deck;
     private System.Action m_sceneExtras; // what the scene holds besides the crew (created last)
-    private WalkCollider m_floor;
     private ShipStations m_stations;
     private ShipRoomArea m_room;
     private GameObject m_medkitPanel;
@@ -56,51 +54,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
         return go;
     }
 
-    // ---- The crew's catalogues: a name, backstories, one look and no gear. ----
-    private void RegisterCrewCatalogueItems()
-    {
-        m_pilot.AddToCatalogue();
-        m_engineer.AddToCatalogue();
-        m_passenger.AddToCatalogue();
-        // Passengers get half again the starting health at this difficulty.
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", ScriptableObject.CreateInstance<GameDifficultySettings>()
-                .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_passengerHealthMultiplier = 1.5f } }))
-            .Set("m_roleRequirements", new[] { m_pilot, m_engineer }).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
-            .Set("m_shipUpgradeSpecification", ScriptableObject.CreateInstance<ShipUpgradeSpecification>().Set("m_shipUpgradeSlots", new ShipUpgradeSpecification.ShipSlotSpecification[0])
-                .Set("m_liverySetGroups", new ShipUpgradeSpecification.RandomLiverySetGroup[0]).Set("m_liverySetGroupsText", new ShipUpgradeSpecification.RandomLiverySetGroup[0]))
-            .AddToCatalogue();
-        ScriptableObject.CreateInstance<ProcessedLanguageData>().Set("m_identifierName", "Text_Crew")
-            .Set("m_allLanguages", new[] { new ProcessedLanguageData.ProcessedLanguage("en").Set("m_allStrings", new ProcessedLanguageData.PreProcessedString[0]) })
-            .Set("m_fontGroup", ScriptableObject.CreateInstance<FontGroup>().Set("m_defaultFonts", new tk2dFontData[0])).AddToCatalogue();
-        ScriptableObject.CreateInstance<CrewNamesCatalogueItem>().Set("m_surnamesText", new TextAsset("Okafor"))
-            .Set("m_firstNamesMaleText", new TextAsset("Tomas")).Set("m_firstNamesFemaleText", new TextAsset("Ada")).AddToCatalogue();
-        foreach (string group in new[] { "upbringing", "hobby" })
-        {
-            ScriptableObject.CreateInstance<CrewMemberBackstoryGroupType>().Set("m_backstoryIdentifier", group).Set("m_namedText", group)
-                .Set("m_allItems", new List<string> { group + "_a" }).AddToCatalogue();
-        }
-        // Standard gear for every slot. No trigger physics puts the crew in a room's air here, so the
-        // suit's vacuum resistance keeps them breathing.
-        foreach (CrewEquipmentCatalogueItem.CrewEquipmentType type in System.Enum.GetValues(typeof(CrewEquipmentCatalogueItem.CrewEquipmentType)))
-        {
-            ScriptableObject.CreateInstance<CrewEquipmentCatalogueItem>().Named("CrewEquipment_" + type + "_Standard").Set("m_equipmentType", type)
-                .Set("m_isDefaultItem", true).Set("m_vacuumResistanceValue", type == CrewEquipmentCatalogueItem.CrewEquipmentType.Clothing ? 100000 : 0)
-                .Set("m_holsterItemDetails", type == CrewEquipmentCatalogueItem.CrewEquipmentType.HolsterItem && m_holsterDefibrillator ? ScriptableObject.CreateInstance<CrewEquipmentHolsterItemDefibrillator>() : null).Set("m_icon", new Texture2D(1, 1)).Set("m_texture", new Texture2D(1, 1)).AddToCatalogue();
-        }
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemModelType>().Named("Model_A").Set("m_modelTypeIndex", 0)
-            .Set("m_jabberVoices", new[] { "JABBER" }).Set("m_jabberYelps", new[] { "YELP" }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemSkin>().Named("Skin_A").Set("m_potentialHairColours", new int[0]).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairMesh>().Named("Hair_A").AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairMesh>().Named("Beard_None").Set("m_isFacialHair", true).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemEyeVariant>().Named("Eyes_A").Set("m_colourVariants", new[]
-        {
-            new CharacterAppearanceCatalogueItemEyeVariant.VariantColour { m_skinColourTextures = new[] { new Texture2D(1, 1) } },
-        }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemMouthVariant>().Named("Mouth_A").Set("m_skinColourTextures", new[] { new Texture2D(1, 1) }).AddToCatalogue();
-        ScriptableObject.CreateInstance<CharacterAppearanceCatalogueItemHairColour>().Named("HairColour_A").Set("m_possibleOtherFacialHairColours", new int[0]).AddToCatalogue();
-    }
-
-    // ---- The crew avatar prefab: every character part the mission's crew code reads. ----
+    // ---- The crew avatar prefab: CrewScene's, with the parts the medicine reads. ----
     private static SetActiveWrapper Toggle(string name, Transform parent)
     {
         return Child<SetActiveWrapper>(name, parent);
@@ -117,182 +71,84 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
         });
     }
 
+    // CrewScene's crew avatar, fighting boarders, with the crew's animator controller, a defibrillator
+    // pack and the revive point; a passenger's default behaviour is the passenger's own instead of
+    // the crewman's.
     private static GameObject CharacterPrefab(string name, bool passenger)
     {
         GameObject overlay = HealOverlayPrefab();
-        return EngineLoop.BuildPrefab(name, root =>
+        GameObject prefab = CrewScene.CrewAvatarPrefab(armed: true, animatorController: CharacterController());
+        prefab.name = name;
+        CharacterAvatar avatar = prefab.GetComponent<CharacterAvatar>();
+        if (passenger)
         {
-            CharacterAvatar avatar = root.AddComponent<CharacterAvatar>();
-            CrewScene.DressGraphics(root, avatar, false);
-            FlashManager flashes = root.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0]);
-            CharacterMovementController movement = root.AddComponent<CharacterMovementController>().Set("m_avatar", avatar);
-            InstructionRunner runner = root.AddComponent<InstructionRunner>();
-            Animator animator = root.AddComponent<Animator>();
-            animator.runtimeAnimatorController = CharacterController();
-            CharacterAnimation animation = root.AddComponent<CharacterAnimation>().Set("m_animator", animator);
-            CharacterOutlines outlines = root.AddComponent<CharacterOutlines>().Set("m_outlineFlashManager", Child<FlashManager>("Outline", root.transform).Set("m_renderers", new Renderer[0]));
-            CharacterHealthState health = root.AddComponent<CharacterHealthState>();
-            CharacterInMissionController inMission = root.AddComponent<CharacterInMissionController>();
-            GameObject clickable = Empty("Selectable", root.transform);
-            clickable.transform.localPosition = new Vector3(0, 1, 0);
-            clickable.AddComponent<BoxCollider>().size = new Vector3(0.6f, 2f, 0.6f);
-            CharacterSelectable selectable = clickable.AddComponent<CharacterSelectable>().Set("m_characterSelf", avatar).Set("m_outlines", outlines);
-            PositionConverter position = root.AddComponent<PositionConverter>().Set("m_transform", root.transform).Set("m_canAssumeFastLocal", true);
-            OnBoardTarget target = root.AddComponent<OnBoardTarget>().Set("m_healthState", health).Set("m_avatar", avatar);
-            TractorBeamGrabbableObject grabbable = Child<TractorBeamGrabbableObject>("Grabbable", root.transform).Set("m_rootTransform", root.transform);
-            DamageableStandard damage = Child<DamageableStandard>("Hitbox", root.transform);
-            health.Set("m_startingHealth", 100f).Set("m_damageReceiver", damage).Set("m_characterAvatar", avatar).Set("m_incapacitatedTimerLength", 30f)
-                .Set("m_reviveHealthFactor", 0.25f).Set("m_movementController", movement).Set("m_radiationDamageRateMax", 2f)
-                .Set("m_damageFlash", root.AddComponent<DamageFlash>().Set("m_flashManager", flashes)).Set("m_inMissionController", inMission)
-                .Set("m_transformToDisableWhileUndamagaeable", damage.gameObject);
-            inMission.Set("m_avatar", avatar).Set("m_instructions", runner).Set("m_healthState", health).Set("m_tractorBeamGrabbable", grabbable)
-                .Set("m_characterShadow", Empty("Shadow", root.transform));
-            root.AddComponent<HintArrowNamedPointable>();
-            if (passenger) root.AddComponent<PassengerDefaultBehaviour>().Set("m_avatar", avatar).Set("m_animator", animator);
-            else root.AddComponent<CrewmemberDefaultBehaviour>().Set("m_avatar", avatar);
-            CharacterInteractiveRevive revive = Child<CharacterInteractiveRevive>("Revive", root.transform).Set("m_characterSelf", avatar)
-                .Set("m_healOverlayPrefab", overlay).Set("m_interactionStartPositions", new[] { Child<InteractionPosition>("ReviveSpot", root.transform) });
-            avatar.Set("m_targetFinder", root.AddComponent<OnBoardTargetFinder>().Set("m_searchForTeam", OnBoardTarget.TargetTeam.EnemyTeam))
-                .Set("m_fireController", root.AddComponent<CharacterFireController>().Set("m_character", avatar).Set("m_fireNode", Empty("FireNode", root.transform).transform)
-                    .Set("m_firePositionTrack", root.transform).Set("m_fireFX", Child<FireEffectController>("Fire", root.transform)))
-                .Set("m_defibrillator", root.AddComponent<CharacterDefibrillatorPack>().Set("m_avatar", avatar)).Set("m_healInteractive", revive);
-            avatar.Set("m_instructionRunner", runner).Set("m_characterMovement", movement).Set("m_characterAnimation", animation)
-                .Set("m_selectableItem", selectable).Set("m_inMissionController", inMission).Set("m_characterOutlines", outlines)
-                .Set("m_healthState", health).Set("m_positionConverter", position).Set("m_thisOnBoardTarget", target)
-                .Set("m_flashManagerMain", flashes)
-                .Set("m_onboardDefenseSkill", ScriptableObject.CreateInstance<CrewSkillAbilityFloat>().Set("m_identifier", "Skill_OnBoardDefense")).Set("m_softAvoider", root.AddComponent<SoftAvoider>().Set("m_positionConverter", position));
-        });
+            Object.DestroyImmediate(prefab.GetComponent<CrewmemberDefaultBehaviour>());
+            prefab.AddComponent<PassengerDefaultBehaviour>().Set("m_avatar", avatar).Set("m_animator", prefab.GetComponent<Animator>());
+        }
+        CharacterInteractiveRevive revive = Child<CharacterInteractiveRevive>("Revive", prefab.transform).Set("m_characterSelf", avatar)
+            .Set("m_healOverlayPrefab", overlay).Set("m_interactionStartPositions", new[] { Child<InteractionPosition>("ReviveSpot", prefab.transform) });
+        avatar.Set("m_defibrillator", prefab.AddComponent<CharacterDefibrillatorPack>().Set("m_avatar", avatar)).Set("m_healInteractive", revive);
+        return prefab;
     }
 
     // ---- The boot systems, the crew in the save, and the mission scene. ----
-    /// The mission scene, the ship's deck a 10 x 10 floor at the origin seen from a camera above.
+    /// The mission scene (CrewScene's), the ship's deck a 10 x 10 floor at the origin seen from a
+    /// camera above; the main camera is the UI camera too, the station panels hold the medkit's, and
+    /// the passenger spawner comes after the mission manager.
     private void LoadMission()
     {
         MissionData mission = MissionSetup.OneAreaMission(m_startArea);
         EngineLoop.LoadObjects(() => CrewScene.LoadMissionSystems());
-        RegisterCrewCatalogueItems();
+        // Passengers get half again the starting health at this difficulty.
+        CrewScene.RegisterCrewCatalogues(new[] { m_pilot, m_engineer }, () => ScriptableObject.CreateInstance<GameDifficultySettings>()
+            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_passengerHealthMultiplier = 1.5f } }));
+        m_passenger.AddToCatalogue();
+        if (m_holsterDefibrillator)
+        {
+            CrewEquipmentCatalogue.Instance.GetByNameAndType(CrewEquipmentCatalogueItem.CrewEquipmentType.HolsterItem, "CrewEquipment_HolsterItem_Standard")
+                .Set("m_holsterItemDetails", ScriptableObject.CreateInstance<CrewEquipmentHolsterItemDefibrillator>());
+        }
         SaveTypeAccess.Instance.GetCampaignData().New();
         // The briefing's crew: one of each role.
         SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(m_pilot));
         SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(m_engineer));
         EngineLoop.LoadObjects(() =>
         {
-            Host.Add<AreaManager>("Areas").Set("m_areasParent", new GameObject("AreasParent").transform);
-            Host.Add<ObjectiveManager>("Objectives");
-            Host.Add<BalanceReactionState>("Balance");
-            Host.Add<OnBoardTargetManager>("Targets");
-            Host.Add<SpeechPrioritiser>("Speech");
-            Host.Add<GameFeatureBlockSettings>("FeatureBlocks");
-            Host.Add<GameSpeedTimeManager>("GameSpeed");
-
-            GameObject cameraObject = new GameObject("MainCamera");
-            cameraObject.transform.position = new Vector3(0, 20, 0);
-            cameraObject.transform.rotation = Quaternion.LookRotation(Vector3.down, Vector3.forward);
-            m_camera = cameraObject.AddComponent<Camera>();
-            m_camera.orthographic = true;
-            m_camera.orthographicSize = 5;
-            cameraObject.AddComponent<UIInteractionCamera>().Set("m_camera", m_camera).Set("m_raycastLayers", (LayerMask)~0);
-            cameraObject.AddComponent<UIInteractionFilterStandardMouse>().Set("m_autoAddRemoveMouse", true)
-                .Set("m_filterMask", cameraObject.AddComponent<UIInteractionFilterMaskAll>());
-
-            m_ship = Host.Add<ShipSystems>("Ship");
-            m_deck = Child<NavMeshArea>("Deck", m_ship.transform);
-            m_floor = Child<WalkCollider>("Floor", m_ship.transform).Set("m_navMeshArea", m_deck);
-            m_floor.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 0.1f, 10);
-            Child<OnBoardCombatShipTacticalGrid>("TacticalGrid", m_ship.transform).Set("m_grid", Grid()).Set("m_gridSpaceSize", 1f)
-                .Set("m_gridStartPositionShipLocal", new Vector3(-5, 0, -5)).Set("m_gridEndPositionShipLocal", new Vector3(6, 0, 6));
-            GameObject atRest = Empty("SystemsAtRest", m_ship.transform);
-            atRest.SetActive(false);
-            ShipSystemHealthReactor reactorHealth = atRest.AddComponent<ShipSystemHealthReactor>();
-            ShipStations stations = m_stations = atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0])
-                .Set("m_passengerStations", new PassengerSeatStation[0]).Set("m_passengerSeatHierarchy", Empty("PassengerSeats", m_ship.transform));
-            // The deck is one room, a corridor (no fire manager watches it). Its box, which sizes its
-            // air, lies under the deck out of the clicks' way.
-            m_room = Child<ShipRoomArea>("Room", m_ship.transform);
-            m_room.transform.localPosition = new Vector3(0, -10, 0);
-            m_room.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 3, 10);
-            m_room.Set("m_roomPosition", m_ship.transform).Set("m_isCorridor", true).Set("m_connections", new ShipRoomArea.ShipRoomConnection[0])
-                .Set("m_externalDoors", new ShipExternalDoor[0]).Set("m_atmosphere", Child<ShipRoomAtmosphere>("Air", m_room.transform).Set("m_room", m_room))
-                .Set("m_lighting", atRest.AddComponent<ShipRoomLighting>());
-            m_ship.Set("m_looseItemsTransform", Empty("LooseItems", m_ship.transform).transform)
-                .Set("m_gravityGenerator", atRest.AddComponent<ShipGravityGenerator>()).Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>());
-            m_ship.Set("m_walkColliders", new[] { m_floor }).Set("m_allRacks", new EquipmentRack[0]).Set("m_defaultNavMeshArea", m_deck)
-                .Set("m_shipNavigation", Child<ShipNavigationSystem>("Navigation", m_ship.transform).Set("m_shipSystems", m_ship))
-                .Set("m_playerShipMotion", atRest.AddComponent<PlayerShipMotionControl>().Set("m_controller", atRest.AddComponent<GenericShipMotionController>()))
-                .Set("m_reactor", atRest.AddComponent<ShipReactor>().Set("m_shipReactorHealth", reactorHealth))
-                .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))
-                .Set("m_stations", stations);
-
-            PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", m_ship)
-                .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
-            GameObject ui = new GameObject("CrewUI");
-            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_crewmanPrefab", CharacterPrefab("Crewman", false)).Set("m_crewUIPanelPrefab", CrewScene.CrewPanelPrefab())
-                .Set("m_uiHierarchy", ui.transform)
-                .Set("m_crewLost", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("CrewLost"))
-                .Set("m_crewLostMultiple", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("CrewLostMultiple")).Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
-                .Set("m_shortcutButtons", new[] { Host.Add<UIInteractionFilterButtonPressForUISelectable>("Crew1"), Host.Add<UIInteractionFilterButtonPressForUISelectable>("Crew2") });
-
-            // Holding Back on the pad lets the stick pick a crewman.
-            GameObject pad = new GameObject("GamepadSelect");
-            pad.AddComponent<UIInteractionFilterSelectCrewGamepad>().Set("m_autoAddRemoveController", true)
-                .Set("m_timeModifierWhileSelecting", new GameSpeedTimeManager.TimeModifier(0.25f, false)).Set("m_showBumpAnimator", pad.AddComponent<Animator>());
-            Host.Add<ContextControl>("ContextControl")
-                .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew).Set("m_mainCamera", m_camera)
-                .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
-                .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new[] { m_medkitPanel = MedkitPanel() }))
-                .Set("m_main2DUICamera", m_camera)
-                .Set("m_pathPreview", CrewScene.PathPreview("PathPreview")).Set("m_pathPreviewOther", CrewScene.PathPreview("PathPreviewOther"))
-                .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
-                .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
-                .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
-
-            MusicSelectionRules rules = Host.Add<MusicSelectionRules>("Music");
-            foreach (string trigger in new[] { "m_areaIsAlien", "m_areaIsMysterious", "m_areaIsHazardous", "m_areaIsSafe", "m_onReturnJourneyGood", "m_goingBadly", "m_areaIsHuman" })
-            {
-                rules.Set(trigger, ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(trigger));
-            }
-            Host.Add<TopBarInfoQueue>("TopBar");
-            Host.Add<Jabberer>("Jabberer").Set("m_standardSetting", new JabberSpeechSetting().Set("m_syllablesMin", 2).Set("m_syllablesMax", 3))
-                .Set("m_yelpSetting", new JabberSpeechSetting().Set("m_syllablesMin", 1).Set("m_syllablesMax", 2));
-
-            CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
-            Host.Add<MissionManager>("MissionManager");
+            CrewScene.MissionObjects scene = CrewScene.AddMissionObjects(mission, () => CharacterPrefab("Crewman", false), shipMotionController: true, fitShip: FitShip);
+            m_camera = scene.Camera;
+            m_ship = scene.Ship;
+            GameObject.Find("ContextControl").GetComponent<ContextControl>().Set("m_main2DUICamera", m_camera);
+            GameObject.Find("StationPanels").GetComponent<StationPanelSwitcher>().Set("m_allStationPanels", new[] { m_medkitPanel = MedkitPanel() });
             m_passengers = Host.Add<PassengerSpawner>("Passengers").Set("m_passengerPrefab", CharacterPrefab("Passenger", true))
                 .Set("m_passengerRoleType", m_passenger).Set("m_passengerAppearences", new CrewMemberDataScriptableObject[0]);
             if (m_sceneExtras != null) m_sceneExtras();
         });
     }
 
-    // An 11 x 11 grid of 1 m squares over the deck, from (-5, 0, -5).
-    private static OnBoardCombatShipTacticalGrid.ShipGridSquare[] Grid()
+    // What the ship holds besides CrewScene's deck: grid squares that each see themselves (where a
+    // dropped item lands), no passenger seats until a test adds them, the deck one room, the loose
+    // items' parent, gravity and the purge system.
+    private void FitShip(CrewScene.MissionObjects s)
     {
-        List<OnBoardCombatShipTacticalGrid.ShipGridSquare> squares = new List<OnBoardCombatShipTacticalGrid.ShipGridSquare>();
-        for (int x = 0; x <= 10; x++)
-        {
-            for (int z = 0; z <= 10; z++)
-            {
-                squares.Add(new OnBoardCombatShipTacticalGrid.ShipGridSquare
-                {
-                    m_gridX = x, m_gridZ = z, m_accessible = true, m_shipLocalCentrePosition = new Vector3(x - 5, 0, z - 5),
-                    m_lineOfSightToThisPositions = new[] { new Vector2Int(x, z) }, m_goodCoverFromThisPositions = new Vector2Int[0], m_supportThisPositions = new Vector2Int[0],
-                });
-            }
-        }
-        return squares.ToArray();
+        OnBoardCombatShipTacticalGrid.ShipGridSquare[] squares = CrewScene.DeckGrid();
+        foreach (OnBoardCombatShipTacticalGrid.ShipGridSquare square in squares) square.m_lineOfSightToThisPositions = new[] { new Vector2Int(square.m_gridX, square.m_gridZ) };
+        s.Ship.GetComponentInChildren<OnBoardCombatShipTacticalGrid>().Set("m_grid", squares);
+        GameObject atRest = s.SystemsAtRest;
+        m_stations = atRest.GetComponent<ShipStations>()
+            .Set("m_passengerStations", new PassengerSeatStation[0]).Set("m_passengerSeatHierarchy", Empty("PassengerSeats", s.Ship.transform));
+        // The deck is one room, a corridor (no fire manager watches it). Its box, which sizes its
+        // air, lies under the deck out of the clicks' way.
+        m_room = Child<ShipRoomArea>("Room", s.Ship.transform);
+        m_room.transform.localPosition = new Vector3(0, -10, 0);
+        m_room.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 3, 10);
+        m_room.Set("m_roomPosition", s.Ship.transform).Set("m_isCorridor", true).Set("m_connections", new ShipRoomArea.ShipRoomConnection[0])
+            .Set("m_externalDoors", new ShipExternalDoor[0]).Set("m_atmosphere", Child<ShipRoomAtmosphere>("Air", m_room.transform).Set("m_room", m_room))
+            .Set("m_lighting", atRest.AddComponent<ShipRoomLighting>());
+        s.Ship.Set("m_looseItemsTransform", Empty("LooseItems", s.Ship.transform).transform)
+            .Set("m_gravityGenerator", atRest.AddComponent<ShipGravityGenerator>()).Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>());
     }
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
-
-    // A click on the deck at a world point, through the main camera and the mouse filter.
-    private void ClickAt(Vector3 world)
-    {
-        Input.SetMousePosition(m_camera.WorldToScreenPoint(world));
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, true);
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Frame();
-    }
 
     // ---- The crew's animator controller: idle, and per station an enter state named by its
     // enter trigger (which the enter order waits to see exit), a seated loop and an exit state
@@ -430,7 +286,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     private void ClickAndWait(CharacterAvatar crewman, Vector3 at)
     {
         ContextControl.Instance.SelectCrewCharacter(crewman);
-        ClickAt(at);
+        CrewScene.ClickAt(m_camera, at);
         Assert.False(crewman.GetInstructionRunner().IsIdle());
         Assert.True(EngineLoop.RunUntil(() => crewman.GetInstructionRunner().IsIdle(), 600));
     }
@@ -549,7 +405,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
         HurtBy(pilot, 60f, DamageInformation.DamageSource.ShipWeaponStandard);
 
         ContextControl.Instance.SelectCrewCharacter(pilot);
-        ClickAt(new Vector3(-3, 0.5f, -3));
+        CrewScene.ClickAt(m_camera, new Vector3(-3, 0.5f, -3));
         Assert.True(EngineLoop.RunUntil(() => bay.GetOccupiedBy() == pilot, 600));
         Assert.Contains("MEDBAY_START", WingroveRoot.PostedEventNames);
         Assert.False(bay.GetComponentInChildren<Animator>().GetBool("IsOpen"));

@@ -10,9 +10,9 @@ using Xunit;
 /// Issue #14's remaining parts of jobs 23–26: a crewman ordered by a click to repair a broken
 /// system or to put out a fire with an extinguisher he takes from a rack; a crewman catching fire;
 /// the proximity scanner at the comms station; hazardous areas and area radiation acting on the
-/// spawned crew. The mission scene of CrewStationsItemsTests (copied: the crew spawned from the
-/// save, clicks through the camera and the mouse filter), its ship also holding a room, a fire grid
-/// and what each test adds.
+/// spawned crew. The crew's mission scene from CrewScene, as CrewStationsItemsTests has it (the crew
+/// spawned from the save, clicks through the camera and the mouse filter), its ship also holding a
+/// room, a fire grid and what each test adds.
 [Collection("engine")]
 public class CrewRepairScannerTests : System.IDisposable
 {
@@ -20,13 +20,11 @@ public class CrewRepairScannerTests : System.IDisposable
     private readonly CrewRoleTypeData m_pilot, m_engineer;
     private Camera m_camera;
     private ShipSystems m_ship;
-    private NavMeshArea m_deck;
     private GameObject m_atRest;
     private OnBoardCombatShipTacticalGrid m_grid;
     private OnBoardCombatShipTacticalGrid.ShipGridSquare[] m_squares;
     private ContextControl m_context;
     private System.Action m_sceneExtras; // what the scene holds besides the crew (created last)
-    private WalkCollider m_floor;
 
     public CrewRepairScannerTests()
     {
@@ -69,48 +67,22 @@ public class CrewRepairScannerTests : System.IDisposable
         return go;
     }
 
-    // ---- The crew avatar prefab: every character part the mission's crew code reads. ----
+    // ---- The crew avatar prefab: CrewScene's, its grabbable found by the mission's object locator
+    // and its own fire added. ----
     private static GameObject CrewAvatarPrefab()
     {
-        return EngineLoop.BuildPrefab("Crewman", root =>
-        {
-            CharacterAvatar avatar = root.AddComponent<CharacterAvatar>();
-            CrewScene.DressGraphics(root, avatar, false);
-            FlashManager flashes = root.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0]);
-            CharacterMovementController movement = root.AddComponent<CharacterMovementController>().Set("m_avatar", avatar);
-            InstructionRunner runner = root.AddComponent<InstructionRunner>();
-            Animator animator = root.AddComponent<Animator>();
-            CharacterAnimation animation = root.AddComponent<CharacterAnimation>().Set("m_animator", animator);
-            CharacterOutlines outlines = root.AddComponent<CharacterOutlines>().Set("m_outlineFlashManager", Child<FlashManager>("Outline", root.transform).Set("m_renderers", new Renderer[0]));
-            CharacterHealthState health = root.AddComponent<CharacterHealthState>();
-            CharacterInMissionController inMission = root.AddComponent<CharacterInMissionController>();
-            GameObject clickable = Empty("Selectable", root.transform);
-            clickable.transform.localPosition = new Vector3(0, 1, 0);
-            clickable.AddComponent<BoxCollider>().size = new Vector3(0.6f, 2f, 0.6f);
-            CharacterSelectable selectable = clickable.AddComponent<CharacterSelectable>().Set("m_characterSelf", avatar).Set("m_outlines", outlines);
-            PositionConverter position = root.AddComponent<PositionConverter>().Set("m_transform", root.transform).Set("m_canAssumeFastLocal", true);
-            OnBoardTarget target = root.AddComponent<OnBoardTarget>().Set("m_healthState", health).Set("m_avatar", avatar);
-            TractorBeamGrabbableObject grabbable = Child<TractorBeamGrabbableObject>("Grabbable", root.transform).Set("m_rootTransform", root.transform);
-            grabbable.Set("m_objectLocator", grabbable.gameObject.AddComponent<MissionObjectLocator>());
-            DamageableStandard damage = Child<DamageableStandard>("Hitbox", root.transform);
-            health.Set("m_startingHealth", 100f).Set("m_damageReceiver", damage).Set("m_characterAvatar", avatar).Set("m_incapacitatedTimerLength", 30f)
-                .Set("m_reviveHealthFactor", 0.25f).Set("m_movementController", movement).Set("m_radiationDamageRateMax", 2f)
-                .Set("m_damageFlash", root.AddComponent<DamageFlash>().Set("m_flashManager", flashes)).Set("m_inMissionController", inMission)
-                .Set("m_transformToDisableWhileUndamagaeable", damage.gameObject);
-            inMission.Set("m_avatar", avatar).Set("m_instructions", runner).Set("m_healthState", health).Set("m_tractorBeamGrabbable", grabbable)
-                .Set("m_characterShadow", Empty("Shadow", root.transform));
-            root.AddComponent<HintArrowNamedPointable>();
-            // The crew's own fire, on the trigger a fire's damage collider feels and an extinguisher's spray finds.
-            CharacterTrigger trigger = Child<CharacterTrigger>("Trigger", root.transform).Set("m_characterAvatar", avatar).Set("m_movementController", movement);
-            trigger.gameObject.AddComponent<CapsuleCollider>();
-            avatar.Set("m_fireController", trigger.gameObject.AddComponent<CharacterFireController>().Set("m_character", avatar).Set("m_fireFX", FireEffect(root.transform))
-                .Set("m_fireNode", Empty("FireNode", root.transform).transform).Set("m_firePositionTrack", root.transform));
-            avatar.Set("m_instructionRunner", runner).Set("m_characterMovement", movement).Set("m_characterAnimation", animation)
-                .Set("m_selectableItem", selectable).Set("m_inMissionController", inMission).Set("m_characterOutlines", outlines)
-                .Set("m_healthState", health).Set("m_positionConverter", position).Set("m_thisOnBoardTarget", target).Set("m_tractorBeamObject", grabbable)
-                .Set("m_flashManagerMain", flashes)
-                .Set("m_onboardDefenseSkill", ScriptableObject.CreateInstance<CrewSkillAbilityFloat>().Set("m_identifier", "Skill_OnBoardDefense")).Set("m_softAvoider", root.AddComponent<SoftAvoider>().Set("m_positionConverter", position));
-        });
+        GameObject prefab = CrewScene.CrewAvatarPrefab();
+        Transform root = prefab.transform;
+        CharacterAvatar avatar = prefab.GetComponent<CharacterAvatar>();
+        TractorBeamGrabbableObject grabbable = root.Find("Grabbable").GetComponent<TractorBeamGrabbableObject>();
+        grabbable.Set("m_objectLocator", grabbable.gameObject.AddComponent<MissionObjectLocator>());
+        // The crew's own fire, on the trigger a fire's damage collider feels and an extinguisher's spray finds.
+        CharacterTrigger trigger = Child<CharacterTrigger>("Trigger", root).Set("m_characterAvatar", avatar).Set("m_movementController", prefab.GetComponent<CharacterMovementController>());
+        trigger.gameObject.AddComponent<CapsuleCollider>();
+        avatar.Set("m_fireController", trigger.gameObject.AddComponent<CharacterFireController>().Set("m_character", avatar).Set("m_fireFX", FireEffect(root))
+            .Set("m_fireNode", Empty("FireNode", root).transform).Set("m_firePositionTrack", root));
+        avatar.Set("m_tractorBeamObject", grabbable);
+        return prefab;
     }
 
     // ---- The boot systems, the crew in the save, and the mission scene. ----
@@ -132,109 +104,32 @@ public class CrewRepairScannerTests : System.IDisposable
         SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(m_engineer));
         EngineLoop.LoadObjects(() =>
         {
-            Host.Add<AreaManager>("Areas").Set("m_areasParent", new GameObject("AreasParent").transform);
-            Host.Add<ObjectiveManager>("Objectives");
-            Host.Add<BalanceReactionState>("Balance");
-            Host.Add<OnBoardTargetManager>("Targets");
-            Host.Add<SpeechPrioritiser>("Speech");
-            Host.Add<GameFeatureBlockSettings>("FeatureBlocks");
-            Host.Add<GameSpeedTimeManager>("GameSpeed");
-
-            GameObject cameraObject = new GameObject("MainCamera");
-            cameraObject.transform.position = new Vector3(0, 20, 0);
-            cameraObject.transform.rotation = Quaternion.LookRotation(Vector3.down, Vector3.forward);
-            m_camera = cameraObject.AddComponent<Camera>();
-            m_camera.orthographic = true;
-            m_camera.orthographicSize = 5;
-            cameraObject.AddComponent<UIInteractionCamera>().Set("m_camera", m_camera).Set("m_raycastLayers", (LayerMask)~0);
-            cameraObject.AddComponent<UIInteractionFilterStandardMouse>().Set("m_autoAddRemoveMouse", true)
-                .Set("m_filterMask", cameraObject.AddComponent<UIInteractionFilterMaskAll>());
-
-            m_ship = Host.Add<ShipSystems>("Ship");
-            m_deck = Child<NavMeshArea>("Deck", m_ship.transform);
-            m_floor = Child<WalkCollider>("Floor", m_ship.transform).Set("m_navMeshArea", m_deck);
-            m_floor.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 0.1f, 10);
-            m_grid = Child<OnBoardCombatShipTacticalGrid>("TacticalGrid", m_ship.transform);
-            m_grid.Set("m_grid", m_squares = Grid()).Set("m_gridSpaceSize", 1f)
-                .Set("m_gridStartPositionShipLocal", new Vector3(-5, 0, -5)).Set("m_gridEndPositionShipLocal", new Vector3(6, 0, 6));
-            GameObject atRest = Empty("SystemsAtRest", m_ship.transform);
-            atRest.SetActive(false);
-            ShipSystemHealthReactor reactorHealth = atRest.AddComponent<ShipSystemHealthReactor>();
-            ShipStations stations = atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]);
-            m_ship.Set("m_walkColliders", new[] { m_floor }).Set("m_allRacks", new EquipmentRack[0]).Set("m_defaultNavMeshArea", m_deck)
-                .Set("m_shipNavigation", Child<ShipNavigationSystem>("Navigation", m_ship.transform).Set("m_shipSystems", m_ship))
-                .Set("m_playerShipMotion", atRest.AddComponent<PlayerShipMotionControl>().Set("m_controller", atRest.AddComponent<GenericShipMotionController>()))
-                .Set("m_reactor", atRest.AddComponent<ShipReactor>().Set("m_shipReactorHealth", reactorHealth))
-                .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))
-                .Set("m_stations", stations).Set("m_allPowerConduits", new PowerConduitInteractive[0])
-                .Set("m_gravityGenerator", atRest.AddComponent<ShipGravityGenerator>().Set("m_shipSystemHealth", atRest.AddComponent<ShipSystemHealth>()))
-                .Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>());
-            m_atRest = atRest;
-
-            PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", m_ship)
-                .Set("m_cargoBayBlocker", Host.Add<SetActiveWrapper>("CargoBayBlocker"));
-            GameObject ui = new GameObject("CrewUI");
-            CrewSpawner crew = Host.Add<CrewSpawner>("Crew").Set("m_crewmanPrefab", CrewAvatarPrefab()).Set("m_crewUIPanelPrefab", CrewScene.CrewPanelPrefab())
-                .Set("m_uiHierarchy", ui.transform)
-                .Set("m_crewLost", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("CrewLost"))
-                .Set("m_crewLostMultiple", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("CrewLostMultiple")).Set("m_panelLayoutGrid", Host.Add<LayoutGrid>("CrewPanels"))
-                .Set("m_shortcutButtons", new[] { Host.Add<UIInteractionFilterButtonPressForUISelectable>("Crew1"), Host.Add<UIInteractionFilterButtonPressForUISelectable>("Crew2") });
-
-            m_context = Host.Add<ContextControl>("ContextControl");
-            m_context
-                .Set("m_shipSpawner", shipSpawner).Set("m_crewSpawner", crew).Set("m_mainCamera", m_camera).Set("m_main2DUICamera", Host.Add<Camera>("UICamera"))
-                .Set("m_rightClickEventHook", Host.Add<UIInteractionFilterHookToEvent>("RightClick"))
-                .Set("m_stationPanelDisplay", Host.Add<StationPanelSwitcher>("StationPanels").Set("m_allStationPanels", new GameObject[0]))
-                .Set("m_pathPreview", CrewScene.PathPreview("PathPreview")).Set("m_pathPreviewOther", CrewScene.PathPreview("PathPreviewOther"))
-                .Set("m_crewmanIsSelectedNode", new GameObject("Selected")).Set("m_noCrewmanIsSelectedNode", new GameObject("NotSelected"))
-                .Set("m_taggingModeEnableHierarchy", new GameObject("TaggingOn")).Set("m_taggingModeDisableHierarchy", new GameObject("TaggingOff"))
-                .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
-
-            MusicSelectionRules rules = Host.Add<MusicSelectionRules>("Music");
-            foreach (string trigger in new[] { "m_areaIsAlien", "m_areaIsMysterious", "m_areaIsHazardous", "m_areaIsSafe", "m_onReturnJourneyGood", "m_goingBadly", "m_areaIsHuman" })
-            {
-                rules.Set(trigger, ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(trigger));
-            }
-            Host.Add<TopBarInfoQueue>("TopBar");
-            Host.Add<Jabberer>("Jabberer").Set("m_standardSetting", new JabberSpeechSetting().Set("m_syllablesMin", 2).Set("m_syllablesMax", 3))
-                .Set("m_yelpSetting", new JabberSpeechSetting().Set("m_syllablesMin", 1).Set("m_syllablesMax", 2));
-
-            CurrentGameState.Instance.SetCurrentMissionData(null, mission, 7);
-            Host.Add<MissionManager>("MissionManager");
+            CrewScene.MissionObjects scene = CrewScene.AddMissionObjects(mission, CrewAvatarPrefab, shipMotionController: true, uiCamera: true, fitShip: FitShip);
+            m_camera = scene.Camera;
+            m_ship = scene.Ship;
+            m_atRest = scene.SystemsAtRest;
+            m_context = Object.FindObjectOfType<ContextControl>();
             if (m_sceneExtras != null) m_sceneExtras();
         });
     }
 
-    // An 11 x 11 grid of 1 m squares over the deck, from (-5, 0, -5).
-    private static OnBoardCombatShipTacticalGrid.ShipGridSquare[] Grid()
+    // The deck's squares (kept for the fires' room), each with an empty list of the damageable
+    // colliders a fire on it burns; no power conduits; the gravity generator and atmosphere purge at rest.
+    private void FitShip(CrewScene.MissionObjects s)
     {
-        List<OnBoardCombatShipTacticalGrid.ShipGridSquare> squares = new List<OnBoardCombatShipTacticalGrid.ShipGridSquare>();
-        for (int x = 0; x <= 10; x++)
+        m_grid = s.Ship.GetComponentInChildren<OnBoardCombatShipTacticalGrid>();
+        m_grid.Set("m_grid", m_squares = CrewScene.DeckGrid());
+        foreach (OnBoardCombatShipTacticalGrid.ShipGridSquare square in m_squares)
         {
-            for (int z = 0; z <= 10; z++)
-            {
-                squares.Add(new OnBoardCombatShipTacticalGrid.ShipGridSquare
-                {
-                    m_gridX = x, m_gridZ = z, m_accessible = true, m_shipLocalCentrePosition = new Vector3(x - 5, 0, z - 5), m_damageableColliders = new List<DamageableCollider>(),
-                    m_lineOfSightToThisPositions = new Vector2Int[0], m_goodCoverFromThisPositions = new Vector2Int[0], m_supportThisPositions = new Vector2Int[0],
-                });
-            }
+            square.m_damageableColliders = new List<DamageableCollider>();
         }
-        return squares.ToArray();
+        GameObject atRest = s.SystemsAtRest;
+        s.Ship.Set("m_allPowerConduits", new PowerConduitInteractive[0])
+            .Set("m_gravityGenerator", atRest.AddComponent<ShipGravityGenerator>().Set("m_shipSystemHealth", atRest.AddComponent<ShipSystemHealth>()))
+            .Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>());
     }
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
-
-    // A click on the deck at a world point, through the main camera and the mouse filter.
-    private void ClickAt(Vector3 world)
-    {
-        Input.SetMousePosition(m_camera.WorldToScreenPoint(world));
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, true);
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Frame();
-    }
 
 
 
@@ -317,7 +212,7 @@ public class CrewRepairScannerTests : System.IDisposable
         EngineLoop.Frame();
         Assert.True(oxygen.IsDestroyed());
 
-        ClickAt(new Vector3(3, 0.5f, 3));
+        CrewScene.ClickAt(m_camera, new Vector3(3, 0.5f, 3));
         Assert.False(engineer.GetInstructionRunner().IsIdle());
         Assert.Equal(1, repair.GetNumCurrentContracts());
         // He walks to the spot and works: the panel shows the repair's progress.
@@ -414,7 +309,7 @@ public class CrewRepairScannerTests : System.IDisposable
         CharacterAvatar engineer = SpawnAndSelect(1);
         Assert.NotNull(extinguisher.GetComponentInParent<ShipUpgradeSystemReference>());
 
-        ClickAt(new Vector3(-3, 0.5f, 3));
+        CrewScene.ClickAt(m_camera, new Vector3(-3, 0.5f, 3));
         Assert.True(EngineLoop.RunUntil(() => engineer.GetInstructionRunner().IsIdle(), 600));
         Assert.Same(extinguisher, engineer.GetInMissionController().GetCurrentCarriedItem());
 
@@ -422,7 +317,7 @@ public class CrewRepairScannerTests : System.IDisposable
         Assert.True(fires.SpawnFire(8, 5));
         OnBoardFirePiece fire = fires.GetFireAt(8, 5);
         EngineLoop.Frame();
-        ClickAt(new Vector3(3, 0.2f, 0));
+        CrewScene.ClickAt(m_camera, new Vector3(3, 0.2f, 0));
         Assert.False(engineer.GetInstructionRunner().IsIdle());
         Assert.True(EngineLoop.RunUntil(() => WingroveRoot.PostedEventNames.Contains("EXTINGUISHER_START"), 600));
         Assert.True(EngineLoop.RunUntil(() => !fire.IsOnFire(), 60 * 5));
@@ -455,7 +350,7 @@ public class CrewRepairScannerTests : System.IDisposable
             extinguisher = ExtinguisherOnRack(new Vector3(-3, 0, 3));
         };
         CharacterAvatar engineer = SpawnAndSelect(1), pilot = Crew[0];
-        ClickAt(new Vector3(-3, 0.5f, 3));
+        CrewScene.ClickAt(m_camera, new Vector3(-3, 0.5f, 3));
         Assert.True(EngineLoop.RunUntil(() => engineer.GetInstructionRunner().IsIdle(), 600));
         Assert.Same(extinguisher, engineer.GetInMissionController().GetCurrentCarriedItem());
 

@@ -212,6 +212,17 @@ public static class CrewScene
         return squares.ToArray();
     }
 
+    // A click on the deck at a world point, through the main camera and the mouse filter.
+    public static void ClickAt(Camera camera, Vector3 world)
+    {
+        Input.SetMousePosition(camera.WorldToScreenPoint(world));
+        EngineLoop.Frame();
+        Input.SetMouseButton(0, true);
+        EngineLoop.Frame();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Frame();
+    }
+
     // The path a selected crewman will walk, with its end cursor.
     public static PathPreview PathPreview(string name)
     {

@@ -76,17 +76,6 @@ public class CrewStationsItemsTests : System.IDisposable
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
 
-    // A click on the deck at a world point, through the main camera and the mouse filter.
-    private void ClickAt(Vector3 world)
-    {
-        Input.SetMousePosition(m_camera.WorldToScreenPoint(world));
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, true);
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Frame();
-    }
-
     // ---- The crew's animator controller: idle, and per station an enter state named by its
     // enter trigger (which the enter order waits to see exit), a seated loop and an exit state
     // named by its exit trigger. Every state relays enter/exit to CharacterAnimation. ----
@@ -142,7 +131,7 @@ public class CrewStationsItemsTests : System.IDisposable
         CharacterAvatar pilot = SpawnAndSelectPilot();
         Animator animator = pilot.GetComponent<Animator>();
 
-        ClickAt(new Vector3(3, 0.5f, 3));
+        CrewScene.ClickAt(m_camera, new Vector3(3, 0.5f, 3));
         Assert.False(pilot.GetInstructionRunner().IsIdle());
         // He walks to the spot, the enter trigger plays the enter state, and its exit seats him.
         Assert.True(EngineLoop.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName(EnterSeat), 600));
@@ -154,7 +143,7 @@ public class CrewStationsItemsTests : System.IDisposable
         Assert.Same(pilot, seat.GetOccupiedBy());
 
         // A click on the deck: he stands up through the exit state and walks off; the seat is free.
-        ClickAt(new Vector3(-2, 0, -2));
+        CrewScene.ClickAt(m_camera, new Vector3(-2, 0, -2));
         Assert.True(pilot.GetInMissionController().IsLeavingStation());
         Assert.True(EngineLoop.RunUntil(() => pilot.GetInstructionRunner().IsIdle(), 600));
         Assert.False(pilot.GetInMissionController().IsLeavingStation());
@@ -207,7 +196,7 @@ public class CrewStationsItemsTests : System.IDisposable
         CharacterAvatar pilot = SpawnAndSelectPilot();
         Assert.Contains(pod, m_ship.GetShipStations().GetEscapePodStations());
 
-        ClickAt(new Vector3(-3, 0.5f, 3));
+        CrewScene.ClickAt(m_camera, new Vector3(-3, 0.5f, 3));
         Assert.True(EngineLoop.RunUntil(() => pilot.GetInstructionRunner().IsIdle(), 600));
         Assert.Same(pilot, pod.GetOccupiedBy());
 

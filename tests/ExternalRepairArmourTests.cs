@@ -63,16 +63,6 @@ public class ExternalRepairArmourTests : System.IDisposable
 
     private CharacterAvatar Engineer => ContextControl.Instance.GetCrewSpawner().GetAllCrew()[0];
 
-    private void ClickAt(Vector3 world)
-    {
-        Input.SetMousePosition(m_scene.Camera.WorldToScreenPoint(world));
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, true);
-        EngineLoop.Frame();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Frame();
-    }
-
     private static GameObject Overlay()
     {
         return EngineLoop.BuildPrefab("RepairOverlay", go =>
@@ -139,7 +129,7 @@ public class ExternalRepairArmourTests : System.IDisposable
         Assert.NotNull(module.GetInteraction(engineer));
 
         ContextControl.Instance.SelectCrewCharacter(engineer);
-        ClickAt(new Vector3(3, 0.5f, 3));
+        CrewScene.ClickAt(m_scene.Camera, new Vector3(3, 0.5f, 3));
         Assert.Equal(1, module.GetNumCurrentContracts());
         // 70 points at 50 a second: under two seconds once he is there.
         Assert.True(EngineLoop.RunUntil(() => engineer.GetInMissionController().IsActionInProgress(), 600));
@@ -283,7 +273,7 @@ public class ExternalRepairArmourTests : System.IDisposable
 
         CharacterAvatar engineer = Engineer;
         ContextControl.Instance.SelectCrewCharacter(engineer);
-        ClickAt(new Vector3(3, 0.5f, 4));
+        CrewScene.ClickAt(m_scene.Camera, new Vector3(3, 0.5f, 4));
         Assert.Equal(1, burning.GetRepairable().GetNumCurrentContracts());
         Assert.True(EngineLoop.RunUntil(() => !burning.IsDestroyed(), 60 * 15));
         Assert.True(burning.transform.Find("Whole").gameObject.activeSelf);
