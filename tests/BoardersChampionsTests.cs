@@ -43,18 +43,6 @@ public class BoardersChampionsTests : System.IDisposable
         return ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(name);
     }
 
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     // ---- The crew's catalogues, the campaign's difficulty bringing one boarder at a time. ----
     private void RegisterCrewCatalogueItems()
     {
@@ -103,16 +91,16 @@ public class BoardersChampionsTests : System.IDisposable
     private static void FitCargoBay(CrewScene.MissionObjects s)
     {
         GameObject atRest = s.SystemsAtRest;
-        Transform cargoBayCentre = Empty("CargoBayCentre", s.Ship.transform).transform;
+        Transform cargoBayCentre = Host.Empty("CargoBayCentre", s.Ship.transform).transform;
         cargoBayCentre.localPosition = new Vector3(3, 0, 3);
-        ShipRoomArea cargoBay = Child<ShipRoomArea>("CargoBay", s.Ship.transform).Set("m_roomPosition", cargoBayCentre);
-        ShipExternalDoor door = Child<ShipExternalDoor>("CargoDoor", s.Ship.transform).Set("m_room", cargoBay).Set("m_openAnimation", new AnimationClip().Named("Open"))
-            .Set("m_closeAnimation", new AnimationClip().Named("Close")).Set("m_audioVoice", Child<WingroveAudioVoice>("DoorVoice", s.Ship.transform))
-            .Set("m_breachPoint", Empty("Breach", s.Ship.transform).transform).Set("m_dragEffectEnable", Empty("Drag", s.Ship.transform));
+        ShipRoomArea cargoBay = Host.Add<ShipRoomArea>("CargoBay", s.Ship.transform).Set("m_roomPosition", cargoBayCentre);
+        ShipExternalDoor door = Host.Add<ShipExternalDoor>("CargoDoor", s.Ship.transform).Set("m_room", cargoBay).Set("m_openAnimation", new AnimationClip().Named("Open"))
+            .Set("m_closeAnimation", new AnimationClip().Named("Close")).Set("m_audioVoice", Host.Add<WingroveAudioVoice>("DoorVoice", s.Ship.transform))
+            .Set("m_breachPoint", Host.Empty("Breach", s.Ship.transform).transform).Set("m_dragEffectEnable", Host.Empty("Drag", s.Ship.transform));
         door.Set("m_animation", door.gameObject.AddComponent<Animation>()).Set("m_physicsBlocker", door.gameObject.AddComponent<BoxCollider>());
         s.Ship.gameObject.AddComponent<PlayerShipTargetIdentifier>().Set("m_shipSystems", s.Ship).Set("m_targetType", TargetManager.TargetType.PlayerTeam);
-        s.Ship.Set("m_externalDoor", door).Set("m_roomLookup", Child<ShipRoomLookup>("Rooms", s.Ship.transform).Set("m_allRooms", new[] { cargoBay }).Set("m_cargoBay", cargoBay))
-            .Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>()).Set("m_looseItemsTransform", Empty("LooseItems", s.Ship.transform).transform)
+        s.Ship.Set("m_externalDoor", door).Set("m_roomLookup", Host.Add<ShipRoomLookup>("Rooms", s.Ship.transform).Set("m_allRooms", new[] { cargoBay }).Set("m_cargoBay", cargoBay))
+            .Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>()).Set("m_looseItemsTransform", Host.Empty("LooseItems", s.Ship.transform).transform)
             .Set("m_gravityGenerator", atRest.AddComponent<ShipGravityGenerator>());
     }
 
@@ -139,17 +127,17 @@ public class BoardersChampionsTests : System.IDisposable
             CharacterAnimation animation = root.AddComponent<CharacterAnimation>().Set("m_animator", animator);
             CharacterHealthState health = root.AddComponent<CharacterHealthState>();
             PositionConverter position = root.AddComponent<PositionConverter>().Set("m_transform", root.transform).Set("m_canAssumeFastLocal", true);
-            DamageableStandard damage = Child<DamageableStandard>("Hitbox", root.transform);
+            DamageableStandard damage = Host.Add<DamageableStandard>("Hitbox", root.transform);
             health.Set("m_startingHealth", 50f).Set("m_damageReceiver", damage).Set("m_characterAvatar", avatar).Set("m_straightToDead", true)
                 .Set("m_movementController", movement).Set("m_oxygenDamageRate", 0f).Set("m_transformToDisableWhileUndamagaeable", damage.gameObject)
                 .Set("m_damageFlash", root.AddComponent<DamageFlash>().Set("m_flashManager", flashes));
             OnBoardTarget target = root.AddComponent<OnBoardTarget>().Set("m_healthState", health).Set("m_avatar", avatar).Set("m_team", OnBoardTarget.TargetTeam.EnemyTeam);
             WingroveAudioVoice voice = root.AddComponent<WingroveAudioVoice>();
-            OnBoardProjectileLauncher rifle = Child<OnBoardProjectileLauncher>("Rifle", root.transform).Set("m_fireOriginTransform", root.transform).Set("m_voice", voice);
+            OnBoardProjectileLauncher rifle = Host.Add<OnBoardProjectileLauncher>("Rifle", root.transform).Set("m_fireOriginTransform", root.transform).Set("m_voice", voice);
             if (projectile != null)
             {
                 animator.runtimeAnimatorController = BoarderController();
-                Transform muzzle = Empty("Muzzle", root.transform).transform;
+                Transform muzzle = Host.Empty("Muzzle", root.transform).transform;
                 muzzle.localPosition = new Vector3(0, 1, 0);
                 rifle.Set("m_fireOriginTransform", muzzle).Set("m_projectileType", projectile);
                 root.AddComponent<CharacterRifleAttack>().Set("m_isEnemyBoarder", true).Set("m_characterAvatar", avatar);
@@ -168,7 +156,7 @@ public class BoardersChampionsTests : System.IDisposable
     private static GameObject XpOverlayPrefab()
     {
         return EngineLoop.BuildPrefab("XpGained", root => root.AddComponent<InMissionXPGainedOverlay>().Set("m_renderers", new Renderer[0])
-            .Set("m_text", Child<tk2dTextMeshMulti>("Text", root.transform)).Set("m_namedText", "xp_gained").Set("m_destroyDelay", 2f)
+            .Set("m_text", Host.Add<tk2dTextMeshMulti>("Text", root.transform)).Set("m_namedText", "xp_gained").Set("m_destroyDelay", 2f)
             .Set("m_tracking", root.AddComponent<TrackUIElementToWorldPosition>()));
     }
 
@@ -188,7 +176,7 @@ public class BoardersChampionsTests : System.IDisposable
                 .Set("m_targetIdentifier", target).Set("m_shipHull", go.AddComponent<DamageableFighterShipHull>().Set("m_startingHealth", 100f))
                 .Set("m_balanaceInfluencer", go.AddComponent<BalanceReactionInfluencer>());
             go.AddComponent<InstructionRunner>();
-            Transform doorOutside = Empty("DoorOutside", m_ship.transform).transform, walkTo = Empty("WalkTo", m_ship.transform).transform;
+            Transform doorOutside = Host.Empty("DoorOutside", m_ship.transform).transform, walkTo = Host.Empty("WalkTo", m_ship.transform).transform;
             doorOutside.localPosition = new Vector3(4, 0, 5);
             walkTo.localPosition = new Vector3(4, 0, 4);
             spawn = go.AddComponent<NonPlayerShipInstructionSpawnBoarders>().Set("m_ship", ship).Set("m_dockVector", new Vector3(0, 0, -20))

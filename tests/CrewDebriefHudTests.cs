@@ -42,7 +42,7 @@ public class CrewDebriefHudTests : System.IDisposable
     {
         return HubScene.LoadBriefingRoom(m_map.Areas, hub =>
             Child<BattleStationCrewSpawner>("CrewSpawner", hub).Set("m_prefabToSpawn", HubAvatarPrefab())
-                .Set("m_startingNodes", new[] { Empty("Start0", hub).transform, Empty("Start1", hub).transform }).Set("m_navMeshArea", Child<NavMeshArea>("NavMesh", hub).Set("m_isBattlestation", true))
+                .Set("m_startingNodes", new[] { Host.Empty("Start0", hub).transform, Host.Empty("Start1", hub).transform }).Set("m_navMeshArea", Child<NavMeshArea>("NavMesh", hub).Set("m_isBattlestation", true))
                 .Set("m_idleNavigation", Child<BattleStationCrewIdleNavigation>("Idle", hub).Set("m_walkNodes", new Transform[0]).Set("m_congregationAreas", new BattleStationCongregationArea[0])));
     }
 
@@ -67,14 +67,14 @@ public class CrewDebriefHudTests : System.IDisposable
             root.AddComponent<DebriefingCharacterLevelUpDisplay>().Set("m_fullName", HubScene.Label("Name", t))
                 .Set("m_roleDisplay", Child<CrewMemberDebriefRoleDisplay>("Role", t).Set("m_primarySkillSprites", new tk2dSprite[0]).Set("m_secondarySkillSprite", new tk2dSprite[0])
                     .Set("m_primarySkillLevels", new[] { Child<tk2dTextMeshMulti>("Level", t) }).Set("m_secondarySkillLevels", new tk2dTextMeshMulti[0])
-                    .Set("m_secondarySkillHierarchy", Empty("Secondary", t)).Set("m_lockedSecondarySkillHierarchy", Empty("SecondaryLocked", t))
-                    .Set("m_unlockedSecondarySkillHierarchy", Empty("SecondaryUnlocked", t)).Set("m_secondarySkillLockedTextSetter", HubScene.Label("SecondaryLockedText", t))
+                    .Set("m_secondarySkillHierarchy", Host.Empty("Secondary", t)).Set("m_lockedSecondarySkillHierarchy", Host.Empty("SecondaryLocked", t))
+                    .Set("m_unlockedSecondarySkillHierarchy", Host.Empty("SecondaryUnlocked", t)).Set("m_secondarySkillLockedTextSetter", HubScene.Label("SecondaryLockedText", t))
                     .Set("m_secondarySkillLockedNamedText", "secondary_locked"))
                 .Set("m_primarySkillProgress", Child<ScalingProgressBar>("PrimaryXP", t)).Set("m_secondarySkillProgress", Child<ScalingProgressBar>("SecondaryXP", t))
-                .Set("m_primarySkilllevelUpEffectEnable", Empty("PrimaryLevelUp", t)).Set("m_secondarySkilllevelUpEffectEnable", Empty("SecondaryLevelUp", t))
-                .Set("m_defaultHierarchy", Empty("Default", t)).Set("m_killedHierarchy", Empty("Killed", t)).Set("m_missingHierarchy", Empty("Missing", t))
-                .Set("m_survivedHierarchy", Empty("Survived", t)).Set("m_rescueWheelHierarchy", Empty("Wheel", t)).Set("m_manuallyRescuedHierarchy", Empty("Rescued", t))
-                .Set("m_skillsHierarchy", Empty("Skills", t)).Set("m_rescueWheelRotation", Empty("WheelRotation", t).transform)
+                .Set("m_primarySkilllevelUpEffectEnable", Host.Empty("PrimaryLevelUp", t)).Set("m_secondarySkilllevelUpEffectEnable", Host.Empty("SecondaryLevelUp", t))
+                .Set("m_defaultHierarchy", Host.Empty("Default", t)).Set("m_killedHierarchy", Host.Empty("Killed", t)).Set("m_missingHierarchy", Host.Empty("Missing", t))
+                .Set("m_survivedHierarchy", Host.Empty("Survived", t)).Set("m_rescueWheelHierarchy", Host.Empty("Wheel", t)).Set("m_manuallyRescuedHierarchy", Host.Empty("Rescued", t))
+                .Set("m_skillsHierarchy", Host.Empty("Skills", t)).Set("m_rescueWheelRotation", Host.Empty("WheelRotation", t).transform)
                 .Set("m_rescueValueText", HubScene.Label("RescueValue", t)).Set("m_deathValueText", HubScene.Label("DeathValue", t)).Set("m_rescueValue", Child<tk2dRadialSprite>("RescueSlice", t))
                 .Set("m_audioVoice", Child<WingroveAudioVoice>("Voice", t)).Set("m_portraitRenderer", Quad("Portrait", t))
                 .Set("m_newAbilityItem", ability).Set("m_newAbilityLayoutGridPrimary", Child<LayoutGrid>("NewAbilitiesPrimary", t))
@@ -207,7 +207,6 @@ public class CrewDebriefHudTests : System.IDisposable
             DamageInformation.DamageTeam.EnemySource, DamageInformation.EffectHintType.NoEffect);
         crewman.GetComponentInChildren<DamageableStandard>().DoPassThroughDamage(damage, hit);
     }
-
 
     // ---- Job 38 and job 35 in the mission: the crew panels, and what the crew say ----
     // The crew panels sit under the UI hierarchy in spawn order.

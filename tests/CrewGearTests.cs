@@ -216,13 +216,6 @@ public class CrewGearTests
             .Set("m_textSetterBumpNode", button.transform).Set("m_hoverHierarchy", hover);
     }
 
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     private UpgradeableStatDisplay Stat(string name, Transform parent)
     {
         return Child<UpgradeableStatDisplay>(name, parent).Set("m_numericalValueText", Label(name, parent)).Set("m_numericalChangeValueText", Label(name + "Change", parent))
@@ -252,7 +245,7 @@ public class CrewGearTests
             SkinnedMeshRenderer male = Skin("Male", root.transform), female = Skin("Female", root.transform), gear = Skin("Gear", root.transform);
             graphics.Set("m_renderer", new[] { male, female }).Set("m_gearRenderer", new[] { gear }).Set("m_modelMale", male.gameObject).Set("m_modelFemale", female.gameObject)
                 .Set("m_avatar", avatar).Set("m_hairMesh", Skin("Hair", root.transform)).Set("m_facialHairMesh", Skin("Beard", root.transform))
-                .Set("m_hairEnable", Empty("HairOn", root.transform)).Set("m_facialHairEnable", Empty("BeardOn", root.transform))
+                .Set("m_hairEnable", Host.Empty("HairOn", root.transform)).Set("m_facialHairEnable", Host.Empty("BeardOn", root.transform))
                 .Set("m_bootsRenderer", Skin("Boots", root.transform)).Set("m_glovesRenderer", Skin("Gloves", root.transform))
                 .Set("m_headgearRenderer", Skin("Headgear", root.transform)).Set("m_holsterRenderer", Skin("Holster", root.transform))
                 .Set("m_previewFlashes", flashes).Set("m_battlestationMode", true);
@@ -275,14 +268,14 @@ public class CrewGearTests
             MeshRenderer icon = Child<MeshRenderer>("Icon", root.transform);
             icon.sharedMaterial = new Material(Shader.Find("Icon"));
             b.Set("m_itemIcon", icon).Set("m_propertySprites", new tk2dBaseSprite[0]).Set("m_button", Button<TwoStateButton>("Select", root.transform))
-                .Set("m_equippedHierarchy", Empty("Equipped", root.transform)).Set("m_notEquippedHierarchy", Empty("NotEquipped", root.transform))
+                .Set("m_equippedHierarchy", Host.Empty("Equipped", root.transform)).Set("m_notEquippedHierarchy", Host.Empty("NotEquipped", root.transform))
                 .Set("m_highlightButton", Button<TwoStateButton>("Highlight", root.transform)).Set("m_tmpText", Child<GearLabel>("Title", root.transform));
         });
         GameObject presetButton = EngineLoop.BuildPrefab("PresetButton", root => Dress(root.AddComponent<TwoStateButton>()));
-        GameObject crewPanel = EngineLoop.BuildPrefab("CrewPanel", root => root.AddComponent<BattleStationCrewPanel>().Set("m_selectedHighlight", Empty("Highlight", root.transform))
+        GameObject crewPanel = EngineLoop.BuildPrefab("CrewPanel", root => root.AddComponent<BattleStationCrewPanel>().Set("m_selectedHighlight", Host.Empty("Highlight", root.transform))
             .Set("m_selectButton", Button<TwoStateButton>("Select", root.transform)).Set("m_nameTextMesh", Child<GearLabel>("Name", root.transform))
-            .Set("m_roleDisplay", Child<CrewMemberRoleDisplay>("Role", root.transform).Set("m_singleSkillHierarchy", Empty("Single", root.transform))
-                .Set("m_dualSkillHierarchy", Empty("Dual", root.transform)).Set("m_primarySkillSprites", new tk2dSprite[0]).Set("m_secondarySkillSprite", new tk2dSprite[0])
+            .Set("m_roleDisplay", Child<CrewMemberRoleDisplay>("Role", root.transform).Set("m_singleSkillHierarchy", Host.Empty("Single", root.transform))
+                .Set("m_dualSkillHierarchy", Host.Empty("Dual", root.transform)).Set("m_primarySkillSprites", new tk2dSprite[0]).Set("m_secondarySkillSprite", new tk2dSprite[0])
                 .Set("m_primarySkillLevels", new tk2dTextMeshMulti[0]).Set("m_secondarySkillLevels", new tk2dTextMeshMulti[0])));
         m_editPopupPrefab = EditCharacterPopupPrefab();
         GameObject avatar = AvatarPrefab();
@@ -291,7 +284,7 @@ public class CrewGearTests
         {
             Transform screen = new GameObject("CrewGearScreen").transform;
             Child<BattleStationCrewSpawner>("CrewSpawner", screen).Set("m_prefabToSpawn", avatar)
-                .Set("m_startingNodes", new[] { Empty("Node0", screen).transform, Empty("Node1", screen).transform })
+                .Set("m_startingNodes", new[] { Host.Empty("Node0", screen).transform, Host.Empty("Node1", screen).transform })
                 .Set("m_navMeshArea", Child<NavMeshArea>("NavMesh", screen)).Set("m_idleNavigation", Child<BattleStationCrewIdleNavigation>("Idle", screen)
                     .Set("m_walkNodes", new Transform[0]).Set("m_congregationAreas", new BattleStationCongregationArea[0]));
 
@@ -302,7 +295,7 @@ public class CrewGearTests
             m_infoPanel = InfoPanel(screen);
             CrewGearScreenController controller = Child<CrewGearScreenController>("Controller", screen).Set("m_crewSelectList", m_crewList).Set("m_crewInfoPanel", m_infoPanel);
 
-            Transform browser = Empty("Browser", screen).transform;
+            Transform browser = Host.Empty("Browser", screen).transform;
             CrewGearCategorySelectButton[] categories = new[] { GearType.Headgear, GearType.Boots }.Select(type =>
             {
                 TwoStateButton b = Button<TwoStateButton>("Category" + type, browser);
@@ -310,17 +303,17 @@ public class CrewGearTests
                 MeshRenderer quad = Child<MeshRenderer>("Quad" + type, browser);
                 quad.sharedMaterial = new Material(Shader.Find("Icon"));
                 return Child<CrewGearCategorySelectButton>("CategorySelect" + type, browser).Set("m_button", b).Set("m_selectionType", type)
-                    .Set("m_categoryTitle", "gear_category_" + type).Set("m_imageQuad", quad).Set("m_alertDisplay", Empty("Alert" + type, browser));
+                    .Set("m_categoryTitle", "gear_category_" + type).Set("m_imageQuad", quad).Set("m_alertDisplay", Host.Empty("Alert" + type, browser));
             }).ToArray();
 
-            m_itemListGrid = Empty("ItemGrid", browser);
-            m_presetListGrid = Empty("PresetGrid", browser);
+            m_itemListGrid = Host.Empty("ItemGrid", browser);
+            m_presetListGrid = Host.Empty("PresetGrid", browser);
             CrewGearListPopulator list = Child<CrewGearListPopulator>("ItemList", browser).Set("m_itemButtonPrefab", itemButton)
                 .Set("m_layoutGrid", m_itemListGrid.AddComponent<LayoutGrid>()).Set("m_scrollableArea", Scroll(browser, m_itemListGrid.transform)).Set("m_titleText", Label("ListTitle", browser));
             CrewGearPresetListPopulator presets = Child<CrewGearPresetListPopulator>("PresetList", browser).Set("m_presetButtonPrefab", presetButton)
                 .Set("m_layoutGrid", m_presetListGrid.AddComponent<LayoutGrid>()).Set("m_scrollableArea", Scroll(browser, m_presetListGrid.transform));
 
-            Transform details = Empty("ItemDetails", browser).transform;
+            Transform details = Host.Empty("ItemDetails", browser).transform;
             m_equipButton = Button<TwoStateButton>("Equip", details);
             m_equipAllButton = Button<TwoStateButton>("EquipAll", details);
             m_purchaseHold = Purchase("Hold", details, m_equipButton, Label("Price", details));
@@ -329,12 +322,12 @@ public class CrewGearTests
                 .Set("m_radiationStatSetter", SmallStat("RadiationSmall", details)).Set("m_vacuumStatSetter", SmallStat("VacuumSmall", details))
                 .Set("m_titleTextSetter", Label("ItemTitle", details)).Set("m_descriptionTextSetter", Label("ItemDescription", details))
                 .Set("m_purchaseButton", m_purchaseHold).Set("m_purchaseButtonAll", Purchase("HoldAll", details, m_equipAllButton, Label("PriceAll", details)))
-                .Set("m_alreadyEquippedHierarchy", Empty("ItemEquipped", details)).Set("m_notAlreadyEquippedHierarchy", Empty("ItemNotEquipped", details))
-                .Set("m_alreadyEquippedHierarchyAll", Empty("ItemEquippedAll", details)).Set("m_notAlreadyEquippedHierarchyAll", Empty("ItemNotEquippedAll", details))
+                .Set("m_alreadyEquippedHierarchy", Host.Empty("ItemEquipped", details)).Set("m_notAlreadyEquippedHierarchy", Host.Empty("ItemNotEquipped", details))
+                .Set("m_alreadyEquippedHierarchyAll", Host.Empty("ItemEquippedAll", details)).Set("m_notAlreadyEquippedHierarchyAll", Host.Empty("ItemNotEquippedAll", details))
                 .Set("m_purchaseButtonSelectable", m_equipButton).Set("m_purchaseButtonSelectableAll", m_equipAllButton)
                 .Set("m_stockCounterText", Label("Stock", details)).Set("m_crewInfoPanel", m_infoPanel);
 
-            Transform presetView = Empty("PresetDetails", browser).transform;
+            Transform presetView = Host.Empty("PresetDetails", browser).transform;
             m_presetEquipButton = Button<TwoStateButton>("PresetEquip", presetView);
             m_presetEquipAllButton = Button<TwoStateButton>("PresetEquipAll", presetView);
             MeshRenderer presetIcon = Child<MeshRenderer>("PresetIcon", presetView);
@@ -342,7 +335,7 @@ public class CrewGearTests
             CrewGearPresetDetailsDisplay presetDetails = presetView.gameObject.AddComponent<CrewGearPresetDetailsDisplay>()
                 .Set("m_titleTextSetter", Label("PresetTitle", presetView)).Set("m_descriptionTextSetter", Label("PresetDescription", presetView))
                 .Set("m_iconRenderer", presetIcon).Set("m_equipButton", m_presetEquipButton).Set("m_equipAllButton", m_presetEquipAllButton)
-                .Set("m_alreadyEquippedHierarchy", Empty("PresetEquipped", presetView)).Set("m_notAlreadyEquippedHierarchy", Empty("PresetNotEquipped", presetView))
+                .Set("m_alreadyEquippedHierarchy", Host.Empty("PresetEquipped", presetView)).Set("m_notAlreadyEquippedHierarchy", Host.Empty("PresetNotEquipped", presetView))
                 .Set("m_crewInfoPanel", m_infoPanel);
 
             browser.gameObject.AddComponent<CrewGearBrowserPanel>().Set("m_categories", categories).Set("m_listPopulator", list)
@@ -357,7 +350,7 @@ public class CrewGearTests
     {
         BoxCollider area = Child<BoxCollider>("ScrollArea", parent);
         area.size = new Vector3(100, 100, 1);
-        Transform thumbNode = Empty("Thumb", parent).transform;
+        Transform thumbNode = Host.Empty("Thumb", parent).transform;
         ScrollableThumb thumb = Child<ScrollableThumb>("ScrollThumb", parent).Set("m_thumbSprite", Child<tk2dSlicedSprite>("ThumbSprite", parent))
             .Set("m_thumbCollider", Child<BoxCollider>("ThumbCollider", parent)).Set("m_thumb", thumbNode).Set("m_maxHeight", 100f);
         return Child<ScrollableArea>("Scroll", parent).Set("m_contentsTransform", contents).Set("m_movingNode", contents)
@@ -381,15 +374,15 @@ public class CrewGearTests
 
     private BattleStationCrewInfoPanel InfoPanel(Transform parent)
     {
-        Transform panel = Empty("CrewInfo", parent).transform;
+        Transform panel = Host.Empty("CrewInfo", parent).transform;
         m_editButton = Button<TwoStateButton>("Edit", panel);
         return panel.gameObject.AddComponent<BattleStationCrewInfoPanel>()
             .Set("m_firstName", Label("FirstName", panel)).Set("m_secondName", Label("SecondName", panel)).Set("m_editButtons", new[] { m_editButton })
             .Set("m_editCharacterPopupPrefab", m_editPopupPrefab).Set("m_bioField", Label("Bio", panel))
             .Set("m_armourStat", Stat("Armour", panel)).Set("m_movementStat", Stat("Movement", panel))
             .Set("m_radiationStat", Stat("Radiation", panel)).Set("m_vacuumResistStat", Stat("Vacuum", panel))
-            .Set("m_secondarySkillLockedHierarchy", Empty("Locked", panel)).Set("m_secondarySkillActiveHierarchy", Empty("Active", panel))
-            .Set("m_secondarySkillUnlockedBlankHierarchy", Empty("Blank", panel)).Set("m_primarySkillText", Label("Skill", panel))
+            .Set("m_secondarySkillLockedHierarchy", Host.Empty("Locked", panel)).Set("m_secondarySkillActiveHierarchy", Host.Empty("Active", panel))
+            .Set("m_secondarySkillUnlockedBlankHierarchy", Host.Empty("Blank", panel)).Set("m_primarySkillText", Label("Skill", panel))
             .Set("m_primarySkillLevelText", Label("SkillLevel", panel)).Set("m_primarySkillIcon", Child<tk2dSprite>("SkillIcon", panel))
             .Set("m_secondarySkillText", Label("Skill2", panel)).Set("m_secondarySkillLevelText", Label("Skill2Level", panel))
             .Set("m_secondarySkillIcon", Child<tk2dSprite>("Skill2Icon", panel)).Set("m_secondarySkillUnlocksAtText", Label("UnlocksAt", panel))
@@ -402,7 +395,7 @@ public class CrewGearTests
         {
             PrevNextButton Arrows(string name) => Child<PrevNextButton>(name, root.transform)
                 .Set("m_prevButton", Button<TwoStateButton>(name + "Prev", root.transform)).Set("m_nextButton", Button<TwoStateButton>(name + "Next", root.transform));
-            root.AddComponent<EditCharacterPopup>().Set("m_characterPreview", DressAvatar(Empty("Preview", root.transform)))
+            root.AddComponent<EditCharacterPopup>().Set("m_characterPreview", DressAvatar(Host.Empty("Preview", root.transform)))
                 .Set("m_doneButton", Button<TwoStateButton>("Done", root.transform)).Set("m_cancelButton", Button<TwoStateButton>("Cancel", root.transform))
                 .Set("m_hairStyle", Arrows("HairStyle")).Set("m_hairColour", Arrows("HairColour")).Set("m_facialHair", Arrows("FacialHair"))
                 .Set("m_facialHairColour", Arrows("FacialHairColour")).Set("m_eyes", Arrows("Eyes")).Set("m_eyeColours", Arrows("EyeColours"))
@@ -415,11 +408,11 @@ public class CrewGearTests
     private static TextEditorButton NameField(string name, Transform parent)
     {
         TextEditorButton field = Button<TextEditorButton>(name, parent);
-        GameObject textObject = Empty(name + "Text", parent);
+        GameObject textObject = Host.Empty(name + "Text", parent);
         textObject.AddComponent<MeshFilter>();
         textObject.AddComponent<MeshRenderer>();
         tk2dTextMeshMulti text = textObject.AddComponent<tk2dTextMeshMulti>();
-        return field.Set("m_cursorPosition", Empty(name + "Cursor", parent).transform).Set("m_textField", text)
+        return field.Set("m_cursorPosition", Host.Empty(name + "Cursor", parent).transform).Set("m_textField", text)
             .Set("m_keyboardInputMask", Child<TextEditKeyboardInputMask>(name + "Keys", parent)).Set("m_maxLengthText", Child<GearLabel>(name + "Count", parent));
     }
 

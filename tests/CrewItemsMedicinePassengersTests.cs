@@ -42,22 +42,10 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
         ReInput.Reset();
     }
 
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     // ---- The crew avatar prefab: CrewScene's, with the parts the medicine reads. ----
     private static SetActiveWrapper Toggle(string name, Transform parent)
     {
-        return Child<SetActiveWrapper>(name, parent);
+        return Host.Add<SetActiveWrapper>(name, parent);
     }
 
     // The progress overlay shown over a crewman being revived.
@@ -67,7 +55,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
         {
             root.AddComponent<TrackUIElementToWorldObject>();
             root.AddComponent<ShipSystemOverlayWithProgress>().Set("m_enabledHierarchy", Toggle("On", root.transform)).Set("m_normalHierarchy", Toggle("Normal", root.transform))
-                .Set("m_isBeingRepairedHierarchy", Toggle("Progress", root.transform)).Set("m_progressBar", Child<tk2dRadialSprite>("Bar", root.transform));
+                .Set("m_isBeingRepairedHierarchy", Toggle("Progress", root.transform)).Set("m_progressBar", Host.Add<tk2dRadialSprite>("Bar", root.transform));
         });
     }
 
@@ -85,8 +73,8 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
             Object.DestroyImmediate(prefab.GetComponent<CrewmemberDefaultBehaviour>());
             prefab.AddComponent<PassengerDefaultBehaviour>().Set("m_avatar", avatar).Set("m_animator", prefab.GetComponent<Animator>());
         }
-        CharacterInteractiveRevive revive = Child<CharacterInteractiveRevive>("Revive", prefab.transform).Set("m_characterSelf", avatar)
-            .Set("m_healOverlayPrefab", overlay).Set("m_interactionStartPositions", new[] { Child<InteractionPosition>("ReviveSpot", prefab.transform) });
+        CharacterInteractiveRevive revive = Host.Add<CharacterInteractiveRevive>("Revive", prefab.transform).Set("m_characterSelf", avatar)
+            .Set("m_healOverlayPrefab", overlay).Set("m_interactionStartPositions", new[] { Host.Add<InteractionPosition>("ReviveSpot", prefab.transform) });
         avatar.Set("m_defibrillator", prefab.AddComponent<CharacterDefibrillatorPack>().Set("m_avatar", avatar)).Set("m_healInteractive", revive);
         return prefab;
     }
@@ -135,16 +123,16 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
         s.Ship.GetComponentInChildren<OnBoardCombatShipTacticalGrid>().Set("m_grid", squares);
         GameObject atRest = s.SystemsAtRest;
         m_stations = atRest.GetComponent<ShipStations>()
-            .Set("m_passengerStations", new PassengerSeatStation[0]).Set("m_passengerSeatHierarchy", Empty("PassengerSeats", s.Ship.transform));
+            .Set("m_passengerStations", new PassengerSeatStation[0]).Set("m_passengerSeatHierarchy", Host.Empty("PassengerSeats", s.Ship.transform));
         // The deck is one room, a corridor (no fire manager watches it). Its box, which sizes its
         // air, lies under the deck out of the clicks' way.
-        m_room = Child<ShipRoomArea>("Room", s.Ship.transform);
+        m_room = Host.Add<ShipRoomArea>("Room", s.Ship.transform);
         m_room.transform.localPosition = new Vector3(0, -10, 0);
         m_room.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 3, 10);
         m_room.Set("m_roomPosition", s.Ship.transform).Set("m_isCorridor", true).Set("m_connections", new ShipRoomArea.ShipRoomConnection[0])
-            .Set("m_externalDoors", new ShipExternalDoor[0]).Set("m_atmosphere", Child<ShipRoomAtmosphere>("Air", m_room.transform).Set("m_room", m_room))
+            .Set("m_externalDoors", new ShipExternalDoor[0]).Set("m_atmosphere", Host.Add<ShipRoomAtmosphere>("Air", m_room.transform).Set("m_room", m_room))
             .Set("m_lighting", atRest.AddComponent<ShipRoomLighting>());
-        s.Ship.Set("m_looseItemsTransform", Empty("LooseItems", s.Ship.transform).transform)
+        s.Ship.Set("m_looseItemsTransform", Host.Empty("LooseItems", s.Ship.transform).transform)
             .Set("m_gravityGenerator", atRest.AddComponent<ShipGravityGenerator>()).Set("m_purgeSystem", atRest.AddComponent<ShipPurgeAtmosphereSystem>());
     }
 
@@ -174,13 +162,13 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     // A station on the deck at a point: clickable, with the spot the crewman walks to beside it.
     private T DeckStation<T>(string name, Vector3 at, ShipStations.StationType type) where T : Station
     {
-        T station = Child<T>(name, m_ship.transform);
+        T station = Host.Add<T>(name, m_ship.transform);
         station.transform.localPosition = at;
         station.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 0.8f);
-        InteractionPosition spot = Child<InteractionPosition>("Spot", station.transform);
+        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", station.transform);
         spot.transform.localPosition = new Vector3(0, 0, -1);
         InteractiveItemUISelectable selectable = station.gameObject.AddComponent<InteractiveItemUISelectable>()
-            .Set("m_outlineMesh", Child<FlashManager>("Outline", station.transform).Set("m_renderers", new Renderer[0]))
+            .Set("m_outlineMesh", Host.Add<FlashManager>("Outline", station.transform).Set("m_renderers", new Renderer[0]))
             .Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
         return station.Set("m_selectableItem", selectable).Set("m_interactionStartPositions", new[] { spot })
             .Set("m_skillEffects", new SkillEffectEnabler[0]).Set("m_stationType", type)
@@ -195,10 +183,10 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
 
     private static StandardButton Button(string name, Transform parent)
     {
-        StandardButton button = Child<StandardButton>(name, parent);
-        GameObject text = Empty("Text", button.transform);
+        StandardButton button = Host.Add<StandardButton>(name, parent);
+        GameObject text = Host.Empty("Text", button.transform);
         return button.Set("m_textSetter", text.AddComponent<Label>()).Set("m_textSetterBumpNode", text.transform)
-            .Set("m_backgroundSprite", button.gameObject.AddComponent<tk2dSprite>()).Set("m_hoverHierarchy", Empty("Hover", button.transform));
+            .Set("m_backgroundSprite", button.gameObject.AddComponent<tk2dSprite>()).Set("m_hoverHierarchy", Host.Empty("Hover", button.transform));
     }
 
     // The panel a carried medkit names: heal yourself, or go and revive the nearest downed crewman.
@@ -224,40 +212,40 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
         return EngineLoop.BuildPrefab("Medkit", root =>
         {
             CarryableItem item = root.AddComponent<CarryableItem>();
-            GameObject hover = Empty("Hover", root.transform);
-            MeshRenderer mesh = Child<MeshRenderer>("Mesh", hover.transform);
+            GameObject hover = Host.Empty("Hover", root.transform);
+            MeshRenderer mesh = Host.Add<MeshRenderer>("Mesh", hover.transform);
             root.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.6f);
             InteractiveItemUISelectable selectable = root.AddComponent<InteractiveItemUISelectable>()
-                .Set("m_outlineMesh", Child<FlashManager>("Outline", root.transform).Set("m_renderers", new Renderer[0])).Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
+                .Set("m_outlineMesh", Host.Add<FlashManager>("Outline", root.transform).Set("m_renderers", new Renderer[0])).Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
             root.AddComponent<MedicalKit>().Set("m_item", item).Set("m_charges", charges);
-            item.Set("m_selectableItem", selectable).Set("m_interactionStartPositions", new[] { Child<InteractionPosition>("Spot", root.transform) })
+            item.Set("m_selectableItem", selectable).Set("m_interactionStartPositions", new[] { Host.Add<InteractionPosition>("Spot", root.transform) })
                 .Set("m_category", CarryableItem.CarryableItemCategory.MedicalKit).Set("m_carryableItemPanel", "CarryableItemPanelMedkit")
-                .Set("m_renderer", mesh).Set("m_sharedMaterial", new Material(Shader.Find("Item"))).Set("m_rigidBody", Child<Rigidbody>("Body", root.transform))
-                .Set("m_physicsEnabledTransform", Empty("Physics", root.transform)).Set("m_hoverWithinCylinderTransform", hover.transform)
-                .Set("m_handOffsetTransform", Empty("Grip", root.transform).transform).Set("m_rackAttackTransform", Empty("RackGrip", root.transform).transform)
-                .Set("m_itemDroppedOnBoardHierarchy", Empty("Dropped", root.transform)).Set("m_softColliderHierarchy", Empty("Soft", root.transform))
+                .Set("m_renderer", mesh).Set("m_sharedMaterial", new Material(Shader.Find("Item"))).Set("m_rigidBody", Host.Add<Rigidbody>("Body", root.transform))
+                .Set("m_physicsEnabledTransform", Host.Empty("Physics", root.transform)).Set("m_hoverWithinCylinderTransform", hover.transform)
+                .Set("m_handOffsetTransform", Host.Empty("Grip", root.transform).transform).Set("m_rackAttackTransform", Host.Empty("RackGrip", root.transform).transform)
+                .Set("m_itemDroppedOnBoardHierarchy", Host.Empty("Dropped", root.transform)).Set("m_softColliderHierarchy", Host.Empty("Soft", root.transform))
                 .Set("m_namedPointable", root.AddComponent<HintArrowNamedPointable>()).Set("m_flashManager", root.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0]))
                 .Set("m_spawnedBySystem", root.AddComponent<ShipUpgradeSpawnedBySystem>()).Set("m_yDropCurve", AnimationCurve.Linear(0, 0, 1, 1))
                 .Set("m_dropBounceTime", 0.5f).Set("m_rotationCompleteAt", 1f)
-                .Set("m_tractorBeamObject", Child<TractorBeamGrabbableObject>("Grabbable", root.transform).Set("m_rootTransform", root.transform)
-                    .Set("m_hierarchyWhenEnabled", Empty("GrabMarker", root.transform)).Set("m_objectLocator", root.AddComponent<MissionObjectLocator>()));
+                .Set("m_tractorBeamObject", Host.Add<TractorBeamGrabbableObject>("Grabbable", root.transform).Set("m_rootTransform", root.transform)
+                    .Set("m_hierarchyWhenEnabled", Host.Empty("GrabMarker", root.transform)).Set("m_objectLocator", root.AddComponent<MissionObjectLocator>()));
         });
     }
 
     // A two-slot rack as its ship upgrade spawns it: the upgrade's medkit is hung in the first slot.
     private EquipmentRack Rack(Vector3 at, int charges)
     {
-        ShipUpgradeSystemReference slot = Child<ShipUpgradeSystemReference>("Rack", m_ship.transform).Set("m_slotReference", "Rack");
+        ShipUpgradeSystemReference slot = Host.Add<ShipUpgradeSystemReference>("Rack", m_ship.transform).Set("m_slotReference", "Rack");
         slot.transform.localPosition = at;
         slot.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.2f, 1.5f, 0.4f);
-        InteractionPosition spot = Child<InteractionPosition>("Spot", slot.transform);
+        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", slot.transform);
         spot.transform.localPosition = new Vector3(0, 0, -1);
         EquipmentRack rack = slot.gameObject.AddComponent<EquipmentRack>().Set("m_interactionStartPositions", new[] { spot })
-            .Set("m_selectableItem", slot.gameObject.AddComponent<InteractiveItemUISelectable>().Set("m_outlineMesh", Child<FlashManager>("Outline", slot.transform).Set("m_renderers", new Renderer[0]))
+            .Set("m_selectableItem", slot.gameObject.AddComponent<InteractiveItemUISelectable>().Set("m_outlineMesh", Host.Add<FlashManager>("Outline", slot.transform).Set("m_renderers", new Renderer[0]))
                 .Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]))
-            .Set("m_equipmentPositions", new[] { Empty("Slot0", slot.transform).transform, Empty("Slot1", slot.transform).transform })
-            .Set("m_namedPointable", slot.gameObject.AddComponent<HintArrowNamedPointable>()).Set("m_selectableTransformMove", Empty("Highlight", slot.transform).transform);
-        Transform node = Empty("SpawnNode", slot.transform).transform;
+            .Set("m_equipmentPositions", new[] { Host.Empty("Slot0", slot.transform).transform, Host.Empty("Slot1", slot.transform).transform })
+            .Set("m_namedPointable", slot.gameObject.AddComponent<HintArrowNamedPointable>()).Set("m_selectableTransformMove", Host.Empty("Highlight", slot.transform).transform);
+        Transform node = Host.Empty("SpawnNode", slot.transform).transform;
         slot.Set("m_prefabSpawnNodes", new[] { node });
         slot.SetUp(ScriptableObject.CreateInstance<ShipUpgradeEquippableCatalogueItem>().Set("m_prefabsToCreate", new[] { MedkitPrefab(charges) }));
         m_ship.Set("m_allRacks", new[] { rack });
@@ -384,14 +372,14 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     private MedicalBayStation MedBay(Vector3 at)
     {
         MedicalBayStation bay = DeckStation<MedicalBayStation>("MedBay", at, ShipStations.StationType.Medical);
-        ShipUpgradeSystemReference slot = Child<ShipUpgradeSystemReference>("MedBaySlot", m_ship.transform).Set("m_slotReference", "MedBay");
+        ShipUpgradeSystemReference slot = Host.Add<ShipUpgradeSystemReference>("MedBaySlot", m_ship.transform).Set("m_slotReference", "MedBay");
         slot.SetUp(ScriptableObject.CreateInstance<ShipUpgradeEquippableCatalogueItem>().Set("m_medBayCapacity", 100f).Set("m_medBaySpeed", 20f));
-        MeshRenderer icon = Child<MeshRenderer>("Icon", bay.transform);
+        MeshRenderer icon = Host.Add<MeshRenderer>("Icon", bay.transform);
         icon.sharedMaterial = new Material(Shader.Find("Icon"));
         m_stations.Set("m_medicalStation", bay);
         return bay.Set("m_systemReference", slot).Set("m_balance", bay.gameObject.AddComponent<BalanceReactionInfluencer>())
-            .Set("m_capacitySprite", Child<tk2dRadialSprite>("Capacity", bay.transform)).Set("m_colourIcon", icon)
-            .Set("m_doorAnimator", Child<Animator>("Door", bay.transform)).Set("m_voice", bay.gameObject.AddComponent<WingroveAudioVoice>());
+            .Set("m_capacitySprite", Host.Add<tk2dRadialSprite>("Capacity", bay.transform)).Set("m_colourIcon", icon)
+            .Set("m_doorAnimator", Host.Add<Animator>("Door", bay.transform)).Set("m_voice", bay.gameObject.AddComponent<WingroveAudioVoice>());
     }
 
     // Job 27: a hurt crewman ordered into the medical bay is healed from its supply until full, then

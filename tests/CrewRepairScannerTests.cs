@@ -44,7 +44,7 @@ public class CrewRepairScannerTests : System.IDisposable
     // The area's main environmental object, far along +x.
     private static GameObject Planet(Transform area)
     {
-        GameObject planet = Empty("Planet", area);
+        GameObject planet = Host.Empty("Planet", area);
         planet.transform.localPosition = new Vector3(100, 0, 0);
         return planet;
     }
@@ -53,18 +53,6 @@ public class CrewRepairScannerTests : System.IDisposable
     {
         Input.Reset();
         ReInput.Reset();
-    }
-
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
     }
 
     // ---- The crew avatar prefab: CrewScene's, its grabbable found by the mission's object locator
@@ -77,10 +65,10 @@ public class CrewRepairScannerTests : System.IDisposable
         TractorBeamGrabbableObject grabbable = root.Find("Grabbable").GetComponent<TractorBeamGrabbableObject>();
         grabbable.Set("m_objectLocator", grabbable.gameObject.AddComponent<MissionObjectLocator>());
         // The crew's own fire, on the trigger a fire's damage collider feels and an extinguisher's spray finds.
-        CharacterTrigger trigger = Child<CharacterTrigger>("Trigger", root).Set("m_characterAvatar", avatar).Set("m_movementController", prefab.GetComponent<CharacterMovementController>());
+        CharacterTrigger trigger = Host.Add<CharacterTrigger>("Trigger", root).Set("m_characterAvatar", avatar).Set("m_movementController", prefab.GetComponent<CharacterMovementController>());
         trigger.gameObject.AddComponent<CapsuleCollider>();
         avatar.Set("m_fireController", trigger.gameObject.AddComponent<CharacterFireController>().Set("m_character", avatar).Set("m_fireFX", FireEffect(root))
-            .Set("m_fireNode", Empty("FireNode", root).transform).Set("m_firePositionTrack", root));
+            .Set("m_fireNode", Host.Empty("FireNode", root).transform).Set("m_firePositionTrack", root));
         avatar.Set("m_tractorBeamObject", grabbable);
         return prefab;
     }
@@ -94,7 +82,7 @@ public class CrewRepairScannerTests : System.IDisposable
         {
             systems.AddComponent<AchievementSystem>();
             systems.AddComponent<RumbleMixer>();
-            systems.AddComponent<ControllerRumble>().Set("m_rumbleMixerHit", Child<Rumbler>("RumbleHit", systems.transform));
+            systems.AddComponent<ControllerRumble>().Set("m_rumbleMixerHit", Host.Add<Rumbler>("RumbleHit", systems.transform));
         }));
         CrewScene.RegisterCrewCatalogues(new[] { m_pilot, m_engineer });
         SaveTypeAccess.Instance.GetCampaignData().New();
@@ -131,29 +119,27 @@ public class CrewRepairScannerTests : System.IDisposable
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
 
-
-
     private static FireEffectController FireEffect(Transform parent)
     {
-        FireEffectController fx = Child<FireEffectController>("FireFX", parent);
-        return fx.Set("m_smoulderEffect", Child<ParticleSystem>("Smoulder", fx.transform)).Set("m_bigFireEffect", Child<ParticleSystem>("Big", fx.transform))
-            .Set("m_putOutEffect", Child<ParticleSystem>("PutOut", fx.transform)).Set("m_audioVoice", fx.gameObject.AddComponent<WingroveAudioVoice>());
+        FireEffectController fx = Host.Add<FireEffectController>("FireFX", parent);
+        return fx.Set("m_smoulderEffect", Host.Add<ParticleSystem>("Smoulder", fx.transform)).Set("m_bigFireEffect", Host.Add<ParticleSystem>("Big", fx.transform))
+            .Set("m_putOutEffect", Host.Add<ParticleSystem>("PutOut", fx.transform)).Set("m_audioVoice", fx.gameObject.AddComponent<WingroveAudioVoice>());
     }
 
     // A clickable item on the deck, with the spot the crewman walks to beside it.
     private T Clickable<T>(string name, Vector3 at) where T : InteractiveItem
     {
-        T item = Child<T>(name, m_ship.transform);
+        T item = Host.Add<T>(name, m_ship.transform);
         item.transform.localPosition = at;
         item.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 0.8f);
-        InteractionPosition spot = Child<InteractionPosition>("Spot", item.transform);
+        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", item.transform);
         spot.transform.localPosition = new Vector3(0, 0, -1);
         return item.Set("m_selectableItem", Selectable(item.gameObject)).Set("m_interactionStartPositions", new[] { spot });
     }
 
     private static InteractiveItemUISelectable Selectable(GameObject go)
     {
-        return go.AddComponent<InteractiveItemUISelectable>().Set("m_outlineMesh", Child<FlashManager>("Outline", go.transform).Set("m_renderers", new Renderer[0]))
+        return go.AddComponent<InteractiveItemUISelectable>().Set("m_outlineMesh", Host.Add<FlashManager>("Outline", go.transform).Set("m_renderers", new Renderer[0]))
             .Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
     }
 
@@ -171,7 +157,7 @@ public class CrewRepairScannerTests : System.IDisposable
 
     private ShipSystemHealth ShipSystem(string name)
     {
-        ShipSystemHealth health = Child<ShipSystemHealth>(name, m_ship.transform);
+        ShipSystemHealth health = Host.Add<ShipSystemHealth>(name, m_ship.transform);
         health.Set("m_maxHealth", 100f).Set("m_damageable", health.gameObject.AddComponent<DamageableStandard>())
             .Set("m_damageFlash", health.gameObject.AddComponent<DamageFlash>().Set("m_flashManager", health.gameObject.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0])))
             .Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]).Set("m_destroyAudioEvent", name.ToUpper() + "_DESTROYED")
@@ -183,9 +169,9 @@ public class CrewRepairScannerTests : System.IDisposable
     {
         GameObject overlay = EngineLoop.BuildPrefab("RepairOverlay", go =>
         {
-            go.AddComponent<ShipSystemOverlayWithProgress>().Set("m_enabledHierarchy", Child<SetActiveWrapper>("Enabled", go.transform))
-                .Set("m_normalHierarchy", Child<SetActiveWrapper>("Normal", go.transform)).Set("m_isBeingRepairedHierarchy", Child<SetActiveWrapper>("Repairing", go.transform))
-                .Set("m_progressBar", Child<tk2dRadialSprite>("Progress", go.transform));
+            go.AddComponent<ShipSystemOverlayWithProgress>().Set("m_enabledHierarchy", Host.Add<SetActiveWrapper>("Enabled", go.transform))
+                .Set("m_normalHierarchy", Host.Add<SetActiveWrapper>("Normal", go.transform)).Set("m_isBeingRepairedHierarchy", Host.Add<SetActiveWrapper>("Repairing", go.transform))
+                .Set("m_progressBar", Host.Add<tk2dRadialSprite>("Progress", go.transform));
             go.AddComponent<TrackUIElementToWorldObject>();
         });
         return Clickable<RepairableInteractiveItem>(system.name + "Repair", at).Set("m_healthSystem", system).Set("m_repairTimeSecondsStandard", 2f)
@@ -227,21 +213,19 @@ public class CrewRepairScannerTests : System.IDisposable
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-
-
     // ---- Job 25: one room over the whole deck, its fires, and an extinguisher on a rack. ----
     private OnBoardFireManager Fires()
     {
-        ShipRoomArea room = Child<ShipRoomArea>("Room", m_ship.transform);
+        ShipRoomArea room = Host.Add<ShipRoomArea>("Room", m_ship.transform);
         room.gameObject.AddComponent<BoxCollider>().size = new Vector3(10f, 2f, 10f);
-        ShipRoomAtmosphere air = Child<ShipRoomAtmosphere>("RoomAir", room.transform).Set("m_room", room);
+        ShipRoomAtmosphere air = Host.Add<ShipRoomAtmosphere>("RoomAir", room.transform).Set("m_room", room);
         room.Set("m_atmosphere", air).Set("m_connections", new ShipRoomArea.ShipRoomConnection[0]).Set("m_externalDoors", new ShipExternalDoor[0])
             .Set("m_roomPosition", room.transform);
         foreach (OnBoardCombatShipTacticalGrid.ShipGridSquare square in m_squares)
         {
             square.m_relatedRoom = room;
         }
-        ShipEnvironmentalControlSystem environment = Child<ShipEnvironmentalControlSystem>("Environment", m_ship.transform).Set("m_shipSystems", m_ship)
+        ShipEnvironmentalControlSystem environment = Host.Add<ShipEnvironmentalControlSystem>("Environment", m_ship.transform).Set("m_shipSystems", m_ship)
             .Set("m_systemHealth", ShipSystem("Oxygen"));
         // A fire grows slowly (full in 5 s) and does not spread; it can be clicked, with the spot
         // to stand at beside it.
@@ -249,17 +233,17 @@ public class CrewRepairScannerTests : System.IDisposable
         {
             OnBoardFirePiece piece = go.AddComponent<OnBoardFirePiece>();
             go.AddComponent<SphereCollider>();
-            InteractionPosition spot = Child<InteractionPosition>("Spot", go.transform);
+            InteractionPosition spot = Host.Add<InteractionPosition>("Spot", go.transform);
             spot.transform.localPosition = new Vector3(0, 0, -1);
             piece.Set("m_fireIncreaseAmount", 0.2f).Set("m_fireDecreaseOxygenSpeed", 2f).Set("m_timeToSpawnOtherFire", 1000f)
                 .Set("m_fireInteractive", go.AddComponent<FireInteractive>().Set("m_firePiece", piece).Set("m_selectableItem", Selectable(go)).Set("m_interactionStartPositions", new[] { spot }))
                 .Set("m_effectController", FireEffect(go.transform));
         });
-        OnBoardFireManager fires = Child<OnBoardFireManager>("Fires", m_ship.transform).Set("m_onBoardGrid", m_grid).Set("m_environmentalControl", environment)
+        OnBoardFireManager fires = Host.Add<OnBoardFireManager>("Fires", m_ship.transform).Set("m_onBoardGrid", m_grid).Set("m_environmentalControl", environment)
             .Set("m_fireFX", firePrefab).Set("m_audioVoice", Host.Add<WingroveAudioVoice>("FireVoice")).Set("m_balance", Host.Add<BalanceReactionInfluencer>("FireBalance"));
         // The crew's speech triggers answer "fire spotted"; their own checks of the whole ship are at rest.
         Host.Add<CrewMiscSpeechTriggers>("SpeechTriggers").enabled = false;
-        m_ship.Set("m_fireManager", fires).Set("m_environmentControls", environment).Set("m_roomLookup", Child<ShipRoomLookup>("Rooms", m_ship.transform).Set("m_allRooms", new[] { room }));
+        m_ship.Set("m_fireManager", fires).Set("m_environmentControls", environment).Set("m_roomLookup", Host.Add<ShipRoomLookup>("Rooms", m_ship.transform).Set("m_allRooms", new[] { room }));
         return fires;
     }
 
@@ -267,31 +251,31 @@ public class CrewRepairScannerTests : System.IDisposable
     // two places.
     private CarryableItem ExtinguisherOnRack(Vector3 at)
     {
-        ShipUpgradeSystemReference slot = Child<ShipUpgradeSystemReference>("RackSlot", m_ship.transform).Set("m_slotReference", "Rack");
+        ShipUpgradeSystemReference slot = Host.Add<ShipUpgradeSystemReference>("RackSlot", m_ship.transform).Set("m_slotReference", "Rack");
         slot.transform.localPosition = at;
-        InteractionPosition rackSpot = Child<InteractionPosition>("Spot", slot.transform);
+        InteractionPosition rackSpot = Host.Add<InteractionPosition>("Spot", slot.transform);
         rackSpot.transform.localPosition = new Vector3(0, 0, -1);
-        slot.gameObject.AddComponent<EquipmentRack>().Set("m_equipmentPositions", new[] { Empty("Place1", slot.transform).transform, Empty("Place2", slot.transform).transform })
-            .Set("m_selectableTransformMove", Empty("RackHighlight", slot.transform).transform).Set("m_interactionStartPositions", new[] { rackSpot });
+        slot.gameObject.AddComponent<EquipmentRack>().Set("m_equipmentPositions", new[] { Host.Empty("Place1", slot.transform).transform, Host.Empty("Place2", slot.transform).transform })
+            .Set("m_selectableTransformMove", Host.Empty("RackHighlight", slot.transform).transform).Set("m_interactionStartPositions", new[] { rackSpot });
 
-        CarryableItem item = Child<CarryableItem>("Extinguisher", m_ship.transform);
+        CarryableItem item = Host.Add<CarryableItem>("Extinguisher", m_ship.transform);
         Transform t = item.transform;
         item.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1f, 0.5f);
         Rigidbody body = item.gameObject.AddComponent<Rigidbody>();
         ShipUpgradeSpawnedBySystem spawnedBy = item.gameObject.AddComponent<ShipUpgradeSpawnedBySystem>();
         spawnedBy.SetSpawnedBy(slot); // what the slot does for what it spawns
-        MeshRenderer look = Child<MeshRenderer>("Look", t);
-        InteractionPosition itemSpot = Child<InteractionPosition>("Spot", t);
+        MeshRenderer look = Host.Add<MeshRenderer>("Look", t);
+        InteractionPosition itemSpot = Host.Add<InteractionPosition>("Spot", t);
         itemSpot.transform.localPosition = new Vector3(0, 0, -1);
         item.Set("m_category", CarryableItem.CarryableItemCategory.FireExtinguisher).Set("m_selectableItem", Selectable(item.gameObject))
             .Set("m_interactionStartPositions", new[] { itemSpot }).Set("m_renderer", look).Set("m_sharedMaterial", new Material(Shader.Find("Item"))).Set("m_rigidBody", body)
-            .Set("m_physicsEnabledTransform", Empty("Physics", t)).Set("m_hoverWithinCylinderTransform", Empty("Hover", t).transform)
-            .Set("m_handOffsetTransform", Empty("HandOffset", t).transform).Set("m_rackAttackTransform", Empty("RackOffset", t).transform)
-            .Set("m_spawnedBySystem", spawnedBy).Set("m_itemDroppedOnBoardHierarchy", Empty("Dropped", t)).Set("m_softColliderHierarchy", Empty("Soft", t))
-            .Set("m_namedPointable", item.gameObject.AddComponent<HintArrowNamedPointable>()).Set("m_flashManager", Child<FlashManager>("Flash", t).Set("m_renderers", new Renderer[0]))
+            .Set("m_physicsEnabledTransform", Host.Empty("Physics", t)).Set("m_hoverWithinCylinderTransform", Host.Empty("Hover", t).transform)
+            .Set("m_handOffsetTransform", Host.Empty("HandOffset", t).transform).Set("m_rackAttackTransform", Host.Empty("RackOffset", t).transform)
+            .Set("m_spawnedBySystem", spawnedBy).Set("m_itemDroppedOnBoardHierarchy", Host.Empty("Dropped", t)).Set("m_softColliderHierarchy", Host.Empty("Soft", t))
+            .Set("m_namedPointable", item.gameObject.AddComponent<HintArrowNamedPointable>()).Set("m_flashManager", Host.Add<FlashManager>("Flash", t).Set("m_renderers", new Renderer[0]))
             .Set("m_yDropCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f)).Set("m_dropBounceTime", 0.5f).Set("m_rotationCompleteAt", 1f);
-        item.gameObject.AddComponent<FireExtinguisher>().Set("m_carryable", item).Set("m_particleSystem", Child<ParticleSystem>("Spray", t))
-            .Set("m_nozzlePosition", Empty("Nozzle", t).transform).Set("m_coneAngleDeg", 30f).Set("m_fireExtinguishTime", 0.5f).Set("m_spawnedBySystem", spawnedBy)
+        item.gameObject.AddComponent<FireExtinguisher>().Set("m_carryable", item).Set("m_particleSystem", Host.Add<ParticleSystem>("Spray", t))
+            .Set("m_nozzlePosition", Host.Empty("Nozzle", t).transform).Set("m_coneAngleDeg", 30f).Set("m_fireExtinguishTime", 0.5f).Set("m_spawnedBySystem", spawnedBy)
             .Set("m_audioVoice", item.gameObject.AddComponent<WingroveAudioVoice>()).Set("m_audioEventStart", "EXTINGUISHER_START").Set("m_audioEventStop", "EXTINGUISHER_STOP");
         return item;
     }
@@ -433,24 +417,24 @@ public class CrewRepairScannerTests : System.IDisposable
         GameObject active = null, inactive = null;
         m_sceneExtras = () =>
         {
-            comms = Child<CommsStation>("Comms", m_atRest.transform).Set("m_stationType", ShipStations.StationType.Comms).Set("m_skillEffects", new SkillEffectEnabler[0]);
+            comms = Host.Add<CommsStation>("Comms", m_atRest.transform).Set("m_stationType", ShipStations.StationType.Comms).Set("m_skillEffects", new SkillEffectEnabler[0]);
             m_atRest.GetComponent<ShipStations>().Set("m_commsStation", comms);
             Host.Add<TargetManager>("TargetManager");
             m_camera.gameObject.AddComponent<Cinemachine.CinemachineBrain>();
             GameObject blip = EngineLoop.BuildPrefab("Blip", go => go.AddComponent<ShipProximityScannerBlip>().Set("m_transform", go.transform)
-                .Set("m_lineTransform", Empty("Line", go.transform).transform).Set("m_sprite", Child<tk2dSprite>("Sprite", go.transform)).Set("m_line", Child<tk2dSlicedSprite>("Stalk", go.transform)));
+                .Set("m_lineTransform", Host.Empty("Line", go.transform).transform).Set("m_sprite", Host.Add<tk2dSprite>("Sprite", go.transform)).Set("m_line", Host.Add<tk2dSlicedSprite>("Stalk", go.transform)));
             Mesh disc = new Mesh { vertices = new[] { new Vector3(-0.5f, 0, -0.5f), new Vector3(0.5f, 0, 0.5f) } };
             disc.RecalculateBounds(); // as imported
             MeshFilter display = Host.Add<MeshFilter>("RadarDisc");
             display.sharedMesh = disc;
             scanner = Host.Add<ShipProximityScanner>("Scanner");
             Transform t = scanner.transform;
-            blips = Empty("Blips", t).transform;
-            active = Empty("Active", t);
-            inactive = Empty("Inactive", t);
-            scanner.Set("m_activeHierarchy", active).Set("m_inactiveHierarchy", inactive).Set("m_alertBorder", Empty("Alert", t)).Set("m_blipPrefab", blip)
-                .Set("m_shipModelTransform", Empty("ShipModel", t).transform).Set("m_blipParent", blips).Set("m_proximityMeshFilter", display)
-                .Set("m_pingTransform", Empty("Ping", t).transform).Set("m_enemiesIncoming", Child<SetActiveWrapper>("Incoming", t))
+            blips = Host.Empty("Blips", t).transform;
+            active = Host.Empty("Active", t);
+            inactive = Host.Empty("Inactive", t);
+            scanner.Set("m_activeHierarchy", active).Set("m_inactiveHierarchy", inactive).Set("m_alertBorder", Host.Empty("Alert", t)).Set("m_blipPrefab", blip)
+                .Set("m_shipModelTransform", Host.Empty("ShipModel", t).transform).Set("m_blipParent", blips).Set("m_proximityMeshFilter", display)
+                .Set("m_pingTransform", Host.Empty("Ping", t).transform).Set("m_enemiesIncoming", Host.Add<SetActiveWrapper>("Incoming", t))
                 .Set("m_minSkillValues", ScannerValues(50f)).Set("m_maxSkillValues", ScannerValues(50f))
                 .Set("m_scannerSkill", ScriptableObject.CreateInstance<CrewSkillAbilityFloat>().Set("m_identifier", "Skill_Scanner"));
             m_context.Set("m_scanner", scanner);

@@ -10,17 +10,6 @@ using UnityEngine;
 /// around a crew of the save (CrewInMissionTests and the files that copied its scene).
 public static class CrewScene
 {
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
 
     public static CrewRoleTypeData Role(string id)
     {
@@ -30,7 +19,7 @@ public static class CrewScene
 
     public static SkinnedMeshRenderer Skin(string name, Transform parent)
     {
-        SkinnedMeshRenderer r = Child<SkinnedMeshRenderer>(name, parent);
+        SkinnedMeshRenderer r = Host.Add<SkinnedMeshRenderer>(name, parent);
         r.sharedMaterial = new Material(Shader.Find("Character"));
         return r;
     }
@@ -89,10 +78,10 @@ public static class CrewScene
         graphics.Set("m_renderer", new[] { male, female }).Set("m_rendererSpaceSuit", new[] { suit }).Set("m_gearRenderer", new[] { Skin("Gear", root.transform) })
             .Set("m_modelMale", male.gameObject).Set("m_modelFemale", female.gameObject).Set("m_modelSpaceSuit", suit.gameObject)
             .Set("m_avatar", avatar).Set("m_hairMesh", Skin("Hair", root.transform)).Set("m_facialHairMesh", Skin("Beard", root.transform))
-            .Set("m_hairEnable", Empty("HairOn", root.transform)).Set("m_facialHairEnable", Empty("BeardOn", root.transform))
+            .Set("m_hairEnable", Host.Empty("HairOn", root.transform)).Set("m_facialHairEnable", Host.Empty("BeardOn", root.transform))
             .Set("m_bootsRenderer", Skin("Boots", root.transform)).Set("m_glovesRenderer", Skin("Gloves", root.transform))
             .Set("m_headgearRenderer", Skin("Headgear", root.transform)).Set("m_holsterRenderer", Skin("Holster", root.transform))
-            .Set("m_holdItemTransform", Empty("HoldRight", root.transform).transform).Set("m_holdItemTransformLeft", Empty("HoldLeft", root.transform).transform)
+            .Set("m_holdItemTransform", Host.Empty("HoldRight", root.transform).transform).Set("m_holdItemTransformLeft", Host.Empty("HoldLeft", root.transform).transform)
             .Set("m_battlestationMode", battlestation);
         avatar.Set("m_characterGraphics", graphics);
     }
@@ -111,17 +100,17 @@ public static class CrewScene
             Animator animator = root.AddComponent<Animator>();
             if (animatorController != null) animator.runtimeAnimatorController = animatorController;
             CharacterAnimation animation = root.AddComponent<CharacterAnimation>().Set("m_animator", animator);
-            CharacterOutlines outlines = root.AddComponent<CharacterOutlines>().Set("m_outlineFlashManager", Child<FlashManager>("Outline", root.transform).Set("m_renderers", new Renderer[0]));
+            CharacterOutlines outlines = root.AddComponent<CharacterOutlines>().Set("m_outlineFlashManager", Host.Add<FlashManager>("Outline", root.transform).Set("m_renderers", new Renderer[0]));
             CharacterHealthState health = root.AddComponent<CharacterHealthState>();
             CharacterInMissionController inMission = root.AddComponent<CharacterInMissionController>();
-            GameObject clickable = Empty("Selectable", root.transform);
+            GameObject clickable = Host.Empty("Selectable", root.transform);
             clickable.transform.localPosition = new Vector3(0, 1, 0);
             clickable.AddComponent<BoxCollider>().size = new Vector3(0.6f, 2f, 0.6f);
             CharacterSelectable selectable = clickable.AddComponent<CharacterSelectable>().Set("m_characterSelf", avatar).Set("m_outlines", outlines);
             PositionConverter position = root.AddComponent<PositionConverter>().Set("m_transform", root.transform).Set("m_canAssumeFastLocal", true);
             OnBoardTarget target = root.AddComponent<OnBoardTarget>().Set("m_healthState", health).Set("m_avatar", avatar);
-            TractorBeamGrabbableObject grabbable = Child<TractorBeamGrabbableObject>("Grabbable", root.transform).Set("m_rootTransform", root.transform);
-            DamageableStandard damage = Child<DamageableStandard>("Hitbox", root.transform);
+            TractorBeamGrabbableObject grabbable = Host.Add<TractorBeamGrabbableObject>("Grabbable", root.transform).Set("m_rootTransform", root.transform);
+            DamageableStandard damage = Host.Add<DamageableStandard>("Hitbox", root.transform);
             if (hitLayer != 0)
             {
                 damage.gameObject.layer = hitLayer;
@@ -134,15 +123,15 @@ public static class CrewScene
                 .Set("m_damageFlash", root.AddComponent<DamageFlash>().Set("m_flashManager", flashes)).Set("m_inMissionController", inMission)
                 .Set("m_transformToDisableWhileUndamagaeable", damage.gameObject);
             inMission.Set("m_avatar", avatar).Set("m_instructions", runner).Set("m_healthState", health).Set("m_tractorBeamGrabbable", grabbable)
-                .Set("m_characterShadow", Empty("Shadow", root.transform));
+                .Set("m_characterShadow", Host.Empty("Shadow", root.transform));
             root.AddComponent<HintArrowNamedPointable>();
             if (armed)
             {
                 // A crewman who fights boarders: his own behaviour, a target finder and a gun.
                 root.AddComponent<CrewmemberDefaultBehaviour>().Set("m_avatar", avatar);
                 avatar.Set("m_targetFinder", root.AddComponent<OnBoardTargetFinder>().Set("m_searchForTeam", OnBoardTarget.TargetTeam.EnemyTeam))
-                    .Set("m_fireController", root.AddComponent<CharacterFireController>().Set("m_character", avatar).Set("m_fireNode", Empty("FireNode", root.transform).transform)
-                        .Set("m_firePositionTrack", root.transform).Set("m_fireFX", Child<FireEffectController>("Fire", root.transform)));
+                    .Set("m_fireController", root.AddComponent<CharacterFireController>().Set("m_character", avatar).Set("m_fireNode", Host.Empty("FireNode", root.transform).transform)
+                        .Set("m_firePositionTrack", root.transform).Set("m_fireFX", Host.Add<FireEffectController>("Fire", root.transform)));
             }
             avatar.Set("m_instructionRunner", runner).Set("m_characterMovement", movement).Set("m_characterAnimation", animation)
                 .Set("m_selectableItem", selectable).Set("m_inMissionController", inMission).Set("m_characterOutlines", outlines)
@@ -155,7 +144,7 @@ public static class CrewScene
     // ---- The crew panel prefab: a card with its bars, texts, portrait and state displays. ----
     private static SetActiveWrapper Toggle(string name, Transform parent)
     {
-        return Child<SetActiveWrapper>(name, parent);
+        return Host.Add<SetActiveWrapper>(name, parent);
     }
 
     public static GameObject CrewPanelPrefab()
@@ -164,25 +153,25 @@ public static class CrewScene
         {
             Transform t = root.transform;
             root.AddComponent<BoxCollider>().size = new Vector3(2, 1, 0.1f);
-            CrewMemberUISelectable select = root.AddComponent<CrewMemberUISelectable>().Set("m_hoverHierarchy", Empty("Hover", t));
-            MeshRenderer portrait = Child<MeshRenderer>("Portrait", t), portraitDead = Child<MeshRenderer>("PortraitDead", t);
+            CrewMemberUISelectable select = root.AddComponent<CrewMemberUISelectable>().Set("m_hoverHierarchy", Host.Empty("Hover", t));
+            MeshRenderer portrait = Host.Add<MeshRenderer>("Portrait", t), portraitDead = Host.Add<MeshRenderer>("PortraitDead", t);
             portrait.sharedMaterial = new Material(Shader.Find("Portrait"));
             portraitDead.sharedMaterial = new Material(Shader.Find("Portrait"));
             root.AddComponent<CrewMemberDisplayUIPanel>()
-                .Set("m_healthBar", Child<ScalingProgressBar>("Health", t)).Set("m_oxygenBar", Child<ScalingProgressBar>("Oxygen", t))
-                .Set("m_radiationBar", Child<ScalingProgressBar>("Radiation", t)).Set("m_selectedHighlight", Empty("Selected", t))
-                .Set("m_selectButton", select).Set("m_currentStationIcons", new tk2dBaseSprite[] { Child<tk2dSprite>("StationIcon", t) })
-                .Set("m_speechHierarchy", Empty("Speech", t)).Set("m_speechTextMesh", Child<tk2dTextMeshMulti>("SpeechText", t))
-                .Set("m_numberTextMesh", Child<tk2dTextMeshMulti>("Number", t)).Set("m_nameTextMesh", Child<tk2dTextMeshMulti>("Name", t))
+                .Set("m_healthBar", Host.Add<ScalingProgressBar>("Health", t)).Set("m_oxygenBar", Host.Add<ScalingProgressBar>("Oxygen", t))
+                .Set("m_radiationBar", Host.Add<ScalingProgressBar>("Radiation", t)).Set("m_selectedHighlight", Host.Empty("Selected", t))
+                .Set("m_selectButton", select).Set("m_currentStationIcons", new tk2dBaseSprite[] { Host.Add<tk2dSprite>("StationIcon", t) })
+                .Set("m_speechHierarchy", Host.Empty("Speech", t)).Set("m_speechTextMesh", Host.Add<tk2dTextMeshMulti>("SpeechText", t))
+                .Set("m_numberTextMesh", Host.Add<tk2dTextMeshMulti>("Number", t)).Set("m_nameTextMesh", Host.Add<tk2dTextMeshMulti>("Name", t))
                 .Set("m_portraitRenderer", portrait).Set("m_portraitRendererDead", portraitDead)
-                .Set("m_roleDisplay", Child<CrewMemberRoleDisplay>("Role", t).Set("m_singleSkillHierarchy", Empty("Single", t)).Set("m_dualSkillHierarchy", Empty("Dual", t))
+                .Set("m_roleDisplay", Host.Add<CrewMemberRoleDisplay>("Role", t).Set("m_singleSkillHierarchy", Host.Empty("Single", t)).Set("m_dualSkillHierarchy", Host.Empty("Dual", t))
                     .Set("m_primarySkillSprites", new tk2dSprite[0]).Set("m_secondarySkillSprite", new tk2dSprite[0])
                     .Set("m_primarySkillLevels", new tk2dTextMeshMulti[0]).Set("m_secondarySkillLevels", new tk2dTextMeshMulti[0]))
-                .Set("m_progressSprite", Child<tk2dRadialSprite>("Progress", t)).Set("m_flashManager", Child<FlashManager>("Flash", t).Set("m_renderers", new Renderer[0]))
-                .Set("m_incapacitatedCountdown", Empty("Countdown", t)).Set("m_incapacitatedCountdownNumberText", Child<tk2dTextMeshMulti>("CountdownText", t))
-                .Set("m_deadDisplay", Empty("Dead", t)).Set("m_radiationDamageActive", Toggle("Radiation", t)).Set("m_oxygenDamageActive", Toggle("NoOxygen", t))
+                .Set("m_progressSprite", Host.Add<tk2dRadialSprite>("Progress", t)).Set("m_flashManager", Host.Add<FlashManager>("Flash", t).Set("m_renderers", new Renderer[0]))
+                .Set("m_incapacitatedCountdown", Host.Empty("Countdown", t)).Set("m_incapacitatedCountdownNumberText", Host.Add<tk2dTextMeshMulti>("CountdownText", t))
+                .Set("m_deadDisplay", Host.Empty("Dead", t)).Set("m_radiationDamageActive", Toggle("Radiation", t)).Set("m_oxygenDamageActive", Toggle("NoOxygen", t))
                 .Set("m_looseInSpaceActive", Toggle("Loose", t)).Set("m_oxygenDamageTimerActive", Toggle("OxygenTimer", t))
-                .Set("m_oxygenTimer", Child<tk2dTextMeshMulti>("OxygenTimerText", t)).Set("m_actionProgress", Toggle("Action", t))
+                .Set("m_oxygenTimer", Host.Add<tk2dTextMeshMulti>("OxygenTimerText", t)).Set("m_actionProgress", Toggle("Action", t))
                 .Set("m_actionProgressIcons", new tk2dBaseSprite[0]).Set("m_selectedSetActive", Toggle("SelectedOn", t))
                 .Set("m_stationIconSetActive", Toggle("StationOn", t)).Set("m_deadDisplaySetActive", Toggle("DeadOn", t))
                 .Set("m_incapacitatedSetActive", Toggle("IncapacitatedOn", t)).Set("m_backgroundDefault", Toggle("Back", t))
@@ -230,12 +219,12 @@ public static class CrewScene
         LineRenderer line = preview.gameObject.AddComponent<LineRenderer>();
         line.sharedMaterial = new Material(Shader.Find("Path"));
         return preview.Set("m_lineRenderer", line).Set("m_tileTime", 1f).Set("m_animator", preview.gameObject.AddComponent<Animator>())
-            .Set("m_endCursorRenderer", Cursor(preview.transform)).Set("m_endCursorDangerIcon", Empty("Danger", preview.transform));
+            .Set("m_endCursorRenderer", Cursor(preview.transform)).Set("m_endCursorDangerIcon", Host.Empty("Danger", preview.transform));
     }
 
     private static MeshRenderer Cursor(Transform parent)
     {
-        MeshRenderer cursor = Child<MeshRenderer>("Cursor", parent);
+        MeshRenderer cursor = Host.Add<MeshRenderer>("Cursor", parent);
         cursor.sharedMaterial = new Material(Shader.Find("Cursor"));
         return cursor;
     }
@@ -261,7 +250,7 @@ public static class CrewScene
         systems.AddComponent<RewiredEventGenerator>();
         addSystems?.Invoke(systems);
         // The portrait booth the crew panels take their pictures from.
-        CharacterAvatarPhotoBooth booth = Child<CharacterAvatarPhotoBooth>("AvatarBooth", systems.transform);
+        CharacterAvatarPhotoBooth booth = Host.Add<CharacterAvatarPhotoBooth>("AvatarBooth", systems.transform);
         booth.Set("m_camera", booth.gameObject.AddComponent<Camera>()).Set("m_characterGraphicsNode", booth.transform)
             .Set("m_characterPrefab", EngineLoop.BuildPrefab("BoothCharacter", root => DressGraphics(root, root.AddComponent<CharacterAvatar>(), true)));
         Object.DontDestroyOnLoad(systems);
@@ -312,18 +301,18 @@ public static class CrewScene
             .Set("m_filterMask", cameraObject.AddComponent<UIInteractionFilterMaskAll>());
 
         s.Ship = Host.Add<ShipSystems>("Ship");
-        s.Deck = Child<NavMeshArea>("Deck", s.Ship.transform);
-        s.Floor = Child<WalkCollider>("Floor", s.Ship.transform).Set("m_navMeshArea", s.Deck);
+        s.Deck = Host.Add<NavMeshArea>("Deck", s.Ship.transform);
+        s.Floor = Host.Add<WalkCollider>("Floor", s.Ship.transform).Set("m_navMeshArea", s.Deck);
         s.Floor.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 0.1f, 10);
-        Child<OnBoardCombatShipTacticalGrid>("TacticalGrid", s.Ship.transform).Set("m_grid", DeckGrid(lineOfSightEverywhere)).Set("m_gridSpaceSize", 1f)
+        Host.Add<OnBoardCombatShipTacticalGrid>("TacticalGrid", s.Ship.transform).Set("m_grid", DeckGrid(lineOfSightEverywhere)).Set("m_gridSpaceSize", 1f)
             .Set("m_gridStartPositionShipLocal", new Vector3(-5, 0, -5)).Set("m_gridEndPositionShipLocal", new Vector3(6, 0, 6));
-        GameObject atRest = s.SystemsAtRest = Empty("SystemsAtRest", s.Ship.transform);
+        GameObject atRest = s.SystemsAtRest = Host.Empty("SystemsAtRest", s.Ship.transform);
         atRest.SetActive(false);
         ShipSystemHealthReactor reactorHealth = atRest.AddComponent<ShipSystemHealthReactor>();
         ShipStations stations = atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]);
         fitShip?.Invoke(s);
         s.Ship.Set("m_walkColliders", new[] { s.Floor }).Set("m_allRacks", new EquipmentRack[0]).Set("m_defaultNavMeshArea", s.Deck)
-            .Set("m_shipNavigation", Child<ShipNavigationSystem>("Navigation", s.Ship.transform).Set("m_shipSystems", s.Ship))
+            .Set("m_shipNavigation", Host.Add<ShipNavigationSystem>("Navigation", s.Ship.transform).Set("m_shipSystems", s.Ship))
             .Set("m_playerShipMotion", MotionControl(atRest, shipMotionController))
             .Set("m_reactor", Reactor(atRest, reactorHealth, reactorSystems))
             .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))

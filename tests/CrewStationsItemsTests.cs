@@ -39,18 +39,6 @@ public class CrewStationsItemsTests : System.IDisposable
         ReInput.Reset();
     }
 
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     // ---- The boot systems, the crew in the save, and the mission scene. ----
     /// The mission scene, the ship's deck a 10 x 10 floor at the origin seen from a camera above.
     private void LoadMission()
@@ -100,13 +88,13 @@ public class CrewStationsItemsTests : System.IDisposable
     // A station on the deck at a point: clickable, with the spot the crewman walks to beside it.
     private T DeckStation<T>(string name, Vector3 at, ShipStations.StationType type) where T : Station
     {
-        T station = Child<T>(name, m_ship.transform);
+        T station = Host.Add<T>(name, m_ship.transform);
         station.transform.localPosition = at;
         station.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 0.8f);
-        InteractionPosition spot = Child<InteractionPosition>("Spot", station.transform);
+        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", station.transform);
         spot.transform.localPosition = new Vector3(0, 0, -1);
         InteractiveItemUISelectable selectable = station.gameObject.AddComponent<InteractiveItemUISelectable>()
-            .Set("m_outlineMesh", Child<FlashManager>("Outline", station.transform).Set("m_renderers", new Renderer[0]))
+            .Set("m_outlineMesh", Host.Add<FlashManager>("Outline", station.transform).Set("m_renderers", new Renderer[0]))
             .Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
         return station.Set("m_selectableItem", selectable).Set("m_interactionStartPositions", new[] { spot })
             .Set("m_skillEffects", new SkillEffectEnabler[0]).Set("m_stationType", type)
@@ -168,23 +156,23 @@ public class CrewStationsItemsTests : System.IDisposable
     // An escape pod system as its ship upgrade spawns it: the slot, its hatch, and the pod station.
     private EscapePodStation EscapePod(Vector3 at)
     {
-        ShipUpgradeSystemReference slot = Child<ShipUpgradeSystemReference>("EscapePodSlot", m_ship.transform).Set("m_slotReference", "EscapePod");
-        EscapePodExternalHatch outer = Child<EscapePodExternalHatch>("OuterHatch", slot.transform);
+        ShipUpgradeSystemReference slot = Host.Add<ShipUpgradeSystemReference>("EscapePodSlot", m_ship.transform).Set("m_slotReference", "EscapePod");
+        EscapePodExternalHatch outer = Host.Add<EscapePodExternalHatch>("OuterHatch", slot.transform);
         outer.Set("m_hatchAnimator", outer.gameObject.AddComponent<Animator>());
-        EscapePodHatch hatch = Child<EscapePodHatch>("Hatch", slot.transform).Set("m_externalHatch", outer);
+        EscapePodHatch hatch = Host.Add<EscapePodHatch>("Hatch", slot.transform).Set("m_externalHatch", outer);
         hatch.Set("m_hatchAnimator", hatch.gameObject.AddComponent<Animator>());
         EscapePodStation pod = DeckStation<EscapePodStation>("EscapePod", at, ShipStations.StationType.EscapePod);
         pod.transform.SetParent(slot.transform, false);
         Animator animator = pod.gameObject.AddComponent<Animator>();
         animator.runtimeAnimatorController = PodController();
-        Rigidbody body = Child<Rigidbody>("Pod", pod.transform);
+        Rigidbody body = Host.Add<Rigidbody>("Pod", pod.transform);
         body.isKinematic = true;
         ShipUpgradeSpawnedBySystem spawnedBy = pod.gameObject.AddComponent<ShipUpgradeSpawnedBySystem>();
         spawnedBy.SetSpawnedBy(slot); // what the slot does for what it spawns
         return pod.Set("m_animator", animator).Set("m_countdownTime", 2f).Set("m_podRigidbody", body).Set("m_pushAwayVelocity", 3f)
-            .Set("m_podTractorBeamable", Child<TractorBeamGrabbableObject>("Grabbable", body.transform).Set("m_rootTransform", body.transform)
-                .Set("m_hierarchyWhenEnabled", Empty("GrabMarker", body.transform)).Set("m_objectLocator", body.gameObject.AddComponent<MissionObjectLocator>()))
-            .Set("m_attachTransform", Empty("Seat", body.transform).transform).Set("m_audioVoice", pod.gameObject.AddComponent<WingroveAudioVoice>())
+            .Set("m_podTractorBeamable", Host.Add<TractorBeamGrabbableObject>("Grabbable", body.transform).Set("m_rootTransform", body.transform)
+                .Set("m_hierarchyWhenEnabled", Host.Empty("GrabMarker", body.transform)).Set("m_objectLocator", body.gameObject.AddComponent<MissionObjectLocator>()))
+            .Set("m_attachTransform", Host.Empty("Seat", body.transform).transform).Set("m_audioVoice", pod.gameObject.AddComponent<WingroveAudioVoice>())
             .Set("m_spawnedBySystem", spawnedBy);
     }
 

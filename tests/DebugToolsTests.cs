@@ -254,14 +254,9 @@ public class DebugToolsTests : System.IDisposable
 
     // ---- the full-weapons test run ----
 
-    private static T On<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
     private static RadiationSource Radiation(string name, Transform parent)
     {
-        RadiationSource source = On<RadiationSource>(name, parent);
+        RadiationSource source = Host.Add<RadiationSource>(name, parent);
         return source.Set("m_sphereCollider", source.gameObject.AddComponent<SphereCollider>())
             .Set("m_particleSystem", source.gameObject.AddComponent<ParticleSystem>()).Set("m_damageEnabled", false);
     }
@@ -347,29 +342,29 @@ public class DebugToolsTests : System.IDisposable
             ship = Host.Add<ShipSystems>("Ship").Set("m_walkColliders", new WalkCollider[0]).Set("m_allRacks", new EquipmentRack[0]);
             Transform t = ship.transform;
             sections = new[] { "ShieldFront", "ShieldRear", "ShieldSide", "ShieldUmbrella" }
-                .Select(n => On<ReactorDrivenSystem>(n, t).Set("m_maxPowerUnits", 4).Set("m_systemNameLangKey", n)).ToArray();
-            ShipSystemHealthReactor reactorHealth = On<ShipSystemHealthReactor>("ReactorHealth", t)
-                .Set("m_damageable", On<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", On<ShipUpgradeSystemReference>("Slot_Reactor", t).Set("m_slotReference", "Reactor"))
-                .Set("m_audioVoice", On<WingroveAudioVoice>("Voice", t)).Set("m_damageFlash", On<DamageFlash>("ReactorFlash", t).Set("m_flashManager", On<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
-                .Set("m_balanceInfluencer", On<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
-                .Set("m_reactorExplode", On<PlayerShipReactorExplode>("ReactorExplode", t))
+                .Select(n => Host.Add<ReactorDrivenSystem>(n, t).Set("m_maxPowerUnits", 4).Set("m_systemNameLangKey", n)).ToArray();
+            ShipSystemHealthReactor reactorHealth = Host.Add<ShipSystemHealthReactor>("ReactorHealth", t)
+                .Set("m_damageable", Host.Add<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", Host.Add<ShipUpgradeSystemReference>("Slot_Reactor", t).Set("m_slotReference", "Reactor"))
+                .Set("m_audioVoice", Host.Add<WingroveAudioVoice>("Voice", t)).Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
+                .Set("m_balanceInfluencer", Host.Add<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
+                .Set("m_reactorExplode", Host.Add<PlayerShipReactorExplode>("ReactorExplode", t))
                 .Set("m_subcriticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("ReactorSubcritical"))
                 .Set("m_criticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("ReactorCritical"));
-            ShipReactor reactor = On<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth)
-                .Set("m_reactorRadiationSource", Radiation("ReactorRadiation", t)).Set("m_systemReference", On<ShipUpgradeSystemReference>("Slot_Reactor2", t).Set("m_slotReference", "Reactor"))
+            ShipReactor reactor = Host.Add<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth)
+                .Set("m_reactorRadiationSource", Radiation("ReactorRadiation", t)).Set("m_systemReference", Host.Add<ShipUpgradeSystemReference>("Slot_Reactor2", t).Set("m_slotReference", "Reactor"))
                 .Set("m_allSystems", sections).Set("m_systemHealthOptional", new ShipSystemHealth[0])
-                .Set("m_emp", On<EMPController>("EMP", t)).Set("m_enginePower", sections[0]);
+                .Set("m_emp", Host.Add<EMPController>("EMP", t)).Set("m_enginePower", sections[0]);
 
             // Systems the run only reads or flags, left at rest.
             GameObject atRest = new GameObject("SystemsAtRest");
             atRest.SetActive(false);
             atRest.transform.SetParent(t, false);
             shield = atRest.AddComponent<ShipShieldDamageable>();
-            ship.Set("m_shipNavigation", On<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", ship))
+            ship.Set("m_shipNavigation", Host.Add<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", ship))
                 .Set("m_playerShipMotion", atRest.AddComponent<PlayerShipMotionControl>()).Set("m_reactor", reactor)
                 .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0])
-                    .Set("m_engineerStation", On<EngineerStation>("Engineer", atRest.transform).Set("m_stationType", ShipStations.StationType.Engineering).Set("m_skillEffects", new SkillEffectEnabler[0]))
-                    .Set("m_defenceStation", On<DefenseStation>("Defence", atRest.transform).Set("m_stationType", ShipStations.StationType.Security).Set("m_skillEffects", new SkillEffectEnabler[0])))
+                    .Set("m_engineerStation", Host.Add<EngineerStation>("Engineer", atRest.transform).Set("m_stationType", ShipStations.StationType.Engineering).Set("m_skillEffects", new SkillEffectEnabler[0]))
+                    .Set("m_defenceStation", Host.Add<DefenseStation>("Defence", atRest.transform).Set("m_stationType", ShipStations.StationType.Security).Set("m_skillEffects", new SkillEffectEnabler[0])))
                 .Set("m_allShields", new[] { shield });
 
             PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", ship)

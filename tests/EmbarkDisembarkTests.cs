@@ -34,18 +34,6 @@ public class EmbarkDisembarkTests : System.IDisposable
         ReInput.Reset();
     }
 
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     // Idle, and the seat's enter, seated and exit states, each relaying to CharacterAnimation.
     private static RuntimeAnimatorController SeatAnimations()
     {
@@ -65,35 +53,35 @@ public class EmbarkDisembarkTests : System.IDisposable
     // seat (in the hierarchy the passenger missions switch on) and the ship's cameras.
     private void FitShip(CrewScene.MissionObjects s)
     {
-        ShipRoomArea cargoBay = Child<ShipRoomArea>("CargoBay", s.Ship.transform).Set("m_roomPosition", s.Ship.transform);
-        ShipExternalDoor door = Child<ShipExternalDoor>("CargoDoor", s.Ship.transform).Set("m_room", cargoBay).Set("m_openAnimation", new AnimationClip().Named("Open"))
-            .Set("m_closeAnimation", new AnimationClip().Named("Close")).Set("m_audioVoice", Child<WingroveAudioVoice>("DoorVoice", s.Ship.transform))
-            .Set("m_breachPoint", Empty("Breach", s.Ship.transform).transform).Set("m_dragEffectEnable", Empty("Drag", s.Ship.transform));
+        ShipRoomArea cargoBay = Host.Add<ShipRoomArea>("CargoBay", s.Ship.transform).Set("m_roomPosition", s.Ship.transform);
+        ShipExternalDoor door = Host.Add<ShipExternalDoor>("CargoDoor", s.Ship.transform).Set("m_room", cargoBay).Set("m_openAnimation", new AnimationClip().Named("Open"))
+            .Set("m_closeAnimation", new AnimationClip().Named("Close")).Set("m_audioVoice", Host.Add<WingroveAudioVoice>("DoorVoice", s.Ship.transform))
+            .Set("m_breachPoint", Host.Empty("Breach", s.Ship.transform).transform).Set("m_dragEffectEnable", Host.Empty("Drag", s.Ship.transform));
         door.transform.localPosition = new Vector3(4, 0, 0);
         door.Set("m_animation", door.gameObject.AddComponent<Animation>()).Set("m_physicsBlocker", door.gameObject.AddComponent<BoxCollider>());
-        Transform enter = Empty("PassengerEnter", s.Ship.transform).transform, enterTarget = Empty("PassengerEnterTarget", s.Ship.transform).transform;
+        Transform enter = Host.Empty("PassengerEnter", s.Ship.transform).transform, enterTarget = Host.Empty("PassengerEnterTarget", s.Ship.transform).transform;
         enter.localPosition = new Vector3(4, 0, 0);
         enterTarget.localPosition = new Vector3(2, 0, 0);
-        s.Ship.Set("m_externalDoor", door).Set("m_roomLookup", Child<ShipRoomLookup>("Rooms", s.Ship.transform).Set("m_allRooms", new[] { cargoBay }).Set("m_cargoBay", cargoBay))
-            .Set("m_purgeSystem", s.SystemsAtRest.AddComponent<ShipPurgeAtmosphereSystem>()).Set("m_looseItemsTransform", Empty("LooseItems", s.Ship.transform).transform)
+        s.Ship.Set("m_externalDoor", door).Set("m_roomLookup", Host.Add<ShipRoomLookup>("Rooms", s.Ship.transform).Set("m_allRooms", new[] { cargoBay }).Set("m_cargoBay", cargoBay))
+            .Set("m_purgeSystem", s.SystemsAtRest.AddComponent<ShipPurgeAtmosphereSystem>()).Set("m_looseItemsTransform", Host.Empty("LooseItems", s.Ship.transform).transform)
             .Set("m_passengerEnterNode", enter).Set("m_passengerEnterTargetNode", enterTarget);
 
-        GameObject seats = Empty("PassengerSeats", s.Ship.transform);
-        m_seat = Child<PassengerSeatStation>("PassengerSeat", seats.transform);
+        GameObject seats = Host.Empty("PassengerSeats", s.Ship.transform);
+        m_seat = Host.Add<PassengerSeatStation>("PassengerSeat", seats.transform);
         m_seat.transform.localPosition = new Vector3(-3, 0, -3);
-        InteractionPosition spot = Child<InteractionPosition>("Spot", m_seat.transform);
+        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", m_seat.transform);
         spot.transform.localPosition = new Vector3(0, 0, -1);
         m_seat.Set("m_selectableItem", m_seat.gameObject.AddComponent<InteractiveItemUISelectable>()
-                .Set("m_outlineMesh", Child<FlashManager>("Outline", m_seat.transform).Set("m_renderers", new Renderer[0])).Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]))
+                .Set("m_outlineMesh", Host.Add<FlashManager>("Outline", m_seat.transform).Set("m_renderers", new Renderer[0])).Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]))
             .Set("m_interactionStartPositions", new[] { spot }).Set("m_skillEffects", new SkillEffectEnabler[0]).Set("m_stationType", ShipStations.StationType.PassengerSeat)
             .Set("m_enterStationTrigger", EnterSeat).Set("m_exitStationTrigger", ExitSeat);
         s.SystemsAtRest.GetComponent<ShipStations>().Set("m_passengerStations", new[] { m_seat }).Set("m_passengerSeatHierarchy", seats);
 
-        m_cameras = Child<ShipCameraController>("Cameras", s.Ship.transform);
+        m_cameras = Host.Add<ShipCameraController>("Cameras", s.Ship.transform);
         foreach (string camera in new[] { "m_interiorCameraCloseUp", "m_interiorCamera", "m_exteriorCameraLanded", "m_exteriorCameraOrbit01", "m_exteriorCameraOrbit02",
             "m_exteriorCameraOrbit03", "m_exteriorCameraOrbit04", "m_targetingModeCamera", "m_hyperJumpCamera" })
         {
-            m_cameras.Set(camera, Child<ShipCamera>(camera, m_cameras.transform));
+            m_cameras.Set(camera, Host.Add<ShipCamera>(camera, m_cameras.transform));
         }
         s.Ship.Set("m_cameraController", m_cameras);
     }
@@ -113,7 +101,7 @@ public class EmbarkDisembarkTests : System.IDisposable
         EngineLoop.LoadObjects(() =>
         {
             m_scene = CrewScene.AddMissionObjects(mission, fitShip: FitShip);
-            m_scene.Ship.GetCCTV().Set("m_cameraController", m_cameras).Set("m_cctvCameras", new[] { Empty("Cctv", m_scene.Ship.transform) });
+            m_scene.Ship.GetCCTV().Set("m_cameraController", m_cameras).Set("m_cctvCameras", new[] { Host.Empty("Cctv", m_scene.Ship.transform) });
             Host.Add<PassengerSpawner>("Passengers").Set("m_passengerRoleType", passenger).Set("m_passengerAppearences", new CrewMemberDataScriptableObject[0])
                 .Set("m_passengerPrefab", CrewScene.CrewAvatarPrefab(animatorController: SeatAnimations()));
             m_controlsBlocked = new GameObject("ControlsBlocked");

@@ -37,28 +37,16 @@ public class HubCrewTests : System.IDisposable
         ReInput.Reset();
     }
 
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     private static Transform Node(string name, Transform parent, Vector3 position)
     {
-        Transform t = Empty(name, parent).transform;
+        Transform t = Host.Empty(name, parent).transform;
         t.position = position;
         return t;
     }
 
     private static HubCrewText Label(string name, Transform parent)
     {
-        return Child<HubCrewText>(name, parent);
+        return Host.Add<HubCrewText>(name, parent);
     }
 
     // ---- The boot systems, the crew catalogues (one name, one look, standard gear) and a new campaign. ----
@@ -108,10 +96,10 @@ public class HubCrewTests : System.IDisposable
             graphics.Set("m_renderer", new[] { male, female }).Set("m_rendererSpaceSuit", new[] { suit }).Set("m_gearRenderer", new[] { CrewScene.Skin("Gear", root.transform) })
                 .Set("m_modelMale", male.gameObject).Set("m_modelFemale", female.gameObject).Set("m_modelSpaceSuit", suit.gameObject)
                 .Set("m_avatar", avatar).Set("m_hairMesh", CrewScene.Skin("Hair", root.transform)).Set("m_facialHairMesh", CrewScene.Skin("Beard", root.transform))
-                .Set("m_hairEnable", Empty("HairOn", root.transform)).Set("m_facialHairEnable", Empty("BeardOn", root.transform))
+                .Set("m_hairEnable", Host.Empty("HairOn", root.transform)).Set("m_facialHairEnable", Host.Empty("BeardOn", root.transform))
                 .Set("m_bootsRenderer", CrewScene.Skin("Boots", root.transform)).Set("m_glovesRenderer", CrewScene.Skin("Gloves", root.transform))
                 .Set("m_headgearRenderer", CrewScene.Skin("Headgear", root.transform)).Set("m_holsterRenderer", CrewScene.Skin("Holster", root.transform))
-                .Set("m_holdItemTransform", Empty("HoldRight", root.transform).transform).Set("m_holdItemTransformLeft", Empty("HoldLeft", root.transform).transform)
+                .Set("m_holdItemTransform", Host.Empty("HoldRight", root.transform).transform).Set("m_holdItemTransformLeft", Host.Empty("HoldLeft", root.transform).transform)
                 .Set("m_battlestationMode", true);
             Animator animator = root.AddComponent<Animator>();
             avatar.Set("m_characterGraphics", graphics).Set("m_instructionRunner", root.AddComponent<InstructionRunner>())
@@ -147,9 +135,9 @@ public class HubCrewTests : System.IDisposable
             q.Seats = new[] { Node("Seat0", table, new Vector3(-1, 0, -4)), Node("Seat1", table, new Vector3(1, 0, -4)) };
             q.Table = table.gameObject.AddComponent<BattleStationCongregationArea>().Set("m_numberOfSlots", 2).Set("m_slotPositions", q.Seats)
                 .Set("m_animationStyle", BattleStationCongregationArea.SlotPositionAnimationStyle.Standing).Set("m_attractSize", 50f);
-            BattleStationCrewIdleNavigation idle = Child<BattleStationCrewIdleNavigation>("IdleNavigation", hub)
+            BattleStationCrewIdleNavigation idle = Host.Add<BattleStationCrewIdleNavigation>("IdleNavigation", hub)
                 .Set("m_walkNodes", new[] { q.WalkNode }.Take(walkNodes).ToArray()).Set("m_congregationAreas", new[] { q.Table });
-            Child<BattleStationCrewSpawner>("CrewSpawner", hub).Set("m_prefabToSpawn", avatar).Set("m_startingNodes", q.Start)
+            Host.Add<BattleStationCrewSpawner>("CrewSpawner", hub).Set("m_prefabToSpawn", avatar).Set("m_startingNodes", q.Start)
                 .Set("m_navMeshArea", BattleStationFloor("Floor")).Set("m_idleNavigation", idle);
         });
         return q;
@@ -267,13 +255,13 @@ public class HubCrewTests : System.IDisposable
     private static T Button<T>(GameObject on, Vector3 size) where T : UISelectable
     {
         on.AddComponent<BoxCollider>().size = size;
-        return on.AddComponent<T>().Set("m_textSetter", Label("Text", on.transform)).Set("m_textSetterBumpNode", Empty("Bump", on.transform).transform)
-            .Set("m_backgroundSprite", on.AddComponent<tk2dSprite>()).Set("m_hoverHierarchy", Empty("Hover", on.transform));
+        return on.AddComponent<T>().Set("m_textSetter", Label("Text", on.transform)).Set("m_textSetterBumpNode", Host.Empty("Bump", on.transform).transform)
+            .Set("m_backgroundSprite", on.AddComponent<tk2dSprite>()).Set("m_hoverHierarchy", Host.Empty("Hover", on.transform));
     }
 
     private static T Button<T>(string name, Transform parent, Vector3 position) where T : UISelectable
     {
-        GameObject go = Empty(name, parent);
+        GameObject go = Host.Empty(name, parent);
         go.transform.position = position;
         return Button<T>(go, new Vector3(1.5f, 1f, 0.1f));
     }
@@ -285,8 +273,8 @@ public class HubCrewTests : System.IDisposable
         {
             Transform t = root.transform;
             root.AddComponent<BattleStationCrewPanel>().Set("m_selectButton", Button<TwoStateButton>(root, new Vector3(1.5f, 1f, 0.1f)))
-                .Set("m_nameTextMesh", Label("Name", t)).Set("m_selectedHighlight", Empty("Highlight", t))
-                .Set("m_roleDisplay", Child<CrewMemberRoleDisplay>("Role", t).Set("m_singleSkillHierarchy", Empty("Single", t)).Set("m_dualSkillHierarchy", Empty("Dual", t))
+                .Set("m_nameTextMesh", Label("Name", t)).Set("m_selectedHighlight", Host.Empty("Highlight", t))
+                .Set("m_roleDisplay", Host.Add<CrewMemberRoleDisplay>("Role", t).Set("m_singleSkillHierarchy", Host.Empty("Single", t)).Set("m_dualSkillHierarchy", Host.Empty("Dual", t))
                     .Set("m_primarySkillSprites", new tk2dSprite[0]).Set("m_secondarySkillSprite", new tk2dSprite[0])
                     .Set("m_primarySkillLevels", new tk2dTextMeshMulti[0]).Set("m_secondarySkillLevels", new tk2dTextMeshMulti[0]));
         });
@@ -294,23 +282,23 @@ public class HubCrewTests : System.IDisposable
 
     private static UpgradeableStatDisplay Stat(string name, Transform parent)
     {
-        return Child<UpgradeableStatDisplay>(name, parent).Set("m_numericalValueText", Label(name, parent)).Set("m_numericalChangeValueText", Label(name + "Change", parent))
-            .Set("m_mainProgressBar", Child<ScalingProgressBar>("Main", parent)).Set("m_betterStatProgressBar", Child<ScalingProgressBar>("Better", parent))
-            .Set("m_worseStatProgressBar", Child<ScalingProgressBar>("Worse", parent)).Set("m_max", 20f);
+        return Host.Add<UpgradeableStatDisplay>(name, parent).Set("m_numericalValueText", Label(name, parent)).Set("m_numericalChangeValueText", Label(name + "Change", parent))
+            .Set("m_mainProgressBar", Host.Add<ScalingProgressBar>("Main", parent)).Set("m_betterStatProgressBar", Host.Add<ScalingProgressBar>("Better", parent))
+            .Set("m_worseStatProgressBar", Host.Add<ScalingProgressBar>("Worse", parent)).Set("m_max", 20f);
     }
 
     private static BattleStationCrewInfoPanel CrewInfoPanel(Transform parent)
     {
-        Transform panel = Empty("CrewInfo", parent).transform;
+        Transform panel = Host.Empty("CrewInfo", parent).transform;
         return panel.gameObject.AddComponent<BattleStationCrewInfoPanel>()
             .Set("m_firstName", Label("FirstName", panel)).Set("m_secondName", Label("SecondName", panel)).Set("m_editButtons", new UISelectable[0])
             .Set("m_bioField", Label("Bio", panel)).Set("m_armourStat", Stat("Armour", panel)).Set("m_movementStat", Stat("Movement", panel))
             .Set("m_radiationStat", Stat("Radiation", panel)).Set("m_vacuumResistStat", Stat("Vacuum", panel))
-            .Set("m_secondarySkillLockedHierarchy", Empty("Locked", panel)).Set("m_secondarySkillActiveHierarchy", Empty("Active", panel))
-            .Set("m_secondarySkillUnlockedBlankHierarchy", Empty("Blank", panel)).Set("m_primarySkillText", Label("Skill", panel))
-            .Set("m_primarySkillLevelText", Label("SkillLevel", panel)).Set("m_primarySkillIcon", Child<tk2dSprite>("SkillIcon", panel))
+            .Set("m_secondarySkillLockedHierarchy", Host.Empty("Locked", panel)).Set("m_secondarySkillActiveHierarchy", Host.Empty("Active", panel))
+            .Set("m_secondarySkillUnlockedBlankHierarchy", Host.Empty("Blank", panel)).Set("m_primarySkillText", Label("Skill", panel))
+            .Set("m_primarySkillLevelText", Label("SkillLevel", panel)).Set("m_primarySkillIcon", Host.Add<tk2dSprite>("SkillIcon", panel))
             .Set("m_secondarySkillText", Label("Skill2", panel)).Set("m_secondarySkillLevelText", Label("Skill2Level", panel))
-            .Set("m_secondarySkillIcon", Child<tk2dSprite>("Skill2Icon", panel)).Set("m_secondarySkillUnlocksAtText", Label("UnlocksAt", panel));
+            .Set("m_secondarySkillIcon", Host.Add<tk2dSprite>("Skill2Icon", panel)).Set("m_secondarySkillUnlocksAtText", Label("UnlocksAt", panel));
     }
 
     private class RecruitingRoom
@@ -342,18 +330,18 @@ public class HubCrewTests : System.IDisposable
             r.Leave = Node("Leave", room, new Vector3(10, 0, 20));
 
             // The summary: the captain and engineer slots, and the recruit button.
-            GameObject summary = Empty("Summary", room);
-            RecruitmentCrewRoleSlotInfo[] slots = slotRoles.Select((role, i) => Child<RecruitmentCrewRoleSlotInfo>("Slot" + i, summary.transform)
-                .Set("m_roleToFill", role).Set("m_roleIndex", 0).Set("m_emptyHieararchy", Empty("Empty" + i, summary.transform))
-                .Set("m_filledHierarchy", Empty("Filled" + i, summary.transform)).Set("m_selectedHierarchy", Empty("Selected" + i, summary.transform))).ToArray();
+            GameObject summary = Host.Empty("Summary", room);
+            RecruitmentCrewRoleSlotInfo[] slots = slotRoles.Select((role, i) => Host.Add<RecruitmentCrewRoleSlotInfo>("Slot" + i, summary.transform)
+                .Set("m_roleToFill", role).Set("m_roleIndex", 0).Set("m_emptyHieararchy", Host.Empty("Empty" + i, summary.transform))
+                .Set("m_filledHierarchy", Host.Empty("Filled" + i, summary.transform)).Set("m_selectedHierarchy", Host.Empty("Selected" + i, summary.transform))).ToArray();
             r.Recruit = Button<StandardButton>("Recruit", summary.transform, new Vector3(-3, -2, 0));
             RecruitmentCrewInfoPanel summaryPanel = summary.AddComponent<RecruitmentCrewInfoPanel>().Set("m_roleSlots", slots)
-                .Set("m_roleDescriptionArea", Label("RoleDescription", summary.transform)).Set("m_recruitSelected", Empty("RecruitSelected", summary.transform))
-                .Set("m_crewCompleteStatus", Empty("Complete", summary.transform)).Set("m_crewIncompleteStatus", Empty("Incomplete", summary.transform))
+                .Set("m_roleDescriptionArea", Label("RoleDescription", summary.transform)).Set("m_recruitSelected", Host.Empty("RecruitSelected", summary.transform))
+                .Set("m_crewCompleteStatus", Host.Empty("Complete", summary.transform)).Set("m_crewIncompleteStatus", Host.Empty("Incomplete", summary.transform))
                 .Set("m_singleCrewPopup", EngineLoop.NewPrefab("ReplacePopup")).Set("m_compareCrewPopup", EngineLoop.NewPrefab("ComparePopup"))
                 .Set("m_recruitButton", r.Recruit);
 
-            r.Cards = Child<LayoutGrid>("Cards", room).Set("m_maxColumns", 4).Set("m_fixedSpacingX", 2f).Set("m_fixedSpacingY", 1f);
+            r.Cards = Host.Add<LayoutGrid>("Cards", room).Set("m_maxColumns", 4).Set("m_fixedSpacingX", 2f).Set("m_fixedSpacingY", 1f);
             r.Cards.transform.position = new Vector3(-3, 3, 0);
             r.Info = CrewInfoPanel(room);
             r.AutoRecruit = Button<StandardButton>("AutoRecruit", room, new Vector3(3, -2, 0));
@@ -362,17 +350,17 @@ public class HubCrewTests : System.IDisposable
                 .Set("m_recruitPrefab", recruit).Set("m_recruitStandPositions", r.Stands).Set("m_recruitEnterPosition", enter)
                 .Set("m_focusPosition", r.Focus).Set("m_recruitSuccessPosition", r.Success).Set("m_recruitLeavePosition", r.Leave)
                 .Set("m_navMeshArea", floor).Set("m_maxRecruits", 4).Set("m_recruitSelectionButton", card).Set("m_recruitSelectionLayout", r.Cards)
-                .Set("m_modeTabsPC", tabs).Set("m_controlsInput", Child<UIInteractionFilterSelectCrewGamepadBattlestation>("Gamepad", room))
-                .Set("m_backButton", Child<UIInteractionFilterHookToEvent>("Back", room)).Set("m_autoRecruitButton", r.AutoRecruit)
-                .Set("m_rightTrigger", Child<UIInteractionFilterHookToEvent>("RightTrigger", room)).Set("m_leftTrigger", Child<UIInteractionFilterHookToEvent>("LeftTrigger", room))
-                .Set("m_consoleHierarchy", Empty("Console", room)).Set("m_pcHierarchy", Empty("PC", room));
+                .Set("m_modeTabsPC", tabs).Set("m_controlsInput", Host.Add<UIInteractionFilterSelectCrewGamepadBattlestation>("Gamepad", room))
+                .Set("m_backButton", Host.Add<UIInteractionFilterHookToEvent>("Back", room)).Set("m_autoRecruitButton", r.AutoRecruit)
+                .Set("m_rightTrigger", Host.Add<UIInteractionFilterHookToEvent>("RightTrigger", room)).Set("m_leftTrigger", Host.Add<UIInteractionFilterHookToEvent>("LeftTrigger", room))
+                .Set("m_consoleHierarchy", Host.Empty("Console", room)).Set("m_pcHierarchy", Host.Empty("PC", room));
             r.Screen.GetComponentInChildren<UIInteractionFilterSelectCrewGamepadBattlestation>().Set("m_recruitmentScreen", r.Screen);
 
             // The hub's crew, which a hire joins.
             Transform hub = new GameObject("Hub").transform;
-            Child<BattleStationCrewSpawner>("CrewSpawner", hub).Set("m_prefabToSpawn", hubCrewman)
+            Host.Add<BattleStationCrewSpawner>("CrewSpawner", hub).Set("m_prefabToSpawn", hubCrewman)
                 .Set("m_startingNodes", new[] { Node("Start0", hub, new Vector3(0, 0, -10)), Node("Start1", hub, new Vector3(2, 0, -10)) })
-                .Set("m_navMeshArea", floor).Set("m_idleNavigation", Child<BattleStationCrewIdleNavigation>("Idle", hub)
+                .Set("m_navMeshArea", floor).Set("m_idleNavigation", Host.Add<BattleStationCrewIdleNavigation>("Idle", hub)
                     .Set("m_walkNodes", new Transform[0]).Set("m_congregationAreas", new BattleStationCongregationArea[0]));
         });
         return r;

@@ -91,17 +91,9 @@ public static class HubScene
         EngineLoop.Frame();
     }
 
-    // ---- small scene parts ----
-    public static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     public static T Child<T>(string name, Transform parent) where T : Component
     {
-        return Empty(name, parent).AddComponent<T>();
+        return Host.Empty(name, parent).AddComponent<T>();
     }
 
     public static BriefLabel Label(string name, Transform parent)
@@ -120,13 +112,13 @@ public static class HubScene
     {
         on.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1f, 0.1f);
         return on.AddComponent<TwoStateButton>().Set("m_textSetter", Label("Text", on.transform))
-            .Set("m_backgroundSprite", on.AddComponent<tk2dSprite>()).Set("m_textSetterBumpNode", Empty("Bump", on.transform).transform)
-            .Set("m_hoverHierarchy", Empty("Hover", on.transform));
+            .Set("m_backgroundSprite", on.AddComponent<tk2dSprite>()).Set("m_textSetterBumpNode", Host.Empty("Bump", on.transform).transform)
+            .Set("m_hoverHierarchy", Host.Empty("Hover", on.transform));
     }
 
     public static TwoStateButton Button(string name, Transform parent, Vector3 position)
     {
-        GameObject go = Empty(name, parent);
+        GameObject go = Host.Empty(name, parent);
         go.transform.localPosition = position;
         return Button(go);
     }
@@ -154,7 +146,7 @@ public static class HubScene
         GameObject missionButton = EngineLoop.BuildPrefab("MissionButton", root =>
         {
             Button(root);
-            Transform icons = Empty("Icons", root.transform).transform;
+            Transform icons = Host.Empty("Icons", root.transform).transform;
             root.AddComponent<MissionSelectionButton>().Set("m_titleText", Label("Title", root.transform))
                 .Set("m_riskHierarchies", new[] { Child<SetActiveWrapper>("Risk0", icons), Child<SetActiveWrapper>("Risk1", icons) })
                 .Set("m_rescue", Child<SetActiveWrapper>("Rescue", icons)).Set("m_champion", Child<SetActiveWrapper>("Champion", icons))
@@ -165,7 +157,7 @@ public static class HubScene
         {
             Button(root);
             root.AddComponent<BriefingChampionInfo>().Set("m_championName", Label("Name", root.transform))
-                .Set("m_defeatedHierarchy", Empty("Defeated", root.transform)).Set("m_portraitRenderer", Quad("Portrait", root.transform));
+                .Set("m_defeatedHierarchy", Host.Empty("Defeated", root.transform)).Set("m_portraitRenderer", Quad("Portrait", root.transform));
         });
         GameObject lane = EngineLoop.BuildPrefab("SafeLane", root => root.AddComponent<CampaignMapJumpLaneDisplay>().Set("m_lineRenderer", root.AddComponent<LineRenderer>()));
         GameObject fastLane = EngineLoop.BuildPrefab("FastLane", root => root.AddComponent<CampaignMapJumpLaneDisplay>().Set("m_lineRenderer", root.AddComponent<LineRenderer>()));
@@ -175,24 +167,24 @@ public static class HubScene
             AddUICameraAndMouseFilter();
             Transform hub = new GameObject("Hub").transform;
 
-            Transform room = Empty("BriefingScreen", hub).transform;
+            Transform room = Host.Empty("BriefingScreen", hub).transform;
             b.Missions = Child<LayoutGrid>("MissionList", room).Set("m_maxColumns", 1).Set("m_fixedSpacingY", 2f);
             b.Missions.transform.localPosition = new Vector3(-5, 3, 0);
             b.Champions = Child<LayoutGrid>("ChampionList", room).Set("m_maxColumns", 1).Set("m_fixedSpacingY", 2f);
             b.Champions.transform.localPosition = new Vector3(5, 3, 0);
             b.Play = Button("Play", room, new Vector3(0, -4, 0));
-            b.Selected = Empty("MissionSelected", room);
-            b.ChampionSelected = Empty("ChampionSelected", room);
+            b.Selected = Host.Empty("MissionSelected", room);
+            b.ChampionSelected = Host.Empty("ChampionSelected", room);
 
             // The map: one node per area, two route cameras each with a target group.
-            Transform mapRoot = Empty("Map", room).transform;
+            Transform mapRoot = Host.Empty("Map", room).transform;
             CampaignMapRoutePreviewDisplay.AreaConfig[] configs = areas.Select((a, i) => new CampaignMapRoutePreviewDisplay.AreaConfig
             {
-                m_area = a, m_node = Empty("Node_" + a.name, mapRoot).transform
+                m_area = a, m_node = Host.Empty("Node_" + a.name, mapRoot).transform
             }).ToArray();
             for (int i = 0; i < configs.Length; i++) configs[i].m_node.localPosition = new Vector3(i * 10, 20, 0);
             b.Map = mapRoot.gameObject.AddComponent<CampaignMapRoutePreviewDisplay>().Set("m_areas", configs)
-                .Set("m_overviewCamera", Empty("Overview", mapRoot)).Set("m_routeCameras", new[] { Empty("Route0", mapRoot), Empty("Route1", mapRoot) })
+                .Set("m_overviewCamera", Host.Empty("Overview", mapRoot)).Set("m_routeCameras", new[] { Host.Empty("Route0", mapRoot), Host.Empty("Route1", mapRoot) })
                 .Set("m_targetGroups", new[] { Child<CinemachineTargetGroup>("Group0", mapRoot), Child<CinemachineTargetGroup>("Group1", mapRoot) })
                 .Set("m_lineDisplayPrefab", lane).Set("m_lineDisplayPrefabFastestRoute", fastLane)
                 .Set("m_nodeDisplayPrefab", EngineLoop.NewPrefab("Node")).Set("m_dangerousNodeDisplayPrefab", EngineLoop.NewPrefab("Danger"))
@@ -204,15 +196,15 @@ public static class HubScene
                 .Set("m_briefingText", b.Text = Label("Briefing", room)).Set("m_missionTitleText", b.Title = Label("MissionTitle", room))
                 .Set("m_missionAdditionalText", Label("Additional", room)).Set("m_playMissionButton", b.Play)
                 .Set("m_missionRewardCreditsText", b.Credits = Label("Credits", room)).Set("m_missionRewardResearchText", b.Research = Label("Research", room))
-                .Set("m_riskObjects", new[] { Empty("RiskLow", room), Empty("RiskHigh", room) })
+                .Set("m_riskObjects", new[] { Host.Empty("RiskLow", room), Host.Empty("RiskHigh", room) })
                 .Set("m_movementArea", Child<BattleStationCrewMovementArea>("Walk", room).Set("m_startingPositions", new Transform[0]).Set("m_walkPositions", new Transform[0]))
                 .Set("m_championIsSelectedHierarchy", b.ChampionSelected).Set("m_championThreatLevels", new GameObject[0])
                 .Set("m_championName", b.ChampionName = Label("ChampionName", room)).Set("m_championDescription", Label("ChampionDescription", room))
                 .Set("m_championRewardResearch", Label("ChampionResearch", room)).Set("m_championRewardFunds", Label("ChampionFunds", room))
                 .Set("m_championButtonPrefab", championButton).Set("m_championButtonLayout", b.Champions).Set("m_mapRouteDisplay", new[] { b.Map })
-                .Set("m_backButtonHook", Child<UIInteractionFilterHookToEvent>("Back", room)).Set("m_hologramObjectTransform", Empty("Hologram", room).transform)
+                .Set("m_backButtonHook", Child<UIInteractionFilterHookToEvent>("Back", room)).Set("m_hologramObjectTransform", Host.Empty("Hologram", room).transform)
                 .Set("m_hologramObjectText", Label("HologramText", room)).Set("m_hologramPortrait", Quad("HologramPortrait", room))
-                .Set("m_hologramMainMesh", Quad("HologramMesh", room)).Set("m_crewNotFullMessage", Empty("CrewNotFull", room));
+                .Set("m_hologramMainMesh", Quad("HologramMesh", room)).Set("m_crewNotFullMessage", Host.Empty("CrewNotFull", room));
             addCrewSpawner(hub);
         });
         return b;
@@ -237,9 +229,9 @@ public static class HubScene
     {
         DebriefingRoom d = new DebriefingRoom();
         GameObject objective = EngineLoop.BuildPrefab("ObjectiveResult", root => root.AddComponent<DebriefingObjectiveDisplay>()
-            .Set("m_descriptionText", Label("Description", root.transform)).Set("m_successHierarchy", Empty("Success", root.transform))
-            .Set("m_failureHierarchy", Empty("Failure", root.transform)).Set("m_backgroundToHide", Empty("Background", root.transform))
-            .Set("m_rewardsResearchHierarchy", Empty("ResearchShown", root.transform)).Set("m_rewardsCreditsHierarchy", Empty("CreditsShown", root.transform))
+            .Set("m_descriptionText", Label("Description", root.transform)).Set("m_successHierarchy", Host.Empty("Success", root.transform))
+            .Set("m_failureHierarchy", Host.Empty("Failure", root.transform)).Set("m_backgroundToHide", Host.Empty("Background", root.transform))
+            .Set("m_rewardsResearchHierarchy", Host.Empty("ResearchShown", root.transform)).Set("m_rewardsCreditsHierarchy", Host.Empty("CreditsShown", root.transform))
             .Set("m_researchValue", Label("Research", root.transform)).Set("m_creditsValue", Label("Credits", root.transform)));
         GameObject unlock = EngineLoop.BuildPrefab("UnlockResult", root => root.AddComponent<DebriefingUnlockGearDisplay>()
             .Set("m_descriptionText", Label("Description", root.transform)).Set("m_titleText", Label("Title", root.transform))
@@ -247,14 +239,14 @@ public static class HubScene
         GameObject navButton = EngineLoop.BuildPrefab("NavButton", root =>
         {
             Button(root);
-            GameObject alert = Empty("Alert", root.transform);
+            GameObject alert = Host.Empty("Alert", root.transform);
             root.AddComponent<AlertNotificationDisplay>().Set("m_showHierarchy", alert).Set("m_sprite", alert.AddComponent<tk2dSprite>())
                 .Set("m_spriteNames", new[] { "alert_minor", "alert_major" }).Set("m_changeSpriteByIndex", true);
         });
         EngineLoop.LoadObjects(() =>
         {
             Transform hub = new GameObject("DebriefHub").transform;
-            Transform room = Empty("DebriefingScreen", hub).transform;
+            Transform room = Host.Empty("DebriefingScreen", hub).transform;
             room.gameObject.SetActive(false);
             d.Continue = Button("Continue", room, new Vector3(3, -2, 0));
             d.ContinueShown = d.Continue.gameObject;
@@ -262,18 +254,18 @@ public static class HubScene
             d.Objectives = Child<LayoutGrid>("Objectives", room);
             d.OptionalObjectives = Child<LayoutGrid>("OptionalObjectives", room);
             d.Unlocks = Child<LayoutGrid>("Unlocks", room);
-            Transform scroll = Empty("UnlockScroll", room).transform;
+            Transform scroll = Host.Empty("UnlockScroll", room).transform;
             ScrollableArea scrollArea = scroll.gameObject.AddComponent<ScrollableArea>();
             scrollArea.Set("m_contentsTransform", d.Unlocks.transform).Set("m_movingNode", d.Unlocks.transform)
                 .Set("m_scrollableAreaCollider", scroll.gameObject.AddComponent<BoxCollider>())
                 .Set("m_thumb", Child<ScrollableThumb>("Thumb", scroll).Set("m_thumbSprite", Child<tk2dSlicedSprite>("ThumbSprite", scroll))
-                    .Set("m_thumbCollider", Child<BoxCollider>("ThumbCollider", scroll)).Set("m_thumb", Empty("ThumbNode", scroll).transform).Set("m_scrollableArea", scrollArea));
-            d.ShipReturned = Empty("ShipReturned", room);
-            d.ShipDestroyed = Empty("ShipDestroyed", room);
+                    .Set("m_thumbCollider", Child<BoxCollider>("ThumbCollider", scroll)).Set("m_thumb", Host.Empty("ThumbNode", scroll).transform).Set("m_scrollableArea", scrollArea));
+            d.ShipReturned = Host.Empty("ShipReturned", room);
+            d.ShipDestroyed = Host.Empty("ShipDestroyed", room);
             // The mess hall music listens for the outcome; its mixer lives in the audio scene, not here.
-            GameObject music = Empty("MessHallMusic", hub);
+            GameObject music = Host.Empty("MessHallMusic", hub);
             music.SetActive(false);
-            Transform shipRoom = Empty("ShipUpgradeScreen", hub).transform;
+            Transform shipRoom = Host.Empty("ShipUpgradeScreen", hub).transform;
             shipRoom.gameObject.SetActive(false);
             // The ship stands in the hangar whether or not its upgrade screen is open.
             ShipGraphics ship = Child<ShipGraphics>("Ship", hub);
@@ -281,51 +273,51 @@ public static class HubScene
             ShipUpgradeScreenController shipScreen = shipRoom.gameObject.AddComponent<ShipUpgradeScreenController>().Set("m_shipGraphics", ship)
                 .Set("m_subCategorySlotPrefab", EngineLoop.NewPrefab("Slot")).Set("m_subCategorySlotPrefabLivery", EngineLoop.NewPrefab("SlotLivery"))
                 .Set("m_upgradeSelectPrefab", EngineLoop.NewPrefab("Upgrade")).Set("m_upgradeSelectPrefabLiveryItem", EngineLoop.NewPrefab("UpgradeLivery"))
-                .Set("m_shipRoot", ship.gameObject).Set("m_cameraRoot", Empty("ShipCameras", shipRoom));
+                .Set("m_shipRoot", ship.gameObject).Set("m_cameraRoot", Host.Empty("ShipCameras", shipRoom));
 
             d.Screen = room.gameObject.AddComponent<DebriefingScreenController>().Set("m_continueButton", d.Continue)
                 .Set("m_fastForwardButton", Button("FastForward", room, new Vector3(3, 0, 0))).Set("m_continueButtonEnable", d.ContinueShown)
-                .Set("m_fastForwardButtonEnable", Empty("FastForwardShown", room)).Set("m_missionResultHierarchy", Empty("MissionResult", room))
+                .Set("m_fastForwardButtonEnable", Host.Empty("FastForwardShown", room)).Set("m_missionResultHierarchy", Host.Empty("MissionResult", room))
                 .Set("m_missionObjectiveResultPrefab", objective).Set("m_missionOptionalObjectiveResultPrefab", objective)
-                .Set("m_championObjectiveResultPrefab", EngineLoop.NewPrefab("ChampionResult")).Set("m_shipStatusEnable", Empty("ShipStatus", room))
-                .Set("m_shipStatusBackgroundHide", Empty("ShipStatusBackground", room)).Set("m_shipStatusBackgroundReturned", d.ShipReturned)
+                .Set("m_championObjectiveResultPrefab", EngineLoop.NewPrefab("ChampionResult")).Set("m_shipStatusEnable", Host.Empty("ShipStatus", room))
+                .Set("m_shipStatusBackgroundHide", Host.Empty("ShipStatusBackground", room)).Set("m_shipStatusBackgroundReturned", d.ShipReturned)
                 .Set("m_shipStatusBackgroundDestroyed", d.ShipDestroyed).Set("m_shipStatusDelay", 0.5f).Set("m_preObjectiveAppear", 0.5f)
-                .Set("m_messHallAmbientMusic", music.AddComponent<MessHallAmbientMusic>()).Set("m_newSkillsHierarchy", Empty("NewSkills", room))
-                .Set("m_newSkillsObjectPrefab", skillResultPrefab != null ? skillResultPrefab() : EngineLoop.NewPrefab("SkillResult")).Set("m_crewResultHierarchy", Empty("CrewResult", room))
-                .Set("m_crewResultPrefab", crewResultPrefab != null ? crewResultPrefab() : EngineLoop.NewPrefab("CrewResult")).Set("m_newUnlocksHierarchy", Empty("NewUnlocks", room))
+                .Set("m_messHallAmbientMusic", music.AddComponent<MessHallAmbientMusic>()).Set("m_newSkillsHierarchy", Host.Empty("NewSkills", room))
+                .Set("m_newSkillsObjectPrefab", skillResultPrefab != null ? skillResultPrefab() : EngineLoop.NewPrefab("SkillResult")).Set("m_crewResultHierarchy", Host.Empty("CrewResult", room))
+                .Set("m_crewResultPrefab", crewResultPrefab != null ? crewResultPrefab() : EngineLoop.NewPrefab("CrewResult")).Set("m_newUnlocksHierarchy", Host.Empty("NewUnlocks", room))
                 .Set("m_newUnlockPrefab", unlock).Set("m_missionResultLayoutGrid", d.Objectives).Set("m_missionResultOptionalLayoutGrid", d.OptionalObjectives)
                 .Set("m_crewResultLayoutGrid", d.Crew = Child<LayoutGrid>("CrewGrid", room)).Set("m_skillLayoutGrid", d.Skills = Child<LayoutGrid>("SkillGrid", room))
                 .Set("m_newUpgradesLayoutGrid", d.Unlocks).Set("m_upgradesScrollableArea", scrollArea)
-                .Set("m_returningCrewPositionsStart", returningCrew ? new[] { Empty("Door", hub).transform } : new Transform[0])
-                .Set("m_returningCrewPositionsEnd", returningCrew ? new[] { Empty("Table", hub).transform } : new Transform[0])
-                .Set("m_rescuedCrewHierarchy", Empty("Rescued", room)).Set("m_rescuedCrewLayoutHierarchy", Child<LayoutGrid>("RescuedGrid", room))
+                .Set("m_returningCrewPositionsStart", returningCrew ? new[] { Host.Empty("Door", hub).transform } : new Transform[0])
+                .Set("m_returningCrewPositionsEnd", returningCrew ? new[] { Host.Empty("Table", hub).transform } : new Transform[0])
+                .Set("m_rescuedCrewHierarchy", Host.Empty("Rescued", room)).Set("m_rescuedCrewLayoutHierarchy", Child<LayoutGrid>("RescuedGrid", room))
                 .Set("m_shipPortraitRenderer", Quad("ShipPortrait", room)).Set("m_shipNameText", Label("ShipName", room))
                 .Set("m_shipUpgradeScreen", shipScreen).Set("m_briefingScreen", briefing.Screen)
-                .Set("m_missionResultCamera", Empty("MissionResultCamera", room)).Set("m_shipStatusCamera", Empty("ShipStatusCamera", room))
-                .Set("m_crewStatusCamera", Empty("CrewStatusCamera", room)).Set("m_crewUnlockedCamera", Empty("CrewUnlockedCamera", room))
-                .Set("m_rescuedCrewCamera", Empty("RescuedCrewCamera", room)).Set("m_fader", Empty("Fader", room));
+                .Set("m_missionResultCamera", Host.Empty("MissionResultCamera", room)).Set("m_shipStatusCamera", Host.Empty("ShipStatusCamera", room))
+                .Set("m_crewStatusCamera", Host.Empty("CrewStatusCamera", room)).Set("m_crewUnlockedCamera", Host.Empty("CrewUnlockedCamera", room))
+                .Set("m_rescuedCrewCamera", Host.Empty("RescuedCrewCamera", room)).Set("m_fader", Host.Empty("Fader", room));
 
             // The hub the end of the debrief hands back to: its one area is the briefing room.
             hub.gameObject.AddComponent<UIScreenManager>();
             BattleStationArea briefingArea = Child<BattleStationArea>("BriefingArea", hub).Set("m_associatedScreen", briefing.Screen.gameObject.AddComponent<UIScreen>())
                 .Set("m_screenTitle", "area_briefing").Set("m_alertInformation", Child<BattlestationAlertNone>("NoAlert", hub)).Set("m_howToPlayRef", "briefing");
-            GameObject bar = Empty("NavigationBar", hub);
+            GameObject bar = Host.Empty("NavigationBar", hub);
             BattleStationNavigation navigation = Child<BattleStationNavigation>("Navigation", hub);
             navigation.Set("m_selectableAreas", new[] { briefingArea }).Set("m_navBarButtonPrefabs", new[] { navButton, navButton, navButton }).Set("m_layoutGrid", Child<LayoutGrid>("NavBar", hub))
-                .Set("m_battleStationCameraAnimator", Child<Animator>("BattleStationCamera", hub)).Set("m_enableWhileTransitioning", Empty("Transitioning", hub))
+                .Set("m_battleStationCameraAnimator", Child<Animator>("BattleStationCamera", hub)).Set("m_enableWhileTransitioning", Host.Empty("Transitioning", hub))
                 .Set("m_hookToEvent", navigation.gameObject.AddComponent<UIInteractionFilterHookToEvent>())
                 .Set("m_ambientAudioRefresh", navigation.gameObject.AddComponent<SetParameterDegradeOverTime>().Set("m_parameterName", "BATTLESTATION_MOVE"))
                 .Set("m_navigationBar", bar.AddComponent<NavigationBar>().Set("m_howToPlaySetter", Label("HowToPlay", bar.transform))
                     .Set("m_optionsButton", Child<UISelectable>("Options", bar.transform)).Set("m_howToPlayButton", Child<UISelectable>("HowToPlayButton", bar.transform)))
                 .Set("m_uiCamera", UICamera);
-            GameObject tv = Empty("TV", hub);
+            GameObject tv = Host.Empty("TV", hub);
             tv.AddComponent<TVStudioDisplayController>().Set("m_textSetterA", Child<tk2dTextMeshMulti>("HeadlineA", tv.transform))
                 .Set("m_textSetterB", Child<tk2dTextMeshMulti>("HeadlineB", tv.transform)).Set("m_screenRendererBack", Quad("Back", tv.transform))
                 .Set("m_screenRendererMid", Quad("Mid", tv.transform)).Set("m_screenRendererFront", Quad("Front", tv.transform));
             hub.gameObject.AddComponent<AchievementSystem>();
             hub.gameObject.AddComponent<AchievementMonitor>();
             if (equipmentCatalogue) hub.gameObject.AddComponent<CrewEquipmentCatalogue>();
-            d.Flow = Child<BattleStationGameFlow>("GameFlow", hub).Set("m_battleStation", Empty("Station", hub)).Set("m_npcs", Empty("Npcs", hub))
+            d.Flow = Child<BattleStationGameFlow>("GameFlow", hub).Set("m_battleStation", Host.Empty("Station", hub)).Set("m_npcs", Host.Empty("Npcs", hub))
                 .Set("m_debriefScreen", room.gameObject.AddComponent<UIScreen>()).Set("m_navigation", navigation).Set("m_startArea", briefingArea)
                 .Set("m_startAreaNotFullCrew", briefingArea).Set("m_debriefingScreen", d.Screen)
                 .Set("m_solarSystemEnvironment", Environment("SolarSystem", hub)).Set("m_deepSpaceEnvironment", Environment("DeepSpace", hub))
@@ -365,7 +357,7 @@ public static class HubScene
             GameObject objects = EngineLoop.BuildPrefab("MissionObjects", root =>
             {
                 List<MissionPrefab.MissionPrefabArea> areas = new[] { Home, A, B, C, Target }.Select(a =>
-                    new MissionPrefab.MissionPrefabArea { m_forArea = a, m_areaToggleHierarchy = Empty(a.name, root.transform) }).ToList();
+                    new MissionPrefab.MissionPrefabArea { m_forArea = a, m_areaToggleHierarchy = Host.Empty(a.name, root.transform) }).ToList();
                 Child<MissionAreaDifficultyInformation>("Watchers", areas[2].m_areaToggleHierarchy.transform).Set("m_difficultyModifier", 3);
                 root.AddComponent<MissionPrefab>().Set("m_allAreas", areas);
             });

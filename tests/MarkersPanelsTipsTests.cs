@@ -31,18 +31,6 @@ public class MarkersPanelsTipsTests
         public Label TopBarText;
     }
 
-    private static T On<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     // The game's texts in English, as the language catalogue holds them once loaded.
     private static void English(params (string key, string text)[] strings)
     {
@@ -63,7 +51,7 @@ public class MarkersPanelsTipsTests
 
     private static T Station<T>(string name, Transform parent, ShipStations.StationType type) where T : Station
     {
-        return On<T>(name, parent).Set("m_stationType", type).Set("m_skillEffects", new SkillEffectEnabler[0]);
+        return Host.Add<T>(name, parent).Set("m_stationType", type).Set("m_skillEffects", new SkillEffectEnabler[0]);
     }
 
     // The mission scene with a live reactor of 4 units over engines, shields, hyperdrive and weapons
@@ -104,30 +92,30 @@ public class MarkersPanelsTipsTests
                 .Set("m_enginesHealth", new ShipSystemHealth[0]).Set("m_allPowerConduits", new PowerConduitInteractive[0]);
             Transform t = ship.transform;
             ReactorDrivenSystem[] powered = new[] { "Engines", "Shields", "Hyperdrive", "Weapons" }
-                .Select(n => On<ReactorDrivenSystem>(n, t).Set("m_maxPowerUnits", 2).Set("m_systemNameLangKey", n)).ToArray();
-            ShipSystemHealthReactor reactorHealth = On<ShipSystemHealthReactor>("ReactorHealth", t)
-                .Set("m_damageable", On<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", On<ShipUpgradeSystemReference>("Slot_Reactor", t).Set("m_slotReference", "Reactor"))
-                .Set("m_audioVoice", On<WingroveAudioVoice>("Voice", t))
-                .Set("m_damageFlash", On<DamageFlash>("ReactorFlash", t).Set("m_flashManager", On<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
-                .Set("m_balanceInfluencer", On<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
-                .Set("m_reactorExplode", On<PlayerShipReactorExplode>("ReactorExplode", t))
+                .Select(n => Host.Add<ReactorDrivenSystem>(n, t).Set("m_maxPowerUnits", 2).Set("m_systemNameLangKey", n)).ToArray();
+            ShipSystemHealthReactor reactorHealth = Host.Add<ShipSystemHealthReactor>("ReactorHealth", t)
+                .Set("m_damageable", Host.Add<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", Host.Add<ShipUpgradeSystemReference>("Slot_Reactor", t).Set("m_slotReference", "Reactor"))
+                .Set("m_audioVoice", Host.Add<WingroveAudioVoice>("Voice", t))
+                .Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
+                .Set("m_balanceInfluencer", Host.Add<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
+                .Set("m_reactorExplode", Host.Add<PlayerShipReactorExplode>("ReactorExplode", t))
                 .Set("m_subcriticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("Reactor_Subcritical"))
                 .Set("m_criticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("Reactor_Critical"));
-            RadiationSource radiation = On<RadiationSource>("ReactorRadiation", t);
+            RadiationSource radiation = Host.Add<RadiationSource>("ReactorRadiation", t);
             radiation.Set("m_sphereCollider", radiation.gameObject.AddComponent<SphereCollider>()).Set("m_particleSystem", radiation.gameObject.AddComponent<ParticleSystem>()).Set("m_damageEnabled", false);
-            ShipReactor shipReactor = On<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth).Set("m_reactorRadiationSource", radiation)
-                .Set("m_systemReference", On<ShipUpgradeSystemReference>("Slot_Reactor2", t).Set("m_slotReference", "Reactor"))
-                .Set("m_allSystems", powered).Set("m_enginePower", powered[0]).Set("m_systemHealthOptional", new ShipSystemHealth[0]).Set("m_emp", On<EMPController>("EMP", t));
+            ShipReactor shipReactor = Host.Add<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth).Set("m_reactorRadiationSource", radiation)
+                .Set("m_systemReference", Host.Add<ShipUpgradeSystemReference>("Slot_Reactor2", t).Set("m_slotReference", "Reactor"))
+                .Set("m_allSystems", powered).Set("m_enginePower", powered[0]).Set("m_systemHealthOptional", new ShipSystemHealth[0]).Set("m_emp", Host.Add<EMPController>("EMP", t));
 
-            GameObject atRest = s.AtRest = Empty("SystemsAtRest", t);
+            GameObject atRest = s.AtRest = Host.Empty("SystemsAtRest", t);
             atRest.SetActive(false);
-            ShipNavigationSystem navigation = On<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", ship)
-                .Set("m_instructionRunner", On<InstructionRunner>("NavigationInstructions", t));
+            ShipNavigationSystem navigation = Host.Add<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", ship)
+                .Set("m_instructionRunner", Host.Add<InstructionRunner>("NavigationInstructions", t));
             PlayerShipMotionControl motion = atRest.AddComponent<PlayerShipMotionControl>().Set("m_navigationSystem", navigation).Set("m_hyperspaceReactorSystem", powered[2]);
             CrewSkillAbilityBool locked = ScriptableObject.CreateInstance<CrewSkillAbilityBool>().Named("Skill_Locked").Set("m_identifier", "Skill_Locked");
             s.Engineer = Station<EngineerStation>("Engineer", t, ShipStations.StationType.Engineering).Set("m_boost2", locked).Set("m_boost3", locked);
             ship.Set("m_shipNavigation", navigation).Set("m_playerShipMotion", motion).Set("m_reactor", shipReactor)
-                .Set("m_oxygenSystem", On<ShipSystemHealth>("OxygenSystem", t).Set("m_maxHealth", 100f).Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]))
+                .Set("m_oxygenSystem", Host.Add<ShipSystemHealth>("OxygenSystem", t).Set("m_maxHealth", 100f).Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]))
                 .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]).Set("m_engineerStation", s.Engineer)
                     .Set("m_defenceStation", Station<DefenseStation>("Defence", atRest.transform, ShipStations.StationType.Security))
                     .Set("m_pilotStation", Station<PilotStation>("Pilot", atRest.transform, ShipStations.StationType.Captain))
@@ -154,8 +142,8 @@ public class MarkersPanelsTipsTests
                 .Set("m_uiHideHierarchy", new GameObject("HideableUI"));
 
             s.TopBar = Host.Add<TopBarInfoQueue>("TopBar");
-            s.TopBarText = On<Label>("TopBarText", s.TopBar.transform);
-            s.TopBar.Set("m_text", s.TopBarText).Set("m_displayHierarchy", Empty("TopBarShown", s.TopBar.transform));
+            s.TopBarText = Host.Add<Label>("TopBarText", s.TopBar.transform);
+            s.TopBar.Set("m_text", s.TopBarText).Set("m_displayHierarchy", Host.Empty("TopBarShown", s.TopBar.transform));
             Host.Add<SpeechPrioritiser>("Speech");
             Host.Add<CrewMiscSpeechTriggers>("CrewSpeech").enabled = false;
             add?.Invoke(s);
@@ -178,14 +166,14 @@ public class MarkersPanelsTipsTests
     {
         LockableSkillRechargeButton lockable = Host.Add<LockableSkillRechargeButton>(name);
         Transform t = lockable.transform;
-        button = On<RechargeButton>("Button", t);
+        button = Host.Add<RechargeButton>("Button", t);
         Transform b = button.transform;
-        button.Set("m_backgroundSprite", On<tk2dSprite>("Background", b)).Set("m_fillSprite", On<tk2dSlicedSprite>("Fill", b))
-            .Set("m_textSetter", On<Label>("Text", b)).Set("m_textSetterBumpNode", Empty("Bump", b).transform)
-            .Set("m_hoverHierarchy", Empty("Hover", b)).Set("m_lockedHover", Empty("LockedHover", b)).Set("m_mainCollider", button.gameObject.AddComponent<BoxCollider>())
+        button.Set("m_backgroundSprite", Host.Add<tk2dSprite>("Background", b)).Set("m_fillSprite", Host.Add<tk2dSlicedSprite>("Fill", b))
+            .Set("m_textSetter", Host.Add<Label>("Text", b)).Set("m_textSetterBumpNode", Host.Empty("Bump", b).transform)
+            .Set("m_hoverHierarchy", Host.Empty("Hover", b)).Set("m_lockedHover", Host.Empty("LockedHover", b)).Set("m_mainCollider", button.gameObject.AddComponent<BoxCollider>())
             .Set("m_additionalTintSprites", new tk2dBaseSprite[0]).Set("m_fillTintRamp", AnimationCurve.Linear(0f, 0f, 1f, 1f));
-        return lockable.Set("m_rechargeButton", button).Set("m_lockText", On<Label>("LockText", t))
-            .Set("m_unlockedHierarchy", Empty("Unlocked", t)).Set("m_lockedHierarchy", Empty("Locked", t));
+        return lockable.Set("m_rechargeButton", button).Set("m_lockText", Host.Add<Label>("LockText", t))
+            .Set("m_unlockedHierarchy", Host.Empty("Unlocked", t)).Set("m_lockedHierarchy", Host.Empty("Locked", t));
     }
 
     private static CrewSkillAbilityBool Skill(string id, bool forAll, float duration = 5f, float recharge = 10f)
@@ -196,10 +184,10 @@ public class MarkersPanelsTipsTests
 
     private static T Button<T>(string name, Transform parent = null) where T : StandardButton
     {
-        T button = On<T>(name, parent);
+        T button = Host.Add<T>(name, parent);
         Transform b = button.transform;
-        return button.Set("m_backgroundSprite", On<tk2dSprite>("Background", b)).Set("m_textSetter", On<Label>("Text", b))
-            .Set("m_textSetterBumpNode", Empty("Bump", b).transform).Set("m_hoverHierarchy", Empty("Hover", b));
+        return button.Set("m_backgroundSprite", Host.Add<tk2dSprite>("Background", b)).Set("m_textSetter", Host.Add<Label>("Text", b))
+            .Set("m_textSetterBumpNode", Host.Empty("Bump", b).transform).Set("m_hoverHierarchy", Host.Empty("Hover", b));
     }
 
     // Job 38, tag markers: an enemy fighter 500 ahead gets its marker at the screen's centre with
@@ -212,11 +200,11 @@ public class MarkersPanelsTipsTests
         {
             Transform m = go.transform;
             TaggableUIMarker ui = go.AddComponent<TaggableUIMarker>().Set("m_variesOnEdge", true)
-                .Set("m_edgeMarkerHierarchy", Empty("Edge", m)).Set("m_centreMarkerHierarchy", Empty("Centre", m))
-                .Set("m_progressSprites", new[] { On<tk2dRadialSprite>("Ring", m) }).Set("m_distanceText", On<Label>("Distance", m))
+                .Set("m_edgeMarkerHierarchy", Host.Empty("Edge", m)).Set("m_centreMarkerHierarchy", Host.Empty("Centre", m))
+                .Set("m_progressSprites", new[] { Host.Add<tk2dRadialSprite>("Ring", m) }).Set("m_distanceText", Host.Add<Label>("Distance", m))
                 .Set("m_toggleableHierarchies", new GameObject[0]);
-            go.AddComponent<EnemyFighterTagMarker>().Set("m_uiMarker", ui).Set("m_scannerDependentSprites", new[] { On<MeshRenderer>("ScannerOnly", m) })
-                .Set("m_scannerSprites", new tk2dBaseSprite[] { On<tk2dSprite>("ScannerSprite", m) }).Set("m_pulseColor", Color.red);
+            go.AddComponent<EnemyFighterTagMarker>().Set("m_uiMarker", ui).Set("m_scannerDependentSprites", new[] { Host.Add<MeshRenderer>("ScannerOnly", m) })
+                .Set("m_scannerSprites", new tk2dBaseSprite[] { Host.Add<tk2dSprite>("ScannerSprite", m) }).Set("m_pulseColor", Color.red);
         });
         TargetIdentifier enemy = null;
         LoadMission(s =>
@@ -272,14 +260,14 @@ public class MarkersPanelsTipsTests
         Scene s = LoadMission(sc =>
         {
             panel = Host.Add<EngineerStationPanel>("EngineerPanel");
-            efficiency = On<Label>("Efficiency", panel.transform);
+            efficiency = Host.Add<Label>("Efficiency", panel.transform);
             selfDestruct = Button<HoldDownProgressButton>("SelfDestruct", panel.transform)
-                .Set("m_radialSpriteForButtonPress", On<tk2dRadialSprite>("Hold", panel.transform)).Set("m_holdTime", 2f).Set("m_audioVoice", On<WingroveAudioVoice>("Voice", panel.transform));
+                .Set("m_radialSpriteForButtonPress", Host.Add<tk2dRadialSprite>("Hold", panel.transform)).Set("m_holdTime", 2f).Set("m_audioVoice", Host.Add<WingroveAudioVoice>("Voice", panel.transform));
             CrewSkillAbilityBool locked = Skill("Skill_Boost2", false);
             panel.Set("m_boostButton", SkillButton("BoostButton", out boost)).Set("m_overdriveButton", overdrive = SkillButton("OverdriveButton", out _))
                 .Set("m_boost", Skill("Skill_Boost", true, 1f, 3f)).Set("m_boost2", locked).Set("m_boost3", locked).Set("m_overdrive", Skill("Skill_Overdrive", false))
                 .Set("m_selfDestructButton", selfDestruct).Set("m_reactorEfficiencyText", efficiency)
-                .Set("m_reactorEfficiencyColor", On<ValueToTextColour>("EfficiencyColour", panel.transform).Set("m_textSetter", efficiency)
+                .Set("m_reactorEfficiencyColor", Host.Add<ValueToTextColour>("EfficiencyColour", panel.transform).Set("m_textSetter", efficiency)
                     .Set("m_orderedSettings", new[] { new ValueToTextColour.TextColorSetting { m_threshold = 100f, m_color = Color.white } }));
         });
         s.Engineer.SetImmediateInStation(s.Crewman);
@@ -333,7 +321,7 @@ public class MarkersPanelsTipsTests
                     .Set("m_audioVoice", go.AddComponent<WingroveAudioVoice>()));
         });
         OnBoardFireManager fires = Host.Add<OnBoardFireManager>("Fires", t).Set("m_onBoardGrid", grid).Set("m_environmentalControl", environment).Set("m_fireFX", firePrefab)
-            .Set("m_audioVoice", On<WingroveAudioVoice>("FireVoice", t)).Set("m_balance", On<BalanceReactionInfluencer>("FireBalance", t));
+            .Set("m_audioVoice", Host.Add<WingroveAudioVoice>("FireVoice", t)).Set("m_balance", Host.Add<BalanceReactionInfluencer>("FireBalance", t));
         s.Ship.Set("m_fireManager", fires).Set("m_environmentControls", environment).Set("m_roomLookup", Host.Add<ShipRoomLookup>("Rooms", t).Set("m_allRooms", new[] { room }));
         return fires;
     }
@@ -355,7 +343,7 @@ public class MarkersPanelsTipsTests
             foreach (string field in new[] { "m_ffReadyHierarchy", "m_ffActiveHierarchy", "m_ffDisabledHierarchy", "m_sdReadyHierarchy", "m_sdActiveHierarchy",
                 "m_sdRechargingHierarchy", "m_ScreenEdgeFlashFastForwardActiveHierarchy", "m_ScreenEdgeFlashSlowTimeActiveHierarchy", "m_rootHierarchy" })
             {
-                controls.Set(field, On<SetActiveWrapper>(field, speed));
+                controls.Set(field, Host.Add<SetActiveWrapper>(field, speed));
             }
             // The HUD's speed buttons are not under test: the controls only answer the tips.
             controls.enabled = false;

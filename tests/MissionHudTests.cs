@@ -30,18 +30,6 @@ public class MissionHudTests
         public Label[] AlertTexts;
     }
 
-    private static T On<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     // The game's texts in English, as the language catalogue holds them once loaded.
     private static void English(params (string key, string text)[] strings)
     {
@@ -63,10 +51,10 @@ public class MissionHudTests
     {
         EventAlertDisplay slot = Host.Add<EventAlertDisplay>(name);
         Transform t = slot.transform;
-        text = On<Label>("Text", t);
-        slot.Set("m_mainText", text).Set("m_progressBar", On<ScalingProgressBar>("Progress", t)).Set("m_timeText", On<Label>("Time", t))
-            .Set("m_withTimer", Empty("WithTimer", t)).Set("m_withoutTimer", Empty("WithoutTimer", t))
-            .Set("m_blueBar", Empty("Blue", t)).Set("m_greenBar", Empty("Green", t)).Set("m_redBar", Empty("Red", t)).Set("m_purpleBar", Empty("Purple", t));
+        text = Host.Add<Label>("Text", t);
+        slot.Set("m_mainText", text).Set("m_progressBar", Host.Add<ScalingProgressBar>("Progress", t)).Set("m_timeText", Host.Add<Label>("Time", t))
+            .Set("m_withTimer", Host.Empty("WithTimer", t)).Set("m_withoutTimer", Host.Empty("WithoutTimer", t))
+            .Set("m_blueBar", Host.Empty("Blue", t)).Set("m_greenBar", Host.Empty("Green", t)).Set("m_redBar", Host.Empty("Red", t)).Set("m_purpleBar", Host.Empty("Purple", t));
         // The scene holds the slots hidden until an alert fills them.
         slot.gameObject.SetActive(false);
         return slot;
@@ -103,38 +91,38 @@ public class MissionHudTests
             ShipSystems ship = hud.Ship = Host.Add<ShipSystems>("Ship").Set("m_walkColliders", new WalkCollider[0]).Set("m_allRacks", new EquipmentRack[0]);
             Transform t = ship.transform;
             ReactorDrivenSystem[] powered = new[] { "Engines", "Shields", "Hyperdrive", "Weapons" }
-                .Select(n => On<ReactorDrivenSystem>(n, t).Set("m_maxPowerUnits", 2).Set("m_systemNameLangKey", n)).ToArray();
+                .Select(n => Host.Add<ReactorDrivenSystem>(n, t).Set("m_maxPowerUnits", 2).Set("m_systemNameLangKey", n)).ToArray();
             ReactorDrivenSystem hyperdrive = powered[2];
-            hud.ReactorCore = On<DamageableStandard>("ReactorCore", t);
-            ShipSystemHealthReactor reactorHealth = On<ShipSystemHealthReactor>("ReactorHealth", t)
-                .Set("m_damageable", hud.ReactorCore).Set("m_upgradeReference", On<ShipUpgradeSystemReference>("Slot_Reactor", t).Set("m_slotReference", "Reactor"))
-                .Set("m_audioVoice", On<WingroveAudioVoice>("Voice", t))
-                .Set("m_damageFlash", On<DamageFlash>("ReactorFlash", t).Set("m_flashManager", On<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
-                .Set("m_balanceInfluencer", On<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
-                .Set("m_reactorExplode", On<PlayerShipReactorExplode>("ReactorExplode", t))
+            hud.ReactorCore = Host.Add<DamageableStandard>("ReactorCore", t);
+            ShipSystemHealthReactor reactorHealth = Host.Add<ShipSystemHealthReactor>("ReactorHealth", t)
+                .Set("m_damageable", hud.ReactorCore).Set("m_upgradeReference", Host.Add<ShipUpgradeSystemReference>("Slot_Reactor", t).Set("m_slotReference", "Reactor"))
+                .Set("m_audioVoice", Host.Add<WingroveAudioVoice>("Voice", t))
+                .Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
+                .Set("m_balanceInfluencer", Host.Add<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
+                .Set("m_reactorExplode", Host.Add<PlayerShipReactorExplode>("ReactorExplode", t))
                 .Set("m_subcriticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("Reactor_Subcritical"))
                 .Set("m_criticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("Reactor_Critical"));
-            RadiationSource radiation = On<RadiationSource>("ReactorRadiation", t);
+            RadiationSource radiation = Host.Add<RadiationSource>("ReactorRadiation", t);
             radiation.Set("m_sphereCollider", radiation.gameObject.AddComponent<SphereCollider>()).Set("m_particleSystem", radiation.gameObject.AddComponent<ParticleSystem>()).Set("m_damageEnabled", false);
-            ShipReactor shipReactor = On<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth).Set("m_reactorRadiationSource", radiation)
-                .Set("m_systemReference", On<ShipUpgradeSystemReference>("Slot_Reactor2", t).Set("m_slotReference", "Reactor"))
-                .Set("m_allSystems", powered).Set("m_enginePower", powered[0]).Set("m_systemHealthOptional", new ShipSystemHealth[0]).Set("m_emp", On<EMPController>("EMP", t));
+            ShipReactor shipReactor = Host.Add<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth).Set("m_reactorRadiationSource", radiation)
+                .Set("m_systemReference", Host.Add<ShipUpgradeSystemReference>("Slot_Reactor2", t).Set("m_slotReference", "Reactor"))
+                .Set("m_allSystems", powered).Set("m_enginePower", powered[0]).Set("m_systemHealthOptional", new ShipSystemHealth[0]).Set("m_emp", Host.Add<EMPController>("EMP", t));
 
-            GameObject atRest = Empty("SystemsAtRest", t);
+            GameObject atRest = Host.Empty("SystemsAtRest", t);
             atRest.SetActive(false);
-            ShipNavigationSystem navigation = On<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", ship)
-                .Set("m_instructionRunner", On<InstructionRunner>("NavigationInstructions", t));
+            ShipNavigationSystem navigation = Host.Add<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", ship)
+                .Set("m_instructionRunner", Host.Add<InstructionRunner>("NavigationInstructions", t));
             PlayerShipMotionControl motion = atRest.AddComponent<PlayerShipMotionControl>().Set("m_navigationSystem", navigation).Set("m_hyperspaceReactorSystem", hyperdrive);
             ship.Set("m_shipNavigation", navigation).Set("m_playerShipMotion", motion).Set("m_reactor", shipReactor)
-                .Set("m_oxygenSystem", On<ShipSystemHealth>("OxygenSystem", t).Set("m_maxHealth", 100f).Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]))
+                .Set("m_oxygenSystem", Host.Add<ShipSystemHealth>("OxygenSystem", t).Set("m_maxHealth", 100f).Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]))
                 .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0])
                     .Set("m_engineerStation", atRest.AddComponent<EngineerStation>()).Set("m_defenceStation", atRest.AddComponent<DefenseStation>()));
 
             MissionSetup.AddContextControl(ship);
 
             hud.TopBar = Host.Add<TopBarInfoQueue>("TopBar");
-            hud.TopBarText = On<Label>("TopBarText", hud.TopBar.transform);
-            hud.TopBar.Set("m_text", hud.TopBarText).Set("m_displayHierarchy", Empty("TopBarShown", hud.TopBar.transform));
+            hud.TopBarText = Host.Add<Label>("TopBarText", hud.TopBar.transform);
+            hud.TopBar.Set("m_text", hud.TopBarText).Set("m_displayHierarchy", Host.Empty("TopBarShown", hud.TopBar.transform));
             Host.Add<Jabberer>("Jabberer").Set("m_shipComputerSetting", new JabberSpeechSetting().Set("m_syllablesMin", 1).Set("m_syllablesMax", 2));
             Host.Add<SpeechPrioritiser>("Speech");
             Host.Add<CrewMiscSpeechTriggers>("CrewSpeech");
@@ -206,9 +194,9 @@ public class MissionHudTests
         LayoutGrid main = null;
         SetActiveWrapper fail = null, win = null;
         GameObject item = EngineLoop.BuildPrefab("ObjectiveItem", root => root.AddComponent<MissionObjectiveDisplay>()
-            .Set("m_objectiveDescription", On<Label>("Description", root.transform)).Set("m_failHierarchy", Empty("Failed", root.transform))
-            .Set("m_successHierarchy", Empty("Done", root.transform)).Set("m_healthBar", On<ScalingProgressBar>("Health", root.transform))
-            .Set("m_objectCountText", On<Label>("Count", root.transform)));
+            .Set("m_objectiveDescription", Host.Add<Label>("Description", root.transform)).Set("m_failHierarchy", Host.Empty("Failed", root.transform))
+            .Set("m_successHierarchy", Host.Empty("Done", root.transform)).Set("m_healthBar", Host.Add<ScalingProgressBar>("Health", root.transform))
+            .Set("m_objectCountText", Host.Add<Label>("Count", root.transform)));
         LoadMission(h =>
         {
             main = Host.Add<LayoutGrid>("Objectives");

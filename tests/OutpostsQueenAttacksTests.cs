@@ -28,13 +28,6 @@ public class OutpostsQueenAttacksTests
         return ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(name);
     }
 
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     // The start area's own prefab (skybox and waypoints), with what the test adds to it.
     private void StartAreaPrefab(System.Action<GameObject> fill)
     {
@@ -68,7 +61,7 @@ public class OutpostsQueenAttacksTests
     {
         DamageableHierarchy module = Host.Add<DamageableHierarchy>(name, parent);
         return module.Set("m_damageable", module.gameObject.AddComponent<DamageableFighterShipHull>().Set("m_startingHealth", 50f))
-            .Set("m_activeHierarchy", Empty(name + "Intact", module.transform)).Set("m_destroyedHierarchy", Empty(name + "Destroyed", module.transform))
+            .Set("m_activeHierarchy", Host.Empty(name + "Intact", module.transform)).Set("m_destroyedHierarchy", Host.Empty(name + "Destroyed", module.transform))
             .Set("m_targetIdentifier", module.gameObject.AddComponent<TargetIdentifier>().Set("m_targetType", TargetManager.TargetType.EnemyTeam));
     }
 
@@ -86,7 +79,7 @@ public class OutpostsQueenAttacksTests
             .Set("m_hitEffect", new AnimationClip().Named("Hit")).Set("m_rechargeStartEffect", new AnimationClip().Named("RechargeStart"))
             .Set("m_rechargeFinishEffect", new AnimationClip().Named("RechargeFinish")).Set("m_destroyedEffect", new AnimationClip().Named("Destroyed"))
             .Set("m_useDifficultyScaling", false).Set("m_shieldColourGradient", ScriptableObject.CreateInstance<ReusableGradient>().Set("m_gradient", new Gradient()));
-        GameObject wreck = Empty("Wreck", outpost.transform);
+        GameObject wreck = Host.Empty("Wreck", outpost.transform);
         wreck.SetActive(false);
         Host.Add<Rigidbody>("WreckPiece", wreck.transform).transform.localPosition = new Vector3(10, 0, 0);
         outpost.Set("m_locator", Host.Add<MissionObjectLocator>("Locator", outpost.transform))
@@ -94,7 +87,7 @@ public class OutpostsQueenAttacksTests
             .Set("m_engineCore", Host.Add<DamageableFighterShipHull>("ReactorCore", outpost.transform).Set("m_startingHealth", 200f))
             .Set("m_shieldRecharge", recharge).Set("m_shields", shields)
             .Set("m_explosionSpawnerHierarchies", new[] { Inactive("Explosions", outpost.transform) })
-            .Set("m_destroyedHierarchy", wreck).Set("m_notDestroyedHierarchy", Empty("Intact", outpost.transform))
+            .Set("m_destroyedHierarchy", wreck).Set("m_notDestroyedHierarchy", Host.Empty("Intact", outpost.transform))
             .Set("m_largeExplosionDelay", 1f).Set("m_gibbingDelay", 0.5f).Set("m_minVelocity", 5f).Set("m_maxVelocity", 5f)
             .Set("m_flashManager", outpost.gameObject.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0]))
             .Set("m_hugeExplosionLocation", outpost.transform).Set("m_audioVoice", outpost.gameObject.AddComponent<WingroveAudioVoice>());
@@ -103,7 +96,7 @@ public class OutpostsQueenAttacksTests
 
     private static GameObject Inactive(string name, Transform parent)
     {
-        GameObject go = Empty(name, parent);
+        GameObject go = Host.Empty(name, parent);
         go.SetActive(false);
         return go;
     }

@@ -77,42 +77,37 @@ public class PilotingWeaponsTests
         return item;
     }
 
-    private static T On<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
     private static ShipUpgradeSystemReference Slot(string slot, Transform parent)
     {
-        return On<ShipUpgradeSystemReference>("Slot_" + slot, parent).Set("m_slotReference", slot);
+        return Host.Add<ShipUpgradeSystemReference>("Slot_" + slot, parent).Set("m_slotReference", slot);
     }
 
     private static ReactorDrivenSystem PowerSystem(string name, int max, Transform parent, bool canSteal = false)
     {
-        return On<ReactorDrivenSystem>(name, parent).Set("m_maxPowerUnits", max).Set("m_systemNameLangKey", name).Set("m_allocateCanSteal", canSteal);
+        return Host.Add<ReactorDrivenSystem>(name, parent).Set("m_maxPowerUnits", max).Set("m_systemNameLangKey", name).Set("m_allocateCanSteal", canSteal);
     }
 
     private static WingroveAudioVoice Voice(Transform parent)
     {
-        return On<WingroveAudioVoice>("Voice", parent);
+        return Host.Add<WingroveAudioVoice>("Voice", parent);
     }
 
     private static RadiationSource RadiationSource(string name, Transform parent)
     {
-        RadiationSource source = On<RadiationSource>(name, parent);
+        RadiationSource source = Host.Add<RadiationSource>(name, parent);
         return source.Set("m_sphereCollider", source.gameObject.AddComponent<SphereCollider>())
             .Set("m_particleSystem", source.gameObject.AddComponent<ParticleSystem>()).Set("m_damageEnabled", false);
     }
 
     private static T Station<T>(string name, Transform parent, ShipStations.StationType type) where T : Station
     {
-        return On<T>(name, parent).Set("m_stationType", type).Set("m_skillEffects", new SkillEffectEnabler[0]);
+        return Host.Add<T>(name, parent).Set("m_stationType", type).Set("m_skillEffects", new SkillEffectEnabler[0]);
     }
 
     // A tracking rig playing one clip of the given length.
     private static PlayerShipTrackingAnimation TrackingRig(string name, Transform parent, float seconds)
     {
-        PlayerShipTrackingAnimation rig = On<PlayerShipTrackingAnimation>(name, parent);
+        PlayerShipTrackingAnimation rig = Host.Add<PlayerShipTrackingAnimation>(name, parent);
         Transform node = new GameObject(name + "Node").transform;
         node.SetParent(rig.transform, false);
         AnimationClip clip = new AnimationClip().Named(name + "Clip");
@@ -184,54 +179,54 @@ public class PilotingWeaponsTests
             ReactorDrivenSystem shields = PowerSystem("Shields", 2, t);
             ship.Hyperdrive = PowerSystem("Hyperdrive", 2, t, canSteal: true);
             ReactorDrivenSystem weapons = PowerSystem("Weapons", 2, t);
-            ShipSystemHealthReactor reactorHealth = On<ShipSystemHealthReactor>("ReactorHealth", t)
-                .Set("m_damageable", On<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", Slot("Reactor", t))
-                .Set("m_audioVoice", Voice(t)).Set("m_damageFlash", On<DamageFlash>("ReactorFlash", t).Set("m_flashManager", On<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
-                .Set("m_balanceInfluencer", On<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
-                .Set("m_reactorExplode", On<PlayerShipReactorExplode>("ReactorExplode", t))
+            ShipSystemHealthReactor reactorHealth = Host.Add<ShipSystemHealthReactor>("ReactorHealth", t)
+                .Set("m_damageable", Host.Add<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", Slot("Reactor", t))
+                .Set("m_audioVoice", Voice(t)).Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
+                .Set("m_balanceInfluencer", Host.Add<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
+                .Set("m_reactorExplode", Host.Add<PlayerShipReactorExplode>("ReactorExplode", t))
                 .Set("m_subcriticalTrigger", Trigger("ReactorSubcritical")).Set("m_criticalTrigger", Trigger("ReactorCritical"));
-            ShipReactor shipReactor = On<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth)
+            ShipReactor shipReactor = Host.Add<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth)
                 .Set("m_reactorRadiationSource", RadiationSource("ReactorRadiation", t)).Set("m_systemReference", Slot("Reactor", t))
                 .Set("m_allSystems", new[] { engines, shields, ship.Hyperdrive, weapons }).Set("m_systemHealthOptional", new ShipSystemHealth[0])
-                .Set("m_emp", On<EMPController>("EMP", t)).Set("m_enginePower", engines);
+                .Set("m_emp", Host.Add<EMPController>("EMP", t)).Set("m_enginePower", engines);
 
             // Flight: the motion controller on the ship itself, two engines, a soft collider, cameras.
             GenericShipMotionController controller = systems.gameObject.AddComponent<GenericShipMotionController>().Set("m_maxSpeed", 30f).Set("m_acceleration", 20f)
                 .Set("m_rotateAcceleration", 5f).Set("m_maxRotateVel", 2f).Set("m_slowdown", 1f).Set("m_rotateSlowdown", 1f).Set("m_returnToUpSpeed", 1f);
             PlayerShipMotionControl motion = ship.Motion = systems.gameObject.AddComponent<PlayerShipMotionControl>();
-            ShipNavigationSystem navigation = ship.Navigation = On<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", systems)
-                .Set("m_instructionRunner", On<InstructionRunner>("NavigationInstructions", t).Set("m_runStyle", InstructionRunner.RunStyle.Manual));
+            ShipNavigationSystem navigation = ship.Navigation = Host.Add<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", systems)
+                .Set("m_instructionRunner", Host.Add<InstructionRunner>("NavigationInstructions", t).Set("m_runStyle", InstructionRunner.RunStyle.Manual));
             ship.Pilot = Station<PilotStation>("Pilot", t, ShipStations.StationType.Captain)
                 .Set("m_motionController", motion).Set("m_navigationSystem", navigation).Set("m_skillEffectsEvasive", new SkillEffectEnabler[0]);
-            SoftCollider soft = On<SoftCollider>("SoftCollider", t);
+            SoftCollider soft = Host.Add<SoftCollider>("SoftCollider", t);
             soft.Set("m_sphereCollider", soft.gameObject.AddComponent<SphereCollider>()).Set("m_transformToMove", t);
             ShipUpgradeSystemReference left = Slot("EngineLeft", t), right = Slot("EngineRight", t);
             motion.Set("m_pilotStation", ship.Pilot).Set("m_navigationSystem", navigation).Set("m_controller", controller)
                 .Set("m_orbitSatisfactionCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f)).Set("m_softCollider", soft).Set("m_shipSystems", systems)
-                .Set("m_shipMotionInstructionRunner", On<InstructionRunner>("MotionInstructions", t).Set("m_runStyle", InstructionRunner.RunStyle.Manual)).Set("m_shipMovementReactorSetting", engines)
+                .Set("m_shipMotionInstructionRunner", Host.Add<InstructionRunner>("MotionInstructions", t).Set("m_runStyle", InstructionRunner.RunStyle.Manual)).Set("m_shipMovementReactorSetting", engines)
                 .Set("m_hyperspaceReactorSystem", ship.Hyperdrive).Set("m_engineUpgrades", new[] { left, right })
                 .Set("m_engines", new[] { Nacelle("NacelleLeft", t, left, controller), Nacelle("NacelleRight", t, right, controller) })
                 .Set("m_hyperjumpRumbleRamp", AnimationCurve.Linear(0f, 0f, 1f, 1f))
                 .Set("m_evasionSkill", ScriptableObject.CreateInstance<CrewSkillAbilityFloat>().Named("Evasion").Set("m_identifier", "Evasion"));
-            ShipCameraController cameras = On<ShipCameraController>("Cameras", t);
+            ShipCameraController cameras = Host.Add<ShipCameraController>("Cameras", t);
             foreach (string camera in new[] { "m_interiorCameraCloseUp", "m_interiorCamera", "m_exteriorCameraLanded", "m_exteriorCameraOrbit01", "m_exteriorCameraOrbit02",
                 "m_exteriorCameraOrbit03", "m_exteriorCameraOrbit04", "m_targetingModeCamera", "m_hyperJumpCamera" })
             {
-                cameras.Set(camera, On<ShipCamera>(camera, cameras.transform));
+                cameras.Set(camera, Host.Add<ShipCamera>(camera, cameras.transform));
             }
-            LandingGearAnimationController gear = On<LandingGearAnimationController>("LandingGear", t)
-                .Set("m_landingGearAnimation", On<LandingGearAnimationSetter>("LandingGearSetter", t).Set("m_landingGearAnimation", On<Animator>("LandingGearAnimator", t)))
+            LandingGearAnimationController gear = Host.Add<LandingGearAnimationController>("LandingGear", t)
+                .Set("m_landingGearAnimation", Host.Add<LandingGearAnimationSetter>("LandingGearSetter", t).Set("m_landingGearAnimation", Host.Add<Animator>("LandingGearAnimator", t)))
                 .Set("m_realLandingLegs", new GameObject("RealLegs")).Set("m_fakeLandingLegs", new GameObject("FakeLegs"));
 
             CommsStation comms = Station<CommsStation>("Comms", t, ShipStations.StationType.Comms);
             EngineerStation engineer = Station<EngineerStation>("Engineer", t, ShipStations.StationType.Engineering);
             DefenseStation defence = Station<DefenseStation>("Defence", t, ShipStations.StationType.Security).Set("m_shipMotionControl", motion)
                 .Set("m_reactor", shipReactor).Set("m_shipSystems", systems).Set("m_shields", new ShipShieldDamageable[0]);
-            ShipStations stations = On<ShipStations>("Stations", t).Set("m_startingStations", new Station[0])
+            ShipStations stations = Host.Add<ShipStations>("Stations", t).Set("m_startingStations", new Station[0])
                 .Set("m_pilotStation", ship.Pilot).Set("m_commsStation", comms).Set("m_engineerStation", engineer).Set("m_defenceStation", defence).Set("m_passengerSeatHierarchy", new GameObject("PassengerSeats"));
             systems.Set("m_shipNavigation", navigation).Set("m_playerShipMotion", motion).Set("m_reactor", shipReactor).Set("m_stations", stations)
                 .Set("m_cameraController", cameras).Set("m_landingGearAnimationController", gear).Set("m_audioVoice", Voice(t))
-                .Set("m_audioRefresh", On<SetParameterDegradeOverTime>("AudioRefresh", t).Set("m_parameterName", "ENGINE_REFRESH")).Set("m_softCollider", soft)
+                .Set("m_audioRefresh", Host.Add<SetParameterDegradeOverTime>("AudioRefresh", t).Set("m_parameterName", "ENGINE_REFRESH")).Set("m_softCollider", soft)
                 .Set("m_allShields", new ShipShieldDamageable[0]);
 
             PlayerShipSpawner shipSpawner = Host.Add<PlayerShipSpawner>("ShipSpawner").Set("m_shipSystemTMP", systems)
@@ -272,8 +267,8 @@ public class PilotingWeaponsTests
                 next.SetActive(false);
                 LandableStation athena = Host.Add<LandableStation>("Athena", area.transform);
                 athena.Set("m_isMissionStart", true)
-                    .Set("m_getStandardOrbitNavigation", On<NonTaggableOrbitNavigation>("AthenaOrbit", athena.transform))
-                    .Set("m_takeOffNavigation", On<TakeoffNavigationObject>("AthenaTakeOff", athena.transform).Set("m_takeOffAnimRig", TrackingRig("TakeOffRig", athena.transform, 3f)));
+                    .Set("m_getStandardOrbitNavigation", Host.Add<NonTaggableOrbitNavigation>("AthenaOrbit", athena.transform))
+                    .Set("m_takeOffNavigation", Host.Add<TakeoffNavigationObject>("AthenaTakeOff", athena.transform).Set("m_takeOffAnimRig", TrackingRig("TakeOffRig", athena.transform, 3f)));
                 go.AddComponent<MissionPrefab>().Set("m_allAreas", new List<MissionPrefab.MissionPrefabArea>
                 {
                     new MissionPrefab.MissionPrefabArea { m_areaToggleHierarchy = area, m_forArea = m_startArea },
@@ -300,8 +295,8 @@ public class PilotingWeaponsTests
 
     private static ShipEngineNacelle Nacelle(string name, Transform parent, ShipUpgradeSystemReference slot, GenericShipMotionController controller)
     {
-        return On<ShipEngineNacelle>(name, parent).Set("m_repairedHierarchy", new GameObject(name + "Repaired")).Set("m_damagedHierarchy", new GameObject(name + "Damaged"))
-            .Set("m_systemHealth", On<ShipSystemHealth>(name + "Health", parent).Set("m_maxHealth", 100f).Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]))
+        return Host.Add<ShipEngineNacelle>(name, parent).Set("m_repairedHierarchy", new GameObject(name + "Repaired")).Set("m_damagedHierarchy", new GameObject(name + "Damaged"))
+            .Set("m_systemHealth", Host.Add<ShipSystemHealth>(name + "Health", parent).Set("m_maxHealth", 100f).Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]))
             .Set("m_systemReference", slot).Set("m_motionController", controller).Set("m_radiationSource", RadiationSource(name + "Radiation", parent));
     }
 

@@ -44,24 +44,19 @@ public class ShipStationsTests
         return item;
     }
 
-    private static T On<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
     private static ShipUpgradeSystemReference Slot(string slot, Transform parent)
     {
-        return On<ShipUpgradeSystemReference>("Slot_" + slot, parent).Set("m_slotReference", slot);
+        return Host.Add<ShipUpgradeSystemReference>("Slot_" + slot, parent).Set("m_slotReference", slot);
     }
 
     private static ReactorDrivenSystem PowerSystem(string name, int max, Transform parent, bool canSteal = false)
     {
-        return On<ReactorDrivenSystem>(name, parent).Set("m_maxPowerUnits", max).Set("m_systemNameLangKey", name).Set("m_allocateCanSteal", canSteal);
+        return Host.Add<ReactorDrivenSystem>(name, parent).Set("m_maxPowerUnits", max).Set("m_systemNameLangKey", name).Set("m_allocateCanSteal", canSteal);
     }
 
     private static WingroveAudioVoice Voice(Transform parent)
     {
-        return On<WingroveAudioVoice>("Voice", parent);
+        return Host.Add<WingroveAudioVoice>("Voice", parent);
     }
 
     // The systems the boot scene left behind, as in MissionFlowTests.
@@ -107,26 +102,26 @@ public class ShipStationsTests
             ship.ShieldPower = PowerSystem("Shields", 2, t);
             ship.Hyperdrive = PowerSystem("Hyperdrive", 2, t, canSteal: true);
             ship.Weapons = PowerSystem("Weapons", 2, t);
-            ship.ReactorHealth = On<ShipSystemHealthReactor>("ReactorHealth", t)
-                .Set("m_damageable", On<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", Slot("Reactor", t))
-                .Set("m_audioVoice", Voice(t)).Set("m_damageFlash", On<DamageFlash>("ReactorFlash", t).Set("m_flashManager", On<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
-                .Set("m_balanceInfluencer", On<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
-                .Set("m_reactorExplode", On<PlayerShipReactorExplode>("ReactorExplode", t))
+            ship.ReactorHealth = Host.Add<ShipSystemHealthReactor>("ReactorHealth", t)
+                .Set("m_damageable", Host.Add<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", Slot("Reactor", t))
+                .Set("m_audioVoice", Voice(t)).Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
+                .Set("m_balanceInfluencer", Host.Add<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
+                .Set("m_reactorExplode", Host.Add<PlayerShipReactorExplode>("ReactorExplode", t))
                 .Set("m_subcriticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("ReactorSubcritical"))
                 .Set("m_criticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("ReactorCritical"));
-            ship.Reactor = On<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", ship.ReactorHealth)
+            ship.Reactor = Host.Add<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", ship.ReactorHealth)
                 .Set("m_reactorRadiationSource", RadiationSource("ReactorRadiation", t)).Set("m_systemReference", Slot("Reactor", t))
                 .Set("m_allSystems", new[] { ship.Engines, ship.ShieldPower, ship.Hyperdrive, ship.Weapons }).Set("m_systemHealthOptional", new ShipSystemHealth[0])
-                .Set("m_emp", On<EMPController>("EMP", t)).Set("m_enginePower", ship.Engines);
+                .Set("m_emp", Host.Add<EMPController>("EMP", t)).Set("m_enginePower", ship.Engines);
 
             // One shield section, recharged by reactor power.
-            ShipSystemHealth generator = On<ShipSystemHealth>("ShieldGenerator", t).Set("m_maxHealth", 100f).Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]);
-            ShipShieldRechargeReactorPower recharger = On<ShipShieldRechargeReactorPower>("ShieldRecharge", t)
+            ShipSystemHealth generator = Host.Add<ShipSystemHealth>("ShieldGenerator", t).Set("m_maxHealth", 100f).Set("m_emissiveIcon", new SystemHealthEmissiveIcon[0]);
+            ShipShieldRechargeReactorPower recharger = Host.Add<ShipShieldRechargeReactorPower>("ShieldRecharge", t)
                 .Set("m_reactorSystem", ship.ShieldPower).Set("m_systemHealth", generator)
                 .Set("m_noHitRechargeTimeMinPower", 1f).Set("m_noHitRechargeTimeMaxPower", 1f)
                 .Set("m_zeroHealthRechargeTimeMinPower", 5f).Set("m_zeroHealthRechargeTimeMaxPower", 5f)
                 .Set("m_rechargeRateMinPower", 0.5f).Set("m_rechargeRateMaxPower", 0.5f);
-            ship.Shield = On<ShipShieldDamageable>("ShieldFront", t);
+            ship.Shield = Host.Add<ShipShieldDamageable>("ShieldFront", t);
             ship.Shield.gameObject.AddComponent<SphereCollider>();
             Gradient colours = new Gradient();
             ship.Shield.Set("m_usesSystemHealth", generator).Set("m_rechargeInfo", recharger).Set("m_upgradeSystem", Slot("Shield", t))
@@ -138,9 +133,9 @@ public class ShipStationsTests
             ship.Shield.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 
             // Stations.
-            PlayerShipMotionControl motion = On<PlayerShipMotionControl>("Motion", t);
-            ShipNavigationSystem navigation = On<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", systems)
-                .Set("m_instructionRunner", On<InstructionRunner>("NavigationInstructions", t));
+            PlayerShipMotionControl motion = Host.Add<PlayerShipMotionControl>("Motion", t);
+            ShipNavigationSystem navigation = Host.Add<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", systems)
+                .Set("m_instructionRunner", Host.Add<InstructionRunner>("NavigationInstructions", t));
             ship.Pilot = Station<PilotStation>("Pilot", t, ShipStations.StationType.Captain)
                 .Set("m_motionController", motion).Set("m_navigationSystem", navigation).Set("m_skillEffectsEvasive", new SkillEffectEnabler[0]);
             ship.Engineer = Station<EngineerStation>("Engineer", t, ShipStations.StationType.Engineering);
@@ -149,7 +144,7 @@ public class ShipStationsTests
                 .Set("m_shields", new[] { ship.Shield }).Set("m_shieldGeneratorHealth", generator).Set("m_shieldRecharger", recharger)
                 .Set("m_radiationSource", RadiationSource("OverdriveRadiation", t));
             CommsStation comms = Station<CommsStation>("Comms", t, ShipStations.StationType.Comms);
-            ShipStations stations = On<ShipStations>("Stations", t).Set("m_startingStations", new Station[0])
+            ShipStations stations = Host.Add<ShipStations>("Stations", t).Set("m_startingStations", new Station[0])
                 .Set("m_pilotStation", ship.Pilot).Set("m_engineerStation", ship.Engineer).Set("m_defenceStation", ship.Defence)
                 .Set("m_commsStation", comms).Set("m_passengerSeatHierarchy", new GameObject("PassengerSeats"));
 
@@ -186,12 +181,12 @@ public class ShipStationsTests
 
     private static T Station<T>(string name, Transform parent, ShipStations.StationType type) where T : Station
     {
-        return On<T>(name, parent).Set("m_stationType", type).Set("m_skillEffects", new SkillEffectEnabler[0]);
+        return Host.Add<T>(name, parent).Set("m_stationType", type).Set("m_skillEffects", new SkillEffectEnabler[0]);
     }
 
     private static RadiationSource RadiationSource(string name, Transform parent)
     {
-        RadiationSource source = On<RadiationSource>(name, parent);
+        RadiationSource source = Host.Add<RadiationSource>(name, parent);
         return source.Set("m_sphereCollider", source.gameObject.AddComponent<SphereCollider>())
             .Set("m_particleSystem", source.gameObject.AddComponent<ParticleSystem>()).Set("m_damageEnabled", false);
     }

@@ -157,14 +157,6 @@ public class ShipUpgradeLiveryPhotoTests
         return booth.Set("m_camera", camera);
     }
 
-    // ---- Scene parts. ----
-    private static GameObject Empty(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     private ShipLabel Label(string name, Transform parent)
     {
         ShipLabel label = Host.Add<ShipLabel>(name, parent);
@@ -177,20 +169,20 @@ public class ShipUpgradeLiveryPhotoTests
         T button = Host.Add<T>(name, parent);
         button.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 10, 1);
         return button.Set("m_textSetter", Host.Add<ShipLabel>("Text", button.transform)).Set("m_backgroundSprite", Host.Add<tk2dSprite>("Back", button.transform))
-            .Set("m_textSetterBumpNode", button.transform).Set("m_hoverHierarchy", Empty("Hover", button.transform));
+            .Set("m_textSetterBumpNode", button.transform).Set("m_hoverHierarchy", Host.Empty("Hover", button.transform));
     }
 
     private static StandardButton Standard(string name, Transform parent)
     {
         StandardButton button = Host.Add<StandardButton>(name, parent);
         return button.Set("m_textSetter", Host.Add<ShipLabel>("Text", button.transform)).Set("m_backgroundSprite", Host.Add<tk2dSprite>("Back", button.transform))
-            .Set("m_textSetterBumpNode", button.transform).Set("m_hoverHierarchy", Empty("Hover", button.transform));
+            .Set("m_textSetterBumpNode", button.transform).Set("m_hoverHierarchy", Host.Empty("Hover", button.transform));
     }
 
     private static TwoStateButtonSimpleHierarchy Toggle(string name, Transform parent)
     {
         TwoStateButtonSimpleHierarchy toggle = Host.Add<TwoStateButtonSimpleHierarchy>(name, parent);
-        return toggle.Set("m_hoverHierarchy", Empty("Hover", toggle.transform)).Set("m_selectedHierarchy", Empty("Selected", toggle.transform));
+        return toggle.Set("m_hoverHierarchy", Host.Empty("Hover", toggle.transform)).Set("m_selectedHierarchy", Host.Empty("Selected", toggle.transform));
     }
 
     private static MeshRenderer Quad(string name, Transform parent)
@@ -210,7 +202,7 @@ public class ShipUpgradeLiveryPhotoTests
         BoxCollider area = Host.Add<BoxCollider>("ScrollArea", parent);
         area.size = new Vector3(100, 100, 1);
         ScrollableThumb thumb = Host.Add<ScrollableThumb>("ScrollThumb", parent).Set("m_thumbSprite", Host.Add<tk2dSlicedSprite>("ThumbSprite", parent))
-            .Set("m_thumbCollider", Host.Add<BoxCollider>("ThumbCollider", parent)).Set("m_thumb", Empty("Thumb", parent).transform).Set("m_maxHeight", 100f);
+            .Set("m_thumbCollider", Host.Add<BoxCollider>("ThumbCollider", parent)).Set("m_thumb", Host.Empty("Thumb", parent).transform).Set("m_maxHeight", 100f);
         return Host.Add<ScrollableArea>("Scroll", parent).Set("m_contentsTransform", contents).Set("m_movingNode", contents)
             .Set("m_scrollableAreaCollider", area).Set("m_thumb", thumb);
     }
@@ -222,8 +214,8 @@ public class ShipUpgradeLiveryPhotoTests
         {
             root.AddComponent<TwoStateButton>().Set("m_textSetter", Host.Add<ShipLabel>("Text", root.transform))
                 .Set("m_backgroundSprite", Host.Add<tk2dSprite>("Back", root.transform)).Set("m_textSetterBumpNode", root.transform)
-                .Set("m_hoverHierarchy", Empty("Hover", root.transform));
-            root.AddComponent<AlertNotificationDisplay>().Set("m_showHierarchy", Empty("Alert", root.transform));
+                .Set("m_hoverHierarchy", Host.Empty("Hover", root.transform));
+            root.AddComponent<AlertNotificationDisplay>().Set("m_showHierarchy", Host.Empty("Alert", root.transform));
         });
         GameObject slotButton = EngineLoop.BuildPrefab("SlotButton", root => root.AddComponent<ShipUpgradeSlotButton>()
             .Set("m_button", Button<TwoStateButton>("Select", root.transform)).Set("m_slotNameText", Host.Add<ShipLabel>("SlotName", root.transform))
@@ -232,9 +224,9 @@ public class ShipUpgradeLiveryPhotoTests
         {
             TwoStateButtonScrollableArea b = root.AddComponent<TwoStateButtonScrollableArea>().Set("m_textSetter", Host.Add<ShipLabel>("Text", root.transform))
                 .Set("m_backgroundSprite", Host.Add<tk2dSprite>("Back", root.transform)).Set("m_textSetterBumpNode", root.transform)
-                .Set("m_hoverHierarchy", Empty("Hover", root.transform));
+                .Set("m_hoverHierarchy", Host.Empty("Hover", root.transform));
             root.AddComponent<ShipUpgradeItemButton>().Set("m_itemIcon", Quad("Icon", root.transform)).Set("m_button", b)
-                .Set("m_equippedHierarchy", Empty("Equipped", root.transform)).Set("m_notEquippedHierarchy", Empty("NotEquipped", root.transform))
+                .Set("m_equippedHierarchy", Host.Empty("Equipped", root.transform)).Set("m_notEquippedHierarchy", Host.Empty("NotEquipped", root.transform))
                 .Set("m_highlightButton", Button<TwoStateButton>("Highlight", root.transform)).Set("m_tmpText", Host.Add<ShipLabel>("Title", root.transform));
         });
         GameObject colourPopup = EngineLoop.NewPrefab("ColourPopup");
@@ -245,25 +237,25 @@ public class ShipUpgradeLiveryPhotoTests
         {
             Transform screen = new GameObject("ShipUpgradeScreen").transform;
             // The hub's ship: a model part per slot, and a camera per slot.
-            Transform ship = Empty("Ship", screen).transform;
-            ShipGraphics graphics = Empty("ShipGraphics", ship).AddComponent<ShipGraphics>();
+            Transform ship = Host.Empty("Ship", screen).transform;
+            ShipGraphics graphics = Host.Empty("ShipGraphics", ship).AddComponent<ShipGraphics>();
             graphics.Set("m_livery", graphics.gameObject.AddComponent<SetShipLiveryTexture>().Set("m_materialsToUpdate", new Material[0]));
-            Transform cameras = Empty("Cameras", screen).transform;
+            Transform cameras = Host.Empty("Cameras", screen).transform;
             foreach (string slot in new[] { "BaseTexture", "Weapon01", "Hull", "Art01" })
             {
                 Host.Add<ShipUpgradeSystemReference>("Part" + slot, graphics.transform).Set("m_slotReference", slot);
                 Host.Add<ShipUpgradeCameraReference>("Camera" + slot, cameras).Set("m_upgradeReference", slot).gameObject.SetActive(false);
             }
 
-            m_categoryGrid = Empty("Categories", screen).transform;
-            m_itemGrid = Empty("Items", screen).transform;
-            Transform details = Empty("Details", screen).transform;
+            m_categoryGrid = Host.Empty("Categories", screen).transform;
+            m_itemGrid = Host.Empty("Items", screen).transform;
+            Transform details = Host.Empty("Details", screen).transform;
             StandardButton install = Standard("Install", details);
             m_purchaseHold = Host.Add<PurchaseEquipButton>("Hold", details).Set("m_clickButton", install).Set("m_holdButton", UIInteractionStack.PressedButton.ConfirmButton)
                 .Set("m_radialSpriteForButtonPress", Host.Add<tk2dRadialSprite>("Radial", details)).Set("m_radialSpriteActive", Host.Add<SetActiveWrapper>("RadialOn", details))
                 .Set("m_priceText", Label("Price", details)).Set("m_holdTime", 0.5f).Set("m_audioProgressParameter", new SerialisedParameter { m_parameterLookupName = "PURCHASE_PROGRESS" })
                 .Set("m_audioVoice", Host.Add<WingroveAudioVoice>("Voice", details));
-            Transform livery = Empty("Livery", screen).transform;
+            Transform livery = Host.Empty("Livery", screen).transform;
             m_customiseLivery = Button<TwoStateButton>("CustomiseLivery", livery);
             m_nextColours = Standard("NextColours", livery);
             ShipUpgradeColourGroupTypeSelection colours = Host.Add<ShipUpgradeColourGroupTypeSelection>("Colours", livery)
@@ -285,25 +277,25 @@ public class ShipUpgradeLiveryPhotoTests
                     new ShipUpgradeScreenController.ShipUpgradeCategoryButtonData { m_categoryFilter = new[] { Category.BaseTexture, Category.Livery }, m_namedText = "category_livery" },
                 })
                 .Set("m_categoryLayoutGrid", m_categoryGrid.gameObject.AddComponent<LayoutGrid>()).Set("m_categoryButtonPrefab", categoryButton)
-                .Set("m_categoryIsSelectedArea", Empty("CategorySelected", screen))
+                .Set("m_categoryIsSelectedArea", Host.Empty("CategorySelected", screen))
                 .Set("m_subCategorySlotLayoutGrid", Host.Add<LayoutGrid>("Slots", screen)).Set("m_subCategorySlotPrefab", slotButton).Set("m_subCategorySlotPrefabLivery", slotButton)
                 .Set("m_upgradeSelectLayoutGrid", m_itemGrid.gameObject.AddComponent<LayoutGrid>()).Set("m_upgradeSelectPrefab", itemButton).Set("m_upgradeSelectPrefabLiveryItem", itemButton)
                 .Set("m_scrollActiveArea", Scroll(screen, m_itemGrid))
                 .Set("m_selectedItemName", Label("ItemName", details)).Set("m_selectedItemDescription", Label("ItemDescription", details))
-                .Set("m_selectedItemStats", stats).Set("m_selectedItemStatsParent", Empty("StatsParent", details)).Set("m_selectedItemLayout", Host.Add<LayoutGrid>("DetailsLayout", details))
+                .Set("m_selectedItemStats", stats).Set("m_selectedItemStatsParent", Host.Empty("StatsParent", details)).Set("m_selectedItemLayout", Host.Add<LayoutGrid>("DetailsLayout", details))
                 .Set("m_purchaseButton", m_purchaseHold).Set("m_purchaseButtonSelectable", install)
-                .Set("m_isEquippedHierarchy", Empty("IsEquipped", details)).Set("m_isUnequippedHierarchy", Empty("IsUnequipped", details))
+                .Set("m_isEquippedHierarchy", Host.Empty("IsEquipped", details)).Set("m_isUnequippedHierarchy", Host.Empty("IsUnequipped", details))
                 .Set("m_shipRoot", ship.gameObject).Set("m_cameraRoot", cameras.gameObject).Set("m_previewFlashSetting", flash).Set("m_purchaseFlashSetting", flash)
-                .Set("m_standardItemHierarchy", Empty("StandardItem", details)).Set("m_liveryItemHierarchy", Empty("LiveryItem", livery))
-                .Set("m_liveryCustomiseButtonHierarchy", Empty("CustomiseAllowed", livery)).Set("m_liveryCustomiseButton", m_customiseLivery)
-                .Set("m_liveryFlipButton", Button<TwoStateButton>("Flip", livery)).Set("m_liveryColourableItemHierarchy", Empty("Colourable", livery))
-                .Set("m_liveryTextItemHierarchy", Empty("LiveryText", livery)).Set("m_shipName", Label("ShipName", screen)).Set("m_colourableConfigDisplay", colours)
+                .Set("m_standardItemHierarchy", Host.Empty("StandardItem", details)).Set("m_liveryItemHierarchy", Host.Empty("LiveryItem", livery))
+                .Set("m_liveryCustomiseButtonHierarchy", Host.Empty("CustomiseAllowed", livery)).Set("m_liveryCustomiseButton", m_customiseLivery)
+                .Set("m_liveryFlipButton", Button<TwoStateButton>("Flip", livery)).Set("m_liveryColourableItemHierarchy", Host.Empty("Colourable", livery))
+                .Set("m_liveryTextItemHierarchy", Host.Empty("LiveryText", livery)).Set("m_shipName", Label("ShipName", screen)).Set("m_colourableConfigDisplay", colours)
                 .Set("m_pixelArtEditorPopup", m_painterPrefab).Set("m_useShipNameButton", Button<TwoStateButton>("UseShipName", livery))
                 .Set("m_customiseTextButton", Button<TwoStateButton>("CustomiseText", livery)).Set("m_customiseTextColourButton", Button<TwoStateButton>("CustomiseTextColour", livery))
                 .Set("m_changeTextPopup", textPopup).Set("m_renameShipButton", Button<TwoStateButton>("Rename", screen)).Set("m_currentText", Label("CurrentText", livery))
                 .Set("m_singleColourSelectPopup", colourPopup).Set("m_shipStatsInfo", Label("ShipStats", screen))
                 .Set("m_backButtonEvent", Hook("Back", screen)).Set("m_customiseButtonEvent", Hook("Customise", screen)).Set("m_backFromCustomiseButtonEvent", Hook("BackFromCustomise", screen))
-                .Set("m_customiseHierarchy", Empty("Customising", screen)).Set("m_customiseIsAllowedHierarchy", Empty("CustomiseIsAllowed", screen))
+                .Set("m_customiseHierarchy", Host.Empty("Customising", screen)).Set("m_customiseIsAllowedHierarchy", Host.Empty("CustomiseIsAllowed", screen))
                 .Set("m_shipGraphics", graphics).Set("m_installButtonTextStandard", "button_install").Set("m_installButtonTextRefund", "button_refund")
                 .Set("m_dualFilterAutopress", Host.Add<UIInteractionFilterStandardControllerAutopressDualFilter>("Autopress", screen));
         });
@@ -317,8 +309,8 @@ public class ShipUpgradeLiveryPhotoTests
     private GameObject PainterPrefab()
     {
         GameObject toolButton = EngineLoop.BuildPrefab("ToolButton", root => root.AddComponent<CustomLiveryTool>()
-            .Set("m_activeHierarchy", Empty("Active", root.transform)).Set("m_sprite", Host.Add<tk2dSprite>("Sprite", root.transform))
-            .Set("m_hoverHierarchy", Empty("Hover", root.transform)));
+            .Set("m_activeHierarchy", Host.Empty("Active", root.transform)).Set("m_sprite", Host.Add<tk2dSprite>("Sprite", root.transform))
+            .Set("m_hoverHierarchy", Host.Empty("Hover", root.transform)));
         Texture2D dot = new Texture2D(1, 1);
         dot.SetPixel(0, 0, Color.white);
         dot.Apply();
@@ -326,33 +318,33 @@ public class ShipUpgradeLiveryPhotoTests
         {
             Transform t = root.transform;
             CustomLiveryCanvasState state = root.AddComponent<CustomLiveryCanvasState>();
-            Transform cursorMove = Empty("CursorMove", t).transform;
-            CustomLiveryCursor cursor = Host.Add<CustomLiveryCursor>("Cursor", t).Set("m_activeHierarchy", Empty("CursorOn", t)).Set("m_previewHierarchy", Empty("Preview", t))
+            Transform cursorMove = Host.Empty("CursorMove", t).transform;
+            CustomLiveryCursor cursor = Host.Add<CustomLiveryCursor>("Cursor", t).Set("m_activeHierarchy", Host.Empty("CursorOn", t)).Set("m_previewHierarchy", Host.Empty("Preview", t))
                 .Set("m_moveTransform", cursorMove).Set("m_renderer", Quad("CursorQuad", t)).Set("m_toolSprite", Host.Add<tk2dSprite>("ToolSprite", t));
-            SliderBar Slider(string name) => Host.Add<SliderBar>(name, t).Set("m_handle", Empty(name + "Handle", t).transform);
+            SliderBar Slider(string name) => Host.Add<SliderBar>(name, t).Set("m_handle", Host.Empty(name + "Handle", t).transform);
             CustomLiveryColorPicker picker = Host.Add<CustomLiveryColorPicker>("Picker", t).Set("m_hueSlider", Slider("Hue")).Set("m_satSlider", Slider("Sat"))
                 .Set("m_valSlider", Slider("Val")).Set("m_tintSprite", Host.Add<tk2dSlicedSprite>("Tint", t))
                 .Set("m_saturationRenderer", Quad("SatBar", t)).Set("m_valueRenderer", Quad("ValBar", t));
             CustomLiveryRecentColour[] swatches = Enumerable.Range(0, 8).Select(i => Host.Add<CustomLiveryRecentColour>("Swatch" + i, t)
-                .Set("m_sprite", Host.Add<tk2dSprite>("SwatchSprite" + i, t)).Set("m_activeHierarchy", Empty("SwatchOn" + i, t)).Set("m_hoverHierarchy", Empty("SwatchHover" + i, t))).ToArray();
+                .Set("m_sprite", Host.Add<tk2dSprite>("SwatchSprite" + i, t)).Set("m_activeHierarchy", Host.Empty("SwatchOn" + i, t)).Set("m_hoverHierarchy", Host.Empty("SwatchHover" + i, t))).ToArray();
             CustomLiveryColorSelect select = Host.Add<CustomLiveryColorSelect>("ColourSelect", t).Set("m_canvasState", state).Set("m_recentColours", swatches).Set("m_colorPicker", picker);
 
             // The canvas: 6.4 by 3.2 units for the 64 by 32 pixel livery, with the gamepad cursor's filter.
             CustomLiveryCanvas canvas = Host.Add<CustomLiveryCanvas>("Canvas", t).Set("m_canvasState", state).Set("m_colorSelect", select).Set("m_cursor", cursor);
             canvas.transform.localScale = new Vector3(6.4f, 3.2f, 1);
-            GameObject min = Empty("Min", t), max = Empty("Max", t);
+            GameObject min = Host.Empty("Min", t), max = Host.Empty("Max", t);
             min.transform.localPosition = new Vector3(-3.2f, -1.6f, 0);
             max.transform.localPosition = new Vector3(3.2f, 1.6f, 0);
             Host.Add<UIFilterCanvasPixelArtEditor>("GamepadCanvas", t).Set("m_centreTransform", canvas.transform).Set("m_worldMin", min.transform)
                 .Set("m_worldMax", max.transform).Set("m_canvas", canvas).Set("m_movementSpeed", 5f);
 
-            state.Set("m_meshRenderers", Quad("CanvasQuad", t)).Set("m_alphaBackground", Empty("Alpha", t).transform)
+            state.Set("m_meshRenderers", Quad("CanvasQuad", t)).Set("m_alphaBackground", Host.Empty("Alpha", t).transform)
                 .Set("m_toolInformation", new[] { new CustomLiveryCanvasState.ToolInfo { m_stamp = dot, m_spriteName = "brush_1", m_toolSize = 1 } })
                 .Set("m_toolButtonPrefab", toolButton).Set("m_toolLayout", Host.Add<LayoutGrid>("Tools", t)).Set("m_cursor", cursor).Set("m_colorSelect", select)
                 .Set("m_saveCloseButton", Button<TwoStateButton>("Save", t)).Set("m_cancelButton", Button<TwoStateButton>("Cancel", t))
                 .Set("m_undoButton", Button<TwoStateButton>("Undo", t)).Set("m_fillButton", Toggle("Fill", t)).Set("m_eraserSelectable", Button<TwoStateButton>("Eraser", t))
                 .Set("m_colourPickerSelectable", Toggle("Eyedropper", t)).Set("m_colourPickerSpriteName", "eyedropper").Set("m_fillBucketSpriteName", "bucket")
-                .Set("m_toolsControlsGamepad", Empty("ToolsControls", t)).Set("m_canvasControlsGamepad", Empty("CanvasControls", t))
+                .Set("m_toolsControlsGamepad", Host.Empty("ToolsControls", t)).Set("m_canvasControlsGamepad", Host.Empty("CanvasControls", t))
                 .Set("m_switchToCanvasHook", Hook("ToCanvas", t)).Set("m_switchToToolsHook", Hook("ToTools", t)).Set("m_undoHook", Hook("UndoHook", t));
         });
     }

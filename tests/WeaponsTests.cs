@@ -42,11 +42,6 @@ public class WeaponsTests
         return ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named(name);
     }
 
-    private static T On<T>(string name, Transform parent) where T : Component
-    {
-        return Host.Add<T>(name, parent);
-    }
-
     // The systems the boot scene left behind.
     private static void LoadSystems()
     {
@@ -127,14 +122,14 @@ public class WeaponsTests
             ShipReactor reactor = atRest.AddComponent<ShipReactor>().Set("m_shipReactorHealth", atRest.AddComponent<ShipSystemHealthReactor>());
             PlayerShipTargetIdentifier self = systems.gameObject.AddComponent<PlayerShipTargetIdentifier>().Set("m_shipSystems", systems).Set("m_shipMotionController", motion)
                 .Set("m_targetType", TargetManager.TargetType.PlayerTeam).Set("m_eggScale", new Vector3(10f, 5f, 10f));
-            ShipCameraController cameras = On<ShipCameraController>("Cameras", t);
+            ShipCameraController cameras = Host.Add<ShipCameraController>("Cameras", t);
             foreach (string camera in new[] { "m_interiorCameraCloseUp", "m_interiorCamera", "m_exteriorCameraLanded", "m_exteriorCameraOrbit01", "m_exteriorCameraOrbit02",
                 "m_exteriorCameraOrbit03", "m_exteriorCameraOrbit04", "m_targetingModeCamera", "m_hyperJumpCamera" })
             {
-                cameras.Set(camera, On<ShipCamera>(camera, cameras.transform));
+                cameras.Set(camera, Host.Add<ShipCamera>(camera, cameras.transform));
             }
             ship.Station = FrontTurret(t, self, motion, reactor, ship);
-            systems.Set("m_shipNavigation", On<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", systems))
+            systems.Set("m_shipNavigation", Host.Add<ShipNavigationSystem>("Navigation", t).Set("m_shipSystems", systems))
                 .Set("m_playerShipMotion", motion).Set("m_reactor", reactor).Set("m_cameraController", cameras)
                 .Set("m_cctvController", atRest.AddComponent<ShipCCTVCameras>().Set("m_cctvCameras", new GameObject[0]))
                 .Set("m_stations", atRest.AddComponent<ShipStations>().Set("m_startingStations", new Station[0]).Set("m_frontWeaponStation", ship.Station));
@@ -188,7 +183,7 @@ public class WeaponsTests
     // with the pod's spawn node, turning through a full circle and 80 degrees up or down.
     private static WeaponStation FrontTurret(Transform ship, TargetIdentifier self, PlayerShipMotionControl motion, ShipReactor reactor, Ship into)
     {
-        WeaponStation station = On<WeaponStation>("WeaponFront", ship).Set("m_stationType", ShipStations.StationType.WeaponFront).Set("m_skillEffects", new SkillEffectEnabler[0]);
+        WeaponStation station = Host.Add<WeaponStation>("WeaponFront", ship).Set("m_stationType", ShipStations.StationType.WeaponFront).Set("m_skillEffects", new SkillEffectEnabler[0]);
         station.transform.localPosition = new Vector3(0f, 5f, 0f);
         Transform yaw = new GameObject("RotateY").transform;
         yaw.SetParent(station.transform, false);
@@ -198,24 +193,24 @@ public class WeaponsTests
         aim.SetParent(pitch, false);
         Transform podNode = new GameObject("PodNode").transform;
         podNode.SetParent(aim, false);
-        ShipUpgradeSystemReference slot = On<ShipUpgradeSystemReference>("Slot_WeaponFront", station.transform).Set("m_slotReference", "WeaponFront")
+        ShipUpgradeSystemReference slot = Host.Add<ShipUpgradeSystemReference>("Slot_WeaponFront", station.transform).Set("m_slotReference", "WeaponFront")
             .Set("m_prefabSpawnNodes", new[] { podNode });
-        ReactorDrivenSystem power = On<ReactorDrivenSystem>("WeaponPower", station.transform).Set("m_maxPowerUnits", 2).Set("m_systemNameLangKey", "Weapons");
-        ShipTurretPowerProviderReactor provider = On<ShipTurretPowerProviderReactor>("PowerProvider", station.transform).Set("m_reactorSetting", power);
-        ShipTurretWeapon turret = On<ShipTurretWeapon>("Turret", station.transform).Set("m_damageTeam", DamageInformation.DamageTeam.PlayerSource)
-            .Set("m_fromTarget", self).Set("m_audioVoice", On<WingroveAudioVoice>("TurretVoice", station.transform)).Set("m_powerProvider", provider);
-        TargetFinderPlayerTurret finder = On<TargetFinderPlayerTurret>("TargetFinder", station.transform).Set("m_targetTypeToLookFor", TargetManager.TargetType.EnemyTeam)
+        ReactorDrivenSystem power = Host.Add<ReactorDrivenSystem>("WeaponPower", station.transform).Set("m_maxPowerUnits", 2).Set("m_systemNameLangKey", "Weapons");
+        ShipTurretPowerProviderReactor provider = Host.Add<ShipTurretPowerProviderReactor>("PowerProvider", station.transform).Set("m_reactorSetting", power);
+        ShipTurretWeapon turret = Host.Add<ShipTurretWeapon>("Turret", station.transform).Set("m_damageTeam", DamageInformation.DamageTeam.PlayerSource)
+            .Set("m_fromTarget", self).Set("m_audioVoice", Host.Add<WingroveAudioVoice>("TurretVoice", station.transform)).Set("m_powerProvider", provider);
+        TargetFinderPlayerTurret finder = Host.Add<TargetFinderPlayerTurret>("TargetFinder", station.transform).Set("m_targetTypeToLookFor", TargetManager.TargetType.EnemyTeam)
             .Set("m_maxVisibilityRange", 3000f).Set("m_currentDirectionForward", aim).Set("m_alwaysPrioritiseDirection", station.transform).Set("m_basicAimForwardNode", aim);
-        WeaponPodSelection pods = On<WeaponPodSelection>("Pods", station.transform).Set("m_weaponPodSelectionAnimator", station.gameObject.AddComponent<Animator>())
+        WeaponPodSelection pods = Host.Add<WeaponPodSelection>("Pods", station.transform).Set("m_weaponPodSelectionAnimator", station.gameObject.AddComponent<Animator>())
             .Set("m_systemReference", slot).Set("m_weaponToControl", turret);
-        RadiationSource radiation = On<RadiationSource>("OverdriveRadiation", station.transform);
+        RadiationSource radiation = Host.Add<RadiationSource>("OverdriveRadiation", station.transform);
         radiation.Set("m_sphereCollider", radiation.gameObject.AddComponent<SphereCollider>()).Set("m_particleSystem", radiation.gameObject.AddComponent<ParticleSystem>()).Set("m_damageEnabled", false);
         return station.Set("m_shipTurret", turret).Set("m_targetFinder", finder).Set("m_rotationNodeY", yaw).Set("m_rotationNodeX", pitch)
             .Set("m_currentAimingDirectionNode", aim).Set("m_minRotationX", -180f).Set("m_maxRotationX", 180f).Set("m_minRotationY", -80f).Set("m_maxRotationY", 80f)
             .Set("m_aimingSkill", ScriptableObject.CreateInstance<CrewSkillAbilityFloat>().Named("Aiming").Set("m_identifier", "Aiming"))
             .Set("m_weaponPod", pods).Set("m_reactor", reactor).Set("m_shipMotionControl", motion).Set("m_powerProvider", provider)
             .Set("m_radiationSource", radiation).Set("m_sparksParticleSystem", station.gameObject.AddComponent<ParticleSystem>())
-            .Set("m_audioVoice", On<WingroveAudioVoice>("StationVoice", station.transform)).Set("m_fireSpawnNode", station.transform)
+            .Set("m_audioVoice", Host.Add<WingroveAudioVoice>("StationVoice", station.transform)).Set("m_fireSpawnNode", station.transform)
             .Set("m_doorAnimation", station.gameObject.AddComponent<Animation>());
     }
 
