@@ -1,11 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Asset for one build platform: the individual builds made for it.
+/// Asset for one build platform, listed by a build batch group.
 /// </summary>
 [CreateAssetMenu(menuName = "GarvoFen/Build Platform")]
 public class BuildPlatforms : ScriptableObject
 {
-    [SerializeField]
-    public BuildPlatformSubBuild[] m_subBuilds;
 }

@@ -178,11 +178,6 @@ public class TopBarInfoQueue : JalreFen.Singleton<TopBarInfoQueue>
             return m_isDone;
         }
 
-        public bool HasShown()
-        {
-            return m_hasShown;
-        }
-
         public bool WantsToShow()
         {
             if (m_isDone || m_timeQueued < m_initialDelay)

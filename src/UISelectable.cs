@@ -89,24 +89,9 @@ public class UISelectable : MonoBehaviour
         return false;
     }
 
-    public void SetUpHint(UISelectable hint)
-    {
-        m_upHint = hint;
-    }
-
     public void SetDownHint(UISelectable hint)
     {
         m_downHint = hint;
-    }
-
-    public void SetLeftHint(UISelectable hint)
-    {
-        m_leftHint = hint;
-    }
-
-    public void SetRightHint(UISelectable hint)
-    {
-        m_rightHint = hint;
     }
 
     /// <summary>
