@@ -1,4 +1,4 @@
-// Stand-in for the Cinemachine camera package's AxisState: an input-driven axis value with its range.
+// Stand-in for the Cinemachine camera package's AxisState: an axis value.
 using System;
 
 namespace Cinemachine
@@ -7,9 +7,5 @@ namespace Cinemachine
     public struct AxisState
     {
         public float Value;
-        public float m_MinValue;
-        public float m_MaxValue;
-        public bool m_Wrap;
-        public string m_InputAxisName;
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Cinemachine camera package's CinemachineBasicMultiChannelPerlin: camera noise
-// settings (amplitude and frequency gains) that are kept but not applied.
+// settings (the amplitude gain) that are kept but not applied.
 using UnityEngine;
 
 namespace Cinemachine
@@ -7,7 +7,5 @@ namespace Cinemachine
     public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase
     {
         public float m_AmplitudeGain = 1f;
-
-        public float m_FrequencyGain = 1f;
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Cinemachine camera package's paths (CinemachinePathBase and
-// CinemachineSmoothPath): keeps the waypoints and whether the path loops.
-using System;
+// CinemachineSmoothPath): plain components; they keep no path.
 using UnityEngine;
 
 namespace Cinemachine
@@ -11,15 +10,5 @@ namespace Cinemachine
 
     public class CinemachineSmoothPath : CinemachinePathBase
     {
-        [Serializable]
-        public struct Waypoint
-        {
-            public Vector3 position;
-            public float roll;
-        }
-
-        public bool m_Looped;
-
-        public Waypoint[] m_Waypoints = new Waypoint[0];
     }
 }

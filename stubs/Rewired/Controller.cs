@@ -65,10 +65,6 @@ namespace Rewired
         {
         }
 
-        public bool supportsVibration { get { return true; } }
-
-        public int vibrationMotorCount { get { return m_vibration.Length; } }
-
         /// Sets a motor's level, 0 to 1 (out-of-range motors are ignored).
         public void SetVibration(int motorIndex, float motorLevel)
         {
@@ -81,14 +77,6 @@ namespace Rewired
         public float GetVibration(int motorIndex)
         {
             return motorIndex >= 0 && motorIndex < m_vibration.Length ? m_vibration[motorIndex] : 0f;
-        }
-
-        public void StopVibration()
-        {
-            for (int i = 0; i < m_vibration.Length; i++)
-            {
-                m_vibration[i] = 0f;
-            }
         }
     }
 

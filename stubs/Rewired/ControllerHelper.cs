@@ -22,32 +22,6 @@ namespace Rewired
         /// The player these controllers belong to, or null for ReInput.controllers.
         public Player owner { get; private set; }
 
-        public IList<Controller> Controllers
-        {
-            get { return m_controllers; }
-        }
-
-        public int controllerCount
-        {
-            get { return m_controllers.Count; }
-        }
-
-        public int joystickCount
-        {
-            get
-            {
-                int n = 0;
-                foreach (Controller c in m_controllers)
-                {
-                    if (c.type == ControllerType.Joystick)
-                    {
-                        n++;
-                    }
-                }
-                return n;
-            }
-        }
-
         public IList<Joystick> Joysticks
         {
             get
@@ -77,15 +51,6 @@ namespace Rewired
             if (controller != null && !m_controllers.Contains(controller))
             {
                 m_controllers.Add(controller);
-            }
-        }
-
-        public void RemoveController(Controller controller)
-        {
-            m_controllers.Remove(controller);
-            if (m_lastActive == controller)
-            {
-                m_lastActive = null;
             }
         }
 

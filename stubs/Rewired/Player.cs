@@ -1,6 +1,6 @@
-// Stand-in for the Rewired input package's Player: holds this frame's and last frame's button and
-// axis values per action id. A host or test sets them with SetButton / SetAxis; the game reads them
-// with GetButton, GetButtonDown, GetButtonUp, GetAxis and GetAxis2D.
+// Stand-in for the Rewired input package's Player: holds this frame's button and axis values and
+// last frame's button values per action id. A host or test sets them with SetButton / SetAxis; the
+// game reads them with GetButton, GetButtonDown, GetButtonUp, GetAxis and GetAxis2D.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,7 +11,6 @@ namespace Rewired
         private readonly Dictionary<int, bool> m_buttons = new Dictionary<int, bool>();
         private readonly Dictionary<int, bool> m_buttonsPrev = new Dictionary<int, bool>();
         private readonly Dictionary<int, float> m_axes = new Dictionary<int, float>();
-        private readonly Dictionary<int, float> m_axesPrev = new Dictionary<int, float>();
         private readonly ControllerHelper m_controllers;
 
         public Player(int id, string name)
@@ -57,25 +56,13 @@ namespace Rewired
             m_axes[yActionId] = value.y;
         }
 
-        /// Releases every button and zeroes every axis (the previous frame's values stay).
-        public void ClearInput()
-        {
-            m_buttons.Clear();
-            m_axes.Clear();
-        }
-
-        /// Moves this frame's values into last frame's; ReInput.EndFrame calls it for every player.
+        /// Copies this frame's button values into last frame's; ReInput.EndFrame calls it for every player.
         public void EndFrame()
         {
             m_buttonsPrev.Clear();
             foreach (KeyValuePair<int, bool> kv in m_buttons)
             {
                 m_buttonsPrev[kv.Key] = kv.Value;
-            }
-            m_axesPrev.Clear();
-            foreach (KeyValuePair<int, float> kv in m_axes)
-            {
-                m_axesPrev[kv.Key] = kv.Value;
             }
         }
 
@@ -96,36 +83,14 @@ namespace Rewired
             return !Read(m_buttons, actionId) && Read(m_buttonsPrev, actionId);
         }
 
-        public bool GetButtonPrev(int actionId)
-        {
-            return Read(m_buttonsPrev, actionId);
-        }
-
         public float GetAxis(int actionId)
         {
             return Read(m_axes, actionId);
         }
 
-        public float GetAxisPrev(int actionId)
-        {
-            return Read(m_axesPrev, actionId);
-        }
-
         public Vector2 GetAxis2D(int xActionId, int yActionId)
         {
             return new Vector2(Read(m_axes, xActionId), Read(m_axes, yActionId));
-        }
-
-        public bool GetAnyButton()
-        {
-            foreach (bool b in m_buttons.Values)
-            {
-                if (b)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         private static bool Read(Dictionary<int, bool> values, int actionId)

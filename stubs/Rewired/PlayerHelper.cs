@@ -13,17 +13,7 @@ namespace Rewired
             GetPlayer(0);
         }
 
-        public int playerCount
-        {
-            get { return m_players.Count; }
-        }
-
         public IList<Player> AllPlayers
-        {
-            get { return m_players; }
-        }
-
-        public IList<Player> Players
         {
             get { return m_players; }
         }

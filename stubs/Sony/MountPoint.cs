@@ -13,7 +13,5 @@ namespace Sony.PS4.SaveData.Mounting
         public string DirName { get; private set; }
 
         public string PathName { get; private set; }
-
-        public bool IsMounted { get; set; }
     }
 }

@@ -1,11 +1,10 @@
 // Stand-in for the Wingrove audio package's ActiveCue: a handle to a started cue. It keeps the event
-// that started it, its voice and the playback position the game sets; nothing is heard.
+// that started it and its voice; nothing is heard, so the playback position the game sets is not
+// kept.
 namespace WingroveAudio
 {
     public class ActiveCue
     {
-        private float m_timeNormalised;
-
         public ActiveCue(string eventName, IWingroveAudioVoice target)
         {
             EventName = eventName;
@@ -21,12 +20,6 @@ namespace WingroveAudio
 
         public void SetTimeNormalised(float time)
         {
-            m_timeNormalised = time;
-        }
-
-        public float GetTimeNormalised()
-        {
-            return m_timeNormalised;
         }
 
         public void Stop()

@@ -68,12 +68,6 @@ namespace WingroveAudio
             GlobalParameterValues.Clear();
         }
 
-        /// True if an event with this name has been posted since the last ClearLog.
-        public static bool WasPosted(string eventName)
-        {
-            return PostedEventNames.Contains(eventName);
-        }
-
         private void Awake()
         {
             s_instance = this;

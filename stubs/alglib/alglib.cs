@@ -56,11 +56,6 @@ public class alglib
         s.maxits = Math.Max(0, maxits);
     }
 
-    public static void clusterizersetseed(clusterizerstate s, int seed)
-    {
-        s.seed = seed;
-    }
-
     public static void clusterizerrunkmeans(clusterizerstate s, int k, out kmeansreport rep)
     {
         rep = new kmeansreport();

@@ -1,13 +1,11 @@
-// Stand-in for the 2D Toolkit package's tk2dCameraAnchor: keeps the camera it anchors to and its
-// anchor point and offset; it does not move anything.
+// Stand-in for the 2D Toolkit package's tk2dCameraAnchor: keeps the camera it anchors to; it does
+// not move anything.
 using UnityEngine;
 
 public class tk2dCameraAnchor : MonoBehaviour
 {
     [SerializeField]
     private Camera _anchorCamera;
-
-    public Vector2 AnchorOffsetPixels;
 
     public Camera AnchorCamera
     {

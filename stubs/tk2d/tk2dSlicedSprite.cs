@@ -1,16 +1,11 @@
 // Stand-in for the 2D Toolkit package's tk2dSlicedSprite: a nine-sliced sprite that also keeps its
-// dimensions (in pixels) and border sizes.
+// dimensions (in pixels).
 using UnityEngine;
 
 public class tk2dSlicedSprite : tk2dBaseSprite
 {
     [SerializeField]
     private Vector2 _dimensions = new Vector2(50f, 50f);
-
-    public float borderTop;
-    public float borderBottom;
-    public float borderLeft;
-    public float borderRight;
 
     public Vector2 dimensions
     {

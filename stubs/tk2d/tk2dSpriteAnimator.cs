@@ -1,5 +1,5 @@
-// Stand-in for the 2D Toolkit package's tk2dSpriteAnimator: keeps whether its clip is playing, the
-// current frame and the clip's frame rate; frames are not advanced.
+// Stand-in for the 2D Toolkit package's tk2dSpriteAnimator: keeps whether its clip is playing and
+// the clip's frame rate; frames are not advanced.
 using UnityEngine;
 
 public class tk2dSpriteAnimator : MonoBehaviour
@@ -8,7 +8,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     private float m_clipFps = 30f;
 
     private bool m_playing;
-    private int m_frame;
 
     public float ClipFps
     {
@@ -19,11 +18,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public bool Playing
     {
         get { return m_playing; }
-    }
-
-    public int CurrentFrame
-    {
-        get { return m_frame; }
     }
 
     public void Play()
@@ -39,6 +33,5 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public void StopAndResetFrame()
     {
         m_playing = false;
-        m_frame = 0;
     }
 }

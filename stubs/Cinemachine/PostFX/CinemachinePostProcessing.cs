@@ -9,9 +9,5 @@ namespace Cinemachine.PostFX
     public class CinemachinePostProcessing : MonoBehaviour
     {
         public PostProcessProfile m_Profile;
-
-        public bool m_FocusTracksTarget;
-
-        public float m_FocusOffset;
     }
 }

@@ -141,10 +141,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return s_live.OfType<GameObject>().Where(g => !g.m_destroyed && !g.IsPrefabAsset && g.activeInHierarchy && g.tag == tag).ToArray();

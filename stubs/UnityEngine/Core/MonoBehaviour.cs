@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             Coroutine c = new Coroutine(this, routine);
@@ -60,12 +58,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            StartCoroutine(InvokeLater(methodName, time, -1.0f));
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            StartCoroutine(InvokeLater(methodName, time, repeatRate));
+            StartCoroutine(InvokeLater(methodName, time));
         }
 
         public void CancelInvoke()
@@ -78,23 +71,12 @@ namespace UnityEngine
             foreach (Coroutine c in m_coroutines.ToArray()) if (c.m_invokeName == methodName) c.Stop();
         }
 
-        public bool IsInvoking(string methodName)
-        {
-            foreach (Coroutine c in m_coroutines) if (c.m_invokeName == methodName && !c.IsDone) return true;
-            return false;
-        }
-
-        private IEnumerator InvokeLater(string methodName, float time, float repeatRate)
+        private IEnumerator InvokeLater(string methodName, float time)
         {
             m_coroutines[m_coroutines.Count - 1].m_invokeName = methodName;
             if (time > 0.0f) yield return new WaitForSeconds(time);
             else yield return null;
-            do
-            {
-                Lifecycle.Invoke(this, methodName, null);
-                if (repeatRate < 0.0f) yield break;
-                yield return new WaitForSeconds(repeatRate);
-            } while (true);
+            Lifecycle.Invoke(this, methodName, null);
         }
 
         public static void print(object message) { Debug.Log(message); }

@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() { return m_instanceId; }
 
         public override int GetHashCode() { return m_instanceId; }
@@ -141,19 +139,5 @@ namespace UnityEngine
             if (g != null) return g.activeInHierarchy && !g.IsPrefabAsset;
             return true;
         }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 }

@@ -47,18 +47,6 @@ namespace UnityEngine
             return AddKey(new Keyframe(time, value));
         }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_keys.RemoveAt(index);
-            int newIndex = AddKey(key);
-            return newIndex;
-        }
-
-        public void RemoveKey(int index)
-        {
-            m_keys.RemoveAt(index);
-        }
-
         public float Evaluate(float time)
         {
             int count = m_keys.Count;
@@ -94,14 +82,6 @@ namespace UnityEngine
             return new AnimationCurve(
                 new Keyframe(timeStart, valueStart, 0f, slope),
                 new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, 0f),
-                new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value)

@@ -29,12 +29,6 @@ namespace UnityEngine
             set { m_alphaKeys = SortAlphas(value); }
         }
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            m_colorKeys = SortColors(colorKeys);
-            m_alphaKeys = SortAlphas(alphaKeys);
-        }
-
         private static GradientColorKey[] SortColors(GradientColorKey[] keys)
         {
             GradientColorKey[] copy = keys == null ? new GradientColorKey[0] : (GradientColorKey[])keys.Clone();

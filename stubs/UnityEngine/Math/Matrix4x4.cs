@@ -93,32 +93,9 @@ namespace UnityEngine
             }
         }
 
-        public bool isIdentity { get { return Equals(identity); } }
-
         public Vector4 GetColumn(int index)
         {
             return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        }
-
-        public Vector4 GetRow(int index)
-        {
-            return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        }
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x;
-            this[index, 1] = row.y;
-            this[index, 2] = row.z;
-            this[index, 3] = row.w;
         }
 
         public Vector3 GetPosition() { return new Vector3(m03, m13, m23); }
@@ -222,46 +199,11 @@ namespace UnityEngine
             return m;
         }
 
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 t = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                {
-                    for (int c = 0; c < 4; c++) t[r, c] = this[c, r];
-                }
-                return t;
-            }
-        }
-
-        public static Matrix4x4 Transpose(Matrix4x4 m) { return m.transpose; }
-
-        public float determinant
-        {
-            get
-            {
-                double det;
-                Invert(this, out det);
-                return (float)det;
-            }
-        }
-
-        public static float Determinant(Matrix4x4 m) { return m.determinant; }
-
         public Matrix4x4 inverse { get { return Inverse(this); } }
 
-        // Returns zero for a singular matrix, as Unity does.
+        // Returns zero for a singular matrix, as Unity does. Gauss-Jordan elimination with partial
+        // pivoting, in double precision.
         public static Matrix4x4 Inverse(Matrix4x4 m)
-        {
-            double det;
-            return Invert(m, out det);
-        }
-
-        // Gauss-Jordan elimination with partial pivoting, in double precision.
-        private static Matrix4x4 Invert(Matrix4x4 m, out double det)
         {
             double[,] a = new double[4, 8];
             for (int r = 0; r < 4; r++)
@@ -269,7 +211,6 @@ namespace UnityEngine
                 for (int c = 0; c < 4; c++) a[r, c] = m[r, c];
                 a[r, 4 + r] = 1.0;
             }
-            det = 1.0;
             for (int col = 0; col < 4; col++)
             {
                 int pivot = col;
@@ -277,11 +218,7 @@ namespace UnityEngine
                 {
                     if (Math.Abs(a[r, col]) > Math.Abs(a[pivot, col])) pivot = r;
                 }
-                if (a[pivot, col] == 0.0)
-                {
-                    det = 0.0;
-                    return zero;
-                }
+                if (a[pivot, col] == 0.0) return zero;
                 if (pivot != col)
                 {
                     for (int c = 0; c < 8; c++)
@@ -290,10 +227,8 @@ namespace UnityEngine
                         a[col, c] = a[pivot, c];
                         a[pivot, c] = tmp;
                     }
-                    det = -det;
                 }
                 double p = a[col, col];
-                det *= p;
                 for (int c = 0; c < 8; c++) a[col, c] /= p;
                 for (int r = 0; r < 4; r++)
                 {

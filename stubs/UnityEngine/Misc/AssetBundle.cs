@@ -32,12 +32,6 @@ namespace UnityEngine
             s_registered[Key(filePath)] = bundle;
         }
 
-        // Host-facing: forgets every registered bundle.
-        public static void ClearRegistered()
-        {
-            s_registered.Clear();
-        }
-
         private static string Key(string filePath)
         {
             try
@@ -63,13 +57,9 @@ namespace UnityEngine
             return new AssetBundleCreateRequest(LoadFromFile(path));
         }
 
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
-
         public void Unload(bool unloadAllLoadedObjects) { }
 
         public bool Contains(string name) { return IndexOf(name, typeof(Object)) >= 0; }
-
-        public string[] GetAllAssetNames() { return m_assetNames.ToArray(); }
 
         // Matches the full asset name or its file name without extension, ignoring case.
         private static bool NameMatches(string assetName, string wanted)

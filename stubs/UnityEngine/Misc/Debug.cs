@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         private static void Write(string kind, object message, Object context)
         {
             string text = message == null ? "Null" : message.ToString();

@@ -80,13 +80,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return s_keys.Contains(key) && !s_keysPrev.Contains(key); }
 
-        public static bool GetKeyUp(KeyCode key) { return !s_keys.Contains(key) && s_keysPrev.Contains(key); }
-
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         public static bool GetButton(string buttonName) { return s_buttons.Contains(buttonName); }
 
@@ -98,26 +92,6 @@ namespace UnityEngine
         {
             float value;
             return s_axes.TryGetValue(axisName, out value) ? value : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
-        public static bool anyKey { get { return s_keys.Count > 0 || s_buttons.Count > 0; } }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (KeyCode k in s_keys)
-                {
-                    if (!s_keysPrev.Contains(k)) return true;
-                }
-                foreach (string b in s_buttons)
-                {
-                    if (!s_buttonsPrev.Contains(b)) return true;
-                }
-                return false;
-            }
         }
     }
 }

@@ -34,12 +34,6 @@ namespace UnityEngine
             s_names[layer] = string.IsNullOrEmpty(layerName) ? null : layerName;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31) return "";
-            return s_names[layer] ?? "";
-        }
-
         // -1 when no layer has the name.
         public static int NameToLayer(string layerName)
         {

@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public bool isKinematic { get; set; }
 
-        public bool useGravity { get; set; } = true;
-
         public float mass { get; set; } = 1f;
 
         // The velocity change one physics step of this force would make.

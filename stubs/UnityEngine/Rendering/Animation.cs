@@ -27,10 +27,6 @@ namespace UnityEngine
 
         public WrapMode wrapMode { get; set; } = WrapMode.Default;
 
-        public bool animatePhysics { get; set; }
-
-        public AnimationCullingType cullingType { get; set; } = AnimationCullingType.AlwaysAnimate;
-
         public Bounds localBounds { get; set; }
 
         public bool isPlaying
@@ -172,14 +168,6 @@ namespace UnityEngine
 
         public void RemoveClip(string clipName) { m_states.RemoveAll(s => s.name == clipName); }
 
-        public AnimationClip GetClip(string name)
-        {
-            AnimationState state = Find(name);
-            return state != null ? state.clip : null;
-        }
-
-        public int GetClipCount() { return m_states.Count; }
-
         public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states).GetEnumerator(); }
     }
 
@@ -187,11 +175,5 @@ namespace UnityEngine
     {
         StopSameLayer = 0,
         StopAll = 4
-    }
-
-    public enum AnimationCullingType
-    {
-        AlwaysAnimate = 0,
-        BasedOnRenderers = 1
     }
 }

@@ -12,13 +12,9 @@ namespace UnityEngine
 
         public float length { get { return m_length; } }
 
-        public float frameRate { get; set; } = 60f;
-
         public WrapMode wrapMode { get; set; } = WrapMode.Default;
 
         public bool legacy { get; set; }
-
-        public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
 
         public bool empty { get { return m_curves.Count == 0; } }
 
@@ -37,15 +33,7 @@ namespace UnityEngine
             }
         }
 
-        public void ClearCurves()
-        {
-            m_curves.Clear();
-            m_length = 0f;
-        }
-
         public void SampleAnimation(GameObject go, float time) { }
-
-        public void EnsureQuaternionContinuity() { }
     }
 
     public enum WrapMode

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's AnimationState: one clip's playback inside an Animation
-// component (time, speed, weight, whether it is enabled). AnimationBlendMode goes with it.
+// component (time, speed, weight, whether it is enabled).
 namespace UnityEngine
 {
     public sealed class AnimationState
@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public WrapMode wrapMode { get; set; }
 
-        public AnimationBlendMode blendMode { get; set; }
-
         public bool enabled
         {
             get { m_owner.Advance(); return m_enabled; }
@@ -48,12 +46,6 @@ namespace UnityEngine
         {
             get { float l = length; return l > 0f ? time / l : 0f; }
             set { time = value * length; }
-        }
-
-        public float normalizedSpeed
-        {
-            get { float l = length; return l > 0f ? speed / l : 0f; }
-            set { speed = value * length; }
         }
 
         internal bool Enabled { get { return m_enabled; } set { m_enabled = value; } }
@@ -73,11 +65,5 @@ namespace UnityEngine
                 m_time = 0f;
             }
         }
-    }
-
-    public enum AnimationBlendMode
-    {
-        Blend = 0,
-        Additive = 1
     }
 }

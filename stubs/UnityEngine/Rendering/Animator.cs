@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's Animator: keeps parameters (by name and by hash), layer weights
-// and the state last played on each layer, so the game can set and read them back. With a
+// Stand-in for the Unity engine's Animator: keeps parameters (by name and by hash) and the state
+// last played on each layer, so the game can set and read them back. With a
 // RuntimeAnimatorController that a host has filled with states (AnimatorControllerGraph.cs) it runs
 // that state machine once a frame (EngineLoop): transitions, triggers used up, StateMachineBehaviour
 // enter/exit calls, state times and animation events; no pose is animated. Without one there is no
@@ -19,7 +19,6 @@ namespace UnityEngine
         private Dictionary<int, int> m_integers = new Dictionary<int, int>();
         private Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
         private List<string> m_layerNames = new List<string> { c_baseLayer };
-        private List<float> m_layerWeights = new List<float> { 1f };
         private List<AnimatorStateInfo> m_states = new List<AnimatorStateInfo> { new AnimatorStateInfo() };
         private List<int> m_triggers = new List<int>();
         private RuntimeAnimatorController m_controller;
@@ -28,11 +27,7 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
 
-        public bool applyRootMotion { get; set; }
-
         public AnimatorUpdateMode updateMode { get; set; } = AnimatorUpdateMode.Normal;
-
-        public AnimatorCullingMode cullingMode { get; set; } = AnimatorCullingMode.AlwaysAnimate;
 
         // A controller's layers replace the known layers; each starts in its default state next step.
         public RuntimeAnimatorController runtimeAnimatorController
@@ -43,25 +38,10 @@ namespace UnityEngine
                 m_controller = value;
                 if (value == null) return;
                 m_layerNames = value.m_layers.ConvertAll(l => l.name);
-                m_layerWeights = value.m_layers.ConvertAll(l => l.defaultWeight);
                 m_states = value.m_layers.ConvertAll(l => new AnimatorStateInfo());
                 m_current = value.m_layers.ConvertAll(l => -1).ToArray();
             }
         }
-
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
-
-        public bool fireEvents { get; set; } = true;
-
-        public bool logWarnings { get; set; } = true;
-
-        public bool isInitialized { get { return true; } }
-
-        public bool isHuman { get { return false; } }
-
-        public bool hasBoundPlayables { get { return false; } }
-
-        public int layerCount { get { return m_layerNames.Count; } }
 
         // The CRC-32 of the name's UTF-8 bytes, as Unity computes it.
         public static int StringToHash(string name)
@@ -140,26 +120,15 @@ namespace UnityEngine
             int index = m_layerNames.IndexOf(layerName);
             if (index >= 0 || m_controller != null) return index;
             m_layerNames.Add(layerName);
-            m_layerWeights.Add(0f);
             m_states.Add(new AnimatorStateInfo());
             return m_layerNames.Count - 1;
         }
 
-        public string GetLayerName(int layerIndex)
-        {
-            return layerIndex >= 0 && layerIndex < m_layerNames.Count ? m_layerNames[layerIndex] : null;
-        }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            return layerIndex >= 0 && layerIndex < m_layerWeights.Count ? m_layerWeights[layerIndex] : 0f;
-        }
-
+        // Makes the layer known; the weight is not kept, as nothing reads it back.
         public void SetLayerWeight(int layerIndex, float weight)
         {
             if (layerIndex < 0 || (m_controller != null && layerIndex >= m_layerNames.Count)) return;
             while (m_layerNames.Count <= layerIndex) GetLayerIndex("Layer " + m_layerNames.Count);
-            m_layerWeights[layerIndex] = weight;
         }
 
         // States -----------------------------------------------------------------------------
@@ -248,16 +217,6 @@ namespace UnityEngine
             return layerIndex >= 0 && layerIndex < m_states.Count ? m_states[layerIndex] : new AnimatorStateInfo();
         }
 
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-
-        public bool IsInTransition(int layerIndex) { return false; }
-
-        public bool HasState(int layerIndex, int stateID)
-        {
-            AnimatorStateInfo info = GetCurrentAnimatorStateInfo(layerIndex);
-            return stateID != 0 && (info.fullPathHash == stateID || info.shortNameHash == stateID);
-        }
-
         // Moves each layer's current state on by deltaTime (states last one second; a controller's
         // states last their length and run the state machine).
         public void Update(float deltaTime)
@@ -274,17 +233,6 @@ namespace UnityEngine
                 info.normalizedTime += deltaTime * speed * info.speed / (info.length > 0f ? info.length : 1f);
                 m_states[i] = info;
             }
-        }
-
-        // Forgets parameter values and played states.
-        public void Rebind()
-        {
-            m_floats.Clear();
-            m_integers.Clear();
-            m_bools.Clear();
-            m_triggers.Clear();
-            for (int i = 0; i < m_states.Count; ++i) m_states[i] = new AnimatorStateInfo();
-            for (int i = 0; i < m_current.Length; ++i) m_current[i] = -1;
         }
 
         // The state machine ---------------------------------------------------------------------
@@ -413,12 +361,5 @@ namespace UnityEngine
         Normal = 0,
         AnimatePhysics = 1,
         UnscaledTime = 2
-    }
-
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
     }
 }

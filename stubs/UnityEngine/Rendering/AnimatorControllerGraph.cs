@@ -11,15 +11,12 @@ namespace UnityEngine
         internal readonly List<AnimatorControllerState> m_states = new List<AnimatorControllerState>();
         internal readonly List<AnimatorControllerTransition> m_transitions = new List<AnimatorControllerTransition>();
 
-        internal AnimatorControllerLayer(string name, float defaultWeight)
+        internal AnimatorControllerLayer(string name)
         {
             this.name = name;
-            this.defaultWeight = defaultWeight;
         }
 
         public string name { get; private set; }
-
-        public float defaultWeight { get; set; }
 
         /// The state the layer starts in; the first state added unless set.
         public AnimatorControllerState defaultState { get; set; }

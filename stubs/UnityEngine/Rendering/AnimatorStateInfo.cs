@@ -37,7 +37,5 @@ namespace UnityEngine
             int hash = Animator.StringToHash(name);
             return (hash == m_fullPath || hash == m_shortName) && m_fullPath != 0;
         }
-
-        public bool IsTag(string tag) { return Animator.StringToHash(tag) == m_tag; }
     }
 }

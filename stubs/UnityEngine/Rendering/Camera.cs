@@ -61,8 +61,6 @@ namespace UnityEngine
 
         public static Camera[] allCameras { get { return Live().ToArray(); } }
 
-        public static int allCamerasCount { get { return Live().Count(); } }
-
         public static int GetAllCameras(Camera[] cameras)
         {
             Camera[] all = allCameras;
@@ -94,14 +92,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return (int)Math.Round(pixelRect.width); } }
-
-        public int pixelHeight { get { return (int)Math.Round(pixelRect.height); } }
-
-        public int scaledPixelWidth { get { return pixelWidth; } }
-
-        public int scaledPixelHeight { get { return pixelHeight; } }
-
         // Width over height of the view, unless set explicitly (until ResetAspect).
         public float aspect
         {
@@ -130,8 +120,6 @@ namespace UnityEngine
 
         public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
-        public void ResetWorldToCameraMatrix() { m_worldToCamera = null; }
-
         public Matrix4x4 projectionMatrix
         {
             get
@@ -141,8 +129,6 @@ namespace UnityEngine
             }
             set { m_projection = value; }
         }
-
-        public void ResetProjectionMatrix() { m_projection = null; }
 
         private Matrix4x4 Perspective()
         {

@@ -8,12 +8,6 @@ namespace UnityEngine
     {
         private static float[] s_environmentData;
 
-        public static float indirectScale { get; set; } = 1f;
-
-        public static float updateThreshold { get; set; } = 1f;
-
-        public static bool synchronousMode { get; set; }
-
         // Unity wants six cube faces of RGBA values, 1536 floats.
         public static void SetEnvironmentData(float[] input)
         {
@@ -23,7 +17,5 @@ namespace UnityEngine
         }
 
         public static void UpdateEnvironment() { }
-
-        public static void UpdateMaterials(Renderer renderer) { }
     }
 }

@@ -8,14 +8,6 @@ namespace UnityEngine
 
         public static void EndArea() { }
 
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-
-        public static void EndHorizontal() { }
-
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-
-        public static void EndVertical() { }
-
         public static void Label(string text, params GUILayoutOption[] options) { }
 
         public static void Label(Texture image, params GUILayoutOption[] options) { }
@@ -26,21 +18,11 @@ namespace UnityEngine
 
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
 
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
-
         public static void Space(float pixels) { }
-
-        public static void FlexibleSpace() { }
 
         public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
 
         public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
-
-        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
-
-        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
     }
 
     public sealed class GUILayoutOption

@@ -10,19 +10,11 @@ namespace UnityEngine
 
         public float intensity { get; set; } = 1f;
 
-        public float bounceIntensity { get; set; } = 1f;
-
         public float range { get; set; } = 10f;
-
-        public float spotAngle { get; set; } = 30f;
 
         public LightShadows shadows { get; set; } = LightShadows.None;
 
-        public float shadowStrength { get; set; } = 1f;
-
         public int cullingMask { get; set; } = -1;
-
-        public Texture cookie { get; set; }
     }
 
     public enum LightType

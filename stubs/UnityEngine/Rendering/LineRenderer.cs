@@ -36,10 +36,6 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public int numCapVertices { get; set; }
-
-        public int numCornerVertices { get; set; }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= m_positions.Count)
@@ -65,14 +61,6 @@ namespace UnityEngine
             if (positions == null) return;
             int count = Math.Min(positions.Length, m_positions.Count);
             for (int i = 0; i < count; ++i) m_positions[i] = positions[i];
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            if (positions == null) return 0;
-            int count = Math.Min(positions.Length, m_positions.Count);
-            for (int i = 0; i < count; ++i) positions[i] = m_positions[i];
-            return count;
         }
 
         internal override Bounds ComputeBounds()

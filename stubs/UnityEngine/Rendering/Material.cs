@@ -12,7 +12,6 @@ namespace UnityEngine
         private MaterialProperties m_properties = new MaterialProperties();
         private List<string> m_keywords = new List<string>();
         private Shader m_shader;
-        private int m_renderQueue = -1;
 
         // Instance id of the renderer that made this material as its own copy, or 0.
         internal int m_instanceOwner;
@@ -30,7 +29,6 @@ namespace UnityEngine
             if (source == null) return;
             name = source.name;
             m_shader = source.m_shader;
-            m_renderQueue = source.m_renderQueue;
             m_properties = new MaterialProperties(source.m_properties);
             m_keywords = new List<string>(source.m_keywords);
             enableInstancing = source.enableInstancing;
@@ -38,17 +36,11 @@ namespace UnityEngine
 
         public Shader shader { get { return m_shader; } set { m_shader = value; } }
 
-        public int renderQueue { get { return m_renderQueue < 0 ? 2000 : m_renderQueue; } set { m_renderQueue = value; } }
-
         public bool enableInstancing { get; set; }
-
-        public string[] shaderKeywords { get { return m_keywords.ToArray(); } set { m_keywords = new List<string>(value ?? new string[0]); } }
 
         public Color color { get { return GetColor(s_colorId); } set { SetColor(s_colorId, value); } }
 
         public Texture mainTexture { get { return GetTexture(s_mainTexId); } set { SetTexture(s_mainTexId, value); } }
-
-        public Vector2 mainTextureOffset { get { return GetTextureOffset(s_mainTexId); } set { SetTextureOffset(s_mainTexId, value); } }
 
         public Vector2 mainTextureScale { get { return GetTextureScale(s_mainTexId); } set { SetTextureScale(s_mainTexId, value); } }
 
@@ -100,12 +92,5 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) { if (!m_keywords.Contains(keyword)) m_keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_keywords.Remove(keyword); }
         public bool IsKeywordEnabled(string keyword) { return m_keywords.Contains(keyword); }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            if (mat == null) return;
-            m_properties = new MaterialProperties(mat.m_properties);
-            m_keywords = new List<string>(mat.m_keywords);
-        }
     }
 }

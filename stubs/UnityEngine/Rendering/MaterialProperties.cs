@@ -43,15 +43,6 @@ namespace UnityEngine
             m_scales.Clear();
         }
 
-        public bool IsEmpty
-        {
-            get
-            {
-                return m_colors.Count == 0 && m_floats.Count == 0 && m_vectors.Count == 0 && m_matrices.Count == 0
-                    && m_textures.Count == 0 && m_offsets.Count == 0 && m_scales.Count == 0;
-            }
-        }
-
         public bool Has(int id)
         {
             return m_colors.ContainsKey(id) || m_floats.ContainsKey(id) || m_vectors.ContainsKey(id) || m_matrices.ContainsKey(id)

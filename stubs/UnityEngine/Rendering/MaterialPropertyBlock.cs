@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         internal MaterialProperties m_properties = new MaterialProperties();
 
-        public bool isEmpty { get { return m_properties.IsEmpty; } }
-
         public void Clear() { m_properties.Clear(); }
 
         public void SetColor(string name, Color value) { m_properties.SetColor(Shader.PropertyToID(name), value); }

@@ -4,8 +4,6 @@ namespace UnityEngine
 {
     public class MeshRenderer : Renderer
     {
-        public Mesh additionalVertexStreams { get; set; }
-
         internal override bool TryGetLocalBounds(out Bounds local)
         {
             MeshFilter filter = gameObject != null ? gameObject.GetComponent<MeshFilter>() : null;

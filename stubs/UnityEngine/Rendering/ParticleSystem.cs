@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's ParticleSystem: keeps its module settings, whether it is playing
-// or emitting, and how many particles it holds (Emit adds them, up to main.maxParticles; clearing
+// Stand-in for the Unity engine's ParticleSystem: keeps its module settings, whether it is playing,
+// and how many particles it holds (Emit adds them, up to main.maxParticles; clearing
 // removes them). No particle moves or dies. Play, Stop and Clear include child systems by default.
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,6 @@ namespace UnityEngine
         // Playing starts out on, as with Unity's default "play on awake".
         private bool m_playing = true;
         private bool m_paused;
-        private bool m_emitting = true;
         private int m_particleCount;
         private float m_time;
 
@@ -24,19 +23,7 @@ namespace UnityEngine
 
         public bool isPlaying { get { return m_playing && !m_paused; } }
 
-        public bool isPaused { get { return m_paused; } }
-
-        public bool isStopped { get { return !m_playing && !m_paused && m_particleCount == 0; } }
-
-        public bool isEmitting { get { return m_playing && !m_paused && m_emitting; } }
-
-        public int particleCount { get { return m_particleCount; } }
-
         public float time { get { return m_time; } set { m_time = value; } }
-
-        public bool useAutoRandomSeed { get; set; } = true;
-
-        public uint randomSeed { get; set; }
 
         private IEnumerable<ParticleSystem> Systems(bool withChildren)
         {
@@ -53,7 +40,6 @@ namespace UnityEngine
                 if (!ps.m_playing) ps.m_time = 0f;
                 ps.m_playing = true;
                 ps.m_paused = false;
-                ps.m_emitting = true;
             }
         }
 
@@ -78,7 +64,6 @@ namespace UnityEngine
             {
                 ps.m_playing = false;
                 ps.m_paused = false;
-                ps.m_emitting = false;
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) ps.m_particleCount = 0;
             }
         }

@@ -44,13 +44,9 @@ namespace UnityEngine
             public bool loop { get { return S.loop; } set { S.loop = value; } }
             public bool prewarm { get { return S.prewarm; } set { S.prewarm = value; } }
             public MinMaxCurve startDelay { get { return S.startDelay; } set { S.startDelay = value; } }
-            public float startDelayMultiplier { get { return S.startDelay.curveMultiplier; } set { S.startDelay.curveMultiplier = value; } }
             public MinMaxCurve startLifetime { get { return S.startLifetime; } set { S.startLifetime = value; } }
-            public float startLifetimeMultiplier { get { return S.startLifetime.curveMultiplier; } set { S.startLifetime.curveMultiplier = value; } }
             public MinMaxCurve startSpeed { get { return S.startSpeed; } set { S.startSpeed = value; } }
-            public float startSpeedMultiplier { get { return S.startSpeed.curveMultiplier; } set { S.startSpeed.curveMultiplier = value; } }
             public MinMaxCurve startSize { get { return S.startSize; } set { S.startSize = value; } }
-            public float startSizeMultiplier { get { return S.startSize.curveMultiplier; } set { S.startSize.curveMultiplier = value; } }
             public MinMaxCurve startRotation { get { return S.startRotation; } set { S.startRotation = value; } }
             public MinMaxGradient startColor { get { return S.startColor; } set { S.startColor = value; } }
             public MinMaxCurve gravityModifier { get { return S.gravityModifier; } set { S.gravityModifier = value; } }
@@ -73,13 +69,10 @@ namespace UnityEngine
 
             public bool enabled { get { return S.enabled; } set { S.enabled = value; } }
             public MinMaxCurve rateOverTime { get { return S.rateOverTime; } set { S.rateOverTime = value; } }
-            public float rateOverTimeMultiplier { get { return S.rateOverTime.curveMultiplier; } set { S.rateOverTime.curveMultiplier = value; } }
             public MinMaxCurve rateOverDistance { get { return S.rateOverDistance; } set { S.rateOverDistance = value; } }
-            public float rateOverDistanceMultiplier { get { return S.rateOverDistance.curveMultiplier; } set { S.rateOverDistance.curveMultiplier = value; } }
         }
 
         // A number that may instead be a random pick between two numbers or a curve over time.
-        // For a constant, the multiplier is the constant itself, as in Unity.
         public struct MinMaxCurve
         {
             private ParticleSystemCurveMode m_mode;
@@ -131,21 +124,7 @@ namespace UnityEngine
 
             public ParticleSystemCurveMode mode { get { return m_mode; } set { m_mode = value; } }
             public float constant { get { return m_max; } set { m_max = value; } }
-            public float constantMin { get { return m_min; } set { m_min = value; } }
-            public float constantMax { get { return m_max; } set { m_max = value; } }
             public AnimationCurve curve { get { return m_curveMax; } set { m_curveMax = value; } }
-            public AnimationCurve curveMin { get { return m_curveMin; } set { m_curveMin = value; } }
-            public AnimationCurve curveMax { get { return m_curveMax; } set { m_curveMax = value; } }
-
-            public float curveMultiplier
-            {
-                get { return m_mode == ParticleSystemCurveMode.Constant ? m_max : m_multiplier; }
-                set
-                {
-                    if (m_mode == ParticleSystemCurveMode.Constant) m_max = value;
-                    else m_multiplier = value;
-                }
-            }
 
             // lerpFactor picks between the two values or curves; time is 0..1 through the system's duration.
             public float Evaluate(float time) { return Evaluate(time, 1f); }
@@ -169,58 +148,30 @@ namespace UnityEngine
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
 
-        // A colour that may instead be a random pick between two colours or a gradient.
+        // A colour that may instead be a gradient.
         public struct MinMaxGradient
         {
             private ParticleSystemGradientMode m_mode;
-            private Color m_colorMin;
-            private Color m_colorMax;
-            private Gradient m_gradientMin;
-            private Gradient m_gradientMax;
+            private Color m_color;
+            private Gradient m_gradient;
 
             public MinMaxGradient(Color color)
             {
                 m_mode = ParticleSystemGradientMode.Color;
-                m_colorMin = new Color(0f, 0f, 0f, 0f);
-                m_colorMax = color;
-                m_gradientMin = null;
-                m_gradientMax = null;
-            }
-
-            public MinMaxGradient(Color min, Color max)
-            {
-                m_mode = ParticleSystemGradientMode.TwoColors;
-                m_colorMin = min;
-                m_colorMax = max;
-                m_gradientMin = null;
-                m_gradientMax = null;
+                m_color = color;
+                m_gradient = null;
             }
 
             public MinMaxGradient(Gradient gradient)
             {
                 m_mode = ParticleSystemGradientMode.Gradient;
-                m_colorMin = new Color(0f, 0f, 0f, 0f);
-                m_colorMax = new Color(0f, 0f, 0f, 0f);
-                m_gradientMin = null;
-                m_gradientMax = gradient;
-            }
-
-            public MinMaxGradient(Gradient min, Gradient max)
-            {
-                m_mode = ParticleSystemGradientMode.TwoGradients;
-                m_colorMin = new Color(0f, 0f, 0f, 0f);
-                m_colorMax = new Color(0f, 0f, 0f, 0f);
-                m_gradientMin = min;
-                m_gradientMax = max;
+                m_color = new Color(0f, 0f, 0f, 0f);
+                m_gradient = gradient;
             }
 
             public ParticleSystemGradientMode mode { get { return m_mode; } set { m_mode = value; } }
-            public Color color { get { return m_colorMax; } set { m_colorMax = value; } }
-            public Color colorMin { get { return m_colorMin; } set { m_colorMin = value; } }
-            public Color colorMax { get { return m_colorMax; } set { m_colorMax = value; } }
-            public Gradient gradient { get { return m_gradientMax; } set { m_gradientMax = value; } }
-            public Gradient gradientMin { get { return m_gradientMin; } set { m_gradientMin = value; } }
-            public Gradient gradientMax { get { return m_gradientMax; } set { m_gradientMax = value; } }
+            public Color color { get { return m_color; } set { m_color = value; } }
+            public Gradient gradient { get { return m_gradient; } set { m_gradient = value; } }
 
             public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
 

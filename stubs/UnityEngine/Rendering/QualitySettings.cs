@@ -40,16 +40,6 @@ namespace UnityEngine
         public static Vector3 shadowCascade4Split { get; set; } = new Vector3(0.067f, 0.2f, 0.467f);
 
         public static int antiAliasing { get; set; }
-
-        public static int vSyncCount { get; set; } = 1;
-
-        public static int pixelLightCount { get; set; } = 4;
-
-        public static float lodBias { get; set; } = 1f;
-
-        public static int maximumLODLevel { get; set; }
-
-        public static int masterTextureLimit { get; set; }
     }
 
     public enum ShadowQuality

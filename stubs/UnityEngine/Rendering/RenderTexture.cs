@@ -2,14 +2,12 @@
 // It keeps a real pixel buffer (cleared to transparent black) so ReadPixels and Blit move real
 // values; nothing is rendered into it. RenderTextureFormat and RenderTextureReadWrite go with it.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class RenderTexture : Texture
     {
         private static RenderTexture s_active;
-        private static readonly List<RenderTexture> s_temporaryPool = new List<RenderTexture>();
 
         private Color[] m_pixels;
         private bool m_created;
@@ -55,10 +53,6 @@ namespace UnityEngine
 
         public bool useMipMap { get; set; }
 
-        public bool enableRandomWrite { get; set; }
-
-        public bool isPowerOfTwo { get; set; }
-
         public bool Create()
         {
             m_created = true;
@@ -74,10 +68,6 @@ namespace UnityEngine
             m_pixels = null;
         }
 
-        public void DiscardContents() { }
-
-        public void MarkRestoreExpected() { }
-
         public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 1); }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 1); }
@@ -86,30 +76,13 @@ namespace UnityEngine
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) { return GetTemporary(width, height, depthBuffer, format, readWrite, 1); }
 
-        // Reuses a released temporary of the same description when there is one.
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing)
         {
-            RenderTextureFormat wanted = format == RenderTextureFormat.Default ? RenderTextureFormat.ARGB32 : format;
-            for (int i = 0; i < s_temporaryPool.Count; ++i)
-            {
-                RenderTexture rt = s_temporaryPool[i];
-                if (rt && rt.m_width == width && rt.m_height == height && rt.depth == depthBuffer && rt.format == wanted && rt.antiAliasing == antiAliasing)
-                {
-                    s_temporaryPool.RemoveAt(i);
-                    return rt;
-                }
-            }
             RenderTexture created = new RenderTexture(width, height, depthBuffer, format, readWrite);
             created.antiAliasing = antiAliasing;
             created.name = "TempBuffer";
             created.Create();
             return created;
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-            if (temp == null || s_temporaryPool.Contains(temp)) return;
-            s_temporaryPool.Add(temp);
         }
 
         internal Color[] Pixels()

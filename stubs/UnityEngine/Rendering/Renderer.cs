@@ -1,34 +1,20 @@
 // Stand-in for the Unity engine's Renderer: the base of everything that would draw. Keeps its
 // materials and settings; `material` hands out this renderer's own copy of the shared material,
 // made on first use, while `sharedMaterial` is the asset itself. Nothing is drawn.
-using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
     public class Renderer : Component
     {
         private Material[] m_materials = new Material[0];
-        private MaterialPropertyBlock m_propertyBlock;
 
         public bool enabled { get; set; } = true;
 
         public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
 
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-
         public bool receiveShadows { get; set; } = true;
 
         public MotionVectorGenerationMode motionVectorGenerationMode { get; set; } = MotionVectorGenerationMode.Object;
-
-        public bool allowOcclusionWhenDynamic { get; set; } = true;
-
-        public int sortingOrder { get; set; }
-
-        public int sortingLayerID { get; set; }
-
-        public string sortingLayerName { get; set; } = "Default";
-
-        public int lightmapIndex { get; set; } = -1;
 
         public Matrix4x4 localToWorldMatrix { get { return transform.localToWorldMatrix; } }
 
@@ -82,24 +68,8 @@ namespace UnityEngine
             return copy;
         }
 
-        public bool HasPropertyBlock() { return m_propertyBlock != null && !m_propertyBlock.isEmpty; }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            if (properties == null)
-            {
-                m_propertyBlock = null;
-                return;
-            }
-            m_propertyBlock = new MaterialPropertyBlock();
-            m_propertyBlock.m_properties = new MaterialProperties(properties.m_properties);
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (dest == null) return;
-            dest.m_properties = m_propertyBlock == null ? new MaterialProperties() : new MaterialProperties(m_propertyBlock.m_properties);
-        }
+        // The block is not kept: nothing reads it back.
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
 
         // World-space box around what the renderer covers; a renderer with no shape is a point at
         // its position.

@@ -17,10 +17,4 @@ namespace UnityEngine.Rendering
         Flat = 3,
         Custom = 4
     }
-
-    public enum DefaultReflectionMode
-    {
-        Skybox = 0,
-        Custom = 1
-    }
 }

@@ -7,17 +7,10 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         private static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
-        private static readonly List<string> s_names = new List<string>();
         private static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
         private static readonly MaterialProperties s_globals = new MaterialProperties();
 
         internal Shader() { }
-
-        public bool isSupported { get { return true; } }
-
-        public int maximumLOD { get; set; } = -1;
-
-        public static int globalMaximumLOD { get; set; } = -1;
 
         // Ids start at 1 and are handed out in first-use order; the same name always gives the same id.
         public static int PropertyToID(string name)
@@ -26,16 +19,10 @@ namespace UnityEngine
             int id;
             if (!s_ids.TryGetValue(name, out id))
             {
-                s_names.Add(name);
-                id = s_names.Count;
+                id = s_ids.Count + 1;
                 s_ids[name] = id;
             }
             return id;
-        }
-
-        internal static string IdToName(int id)
-        {
-            return id >= 1 && id <= s_names.Count ? s_names[id - 1] : null;
         }
 
         // Any name is "found": the same Shader object is returned for the same name.

@@ -17,20 +17,7 @@ namespace UnityEngine
 
         public TextureWrapMode wrapMode { get; set; }
 
-        public TextureWrapMode wrapModeU { get { return wrapMode; } set { wrapMode = value; } }
-
-        public TextureWrapMode wrapModeV { get { return wrapMode; } set { wrapMode = value; } }
-
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-        public int anisoLevel { get; set; } = 1;
-
-        public float mipMapBias { get; set; }
-
-        public Vector2 texelSize
-        {
-            get { return new Vector2(m_width == 0 ? 0f : 1f / m_width, m_height == 0 ? 0f : 1f / m_height); }
-        }
 
         // Maps a coordinate outside 0..size-1 back inside, as sampling with this wrap mode would.
         internal static int Wrap(int i, int size, TextureWrapMode mode)

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         private Color[] m_pixels;
         private TextureFormat m_format;
-        private bool m_mipChain;
         private bool m_readable = true;
 
         private Texture2D() : this(1, 1) { }
@@ -24,38 +23,12 @@ namespace UnityEngine
             m_width = width;
             m_height = height;
             m_format = textureFormat;
-            m_mipChain = mipChain;
             m_pixels = new Color[width * height];
         }
 
         public TextureFormat format { get { return m_format; } }
 
-        public int mipmapCount
-        {
-            get
-            {
-                if (!m_mipChain) return 1;
-                int count = 1;
-                for (int size = Math.Max(m_width, m_height); size > 1; size /= 2) count++;
-                return count;
-            }
-        }
-
         public bool isReadable { get { return m_readable; } }
-
-        private static Texture2D s_white;
-        private static Texture2D s_black;
-
-        public static Texture2D whiteTexture { get { return s_white ?? (s_white = Filled(new Color(1f, 1f, 1f, 1f))); } }
-
-        public static Texture2D blackTexture { get { return s_black ?? (s_black = Filled(new Color(0f, 0f, 0f, 0f))); } }
-
-        private static Texture2D Filled(Color c)
-        {
-            Texture2D t = new Texture2D(4, 4);
-            for (int i = 0; i < t.m_pixels.Length; ++i) t.m_pixels[i] = c;
-            return t;
-        }
 
         // Rounds a colour to what this format can hold.
         private Color Store(Color c)
@@ -224,7 +197,6 @@ namespace UnityEngine
         public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
         {
             m_format = format;
-            m_mipChain = hasMipMap;
             return Resize(width, height);
         }
 

@@ -8,10 +8,6 @@ namespace UnityEngine
 
         public float time { get; set; } = 5f;
 
-        public float minVertexDistance { get; set; } = 0.1f;
-
-        public bool autodestruct { get; set; }
-
         public Color startColor { get; set; } = new Color(1f, 1f, 1f, 1f);
 
         public Color endColor { get; set; } = new Color(1f, 1f, 1f, 1f);

@@ -33,8 +33,6 @@ namespace UnityEngine.SceneManagement
                 .Where(g => !g.m_destroyed && !g.IsPrefabAsset && g.transform.parent == null && g.m_scene == me).ToArray();
         }
 
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-
         public bool Equals(Scene other) { return m_handle == other.m_handle; }
         public override bool Equals(object obj) { return obj is Scene && Equals((Scene)obj); }
         public override int GetHashCode() { return m_handle; }
@@ -97,30 +95,13 @@ namespace UnityEngine.SceneManagement
             return s;
         }
 
-        public static int sceneCount { get { return s_loaded.Count; } }
-
-        public static int sceneCountInBuildSettings { get { return s_buildScenes.Count; } }
-
         public static Scene GetActiveScene()
         {
             if (s_active.m_handle == 0) Reset("Boot");
             return s_active;
         }
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Scene old = s_active;
-            s_active = scene;
-            if (activeSceneChanged != null) activeSceneChanged(old, scene);
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index) { return s_loaded[index]; }
-
         public static Scene GetSceneByName(string name) { return s_loaded.FirstOrDefault(s => s.m_name == name); }
-
-        public static Scene GetSceneByBuildIndex(int index) { return s_loaded.FirstOrDefault(s => s.m_buildIndex == index); }
 
         private static string NameOf(int buildIndex)
         {

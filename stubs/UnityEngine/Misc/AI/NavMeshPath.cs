@@ -21,18 +21,5 @@ namespace UnityEngine.AI
             m_corners = points;
             status = pathStatus;
         }
-
-        public int GetCornersNonAlloc(Vector3[] results)
-        {
-            int n = System.Math.Min(results.Length, m_corners.Length);
-            System.Array.Copy(m_corners, results, n);
-            return n;
-        }
-
-        public void ClearCorners()
-        {
-            m_corners = new Vector3[0];
-            status = NavMeshPathStatus.PathInvalid;
-        }
     }
 }

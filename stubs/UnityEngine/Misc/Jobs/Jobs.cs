@@ -2,11 +2,6 @@
 // so every JobHandle is already complete.
 namespace Unity.Jobs
 {
-    public interface IJob
-    {
-        void Execute();
-    }
-
     public interface IJobParallelFor
     {
         void Execute(int index);
@@ -14,29 +9,11 @@ namespace Unity.Jobs
 
     public struct JobHandle
     {
-        public bool IsCompleted { get { return true; } }
-
         public void Complete() { }
 
         public static JobHandle CombineDependencies(JobHandle job0, JobHandle job1) { return new JobHandle(); }
 
         public static JobHandle CombineDependencies(JobHandle job0, JobHandle job1, JobHandle job2) { return new JobHandle(); }
-
-        public static void ScheduleBatchedJobs() { }
-    }
-
-    public static class IJobExtensions
-    {
-        public static JobHandle Schedule<T>(this T jobData, JobHandle dependsOn = default(JobHandle)) where T : struct, IJob
-        {
-            jobData.Execute();
-            return new JobHandle();
-        }
-
-        public static void Run<T>(this T jobData) where T : struct, IJob
-        {
-            jobData.Execute();
-        }
     }
 
     public static class IJobParallelForExtensions

@@ -39,8 +39,6 @@ namespace UnityEngine.Jobs
             m_transforms = new List<Transform>(transforms);
         }
 
-        public bool isCreated { get { return m_transforms != null; } }
-
         public int length { get { return m_transforms.Count; } }
 
         public int capacity { get { return m_transforms.Capacity; } set { m_transforms.Capacity = value; } }
@@ -60,13 +58,6 @@ namespace UnityEngine.Jobs
         public void Add(Transform transform)
         {
             m_transforms.Add(transform);
-        }
-
-        public void RemoveAtSwapBack(int index)
-        {
-            int last = m_transforms.Count - 1;
-            m_transforms[index] = m_transforms[last];
-            m_transforms.RemoveAt(last);
         }
 
         public void Dispose()

@@ -1,14 +1,10 @@
 // Stand-in for the Post-processing Stack v2 PostProcessVolume: a component naming the profile that
-// applies, globally or near it. `profile` hands out this volume's own copy of the shared profile.
+// applies. `profile` hands out this volume's own copy of the shared profile.
 namespace UnityEngine.Rendering.PostProcessing
 {
     public sealed class PostProcessVolume : MonoBehaviour
     {
         public PostProcessProfile sharedProfile;
-
-        public bool isGlobal;
-
-        public float blendDistance;
 
         public float weight = 1f;
 
@@ -33,7 +29,5 @@ namespace UnityEngine.Rendering.PostProcessing
             }
             set { m_instance = value; }
         }
-
-        public bool HasInstantiatedProfile() { return m_instance != null; }
     }
 }
