@@ -65,7 +65,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     private static GameObject CharacterPrefab(string name, bool passenger)
     {
         GameObject overlay = HealOverlayPrefab();
-        GameObject prefab = CrewScene.CrewAvatarPrefab(armed: true, animatorController: CharacterController());
+        GameObject prefab = CrewScene.CrewAvatarPrefab(armed: true, animatorController: CrewScene.CharacterController());
         prefab.name = name;
         CharacterAvatar avatar = prefab.GetComponent<CharacterAvatar>();
         if (passenger)
@@ -137,43 +137,6 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     }
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
-
-    // ---- The crew's animator controller: idle, and per station an enter state named by its
-    // enter trigger (which the enter order waits to see exit), a seated loop and an exit state
-    // named by its exit trigger. Every state relays enter/exit to CharacterAnimation. ----
-    private const string EnterSeat = "EnterSeat", ExitSeat = "ExitSeat";
-
-    private static RuntimeAnimatorController CharacterController()
-    {
-        RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        StateMachineBehaviour relay = ScriptableObject.CreateInstance<CharacterAnimationStateBehaviour>();
-        AnimatorControllerLayer layer = controller.AddLayer("Base Layer");
-        layer.AddState("Idle", 1f, true, null, relay);
-        layer.AddState(EnterSeat, 0.5f, false, "Station", relay);
-        layer.AddState("AtStation", 1f, true, "Station", relay);
-        layer.AddState(ExitSeat, 0.5f, false, "Station", relay);
-        layer.AddTransition(null, EnterSeat, AnimatorCondition.If(EnterSeat))
-            .AddTransition(EnterSeat, "AtStation", 1f)
-            .AddTransition(null, ExitSeat, AnimatorCondition.If(ExitSeat))
-            .AddTransition(ExitSeat, "Idle", 1f);
-        return controller;
-    }
-
-    // A station on the deck at a point: clickable, with the spot the crewman walks to beside it.
-    private T DeckStation<T>(string name, Vector3 at, ShipStations.StationType type) where T : Station
-    {
-        T station = Host.Add<T>(name, m_ship.transform);
-        station.transform.localPosition = at;
-        station.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 0.8f);
-        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", station.transform);
-        spot.transform.localPosition = new Vector3(0, 0, -1);
-        InteractiveItemUISelectable selectable = station.gameObject.AddComponent<InteractiveItemUISelectable>()
-            .Set("m_outlineMesh", Host.Add<FlashManager>("Outline", station.transform).Set("m_renderers", new Renderer[0]))
-            .Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
-        return station.Set("m_selectableItem", selectable).Set("m_interactionStartPositions", new[] { spot })
-            .Set("m_skillEffects", new SkillEffectEnabler[0]).Set("m_stationType", type)
-            .Set("m_enterStationTrigger", EnterSeat).Set("m_exitStationTrigger", ExitSeat);
-    }
 
     // ---- Items: a medkit, the rack it hangs on, and the panel shown while one is carried. ----
     private class Label : TextSetter
@@ -371,7 +334,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     // A medical bay whose upgrade holds 100 health at 20 a second.
     private MedicalBayStation MedBay(Vector3 at)
     {
-        MedicalBayStation bay = DeckStation<MedicalBayStation>("MedBay", at, ShipStations.StationType.Medical);
+        MedicalBayStation bay = CrewScene.DeckStation<MedicalBayStation>(m_ship.transform, "MedBay", at, ShipStations.StationType.Medical);
         ShipUpgradeSystemReference slot = Host.Add<ShipUpgradeSystemReference>("MedBaySlot", m_ship.transform).Set("m_slotReference", "MedBay");
         slot.SetUp(ScriptableObject.CreateInstance<ShipUpgradeEquippableCatalogueItem>().Set("m_medBayCapacity", 100f).Set("m_medBaySpeed", 20f));
         MeshRenderer icon = Host.Add<MeshRenderer>("Icon", bay.transform);
@@ -413,7 +376,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
     public void ASeatedCrewmanHitByABoarderWeaponLeavesHisStation()
     {
         Station seat = null;
-        m_sceneExtras = () => seat = DeckStation<Station>("Seat", new Vector3(3, 0, 3), ShipStations.StationType.Security);
+        m_sceneExtras = () => seat = CrewScene.DeckStation<Station>(m_ship.transform, "Seat", new Vector3(3, 0, 3), ShipStations.StationType.Security);
         CharacterAvatar pilot = Spawn();
         ClickAndWait(pilot, new Vector3(3, 0.5f, 3));
         Assert.Same(pilot, seat.GetOccupiedBy());
@@ -459,7 +422,7 @@ public class CrewItemsMedicinePassengersTests : System.IDisposable
         MedicalBayStation bay = null;
         m_sceneExtras = () =>
         {
-            seat = DeckStation<PassengerSeatStation>("PassengerSeat", new Vector3(3, 0, -3), ShipStations.StationType.PassengerSeat);
+            seat = CrewScene.DeckStation<PassengerSeatStation>(m_ship.transform, "PassengerSeat", new Vector3(3, 0, -3), ShipStations.StationType.PassengerSeat);
             m_stations.Set("m_passengerStations", new[] { seat });
             bay = MedBay(new Vector3(-3, 0, -3));
         };

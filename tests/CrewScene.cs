@@ -201,6 +201,44 @@ public static class CrewScene
         return squares.ToArray();
     }
 
+    // ---- The crew's animator controller: idle, and per station an enter state named by its
+    // enter trigger (which the enter order waits to see exit), a seated loop and an exit state
+    // named by its exit trigger. Every state relays enter/exit to CharacterAnimation. ----
+    public const string EnterSeat = "EnterSeat", ExitSeat = "ExitSeat";
+
+    public static RuntimeAnimatorController CharacterController()
+    {
+        RuntimeAnimatorController controller = new RuntimeAnimatorController();
+        StateMachineBehaviour relay = ScriptableObject.CreateInstance<CharacterAnimationStateBehaviour>();
+        AnimatorControllerLayer layer = controller.AddLayer("Base Layer");
+        layer.AddState("Idle", 1f, true, null, relay);
+        layer.AddState(EnterSeat, 0.5f, false, "Station", relay);
+        layer.AddState("AtStation", 1f, true, "Station", relay);
+        layer.AddState(ExitSeat, 0.5f, false, "Station", relay);
+        layer.AddTransition(null, EnterSeat, AnimatorCondition.If(EnterSeat))
+            .AddTransition(EnterSeat, "AtStation", 1f)
+            .AddTransition(null, ExitSeat, AnimatorCondition.If(ExitSeat))
+            .AddTransition(ExitSeat, "Idle", 1f);
+        return controller;
+    }
+
+    // A station at a point under the parent (the ship): clickable, with the spot the crewman walks
+    // to beside it, entered and left through the states above.
+    public static T DeckStation<T>(Transform parent, string name, Vector3 at, ShipStations.StationType type) where T : Station
+    {
+        T station = Host.Add<T>(name, parent);
+        station.transform.localPosition = at;
+        station.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 0.8f);
+        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", station.transform);
+        spot.transform.localPosition = new Vector3(0, 0, -1);
+        InteractiveItemUISelectable selectable = station.gameObject.AddComponent<InteractiveItemUISelectable>()
+            .Set("m_outlineMesh", Host.Add<FlashManager>("Outline", station.transform).Set("m_renderers", new Renderer[0]))
+            .Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
+        return station.Set("m_selectableItem", selectable).Set("m_interactionStartPositions", new[] { spot })
+            .Set("m_skillEffects", new SkillEffectEnabler[0]).Set("m_stationType", type)
+            .Set("m_enterStationTrigger", EnterSeat).Set("m_exitStationTrigger", ExitSeat);
+    }
+
     // A click on the deck at a world point, through the main camera and the mouse filter.
     public static void ClickAt(Camera camera, Vector3 world)
     {

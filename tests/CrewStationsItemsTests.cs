@@ -52,7 +52,7 @@ public class CrewStationsItemsTests : System.IDisposable
         SaveTypeAccess.Instance.GetCampaignData().GetData().AddCrewMember(new CrewMemberData(m_engineer));
         EngineLoop.LoadObjects(() =>
         {
-            CrewScene.MissionObjects scene = CrewScene.AddMissionObjects(mission, () => CrewScene.CrewAvatarPrefab(animatorController: CharacterController()),
+            CrewScene.MissionObjects scene = CrewScene.AddMissionObjects(mission, () => CrewScene.CrewAvatarPrefab(animatorController: CrewScene.CharacterController()),
                 shipMotionController: true);
             m_camera = scene.Camera;
             m_ship = scene.Ship;
@@ -63,43 +63,6 @@ public class CrewStationsItemsTests : System.IDisposable
     }
 
     private List<CharacterAvatar> Crew => ContextControl.Instance.GetCrewSpawner().GetAllCrew();
-
-    // ---- The crew's animator controller: idle, and per station an enter state named by its
-    // enter trigger (which the enter order waits to see exit), a seated loop and an exit state
-    // named by its exit trigger. Every state relays enter/exit to CharacterAnimation. ----
-    private const string EnterSeat = "EnterSeat", ExitSeat = "ExitSeat";
-
-    private static RuntimeAnimatorController CharacterController()
-    {
-        RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        StateMachineBehaviour relay = ScriptableObject.CreateInstance<CharacterAnimationStateBehaviour>();
-        AnimatorControllerLayer layer = controller.AddLayer("Base Layer");
-        layer.AddState("Idle", 1f, true, null, relay);
-        layer.AddState(EnterSeat, 0.5f, false, "Station", relay);
-        layer.AddState("AtStation", 1f, true, "Station", relay);
-        layer.AddState(ExitSeat, 0.5f, false, "Station", relay);
-        layer.AddTransition(null, EnterSeat, AnimatorCondition.If(EnterSeat))
-            .AddTransition(EnterSeat, "AtStation", 1f)
-            .AddTransition(null, ExitSeat, AnimatorCondition.If(ExitSeat))
-            .AddTransition(ExitSeat, "Idle", 1f);
-        return controller;
-    }
-
-    // A station on the deck at a point: clickable, with the spot the crewman walks to beside it.
-    private T DeckStation<T>(string name, Vector3 at, ShipStations.StationType type) where T : Station
-    {
-        T station = Host.Add<T>(name, m_ship.transform);
-        station.transform.localPosition = at;
-        station.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 0.8f);
-        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", station.transform);
-        spot.transform.localPosition = new Vector3(0, 0, -1);
-        InteractiveItemUISelectable selectable = station.gameObject.AddComponent<InteractiveItemUISelectable>()
-            .Set("m_outlineMesh", Host.Add<FlashManager>("Outline", station.transform).Set("m_renderers", new Renderer[0]))
-            .Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]);
-        return station.Set("m_selectableItem", selectable).Set("m_interactionStartPositions", new[] { spot })
-            .Set("m_skillEffects", new SkillEffectEnabler[0]).Set("m_stationType", type)
-            .Set("m_enterStationTrigger", EnterSeat).Set("m_exitStationTrigger", ExitSeat);
-    }
 
     private CharacterAvatar SpawnAndSelectPilot()
     {
@@ -115,14 +78,14 @@ public class CrewStationsItemsTests : System.IDisposable
     public void ACrewmanClickedOntoAStationWalksThereSitsThroughTheEnterAnimationAndLeavesThroughTheExit()
     {
         Station seat = null;
-        m_sceneExtras = () => seat = DeckStation<Station>("Seat", new Vector3(3, 0, 3), ShipStations.StationType.Captain);
+        m_sceneExtras = () => seat = CrewScene.DeckStation<Station>(m_ship.transform, "Seat", new Vector3(3, 0, 3), ShipStations.StationType.Captain);
         CharacterAvatar pilot = SpawnAndSelectPilot();
         Animator animator = pilot.GetComponent<Animator>();
 
         CrewScene.ClickAt(m_camera, new Vector3(3, 0.5f, 3));
         Assert.False(pilot.GetInstructionRunner().IsIdle());
         // He walks to the spot, the enter trigger plays the enter state, and its exit seats him.
-        Assert.True(EngineLoop.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName(EnterSeat), 600));
+        Assert.True(EngineLoop.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName(CrewScene.EnterSeat), 600));
         Assert.Same(seat, pilot.GetInMissionController().GetCurrentStation());
         Assert.Null(pilot.GetInMissionController().GetCurrentStationFullySeated());
         Assert.True(EngineLoop.RunUntil(() => pilot.GetInstructionRunner().IsIdle(), 60));
@@ -161,7 +124,7 @@ public class CrewStationsItemsTests : System.IDisposable
         outer.Set("m_hatchAnimator", outer.gameObject.AddComponent<Animator>());
         EscapePodHatch hatch = Host.Add<EscapePodHatch>("Hatch", slot.transform).Set("m_externalHatch", outer);
         hatch.Set("m_hatchAnimator", hatch.gameObject.AddComponent<Animator>());
-        EscapePodStation pod = DeckStation<EscapePodStation>("EscapePod", at, ShipStations.StationType.EscapePod);
+        EscapePodStation pod = CrewScene.DeckStation<EscapePodStation>(m_ship.transform, "EscapePod", at, ShipStations.StationType.EscapePod);
         pod.transform.SetParent(slot.transform, false);
         Animator animator = pod.gameObject.AddComponent<Animator>();
         animator.runtimeAnimatorController = PodController();

@@ -12,7 +12,6 @@ using Xunit;
 [Collection("engine")]
 public class EmbarkDisembarkTests : System.IDisposable
 {
-    private const string EnterSeat = "EnterSeat", ExitSeat = "ExitSeat";
     private CrewScene.MissionObjects m_scene;
     private PassengerSeatStation m_seat;
     private LandableStation m_dock;
@@ -34,21 +33,6 @@ public class EmbarkDisembarkTests : System.IDisposable
         ReInput.Reset();
     }
 
-    // Idle, and the seat's enter, seated and exit states, each relaying to CharacterAnimation.
-    private static RuntimeAnimatorController SeatAnimations()
-    {
-        RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        StateMachineBehaviour relay = ScriptableObject.CreateInstance<CharacterAnimationStateBehaviour>();
-        AnimatorControllerLayer layer = controller.AddLayer("Base Layer");
-        layer.AddState("Idle", 1f, true, null, relay);
-        layer.AddState(EnterSeat, 0.5f, false, "Station", relay);
-        layer.AddState("AtStation", 1f, true, "Station", relay);
-        layer.AddState(ExitSeat, 0.5f, false, "Station", relay);
-        layer.AddTransition(null, EnterSeat, AnimatorCondition.If(EnterSeat)).AddTransition(EnterSeat, "AtStation", 1f)
-            .AddTransition(null, ExitSeat, AnimatorCondition.If(ExitSeat)).AddTransition(ExitSeat, "Idle", 1f);
-        return controller;
-    }
-
     // The cargo bay and its door at (4, 0, 0), the passengers' way in from the dock, a passenger
     // seat (in the hierarchy the passenger missions switch on) and the ship's cameras.
     private void FitShip(CrewScene.MissionObjects s)
@@ -67,14 +51,7 @@ public class EmbarkDisembarkTests : System.IDisposable
             .Set("m_passengerEnterNode", enter).Set("m_passengerEnterTargetNode", enterTarget);
 
         GameObject seats = Host.Empty("PassengerSeats", s.Ship.transform);
-        m_seat = Host.Add<PassengerSeatStation>("PassengerSeat", seats.transform);
-        m_seat.transform.localPosition = new Vector3(-3, 0, -3);
-        InteractionPosition spot = Host.Add<InteractionPosition>("Spot", m_seat.transform);
-        spot.transform.localPosition = new Vector3(0, 0, -1);
-        m_seat.Set("m_selectableItem", m_seat.gameObject.AddComponent<InteractiveItemUISelectable>()
-                .Set("m_outlineMesh", Host.Add<FlashManager>("Outline", m_seat.transform).Set("m_renderers", new Renderer[0])).Set("m_hotkeyButtons", new UIInteractionStack.PressedButton[0]))
-            .Set("m_interactionStartPositions", new[] { spot }).Set("m_skillEffects", new SkillEffectEnabler[0]).Set("m_stationType", ShipStations.StationType.PassengerSeat)
-            .Set("m_enterStationTrigger", EnterSeat).Set("m_exitStationTrigger", ExitSeat);
+        m_seat = CrewScene.DeckStation<PassengerSeatStation>(seats.transform, "PassengerSeat", new Vector3(-3, 0, -3), ShipStations.StationType.PassengerSeat);
         s.SystemsAtRest.GetComponent<ShipStations>().Set("m_passengerStations", new[] { m_seat }).Set("m_passengerSeatHierarchy", seats);
 
         m_cameras = Host.Add<ShipCameraController>("Cameras", s.Ship.transform);
@@ -103,7 +80,7 @@ public class EmbarkDisembarkTests : System.IDisposable
             m_scene = CrewScene.AddMissionObjects(mission, fitShip: FitShip);
             m_scene.Ship.GetCCTV().Set("m_cameraController", m_cameras).Set("m_cctvCameras", new[] { Host.Empty("Cctv", m_scene.Ship.transform) });
             Host.Add<PassengerSpawner>("Passengers").Set("m_passengerRoleType", passenger).Set("m_passengerAppearences", new CrewMemberDataScriptableObject[0])
-                .Set("m_passengerPrefab", CrewScene.CrewAvatarPrefab(animatorController: SeatAnimations()));
+                .Set("m_passengerPrefab", CrewScene.CrewAvatarPrefab(animatorController: CrewScene.CharacterController()));
             m_controlsBlocked = new GameObject("ControlsBlocked");
             m_hideableUI = GameObject.Find("HideableUI");
             GameObject.Find("ContextControl").GetComponent<ContextControl>().Set("m_blockGameControls", m_controlsBlocked);
