@@ -234,4 +234,31 @@ public static class MissionSetup
             extra?.Invoke(go, playlist, hull);
         });
     }
+
+    // ---- Ship parts: an upgrade (its fields given as name, value pairs), an upgrade slot, a
+    // reactor-powered system and an audio voice. ----
+    public static ShipUpgradeEquippableCatalogueItem Upgrade(string name, ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType type, params object[] fields)
+    {
+        ShipUpgradeEquippableCatalogueItem item = ScriptableObject.CreateInstance<ShipUpgradeEquippableCatalogueItem>().Named(name).Set("m_category", type);
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            item.Set((string)fields[i], fields[i + 1]);
+        }
+        return item;
+    }
+
+    public static ShipUpgradeSystemReference Slot(string slot, Transform parent)
+    {
+        return Host.Add<ShipUpgradeSystemReference>("Slot_" + slot, parent).Set("m_slotReference", slot);
+    }
+
+    public static ReactorDrivenSystem PowerSystem(string name, int max, Transform parent, bool canSteal = false)
+    {
+        return Host.Add<ReactorDrivenSystem>(name, parent).Set("m_maxPowerUnits", max).Set("m_systemNameLangKey", name).Set("m_allocateCanSteal", canSteal);
+    }
+
+    public static WingroveAudioVoice Voice(Transform parent)
+    {
+        return Host.Add<WingroveAudioVoice>("Voice", parent);
+    }
 }

@@ -67,31 +67,6 @@ public class PilotingWeaponsTests
         public CharacterAvatar Crewman;
     }
 
-    private static ShipUpgradeEquippableCatalogueItem Upgrade(string name, ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType type, params object[] fields)
-    {
-        ShipUpgradeEquippableCatalogueItem item = ScriptableObject.CreateInstance<ShipUpgradeEquippableCatalogueItem>().Named(name).Set("m_category", type);
-        for (int i = 0; i < fields.Length; i += 2)
-        {
-            item.Set((string)fields[i], fields[i + 1]);
-        }
-        return item;
-    }
-
-    private static ShipUpgradeSystemReference Slot(string slot, Transform parent)
-    {
-        return Host.Add<ShipUpgradeSystemReference>("Slot_" + slot, parent).Set("m_slotReference", slot);
-    }
-
-    private static ReactorDrivenSystem PowerSystem(string name, int max, Transform parent, bool canSteal = false)
-    {
-        return Host.Add<ReactorDrivenSystem>(name, parent).Set("m_maxPowerUnits", max).Set("m_systemNameLangKey", name).Set("m_allocateCanSteal", canSteal);
-    }
-
-    private static WingroveAudioVoice Voice(Transform parent)
-    {
-        return Host.Add<WingroveAudioVoice>("Voice", parent);
-    }
-
     private static RadiationSource RadiationSource(string name, Transform parent)
     {
         RadiationSource source = Host.Add<RadiationSource>(name, parent);
@@ -143,8 +118,8 @@ public class PilotingWeaponsTests
         EngineLoop.LoadObjects(() =>
         {
             LoadSystems();
-            ShipUpgradeEquippableCatalogueItem reactor = Upgrade("Reactor_Mk1", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Reactor, "m_reactorPowerUnits", 4, "m_health", 300);
-            ShipUpgradeEquippableCatalogueItem engine = Upgrade("Engine_Mk1", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Engine);
+            ShipUpgradeEquippableCatalogueItem reactor = MissionSetup.Upgrade("Reactor_Mk1", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Reactor, "m_reactorPowerUnits", 4, "m_health", 300);
+            ShipUpgradeEquippableCatalogueItem engine = MissionSetup.Upgrade("Engine_Mk1", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Engine);
             reactor.AddToCatalogue();
             engine.AddToCatalogue();
             SaveTypeAccess.Instance.GetCampaignData().New();
@@ -175,18 +150,18 @@ public class PilotingWeaponsTests
             ShipSystems systems = ship.Systems = Host.Add<ShipSystems>("Ship").Set("m_walkColliders", new WalkCollider[0]).Set("m_allRacks", new EquipmentRack[0]);
             Transform t = systems.transform;
 
-            ReactorDrivenSystem engines = PowerSystem("Engines", 2, t);
-            ReactorDrivenSystem shields = PowerSystem("Shields", 2, t);
-            ship.Hyperdrive = PowerSystem("Hyperdrive", 2, t, canSteal: true);
-            ReactorDrivenSystem weapons = PowerSystem("Weapons", 2, t);
+            ReactorDrivenSystem engines = MissionSetup.PowerSystem("Engines", 2, t);
+            ReactorDrivenSystem shields = MissionSetup.PowerSystem("Shields", 2, t);
+            ship.Hyperdrive = MissionSetup.PowerSystem("Hyperdrive", 2, t, canSteal: true);
+            ReactorDrivenSystem weapons = MissionSetup.PowerSystem("Weapons", 2, t);
             ShipSystemHealthReactor reactorHealth = Host.Add<ShipSystemHealthReactor>("ReactorHealth", t)
-                .Set("m_damageable", Host.Add<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", Slot("Reactor", t))
-                .Set("m_audioVoice", Voice(t)).Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
+                .Set("m_damageable", Host.Add<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", MissionSetup.Slot("Reactor", t))
+                .Set("m_audioVoice", MissionSetup.Voice(t)).Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
                 .Set("m_balanceInfluencer", Host.Add<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
                 .Set("m_reactorExplode", Host.Add<PlayerShipReactorExplode>("ReactorExplode", t))
                 .Set("m_subcriticalTrigger", Trigger("ReactorSubcritical")).Set("m_criticalTrigger", Trigger("ReactorCritical"));
             ShipReactor shipReactor = Host.Add<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", reactorHealth)
-                .Set("m_reactorRadiationSource", RadiationSource("ReactorRadiation", t)).Set("m_systemReference", Slot("Reactor", t))
+                .Set("m_reactorRadiationSource", RadiationSource("ReactorRadiation", t)).Set("m_systemReference", MissionSetup.Slot("Reactor", t))
                 .Set("m_allSystems", new[] { engines, shields, ship.Hyperdrive, weapons }).Set("m_systemHealthOptional", new ShipSystemHealth[0])
                 .Set("m_emp", Host.Add<EMPController>("EMP", t)).Set("m_enginePower", engines);
 
@@ -200,7 +175,7 @@ public class PilotingWeaponsTests
                 .Set("m_motionController", motion).Set("m_navigationSystem", navigation).Set("m_skillEffectsEvasive", new SkillEffectEnabler[0]);
             SoftCollider soft = Host.Add<SoftCollider>("SoftCollider", t);
             soft.Set("m_sphereCollider", soft.gameObject.AddComponent<SphereCollider>()).Set("m_transformToMove", t);
-            ShipUpgradeSystemReference left = Slot("EngineLeft", t), right = Slot("EngineRight", t);
+            ShipUpgradeSystemReference left = MissionSetup.Slot("EngineLeft", t), right = MissionSetup.Slot("EngineRight", t);
             motion.Set("m_pilotStation", ship.Pilot).Set("m_navigationSystem", navigation).Set("m_controller", controller)
                 .Set("m_orbitSatisfactionCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f)).Set("m_softCollider", soft).Set("m_shipSystems", systems)
                 .Set("m_shipMotionInstructionRunner", Host.Add<InstructionRunner>("MotionInstructions", t).Set("m_runStyle", InstructionRunner.RunStyle.Manual)).Set("m_shipMovementReactorSetting", engines)
@@ -225,7 +200,7 @@ public class PilotingWeaponsTests
             ShipStations stations = Host.Add<ShipStations>("Stations", t).Set("m_startingStations", new Station[0])
                 .Set("m_pilotStation", ship.Pilot).Set("m_commsStation", comms).Set("m_engineerStation", engineer).Set("m_defenceStation", defence).Set("m_passengerSeatHierarchy", new GameObject("PassengerSeats"));
             systems.Set("m_shipNavigation", navigation).Set("m_playerShipMotion", motion).Set("m_reactor", shipReactor).Set("m_stations", stations)
-                .Set("m_cameraController", cameras).Set("m_landingGearAnimationController", gear).Set("m_audioVoice", Voice(t))
+                .Set("m_cameraController", cameras).Set("m_landingGearAnimationController", gear).Set("m_audioVoice", MissionSetup.Voice(t))
                 .Set("m_audioRefresh", Host.Add<SetParameterDegradeOverTime>("AudioRefresh", t).Set("m_parameterName", "ENGINE_REFRESH")).Set("m_softCollider", soft)
                 .Set("m_allShields", new ShipShieldDamageable[0]);
 

@@ -34,31 +34,6 @@ public class ShipStationsTests
         public CharacterAvatar Crewman;
     }
 
-    private static ShipUpgradeEquippableCatalogueItem Upgrade(string name, ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType type, params object[] fields)
-    {
-        ShipUpgradeEquippableCatalogueItem item = ScriptableObject.CreateInstance<ShipUpgradeEquippableCatalogueItem>().Named(name).Set("m_category", type);
-        for (int i = 0; i < fields.Length; i += 2)
-        {
-            item.Set((string)fields[i], fields[i + 1]);
-        }
-        return item;
-    }
-
-    private static ShipUpgradeSystemReference Slot(string slot, Transform parent)
-    {
-        return Host.Add<ShipUpgradeSystemReference>("Slot_" + slot, parent).Set("m_slotReference", slot);
-    }
-
-    private static ReactorDrivenSystem PowerSystem(string name, int max, Transform parent, bool canSteal = false)
-    {
-        return Host.Add<ReactorDrivenSystem>(name, parent).Set("m_maxPowerUnits", max).Set("m_systemNameLangKey", name).Set("m_allocateCanSteal", canSteal);
-    }
-
-    private static WingroveAudioVoice Voice(Transform parent)
-    {
-        return Host.Add<WingroveAudioVoice>("Voice", parent);
-    }
-
     // The systems the boot scene left behind, as in MissionFlowTests.
     private static void LoadSystems()
     {
@@ -80,8 +55,8 @@ public class ShipStationsTests
         EngineLoop.LoadObjects(() =>
         {
             LoadSystems();
-            ShipUpgradeEquippableCatalogueItem reactor = Upgrade("Reactor_Mk1", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Reactor, "m_reactorPowerUnits", 4, "m_health", 300);
-            ShipUpgradeEquippableCatalogueItem shield = Upgrade("Shield_Mk1", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.ShieldGenerator, "m_shieldHealth", 100);
+            ShipUpgradeEquippableCatalogueItem reactor = MissionSetup.Upgrade("Reactor_Mk1", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Reactor, "m_reactorPowerUnits", 4, "m_health", 300);
+            ShipUpgradeEquippableCatalogueItem shield = MissionSetup.Upgrade("Shield_Mk1", ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.ShieldGenerator, "m_shieldHealth", 100);
             reactor.AddToCatalogue();
             shield.AddToCatalogue();
             SaveTypeAccess.Instance.GetCampaignData().New();
@@ -98,19 +73,19 @@ public class ShipStationsTests
             Transform t = systems.transform;
 
             // Reactor and the systems it powers.
-            ship.Engines = PowerSystem("Engines", 2, t);
-            ship.ShieldPower = PowerSystem("Shields", 2, t);
-            ship.Hyperdrive = PowerSystem("Hyperdrive", 2, t, canSteal: true);
-            ship.Weapons = PowerSystem("Weapons", 2, t);
+            ship.Engines = MissionSetup.PowerSystem("Engines", 2, t);
+            ship.ShieldPower = MissionSetup.PowerSystem("Shields", 2, t);
+            ship.Hyperdrive = MissionSetup.PowerSystem("Hyperdrive", 2, t, canSteal: true);
+            ship.Weapons = MissionSetup.PowerSystem("Weapons", 2, t);
             ship.ReactorHealth = Host.Add<ShipSystemHealthReactor>("ReactorHealth", t)
-                .Set("m_damageable", Host.Add<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", Slot("Reactor", t))
-                .Set("m_audioVoice", Voice(t)).Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
+                .Set("m_damageable", Host.Add<DamageableStandard>("ReactorCore", t)).Set("m_upgradeReference", MissionSetup.Slot("Reactor", t))
+                .Set("m_audioVoice", MissionSetup.Voice(t)).Set("m_damageFlash", Host.Add<DamageFlash>("ReactorFlash", t).Set("m_flashManager", Host.Add<FlashManager>("ReactorFlashes", t).Set("m_renderers", new Renderer[0])))
                 .Set("m_balanceInfluencer", Host.Add<BalanceReactionInfluencer>("ReactorBalance", t)).Set("m_iconColours", new SystemHealthEmissiveIcon[0])
                 .Set("m_reactorExplode", Host.Add<PlayerShipReactorExplode>("ReactorExplode", t))
                 .Set("m_subcriticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("ReactorSubcritical"))
                 .Set("m_criticalTrigger", ScriptableObject.CreateInstance<MusicSelectionRuleTriggerName>().Named("ReactorCritical"));
             ship.Reactor = Host.Add<ShipReactor>("Reactor", t).Set("m_shipReactorHealth", ship.ReactorHealth)
-                .Set("m_reactorRadiationSource", RadiationSource("ReactorRadiation", t)).Set("m_systemReference", Slot("Reactor", t))
+                .Set("m_reactorRadiationSource", RadiationSource("ReactorRadiation", t)).Set("m_systemReference", MissionSetup.Slot("Reactor", t))
                 .Set("m_allSystems", new[] { ship.Engines, ship.ShieldPower, ship.Hyperdrive, ship.Weapons }).Set("m_systemHealthOptional", new ShipSystemHealth[0])
                 .Set("m_emp", Host.Add<EMPController>("EMP", t)).Set("m_enginePower", ship.Engines);
 
@@ -124,8 +99,8 @@ public class ShipStationsTests
             ship.Shield = Host.Add<ShipShieldDamageable>("ShieldFront", t);
             ship.Shield.gameObject.AddComponent<SphereCollider>();
             Gradient colours = new Gradient();
-            ship.Shield.Set("m_usesSystemHealth", generator).Set("m_rechargeInfo", recharger).Set("m_upgradeSystem", Slot("Shield", t))
-                .Set("m_reactorSystem", ship.ShieldPower).Set("m_audioVoice", Voice(t)).Set("m_hitAudioEvent", "SHIELD_HIT")
+            ship.Shield.Set("m_usesSystemHealth", generator).Set("m_rechargeInfo", recharger).Set("m_upgradeSystem", MissionSetup.Slot("Shield", t))
+                .Set("m_reactorSystem", ship.ShieldPower).Set("m_audioVoice", MissionSetup.Voice(t)).Set("m_hitAudioEvent", "SHIELD_HIT")
                 .Set("m_hitEffect", new AnimationClip().Named("Hit")).Set("m_rechargeStartEffect", new AnimationClip().Named("RechargeStart"))
                 .Set("m_rechargeFinishEffect", new AnimationClip().Named("RechargeFinish")).Set("m_destroyedEffect", new AnimationClip().Named("Destroyed"))
                 .Set("m_renderer", ship.Shield.gameObject.AddComponent<MeshRenderer>())
