@@ -192,9 +192,7 @@ public static class MissionSetup
             SaveTypeAccess.Instance.GetCampaignData().New();
             Host.Add<MissionManager>("MissionManager");
         });
-        GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
-            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
+        RegisterCampaignMode();
         return ship;
     }
 
@@ -233,6 +231,14 @@ public static class MissionSetup
                 .Set("m_canReturnToIdle", true);
             extra?.Invoke(go, playlist, hull);
         });
+    }
+
+    /// The main campaign's game mode, with one difficulty setting.
+    public static void RegisterCampaignMode()
+    {
+        GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
+            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
+        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
     }
 
     // ---- Ship parts: an upgrade (its fields given as name, value pairs), an upgrade slot, a

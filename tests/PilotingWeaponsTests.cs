@@ -258,9 +258,7 @@ public class PilotingWeaponsTests
             ship.Crewman = Host.Add<CharacterAvatar>("Crewman");
             ship.Crewman.Set("m_characterAnimation", ship.Crewman.gameObject.AddComponent<CharacterAnimation>().Set("m_animator", ship.Crewman.gameObject.AddComponent<Animator>()));
         });
-        GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
-            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
+        MissionSetup.RegisterCampaignMode();
         if (seatPilot)
         {
             ship.Pilot.SetImmediateInStation(ship.Crewman);

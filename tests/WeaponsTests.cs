@@ -167,9 +167,7 @@ public class WeaponsTests
             ship.Gunner = Host.Add<CharacterAvatar>("Gunner");
             ship.Gunner.Set("m_characterAnimation", ship.Gunner.gameObject.AddComponent<CharacterAnimation>().Set("m_animator", ship.Gunner.gameObject.AddComponent<Animator>()));
         });
-        GameDifficultySettings difficulty = ScriptableObject.CreateInstance<GameDifficultySettings>()
-            .Set("m_difficultySettings", new[] { new GameDifficultySettings.DifficultySetting { m_enemyAccuracy = new GameDifficultySettings.DynamicDifficultyVariable() } });
-        ScriptableObject.CreateInstance<GameMode>().Named("GameMode_MainCampaign").Set("m_difficultySettings", difficulty).AddToCatalogue();
+        MissionSetup.RegisterCampaignMode();
         if (seatGunner)
         {
             ship.Station.SetImmediateInStation(ship.Gunner);
