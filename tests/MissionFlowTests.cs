@@ -26,7 +26,6 @@ public class MissionFlowTests
     private class MissionScene
     {
         public GameObject Soundtrack;
-        public GameObject EventTarget;
         public TopBarInfoQueue TopBar;
     }
 
