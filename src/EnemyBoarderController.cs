@@ -150,12 +150,12 @@ public class EnemyBoarderController : MonoBehaviour
 		if (m_avatar.GetMovementController().GetCurrentMovementMode() == CharacterMovementController.MovementMode.ExternalLoose)
 		{
 			CharacterInstructionDeadAndDestroy instruction = new CharacterInstructionDeadAndDestroy(m_avatar, waitForEffect: true, 1f, m_explodeEffectObject, m_orExplodeEffectObject);
-			m_instructionRunner.QueueAction(instruction);
+			m_instructionRunner.QueueAction(instruction, true);
 		}
 		else
 		{
 			CharacterInstructionDeadAndDestroy instruction2 = new CharacterInstructionDeadAndDestroy(m_avatar, waitForEffect: false, 5f);
-			m_instructionRunner.QueueAction(instruction2);
+			m_instructionRunner.QueueAction(instruction2, true);
 		}
 		// Removes this boarder's weight from difficulty balancing, matching the 1 set in Start.
 		m_balanceInfluencer.SetDifficultyValue(0f);
