@@ -47,19 +47,39 @@ public class CrewGearPresetDetailsDisplay : MonoBehaviour
         m_iconRenderer.enabled = true;
         m_iconRenderer.material.mainTexture = preset.GetIcon();
 
+        // What equipping costs, as the browser panel charges it: an item not worn is taken from
+        // stock while there is some, and paid for otherwise.
+        int credits = SaveTypeAccess.Instance.GetCampaignData().GetData().GetCredits();
+        int costForThem = 0;
+        int costForAll = 0;
         bool wearing = true;
         foreach (CrewEquipmentCataloguePreset.PresetItemVariantPair pair in preset.GetAllPresetItems())
         {
+            int numberInStock = SaveTypeAccess.Instance.GetCampaignData().GetData().GetNumberInStock(pair.m_item);
             if (crewMember.GetEquipment().GetItem(pair.m_item.GetCrewEquipmentType()) != pair.m_item)
             {
                 wearing = false;
+                if (numberInStock <= 0)
+                {
+                    costForThem += pair.m_item.GetPrice();
+                }
             }
+
+            int numberNeeded = 0;
+            foreach (CrewMemberData crew in SaveTypeAccess.Instance.GetCampaignData().GetData().GetAllCrew())
+            {
+                if (crew.GetEquipment().GetItem(pair.m_item.GetCrewEquipmentType()) != pair.m_item)
+                {
+                    numberNeeded++;
+                }
+            }
+            costForAll += pair.m_item.GetPrice() * Mathf.Max(numberNeeded - numberInStock, 0);
         }
 
         m_alreadyEquippedHierarchy.SetActive(wearing);
         m_notAlreadyEquippedHierarchy.SetActive(!wearing);
-        m_equipButton.SetInteractionEnabled(!wearing);
-        m_equipAllButton.SetInteractionEnabled(true);
+        m_equipButton.SetInteractionEnabled(!wearing && costForThem <= credits);
+        m_equipAllButton.SetInteractionEnabled(costForAll <= credits);
 
         m_crewInfoPanel.SetComparisonItem(preset);
 

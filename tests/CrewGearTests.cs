@@ -134,6 +134,7 @@ public class CrewGearTests
             systems.AddComponent<ControllerRumble>().Set("m_rumbleMixerStamp", systems.AddComponent<Rumbler>());
             systems.AddComponent<UIPopupManager>();
             systems.AddComponent<UIInteractionStack>();
+            systems.AddComponent<MouseEventGenerator>();
             AddPhotoBooths(systems.transform);
         });
         Assert.True(EngineLoop.RunUntil(() => SystemLoader.Instance.IsLoadComplete(), 100));
@@ -212,8 +213,9 @@ public class CrewGearTests
         button.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 10, 1);
         GameObject hover = new GameObject("Hover");
         hover.transform.SetParent(button.transform, false);
-        return button.Set("m_textSetter", Child<GearLabel>("Text", button.transform)).Set("m_backgroundSprite", Child<tk2dSprite>("Back", button.transform))
-            .Set("m_textSetterBumpNode", button.transform).Set("m_hoverHierarchy", hover);
+        GearLabel text = Child<GearLabel>("Text", button.transform);
+        return button.Set("m_textSetter", text).Set("m_backgroundSprite", Child<tk2dSprite>("Back", button.transform))
+            .Set("m_textSetterBumpNode", text.transform).Set("m_hoverHierarchy", hover);
     }
 
     private UpgradeableStatDisplay Stat(string name, Transform parent)
@@ -511,6 +513,31 @@ public class CrewGearTests
         Click(m_presetEquipAllButton);
         Assert.Equal(200, Campaign.GetCredits());
         Assert.All(Campaign.GetAllCrew(), c => Assert.Same(m_helmet, c.GetEquipment().GetItem(GearType.Headgear)));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void APresetsEquipButtonsTakeAMouseClickOnlyWhenItsPriceCanBePaid()
+    {
+        StartCampaign(200);
+        OpenCrewGearScreen();
+        // The mouse over the screen, the preset's two buttons laid out apart from the rest.
+        EngineLoop.LoadObjects(HubScene.AddUICameraAndMouseFilter);
+        m_presetEquipButton.transform.localPosition = new Vector3(0, 20, 0);
+        m_presetEquipAllButton.transform.localPosition = new Vector3(0, 40, 0);
+        CrewMemberData captain = SelectCrew(0);
+        Click(m_presetListGrid.GetComponentInChildren<TwoStateButton>());
+
+        // Helmet 100 and boots 50: 150 for the captain can be paid, 300 for both can't.
+        Assert.False(m_presetEquipAllButton.IsInteractionEnabled());
+        HubScene.Click(m_presetEquipAllButton);
+        Assert.Equal(200, Campaign.GetCredits());
+        HubScene.Click(m_presetEquipButton);
+        Assert.Same(m_helmet, captain.GetEquipment().GetItem(GearType.Headgear));
+        Assert.Equal(50, Campaign.GetCredits());
+        // The engineer's 150 is more than is left.
+        HubScene.Click(m_presetEquipAllButton);
+        Assert.Equal(50, Campaign.GetCredits());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
