@@ -222,6 +222,10 @@ public class ShipHazardsTests
         EngineLoop.LoadObjects(() => unreliable = Host.Add<MissionEventActionForceSystemUnreliable>("ForceUnreliable").Set("m_chance", 1f));
         EngineLoop.Frame();
 
+        // Landed at its station, no system can turn unreliable; in flight it can.
+        unreliable.PerformAction();
+        Assert.False(ship.System.IsUnreliable());
+        ship.Systems.GetMotionController().SetState(PlayerShipMotionControl.CurrentShipState.NormalFlight);
         unreliable.PerformAction();
         Assert.True(ship.System.IsUnreliable());
         Assert.NotNull(ship.SystemRepair.GetInteraction(null));
