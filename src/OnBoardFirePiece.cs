@@ -137,7 +137,11 @@ public class OnBoardFirePiece : IFire, UpdateList.ManualUpdateable
 
         if (m_state == State.Active)
         {
-            m_fireAmount += Time.deltaTime * m_fireIncreaseAmount;
+            // A piece already put out below zero does not grow back before the out-check below.
+            if (m_fireAmount >= 0f)
+            {
+                m_fireAmount += Time.deltaTime * m_fireIncreaseAmount;
+            }
 
             if (m_fireAmount > 1f)
             {

@@ -227,7 +227,7 @@ public class CrewRepairScannerTests : System.IDisposable
         }
         ShipEnvironmentalControlSystem environment = Host.Add<ShipEnvironmentalControlSystem>("Environment", m_ship.transform).Set("m_shipSystems", m_ship)
             .Set("m_systemHealth", ShipSystem("Oxygen"));
-        // A fire grows slowly (full in 5 s) and does not spread; it can be clicked, with the spot
+        // A fire grows full in 1 s and does not spread; it can be clicked, with the spot
         // to stand at beside it.
         GameObject firePrefab = EngineLoop.BuildPrefab("FirePiece", go =>
         {
@@ -235,7 +235,7 @@ public class CrewRepairScannerTests : System.IDisposable
             go.AddComponent<SphereCollider>();
             InteractionPosition spot = Host.Add<InteractionPosition>("Spot", go.transform);
             spot.transform.localPosition = new Vector3(0, 0, -1);
-            piece.Set("m_fireIncreaseAmount", 0.2f).Set("m_fireDecreaseOxygenSpeed", 2f).Set("m_timeToSpawnOtherFire", 1000f)
+            piece.Set("m_fireIncreaseAmount", 1f).Set("m_fireDecreaseOxygenSpeed", 2f).Set("m_timeToSpawnOtherFire", 1000f)
                 .Set("m_fireInteractive", go.AddComponent<FireInteractive>().Set("m_firePiece", piece).Set("m_selectableItem", Selectable(go)).Set("m_interactionStartPositions", new[] { spot }))
                 .Set("m_effectController", FireEffect(go.transform));
         });
@@ -309,8 +309,14 @@ public class CrewRepairScannerTests : System.IDisposable
         Assert.True(EngineLoop.RunUntil(() => engineer.GetInstructionRunner().IsIdle(), 60 * 3));
         Assert.Equal(0, fires.GetFireCount());
         Assert.Contains("EXTINGUISHER_STOP", WingroveRoot.PostedEventNames);
-        Assert.Equal(1, AchievementSystem.Instance.GetUserStat("FiresExtinguished").GetValue());
-        Assert.Equal(1, engineer.GetCrewMemberData().GetStats().GetFiresExtinguished().Get());
+
+        // A second fire put out: each fire counts once, in his stats and in the game's.
+        Assert.True(fires.SpawnFire(4, 5));
+        EngineLoop.Frame();
+        CrewScene.ClickAt(m_camera, new Vector3(-1, 0.2f, 0));
+        Assert.True(EngineLoop.RunUntil(() => fires.GetFireCount() == 0, 60 * 8));
+        Assert.Equal(2, AchievementSystem.Instance.GetUserStat("FiresExtinguished").GetValue());
+        Assert.Equal(2, engineer.GetCrewMemberData().GetStats().GetFiresExtinguished().Get());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
