@@ -118,6 +118,7 @@ public class AutoPoolMulti : MonoBehaviour, LoadableSystem
                 prefab.SetActive(false);
                 JalreFen.Singleton<PoolManager>.Instance.PoolPrefab(prefab, m_numberToPool);
             }
+            m_isLoaded = true;
         }
         else
         {

@@ -28,6 +28,8 @@ public class StartTests
         // The game's text: English with no strings, and the font group processed strings look characters up in.
         ProcessedLanguageData text = BootScene.NoTexts("Language_Main");
         GameStartup startup = null;
+        // An effect the system prefab's pool makes all its copies of at once.
+        GameObject effect = EngineLoop.NewPrefab("Effect");
         EngineLoop.LoadObjects(() =>
         {
             GameObject systemPrefab = new GameObject("SystemPrefab");
@@ -50,6 +52,8 @@ public class StartTests
                 .Set("m_catalogueItemsToLoad", new CatalogueScriptableObject[] { gameMode, text, m_plainLivery, m_liveryColours });
             systemPrefab.AddComponent<LanguageAutoSelection>().Set("m_languageSelections", languages).Set("m_pcLanguageSelectionFile", "language.txt");
             systemPrefab.AddComponent<SystemLoadableLoadSceneAdditive>().Set("m_sceneListToLoad", new string[0]);
+            systemPrefab.AddComponent<AutoPoolMulti>().Set("m_prefabToPool", new[] { effect }).Set("m_numberToPool", 5)
+                .Set("m_instant", true).Set("m_asLoadableSystem", true);
             Host.AddPhotoBooths(systemPrefab.transform);
             startup = systemPrefab.AddComponent<GameStartup>().Set("m_postLoadSceneToLoad", "MainMenu").Set("m_postLoadSceneToLoadSkip", "Mission");
         });
