@@ -37,6 +37,7 @@ public class NoUserHoldingScreen : MonoBehaviour
 
     private void Transfer()
     {
+        Singleton<BomberCrewSaveImporterCrewSelect>.Instance.Load();
         m_mainMenuSetUp.SetFromSave();
         Singleton<UIScreenManager>.Instance.ShowScreen(m_screenToTransferTo);
     }
@@ -50,8 +51,6 @@ public class NoUserHoldingScreen : MonoBehaviour
 
         if (error == GenericSaveDataContainer<SystemData>.LoadError.NoError)
         {
-            Singleton<BomberCrewSaveImporterCrewSelect>.Instance.Load();
-
             m_currentState = CurrentState.Loaded;
             Transfer();
         }

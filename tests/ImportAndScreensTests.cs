@@ -63,12 +63,14 @@ public class ImportAndScreensTests
             systems.AddComponent<CrewRoleCatalogue>().Set("m_xpRequiredPerLevel", new[] { 100, 200 });
             systems.AddComponent<CharacterAppearanceCatalogue>();
             systems.AddComponent<CrewEquipmentCatalogue>();
+            systems.AddComponent<ShipUpgradeEquippableCatalogue>();
             systems.AddComponent<BomberCrewSaveImporterCrewSelect>();
             systems.AddComponent<UIScreenManager>();
         });
         GameMode mode = ScriptableObject.CreateInstance<GameMode>()
             .Set("m_roleRequirements", requiredRoles).Set("m_startingNewsItems", new TVStudioCatalogueItem[0])
-            .Set("m_campaignData", ScriptableObject.CreateInstance<CampaignData>().Set("m_allMissions", new CampaignMissionData[0]));
+            .Set("m_campaignData", ScriptableObject.CreateInstance<CampaignData>().Set("m_allMissions", new CampaignMissionData[0]))
+            .Set("m_shipUpgradeSpecification", BootScene.CataloguedPlainShip());
         mode.name = "GameMode_MainCampaign";
         // What the catalogue loader does with each asset.
         foreach (CatalogueScriptableObject item in new CatalogueScriptableObject[] { mode, m_captain, m_combat })
@@ -131,15 +133,29 @@ public class ImportAndScreensTests
             new[] { Crewman("Ada", "Hart", (int)BomberCrewCrewmemberData.SpecialisationSkill.Piloting, skinTone: 2, hairStyle: 1),
                     Crewman("Bob", "Reed", (int)BomberCrewCrewmemberData.SpecialisationSkill.Gunning) },
             new[] { Crewman("Cy", "Lost", (int)BomberCrewCrewmemberData.SpecialisationSkill.Engineer) });
-        LoadSystems(m_captain, m_combat);
+        GameObject systems = LoadSystems(m_captain, m_combat);
         AddAppearanceItems();
+        BootScene.Texts("Language_Main", new (string, string)[0]).AddToCatalogue();
+        BootScene.UseEnglish();
         SaveTypeAccess.Instance.GetCampaignData().New();
 
-        // The recruitment panel, as the recruiting room holds it.
+        // A first launch, with no system save: the menu scene's holding screen, which hands over to
+        // the main menu screen, and the recruitment panel, as the recruiting room holds it.
+        UIScreen holding = null, menu = null;
         UISelectable recruitButton = null;
         RecruitmentCrewInfoPanel panel = null;
         EngineLoop.LoadObjects(() =>
         {
+            Host.AddPhotoBooths(systems.transform);
+            systems.AddComponent<CrewNamesCatalogue>();
+            systems.AddComponent<CrewMemberBackstoryCatalogue>();
+            holding = Host.Add<UIScreen>("HoldingScreen", systems.transform);
+            menu = Host.Add<UIScreen>("MainMenuScreen", systems.transform);
+            menu.gameObject.SetActive(false);
+            MainMenuSetUpEnvironment setUp = Host.Add<MainMenuSetUpEnvironment>("MenuSetUp").Set("m_objectsToEnableOnReady", new GameObject[0])
+                .Set("m_objectsToEnableGameComplete", new GameObject[0]).Set("m_objectsToEnableGameNotComplete", new GameObject[0])
+                .Set("m_objectsToEnableDemo", new GameObject[0]).Set("m_hologramRenderers", new Renderer[0]).Set("m_crewHolograms", new MainMenuCrewHolograms[0]);
+            holding.gameObject.AddComponent<NoUserHoldingScreen>().Set("m_screenToTransferTo", menu).Set("m_mainMenuSetUp", setUp);
             recruitButton = Host.Add<UISelectable>("RecruitButton");
             panel = Host.Add<RecruitmentCrewInfoPanel>("RecruitPanel").Set("m_recruitButton", recruitButton)
                 .Set("m_roleSlots", new RecruitmentCrewRoleSlotInfo[0]).Set("m_crewCompleteStatus", new GameObject("Complete"))
@@ -147,8 +163,18 @@ public class ImportAndScreensTests
                 .Set("m_roleDescriptionArea", Host.Add<TestText>("RoleDescription"));
         });
 
-        // The holding screen reads the import files once the file system is ready.
-        BomberCrewSaveImporterCrewSelect.Instance.Load();
+        // The names and backstories the menu's statue crew are made with.
+        ScriptableObject.CreateInstance<CrewNamesCatalogueItem>().Set("m_surnamesText", new TextAsset("Okafor"))
+            .Set("m_firstNamesMaleText", new TextAsset("Tomas")).Set("m_firstNamesFemaleText", new TextAsset("Ada")).AddToCatalogue();
+        foreach (string group in new[] { "upbringing", "hobby" })
+        {
+            ScriptableObject.CreateInstance<CrewMemberBackstoryGroupType>().Set("m_backstoryIdentifier", group).Set("m_allItems", new List<string> { group + "_a" }).AddToCatalogue();
+        }
+
+        // Once the file system is ready, the holding screen starts a new system save, reads the
+        // import files and goes on to the menu.
+        Assert.True(EngineLoop.RunUntil(() => menu.gameObject.activeSelf, 10));
+        Assert.False(holding.gameObject.activeSelf);
         List<CrewMemberData> offered = BomberCrewSaveImporterCrewSelect.Instance.GetImportCrew();
         Assert.Equal(new[] { "AdaHartCrewRole_Captain", "BobReedCrewRole_Combat" }, Names(offered));
         CharacterAppearanceSetUp ada = offered[0].GetAppearance();
