@@ -16,7 +16,7 @@ public class RecentDeathsDifficultyModifier : MonoBehaviour
         var allCrewNoShipKilled = SaveTypeAccess.Instance.GetCampaignData().GetData().GetCrewLossesInLastMissions(5);
         var crewKilled = SaveTypeAccess.Instance.GetCampaignData().GetData().GetCrewLossesInLastMissions(2);
         var allShipsNoneLost = SaveTypeAccess.Instance.GetCampaignData().GetData().GetShipLossesInLastMissions(5);
-        var shipsLost = SaveTypeAccess.Instance.GetCampaignData().GetData().GetShipLossesInLastMissions(5);
+        var shipsLost = SaveTypeAccess.Instance.GetCampaignData().GetData().GetShipLossesInLastMissions(2);
 
         var setting = 0.0f;
         // Example: no crew lost in five missions and no ship losses in five gives -0.5 + -0.25 =

@@ -214,11 +214,15 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
     [Fact]
     public void RecentLossesEaseTheMissionAndACleanRecordHardensIt()
     {
-        float AccuracyAfter(System.Action<SaveData> record)
+        void MissionAfter(System.Action<SaveData> record)
         {
             NewScene();
             LoadMission(MissionSetup.OneAreaMission(m_startArea, area => Host.Add<RecentDeathsDifficultyModifier>("RecentDeaths", area)
                 .Set("m_influencer", Host.Add<BalanceReactionInfluencer>("Influence", area).Set("m_influence", 1f))), record);
+        }
+        float AccuracyAfter(System.Action<SaveData> record)
+        {
+            MissionAfter(record);
             EngineLoop.Frames(600);
             return MissionManager.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
         }
@@ -235,6 +239,17 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
             save.AddDebriefingHistory(lost);
         });
         Assert.True(losses < 0.45f, "losses: " + losses);
+
+        // A ship lost three missions ago and none in the last two: no recent ship loss eases it by
+        // 0.125, on top of the 0.5 for no crew lost.
+        MissionAfter(save =>
+        {
+            save.AddDebriefingHistory(new DebriefingScreenController.DebriefingState { m_shipDestroyed = true, m_missionComplete = true });
+            save.AddDebriefingHistory(new DebriefingScreenController.DebriefingState { m_missionComplete = true });
+            save.AddDebriefingHistory(new DebriefingScreenController.DebriefingState { m_missionComplete = true });
+        });
+        EngineLoop.Frame();
+        Assert.Contains(-0.625f, BalanceReactionState.Instance.GetAll().Select(b => b.GetDifficulty()));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
