@@ -110,8 +110,8 @@ public class ShipSystemHealth : IShipSystemHealth, UpdateList.ManualUpdateable
 
 	public bool UnreliableIsActive()
 	{
-		// Unreliability is suspended while the ship is landed at its station or a tutorial blocks it; Tick clears
-		// any active unreliable state when this turns false.
+		// Unreliability is suspended while the ship is landed at its station or a tutorial blocks
+		// it; Tick clears any active unreliable state when this turns false.
 		return m_doReliability && !JalreFen.Singleton<GameFeatureBlockSettings>.Instance.GetTutorialBlockSettingDetails().m_blockUnreliableSystems && m_motionControl.GetCurrentState() != PlayerShipMotionControl.CurrentShipState.Landed;
 	}
 

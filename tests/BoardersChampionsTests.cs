@@ -231,7 +231,8 @@ public class BoardersChampionsTests : System.IDisposable
         EngineLoop.Frame();
         Assert.False(m_ship.GetCargoBayDoor().IsOpen());
 
-        // Shot down in the middle of its search or attack, the boarder dies for good: XP shown and earned, the kill counted.
+        // Shot down in the middle of its search or attack, the boarder dies for good: XP shown and
+        // earned, the kill counted.
         Assert.IsNotType<CharacterInstructionDeadAndDestroy>(Current(boarder));
         int xpBefore = ObjectiveManager.Instance.GetCurrentXP();
         DamageInformation shot = new DamageInformation(DamageInformation.DamageType.DirectOnly, DamageInformation.DamageSource.ShipWeaponStandard, 0f, 100f, 100f,
@@ -241,7 +242,8 @@ public class BoardersChampionsTests : System.IDisposable
         Assert.Equal(xpBefore + 20, ObjectiveManager.Instance.GetCurrentXP());
         Assert.NotNull(Object.FindObjectOfType<InMissionXPGainedOverlay>());
         Assert.Equal(1, SaveTypeAccess.Instance.GetCampaignData().GetData().GetStats().GetEnemyBoardersKilled().Get());
-        // It leaves the crew's enemy list at once, stops attacking once a shot under way is done, and its body goes after 5 s.
+        // It leaves the crew's enemy list at once, stops attacking once a shot under way is done,
+        // and its body goes after 5 s.
         EngineLoop.Frame();
         Assert.Empty(OnBoardTargetManager.Instance.GetTargetsFor(OnBoardTarget.TargetTeam.EnemyTeam));
         Assert.True(EngineLoop.RunUntil(() => Current(boarder) is CharacterInstructionDeadAndDestroy, 60));
