@@ -41,7 +41,7 @@ public static class CrewScene
     }
 
     // ---- The crew's catalogues: a name, backstories, one look and standard gear. ----
-    public static void RegisterCrewLooks()
+    public static void RegisterCrewNames()
     {
         ScriptableObject.CreateInstance<CrewNamesCatalogueItem>().Set("m_surnamesText", new TextAsset("Okafor"))
             .Set("m_firstNamesMaleText", new TextAsset("Tomas")).Set("m_firstNamesFemaleText", new TextAsset("Ada")).AddToCatalogue();
@@ -50,6 +50,11 @@ public static class CrewScene
             ScriptableObject.CreateInstance<CrewMemberBackstoryGroupType>().Set("m_backstoryIdentifier", group).Set("m_namedText", group)
                 .Set("m_allItems", new List<string> { group + "_a" }).AddToCatalogue();
         }
+    }
+
+    public static void RegisterCrewLooks()
+    {
+        RegisterCrewNames();
         // Standard gear for every slot. No trigger physics puts the crew in a room's air here, so the
         // suit's vacuum resistance keeps them breathing.
         foreach (CrewEquipmentCatalogueItem.CrewEquipmentType type in System.Enum.GetValues(typeof(CrewEquipmentCatalogueItem.CrewEquipmentType)))

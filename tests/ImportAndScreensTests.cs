@@ -164,12 +164,7 @@ public class ImportAndScreensTests
         });
 
         // The names and backstories the menu's statue crew are made with.
-        ScriptableObject.CreateInstance<CrewNamesCatalogueItem>().Set("m_surnamesText", new TextAsset("Okafor"))
-            .Set("m_firstNamesMaleText", new TextAsset("Tomas")).Set("m_firstNamesFemaleText", new TextAsset("Ada")).AddToCatalogue();
-        foreach (string group in new[] { "upbringing", "hobby" })
-        {
-            ScriptableObject.CreateInstance<CrewMemberBackstoryGroupType>().Set("m_backstoryIdentifier", group).Set("m_allItems", new List<string> { group + "_a" }).AddToCatalogue();
-        }
+        CrewScene.RegisterCrewNames();
 
         // Once the file system is ready, the holding screen starts a new system save, reads the
         // import files and goes on to the menu.
