@@ -395,6 +395,7 @@ public class AreaManager : Singleton<AreaManager>
                 if (connectionD == ad) continue;
 
                 List<List<AreaData>> allRoutes = GetAllRoutesToArea(ad, connectionD, areas);
+                if (allRoutes.Count == 0) continue;
                 int safeLength;
                 AreaData safest = GetSafestRoute(allRoutes, out safeLength, missionPrefabReference);
                 int fastLength;
