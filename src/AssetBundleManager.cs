@@ -112,7 +112,10 @@ public class AssetBundleManager : JalreFen.Singleton<AssetBundleManager>, Loadab
             {
                 // Bundles are kept by their own bundle name, not file path; a same-named bundle
                 // replaces the earlier one.
-                m_assetBundles[m_currentlyLoadingBundle.assetBundle.name] = m_currentlyLoadingBundle.assetBundle;
+                if (m_currentlyLoadingBundle.assetBundle != null)
+                {
+                    m_assetBundles[m_currentlyLoadingBundle.assetBundle.name] = m_currentlyLoadingBundle.assetBundle;
+                }
                 m_currentlyLoadingBundle = null;
             }
         }
