@@ -261,9 +261,9 @@ public class AsteroidBeltGrid : MonoBehaviour
                     {
                         AsteroidBeltGridSquare square = m_allGridSquaresCSharp[gridSquareIndex];
 
-                        // This test sums signed offsets rather than distances, so squares on the
-                        // negative side of the block always pass it.
-                        if (x+y+z <= 2)
+                        // This test sums the distances along each axis, so only squares close to
+                        // the ship pass it.
+                        if (Mathf.Abs(x) + Mathf.Abs(y) + Mathf.Abs(z) <= 2)
                         {
                             // A square already in full simulation is skipped, so pooled objects
                             // are never spawned twice.
@@ -358,9 +358,11 @@ public class AsteroidBeltGrid : MonoBehaviour
             {
                 int counter = m_count[lod];
                 // When a batch holds m_maxBatch, the next batch for this mesh starts. Past 8
-                // batches the index would spill into the next mesh's arrays.
+                // batches further asteroids of this mesh are not drawn.
                 if (counter == m_maxBatch)
                 {
+                    if (m_loops[lod] == 7)
+                        continue;
                     m_loops[lod]+=1;
                     counter = 0;
                     m_count[lod] = 0;

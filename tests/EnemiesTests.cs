@@ -115,11 +115,11 @@ public class EnemiesTests
         ShipSystems ship = MissionSetup.LeanMission(MissionSetup.OneAreaMission(m_startArea, area => { }));
         EngineLoop.Frame();
 
-        // Physics asteroids in the squares round the ship: the belt's 27 squares but the (+1,+1,+1) one.
+        // Physics asteroids in the squares round the ship: the belt's 27 squares but its 8 corners.
         AsteroidBeltGrid grid = Object.FindObjectOfType<AsteroidBeltGrid>();
         Assert.Equal(6, grid.GetCurrentDensityCount());
         Assert.True(AreaManager.Instance.GetCurrentAreaInformation().IsPlayerInAsteroids());
-        Assert.Equal(26 * 6, grid.GetComponentsInChildren<SphereCollider>().Length);
+        Assert.Equal(19 * 6, grid.GetComponentsInChildren<SphereCollider>().Length);
 
         // Landed, no asteroid comes; in flight one comes within its second, straight at the ship.
         EngineLoop.Frames(120);
