@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// A group spot where idle crew book slots and take turns talking. The counters are reset whenever
-/// no slot is booked.
+/// no slot is booked by a potential leaver.
 /// </summary>
 public class BattleStationCongregationArea : MonoBehaviour
 {
@@ -123,7 +123,7 @@ public class BattleStationCongregationArea : MonoBehaviour
 			{
 				m_timeSinceLastJoined = 0.0f;
 				si.m_isBooked = true;
-				si.m_isBookedByPotentialLeaver = true;
+				si.m_isBookedByPotentialLeaver = canLeave;
 				return si;
 			}
 		}
@@ -162,7 +162,7 @@ public class BattleStationCongregationArea : MonoBehaviour
 			}
 		}
 
-		// With no bookings, both timers are held at zero, so an empty area is always joinable.
+		// With no potential-leaver bookings, both timers are held at zero, so an empty area is always joinable.
 		if(!haveLeaver)
         {
 			m_totalCongregationTime = 0.0f;
