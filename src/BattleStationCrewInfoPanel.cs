@@ -179,8 +179,13 @@ public class BattleStationCrewInfoPanel : MonoBehaviour {
         foreach (CrewEquipmentCataloguePreset.PresetItemVariantPair eachPresetVariantOption in preset.GetAllPresetItems())
         {
             // Unlike the speed loop, this also counts preset items for slots the member has
-            // nothing fitted in, while the speed loop only walks fitted items.
+            // nothing fitted in, and multiplies in their speed factors here.
             CrewEquipmentCatalogueItem itemToCompare = m_currentCrewMember.GetEquipment().GetItem(eachPresetVariantOption.m_item.GetCrewEquipmentType());
+
+            if (itemToCompare == null)
+            {
+                movementBoost *= 1f + eachPresetVariantOption.m_item.GetSpeedBoost();
+            }
 
             int presetItemArmourValue = eachPresetVariantOption.m_item.GetArmorValue();
             int currentItemArmourValue = itemToCompare == null ? 0 : itemToCompare.GetArmorValue();
@@ -231,8 +236,8 @@ public class BattleStationCrewInfoPanel : MonoBehaviour {
 
         float movementBoost = 1f;
         // Fitted items contribute their own speed factor, except the slot being replaced, which
-        // contributes the new item's factor. If that slot is empty, the new item's boost is left
-        // out of the product.
+        // contributes the new item's factor. If that slot is empty, the new item's factor is
+        // multiplied in after the loop.
         foreach (CrewEquipmentCatalogueItem eachCurrentItem in m_currentCrewMember.GetEquipment().GetAllItems())
         {
             bool isToReplace = false;
@@ -248,6 +253,11 @@ public class BattleStationCrewInfoPanel : MonoBehaviour {
                 float equipmentBoostIndividual = eachCurrentItem.GetSpeedBoost();
                 movementBoost *= 1f + equipmentBoostIndividual;
             }
+        }
+
+        if (itemToCompare == null)
+        {
+            movementBoost *= 1f + item.GetSpeedBoost();
         }
 
         // Calculate stats
