@@ -33,9 +33,10 @@ public class BattleStationCrewNPCSpawner : Singleton<BattleStationCrewSpawner>
             allSpotsToSpawn.AddRange(eachCongregationArea.GetAllNodes());
         }
 
-        // Caps the count at the number of nodes; the condition is reevaluated while the list
+        // Caps the count at the number of nodes; the cap is taken once, before the list
         // shrinks.
-        for (int i = 0; i < Mathf.Min(m_numNPCs, allSpotsToSpawn.Count); i++)
+        int numToSpawn = Mathf.Min(m_numNPCs, allSpotsToSpawn.Count);
+        for (int i = 0; i < numToSpawn; i++)
         {
             // Every NPC gets fresh data with the captain role. Phasmid and dog NPCs never apply it
             // to their avatar.
