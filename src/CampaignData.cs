@@ -89,12 +89,12 @@ public class CampaignData : ScriptableObject
         if (datas.Count > 2)
         {
             datas.RemoveRange(2, datas.Count - 2);
+        }
 
-            // Never show our sneaky guy as the only option
-            if (saveData.GetNumberOfDefeatedChampions() == 0)
-            {
-                datas.RemoveAt(1);
-            }
+        // Never show our sneaky guy as the only option
+        if (datas.Count == 2 && saveData.GetNumberOfDefeatedChampions() == 0)
+        {
+            datas.RemoveAt(1);
         }
 
         return datas;
