@@ -433,6 +433,7 @@ public class CarryableItem : InteractiveItem, UpdateList.ManualUpdateable
 
             // Released outside the ship, the item inherits the ship's velocity so it doesn't
             // appear to shoot away.
+            SetPhysicsEnabled(true);
             m_rigidBody.velocity = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController().GetVelocity();
         }
     }
