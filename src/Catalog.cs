@@ -296,7 +296,7 @@ public class CatalogueSystemLoader : ScenePostProcessable, LoadableSystem
 
             m_loadingIndex += 1;
 
-            if (m_loadingIndex == m_catalogueItemsToLoad.Length)
+            if (m_loadingIndex >= m_catalogueItemsToLoad.Length)
             {
                 m_isFinished = true;
             }

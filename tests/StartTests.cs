@@ -50,6 +50,8 @@ public class StartTests
                 .Set("m_platformSpecificBuiltIns", new AssetBundleManager.PlatformConfiguration[0]);
             systemPrefab.AddComponent<CatalogueSystemLoader>()
                 .Set("m_catalogueItemsToLoad", new CatalogueScriptableObject[] { gameMode, text, m_plainLivery, m_liveryColours });
+            // A second catalogue loader with nothing to load.
+            systemPrefab.AddComponent<CatalogueSystemLoader>().Set("m_catalogueItemsToLoad", new CatalogueScriptableObject[0]);
             systemPrefab.AddComponent<LanguageAutoSelection>().Set("m_languageSelections", languages).Set("m_pcLanguageSelectionFile", "language.txt");
             systemPrefab.AddComponent<SystemLoadableLoadSceneAdditive>().Set("m_sceneListToLoad", new string[0]);
             systemPrefab.AddComponent<AutoPoolMulti>().Set("m_prefabToPool", new[] { effect }).Set("m_numberToPool", 5)
