@@ -229,7 +229,6 @@ public class CharacterFacialAnimController : MonoBehaviour
         
         SetEyesTextureOffsetToIndex(m_eyesDefaultIndex);
         
-        // Started by name so the matching StopCoroutine("PlayBaseBlink") in SetStatue can stop it.
         StartCoroutine("PlayBaseBlink");
         
         yield return null;
@@ -424,12 +423,12 @@ public class CharacterFacialAnimController : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops only the idle blink and disables the component; an expression already running keeps
-    /// going until it ends.
+    /// Stops the idle blink and any running expression, so the blink loop is not restarted, and
+    /// disables the component.
     /// </summary>
     public void SetStatue()
     {
-        StopCoroutine("PlayBaseBlink");
+        StopAllCoroutines();
         enabled = false;
     }
 

@@ -390,12 +390,11 @@ public class CharacterFacialAnimControllerNPC : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops only the idle blink; a running expression still finishes, and its restart of the blink
-    /// loop stays inactive while the component is disabled.
+    /// Stops the idle blink and any running expression, so the blink loop is not restarted.
     /// </summary>
     public void SetStatue()
     {
-        StopCoroutine("PlayBaseBlink");
+        StopAllCoroutines();
         enabled = false;
     }
 
