@@ -402,6 +402,7 @@ public class CharacterHealthState : MonoBehaviour
         if (m_nearlyInvincible)
         {
             oxygenDamageAmt = 0;
+            m_timeSinceOnBoardAttack += Time.deltaTime;
             return false;
         }
 
@@ -436,7 +437,7 @@ public class CharacterHealthState : MonoBehaviour
             shouldDoOxygenDamage = false;
         }
         
-        // This is the only per-frame advance of the onboard-attack timer. It runs in every state
+        // This is the per-frame advance of the onboard-attack timer. It runs in every state
         // because this method is called from each state branch.
         m_timeSinceOnBoardAttack += Time.deltaTime;
         if (m_inMissionController != null && m_inMissionController.GetCurrentCarriedItem() != null && m_inMissionController.GetCurrentCarriedItem().GetItemCategory() == CarryableItem.CarryableItemCategory.SpaceSuit)
