@@ -19,7 +19,7 @@ public class CharacterInstructionAnimationNonInterruptable : CharacterInstructio
     private Vector3 m_startPosition;
     private Quaternion m_startRotation;
     /// <summary>
-    /// m_flipRotation is never set from the constructor argument, so it keeps its default of false.
+    /// m_flipRotation is set from the constructor argument.
     /// </summary>
     private bool m_flipRotation;
 
@@ -33,6 +33,7 @@ public class CharacterInstructionAnimationNonInterruptable : CharacterInstructio
     {
         m_nodeToLerpTo = nodeToLockTo;
         m_lerpTime = lerpTime;
+        m_flipRotation = flipRotation;
         m_scaleLerpTime = scaleLerpTime;
         m_startPosition = ca.transform.localPosition;
         m_startRotation = ca.transform.rotation;
