@@ -80,6 +80,11 @@ public class CharacterInstructionAttackEnemyBoarder : CharacterInstructionBase
         }
 
         OnBoardCombatShipTacticalGrid.ShipGridSquare targetOtherShipGridSquare = target.GetCurrentGridSquare();
+        if (targetOtherShipGridSquare == null)
+        {
+            // The target is between grid squares; wait until it stands on one again.
+            return InstructionBaseRunResult.IsStillRunning;
+        }
         bool requestNewThisPlace = false;
 
         if (m_thisTargetShipGridSquare != null)

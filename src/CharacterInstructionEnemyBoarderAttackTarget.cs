@@ -58,6 +58,11 @@ public class CharacterInstructionEnemyBoarderAttackTarget : CharacterInstruction
 			return InstructionBaseRunResult.IsFinished;
 		}
 		OnBoardCombatShipTacticalGrid.ShipGridSquare currentGridSquare = currentTarget.GetCurrentGridSquare();
+		if (currentGridSquare == null)
+		{
+			// The target is between grid squares; wait until it stands on one again.
+			return InstructionBaseRunResult.IsStillRunning;
+		}
 		bool flag = false;
 		if (m_thisTargetShipGridSquare != null)
 		{
