@@ -22,6 +22,10 @@ public class CharacterInstructionDoDogIdle : CharacterInstructionBase {
         return true;
     }
     public override void DoCancel() {
+        if (m_currentWalkNode != null) {
+            m_idleInfo.ReturnWalkNode(m_currentWalkNode);
+            m_currentWalkNode = null;
+        }
     }
     public override void DoBegin() {
     }
@@ -46,8 +50,10 @@ public class CharacterInstructionDoDogIdle : CharacterInstructionBase {
                 m_delayTime = -1.0f;
             }
             m_currentWalkNode = m_idleInfo.GetAvailableWalkNode();
-            // A null walk node would throw here.
-            GetAvatar().GetInstructionRunner().QueueSubAction(new CharacterInstructionWalkToLocationDogSniff(GetAvatar(), m_currentWalkNode.position, m_navMeshArea, true, shouldSniff), this);
+            // With no free walk node, nothing is queued and a later run tries again.
+            if (m_currentWalkNode != null) {
+                GetAvatar().GetInstructionRunner().QueueSubAction(new CharacterInstructionWalkToLocationDogSniff(GetAvatar(), m_currentWalkNode.position, m_navMeshArea, true, shouldSniff), this);
+            }
         }
 
 

@@ -47,8 +47,10 @@ public class CharacterInstructionDoPhasmidIdle : CharacterInstructionBase {
                 m_currentWalkNode = null;
             }
             m_currentWalkNode = m_idleInfo.GetAvailableWalkNode();
-            // A null walk node would throw here.
-            GetAvatar().GetInstructionRunner().QueueSubAction(new CharacterInstructionWalkToLocation(GetAvatar(), m_currentWalkNode.position, m_navMeshArea, true), this);
+            // With no free walk node, nothing is queued and a later run tries again.
+            if (m_currentWalkNode != null) {
+                GetAvatar().GetInstructionRunner().QueueSubAction(new CharacterInstructionWalkToLocation(GetAvatar(), m_currentWalkNode.position, m_navMeshArea, true), this);
+            }
             m_delayTime = UnityEngine.Random.Range(1.5f, 2.5f);
             m_isPaused = true;
         }
