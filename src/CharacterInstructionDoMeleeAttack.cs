@@ -34,8 +34,9 @@ public class CharacterInstructionDoMeleeAttack : CharacterInstructionBase {
         }
     }
     public override void DoFinish() {
-        // Only the exit handler is removed here; the enter handler stays subscribed.
+        // Both animation handlers are removed here.
         GetAvatar().GetAnimation().OnExitState -= ExitAnimReceive;
+        GetAvatar().GetAnimation().OnEnterState -= EnterAnimReceive;
     }
     public override InstructionBaseRunResult Run() {
         // Flip is requested every run so it holds for the whole attack.
