@@ -38,8 +38,8 @@ public class CharacterInstructionDoGrenadeThrow : CharacterInstructionBase {
         }
     }
     public override void DoFinish() {
-        // Only the exit handler is removed here; the enter handler stays subscribed.
         GetAvatar().GetAnimation().OnExitState -= ExitAnimReceive;
+        GetAvatar().GetAnimation().OnEnterState -= EnterAnimReceive;
     }
 
     public override InstructionBaseRunResult Run() {

@@ -37,6 +37,7 @@ public class CharacterInstructionDoPhasePistolAttack : CharacterInstructionBase 
     }
     public override void DoFinish() {
         GetAvatar().GetAnimation().OnExitState -= ExitAnimReceive;
+        GetAvatar().GetAnimation().OnEnterState -= EnterAnimReceive;
     }
     public override InstructionBaseRunResult Run() {
         // The holster item is held on every run, before firing.
