@@ -22,6 +22,10 @@ public class CharacterInstructionDoPhasmidIdle : CharacterInstructionBase {
         return true;
     }
     public override void DoCancel() {
+        if (m_currentWalkNode != null) {
+            m_idleInfo.ReturnWalkNode(m_currentWalkNode);
+            m_currentWalkNode = null;
+        }
     }
     public override void DoBegin() {
     }
