@@ -37,6 +37,7 @@ public class CharacterInstructionDoRifleAttack : CharacterInstructionBase {
     }
     public override void DoFinish() {
         GetAvatar().GetAnimation().OnExitState -= ExitAnimReceive;
+        GetAvatar().GetAnimation().OnEnterState -= EnterAnimReceive;
     }
     public override InstructionBaseRunResult Run() {
         if (!m_hasStarted) {
