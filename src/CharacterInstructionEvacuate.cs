@@ -30,6 +30,7 @@ public class CharacterInstructionEvacuate : CharacterInstructionBase
             if(m_escapePod != null)
             {
                 m_contract = m_escapePod.CreateContract(GetAvatar(), m_escapePod.GetInteraction(GetAvatar()));
+                m_hasStartedInteraction = false;
             }
             else
             {
