@@ -31,7 +31,7 @@ public class CombineTextures : MonoBehaviour
     public void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
         m_combineMaterial.SetTexture("_TextureA", m_textureA);
-        m_combineMaterial.SetTexture("_TextureA", m_textureB);
+        m_combineMaterial.SetTexture("_TextureB", m_textureB);
 
         Graphics.Blit(source, destination, m_combineMaterial);
     }
