@@ -262,15 +262,15 @@ public class CommsStation : Station
 
     #region [OVERRIDES]
     /// <summary>
-    /// Despite its name, this is true when any skill is running, not recharging.
+    /// True when any skill is recharging.
     /// </summary>
     public override bool CanRechargeSkill()
     {
-        return m_callFightersSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Running
-            || m_scanSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Running
-            || m_autoTagSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Running
-            || m_callCruiserSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Running
-            || m_performanceAnalyseSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Running;
+        return m_callFightersSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Recharging
+            || m_scanSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Recharging
+            || m_autoTagSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Recharging
+            || m_callCruiserSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Recharging
+            || m_performanceAnalyseSkillRecharge.GetCurrentState() == SystemTimedSkill.SkillState.Recharging;
     }
 
     /// <summary>
