@@ -156,6 +156,7 @@ public class CrewGearBrowserPanel : MonoBehaviour
         {
             m_currentPreset = preset;
             m_currentItem = null;
+            m_itemDetailsDisplay.gameObject.SetActive(false);
 
             m_presetDetailsDisplay.gameObject.SetActive(true);
             m_presetDetailsDisplay.SetUpWithItem(preset, m_gearScreenController.GetCrewMemberData());

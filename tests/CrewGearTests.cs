@@ -541,6 +541,29 @@ public class CrewGearTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // A preset chosen after an item puts the item's equip view away, so a click where its button was buys nothing.
+    [Fact]
+    public void ChoosingAPresetAfterAnItemPutsTheItemsEquipButtonAway()
+    {
+        StartCampaign(500);
+        OpenCrewGearScreen();
+        EngineLoop.LoadObjects(HubScene.AddUICameraAndMouseFilter);
+        m_equipButton.transform.localPosition = new Vector3(0, 20, 0);
+        CrewMemberData captain = SelectCrew(0);
+        Click(m_categoryButtons[GearType.Headgear]);
+        EngineLoop.Frame();
+        Click(ItemButtonFor(m_helmet));
+        Assert.True(m_equipButton.gameObject.activeInHierarchy);
+
+        Click(m_presetListGrid.GetComponentInChildren<TwoStateButton>());
+        EngineLoop.Frame();
+        Assert.False(m_equipButton.gameObject.activeInHierarchy);
+        HubScene.Click(m_equipButton);
+        Assert.Equal("CrewEquipment_Headgear_Cap", captain.GetEquipment().GetItem(GearType.Headgear).name);
+        Assert.Equal(500, Campaign.GetCredits());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Fact]
     public void AHoldOnlyBuysWhenAffordableAndHeldLongEnough()
     {
