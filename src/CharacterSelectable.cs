@@ -13,14 +13,17 @@ public class CharacterSelectable : UISelectable
 	private bool m_isPressedDown;
 
 	/// <summary>
-	/// Ties hover on the crew list entry to this character's outline. The end handler checks for a
-	/// null outline, but the begin handler does not.
+	/// Ties hover on the crew list entry to this character's outline. Both handlers check for a
+	/// null outline.
 	/// </summary>
 	public void SetMatchingUISelectable(CrewMemberUISelectable uis)
 	{
 		uis.OnHoverBegin += delegate
 		{
-			m_outlines.SetHovered(isHovered: true);
+			if (m_outlines != null)
+			{
+				m_outlines.SetHovered(isHovered: true);
+			}
 		};
 		uis.OnHoverEnd += delegate
 		{

@@ -15,7 +15,10 @@ public class CrewMemberUISelectable : UISelectable
     {
         uis.OnHoverBegin += () =>
         {
-            m_hoverHierarchy.SetActive(true);
+            if (m_hoverHierarchy != null)
+            {
+                m_hoverHierarchy.SetActive(true);
+            }
         };
 
         uis.OnHoverEnd += () =>
