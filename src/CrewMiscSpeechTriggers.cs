@@ -224,9 +224,9 @@ public class CrewMiscSpeechTriggers : Singleton<CrewMiscSpeechTriggers>
         AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.SystemUnreliable, null, new ShipStations.StationType[] {ShipStations.StationType.Engineering}, StaticSpeechSets.SystemUnreliable, false, false, true));
 
         AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ArmourDestroyedForward, null, new ShipStations.StationType[] {ShipStations.StationType.Security}, StaticSpeechSets.ArmourDestroyedForward, false, false, true));
-        AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ArmourDestroyedRear, null, new ShipStations.StationType[] {ShipStations.StationType.Security}, StaticSpeechSets.ArmourDestroyedUpper, false, false, true));
-        AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ArmourDestroyedUpper, null, new ShipStations.StationType[] {ShipStations.StationType.Security}, StaticSpeechSets.ArmourDestroyedLower, false, false, true));
-        AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ArmourDestroyedLower, null, new ShipStations.StationType[] {ShipStations.StationType.Security}, StaticSpeechSets.ArmourDestroyedRear, false, false, true));
+        AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ArmourDestroyedRear, null, new ShipStations.StationType[] {ShipStations.StationType.Security}, StaticSpeechSets.ArmourDestroyedRear, false, false, true));
+        AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ArmourDestroyedUpper, null, new ShipStations.StationType[] {ShipStations.StationType.Security}, StaticSpeechSets.ArmourDestroyedUpper, false, false, true));
+        AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ArmourDestroyedLower, null, new ShipStations.StationType[] {ShipStations.StationType.Security}, StaticSpeechSets.ArmourDestroyedLower, false, false, true));
 
         AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ShieldForward33, null, new ShipStations.StationType[] {ShipStations.StationType.Captain, ShipStations.StationType.Engineering}, StaticSpeechSets.ForwardShieldHealthLow, false, false, false));
         AddExternalTrigger(new SpeechExternalTriggerCtr(SpeechExternalTrigger.ShieldForward0, null, new ShipStations.StationType[] {ShipStations.StationType.Captain, ShipStations.StationType.Engineering}, StaticSpeechSets.ForwardShieldsDown, false, false, false));
