@@ -188,6 +188,8 @@ public class DamageableShipHullSection : DamageableCollider, UpdateList.ManualUp
 
     public void Tick()
     {
+        this.m_lastHealth = this.m_currentHealth;
+
         if (this.m_useBalanceInfluencer)
         {
             float health = this.m_currentHealth / this.m_startingHealth;
