@@ -175,7 +175,7 @@ public class EngineerStation : Station
             {
                 if (m_lastPowerSettings[3] == 0)
                 {
-                    if (numOfMin == 0)
+                    if (numOfMin == 1)
                     {
                         templateToUse = StaticSpeechSets.PowerNoneOnSystemGravity;
                         tokens = new ProcessedLanguageData.ProcessedString[1] { systems.GetShipReactor().GetAllSystems()[indexOfMin].GetSystemName() };
