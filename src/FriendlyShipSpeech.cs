@@ -86,7 +86,7 @@ public class FriendlyShipSpeech : TopBarSpeaker
             }
 
             // This also covers the override name path, which never sets the seeded crew data.
-            if (!m_seedAppearanceFromCallsign)
+            if (m_crewData == null)
             {
                 m_crewData = JalreFen.Singleton<PassengerSpawner>.Instance.GetRandomPassengerData(1)[0];
             }
