@@ -32,11 +32,13 @@ public class GameStartup : Singleton<GameStartup>
 	}
 
 	/// <summary>
-	/// Only reads the flag. Despite the name, this method leaves it set.
+	/// Reads the flag and clears it.
 	/// </summary>
 	public bool ShouldGoToEndStateClearFlag()
 	{
-		return m_goToEndState;
+		bool goToEndState = m_goToEndState;
+		m_goToEndState = false;
+		return goToEndState;
 	}
 
 	public void SetSkipMission(MissionData mission, int? saveSlot, bool useSaveBalance, ShipUpgradeSpecification upgradeOverlay)

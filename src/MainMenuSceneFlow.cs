@@ -25,8 +25,8 @@ public class MainMenuSceneFlow : Singleton<MainMenuSceneFlow>
     // Use this for initialization
     private void Start ()
     {
-        // This check comes first, so the end slate takes priority over the menu. The method name
-        // suggests that calling it also clears the flag.
+        // This check comes first, so the end slate takes priority over the menu. Calling it also
+        // clears the flag.
         if (Singleton<GameStartup>.Instance.ShouldGoToEndStateClearFlag())
         {
             Singleton<UIScreenManager>.Instance.ShowScreen(m_demoEndSlate);
