@@ -119,10 +119,11 @@ public abstract class GenericSaveDataContainer<T> : MonoBehaviour where T : Gene
 
         if (serializedData != null)
         {
+            T loadedData = null;
             try
             {
                 //This could fail
-                m_currentData = JsonConvert.DeserializeObject<T>(serializedData);
+                loadedData = JsonConvert.DeserializeObject<T>(serializedData);
             }
             catch
             {
@@ -131,23 +132,26 @@ public abstract class GenericSaveDataContainer<T> : MonoBehaviour where T : Gene
 
             // Deserializing the text "null" yields null without throwing, so it is treated as
             // corrupt here too.
-            if (m_currentData == null)
+            if (loadedData == null)
             {
                 return LoadError.FileCorrupt;
             }
             
 			//Error handling
-			if (m_currentData.GetVersionNumber() > JalreFen.Singleton<VersionInfo>.Instance.GetVersionNumber())
+			if (loadedData.GetVersionNumber() > JalreFen.Singleton<VersionInfo>.Instance.GetVersionNumber())
             {
+                // Kept as the active data, so NewKeepStats can copy its settings.
+                m_currentData = loadedData;
                 return LoadError.FileIsTooNew;
             }
-            else if (m_currentData.GetVersionNumber() < GetDevelopmentMinimumVersion())
+            else if (loadedData.GetVersionNumber() < GetDevelopmentMinimumVersion())
             {
                 return LoadError.FileIsOldDevBuild;
             }
         
             // The flag is set before Upgrade, so an exception thrown by Upgrade leaves the data
             // marked as loaded and listeners not notified.
+            m_currentData = loadedData;
             m_isLoadedCorrectly = true;
 
             // Upgrade runs only after both version checks, so it is always given a stored version
