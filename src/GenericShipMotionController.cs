@@ -456,7 +456,7 @@ public class GenericShipMotionController : ShipMotionControllerBase, UpdateList.
 			Quaternion rotL = UnityEngine.Quaternion.AngleAxis(-30f, UnityEngine.Vector3.up);
 
 			Quaternion rotU = UnityEngine.Quaternion.AngleAxis(-30f, UnityEngine.Vector3.forward);
-			Quaternion rotD = UnityEngine.Quaternion.AngleAxis(-30f, UnityEngine.Vector3.forward);
+			Quaternion rotD = UnityEngine.Quaternion.AngleAxis(30f, UnityEngine.Vector3.forward);
 
 			// The ship turns to the first free direction it finds, checking right, then left, then
 			// up.
