@@ -96,12 +96,13 @@ public class HowToPlayPage : MonoBehaviour
             DestroyImmediate(go);
         }
         m_currentlyCreatedPageItems.Clear();
+        m_currentlyShowingPage = null;
         m_allButtonRefs.Clear();
         m_allButtons.Clear();
 
-        foreach (Transform t in m_categoryScrollArea.transform)
+        for (int i = m_categoryScrollArea.transform.childCount - 1; i >= 0; i--)
         {
-            DestroyImmediate(t.gameObject);
+            DestroyImmediate(m_categoryScrollArea.transform.GetChild(i).gameObject);
         }
     }
 
