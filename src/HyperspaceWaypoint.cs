@@ -135,8 +135,8 @@ public class HyperspaceWaypoint : NavigationObject
             m_taggableItem.SetText(m_targetArea.GetFullNameFormattedTwoLine());
         }
 
-        // Runs even when m_targetArea is null, so a gate with no serialized target throws here.
-        if (m_targetArea.IsHiddenArea()) { gameObject.SetActive(false); }
+        // Skipped when m_targetArea is null; a target set later through SetTargetArea is not checked here.
+        if (m_targetArea != null && m_targetArea.IsHiddenArea()) { gameObject.SetActive(false); }
     }
 
     private void OnNavigationTagged()
@@ -300,6 +300,7 @@ public class HyperspaceWaypoint : NavigationObject
             animator.SetTrigger("OpenChargedInstant");
         }
 
+        SetState(State.Charged);
         m_autoClose = true;
         m_autoCloseCountdown = 5.0f;
     }
