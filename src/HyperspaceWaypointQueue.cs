@@ -93,12 +93,13 @@ public class HyperspaceWaypointQueue
         }
 
         /// <summary>
-        /// Valid from any state. The waypoint is reset to Available only once; a repeated cancel or
-        /// a cancel after the jump leaves it alone.
+        /// Valid from any state. The waypoint is reset to Available only if this request was
+        /// charging or charged at it; a queued or ready cancel, a repeated cancel or a cancel after
+        /// the jump leaves it alone.
         /// </summary>
         public void SignalCancelled()
         {
-            if (m_state != State.Complete) {
+            if (m_state == State.Charging || m_state == State.Charged) {
                 m_startPoint.SetState(HyperspaceWaypoint.State.Available);
             }
             m_state = State.Complete;
