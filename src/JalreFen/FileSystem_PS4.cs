@@ -25,7 +25,7 @@ namespace JalreFen {
 		public override void DoFileOperations(MountPoint mp, FileOperationResponse response) {
 			int currentLength = 0;			
 
-			using(FileStream stream = File.OpenWrite("vfs_data.dat")) {
+			using(FileStream stream = new FileStream("vfs_data.dat", FileMode.Create, FileAccess.Write)) {
 				while(currentLength < m_data.Length) {
 					// Writes at most 1000 bytes per pass so progress moves per chunk; e.g. 2500
 					// bytes reports 0.4, 0.8, 1.0.
