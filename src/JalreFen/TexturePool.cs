@@ -143,7 +143,10 @@ namespace JalreFen {
 			else {
 				Object.Destroy(at.GetTexture());
 			}
-			m_associatedRenderTextures.Remove(at.GetReference());
+			ActiveTexture mapped = null;
+			if(m_associatedRenderTextures.TryGetValue(at.GetReference(), out mapped) && mapped == at) {
+				m_associatedRenderTextures.Remove(at.GetReference());
+			}
 			m_activeRenderTextures.Remove(at);
 		}
 
