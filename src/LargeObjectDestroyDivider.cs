@@ -68,7 +68,7 @@ public class LargeObjectDestroyDivider : MonoBehaviour
 
     private void Start()
     {
-        m_allRigidBodies = m_nodeToEnableReparent.GetComponentsInChildren<Rigidbody>(true);
+        m_allRigidBodies = m_nodeToEnableReparent != null ? m_nodeToEnableReparent.GetComponentsInChildren<Rigidbody>(true) : new Rigidbody[0];
     }
 
     private void OnDisable()
