@@ -37,6 +37,10 @@ public class MissionEventActionDestroyAllEnemies : MissionEventAction
     {
         yield return new WaitForSeconds(Random.Range(m_minExplodeDelay, m_maxExplodeDelay));
 
-        ti.GetComponent<NonPlayerShipStandardAIPlaylist>().DoDestroy(null);
+        NonPlayerShipStandardAIPlaylist ai = ti.GetComponent<NonPlayerShipStandardAIPlaylist>();
+        if (ai != null)
+        {
+            ai.DoDestroy(null);
+        }
     }
 }

@@ -6,7 +6,11 @@ public class MissionEventActionFleeAllEnemies : MissionEventAction
     {
         foreach (TargetIdentifier ti in JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.EnemyTeam))
         {
-            ti.GetComponent<NonPlayerShipStandardAIPlaylist>().Flee();
+            NonPlayerShipStandardAIPlaylist ai = ti.GetComponent<NonPlayerShipStandardAIPlaylist>();
+            if (ai != null)
+            {
+                ai.Flee();
+            }
         }
     }
 }
