@@ -179,7 +179,7 @@ public class MissionEventEvaluateBalanceState : MonoBehaviour {
 	}
 
 	public void TriggerEvent() {
-		// Only the first grouping whose filter passes is considered.
+		// Only the first grouping whose filter passes and that may still fire is used.
 		Grouping[] groupingsToCheck = m_takeABreak ? m_groupingBreaks : m_groupingOrdered;
 
 		foreach (Grouping group in groupingsToCheck) {
@@ -197,9 +197,9 @@ public class MissionEventEvaluateBalanceState : MonoBehaviour {
 				}
 
 				if (allowed == false) {
-					// A non-repeatable grouping that already fired ends the search, so later
-					// groupings are not tried.
-					break;
+					// A non-repeatable grouping that already fired is skipped, so later
+					// groupings are tried.
+					continue;
 				}
 
 				StartCoroutine(DoActions(group.m_actionsToFire, group.m_waitConditions, group.m_filter));

@@ -78,8 +78,7 @@ public class MissionEventEvaluateBalanceStateTimeByDifficulty : MonoBehaviour {
 				}
 
 				if (allowed == false) {
-					// Unlike the balance-state scheduler, a blocked grouping lets the search go on
-					// to later ones.
+					// A blocked grouping lets the search go on to later ones.
 					continue;
 				}
 
