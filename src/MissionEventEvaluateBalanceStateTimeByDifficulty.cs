@@ -66,13 +66,11 @@ public class MissionEventEvaluateBalanceStateTimeByDifficulty : MonoBehaviour {
 				if (group.m_repeatableAction == false) {
 					if (m_firedGroupings.Contains(group)) {
 						allowed = false;
-					} else {
-						m_firedGroupings.Add(group);
 					}
 				}
 
-				// A grouping needing fighters is skipped when none are active, but a
-				// non-repeatable one is already marked fired and won't run later.
+				// A grouping needing fighters is skipped when none are active, and a
+				// non-repeatable one is only marked fired once it actually runs.
 				if (group.m_requiresFightersPresent && allowed && JalreFen.Singleton<TargetManager>.Instance.GetNumActiveEnemies() == 0) {
 					allowed = false;
 				}
@@ -80,6 +78,10 @@ public class MissionEventEvaluateBalanceStateTimeByDifficulty : MonoBehaviour {
 				if (allowed == false) {
 					// A blocked grouping lets the search go on to later ones.
 					continue;
+				}
+
+				if (group.m_repeatableAction == false) {
+					m_firedGroupings.Add(group);
 				}
 
 				foreach (MissionEventAction action in group.m_actionsToFire) {
