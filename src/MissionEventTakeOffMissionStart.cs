@@ -13,7 +13,7 @@ public class MissionEventTakeOffMissionStart : MissionEvent
             if (m_missionStartStation == null)
             {
                 LandableStation currentLanded = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetNavigationSystem().GetLandedAt();
-                if (currentLanded.IsMissionStart())
+                if (currentLanded != null && currentLanded.IsMissionStart())
                 {
                     m_missionStartStation = currentLanded;
                 }
