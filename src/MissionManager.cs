@@ -114,6 +114,10 @@ public class MissionManager : Singleton<MissionManager>
         }
 
         MissionRandomEventSpawn selected = RandomWeighting.GetRandomFromSet(allowedChoices);
+        if(selected == null)
+        {
+            return;
+        }
         // Records the bits so later calls exclude this entry and any entry sharing a bit.
         m_repeatMaskRandomEvents |= selected.m_repeatMask;
 
