@@ -16,8 +16,11 @@ public class MissionObjectiveCollectRescueEscapePodDynamic : MissionObjectiveDyn
 
     private void OnRelease(bool isInShip)
     {
-        // Any release completes the objective, whether or not the pod is inside the ship.
-        m_isComplete = true;
+        // Only a release inside the ship completes the objective.
+        if (isInShip)
+        {
+            m_isComplete = true;
+        }
     }
 
     public override ObjectiveManager.MissionObjectiveState GetCurrentObjectiveStateInternal()
