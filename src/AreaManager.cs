@@ -426,12 +426,12 @@ public class AreaManager : Singleton<AreaManager>
     }
 
     /// <summary>
-    /// Returns -1 when end is unreachable; throws if start has no table.
+    /// Returns -1 when end is null or unreachable; throws if start has no table.
     /// </summary>
     public int GetJumpDistance(AreaData start, AreaData end)
     {
         int outVal = -1;
-        if (m_jumpDistances[start].TryGetValue(end, out outVal))
+        if (end != null && m_jumpDistances[start].TryGetValue(end, out outVal))
         {
             return outVal;
         }

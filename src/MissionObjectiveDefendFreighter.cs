@@ -67,6 +67,10 @@ public class MissionObjectiveDefendFreighter : MissionObjectiveBase
 
     public override AreaData GetAssociatedArea()
     {
+		if (m_freighter == null)
+		{
+			return null;
+		}
         return m_freighter.GetObjectTracker().GetCurrentAreaData();
     }
 
