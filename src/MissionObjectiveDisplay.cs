@@ -31,7 +31,7 @@ public class MissionObjectiveDisplay : MonoBehaviour
             {
                 m_healthBar.SetValue(m_missionObjective.GetHealthBar());
             }
-            if (m_missionObjective.GetDisplayType() == ObjectiveManager.MissionObjectiveInProgressDisplayType.ObjectCount)
+            if (m_objectCountText != null && m_missionObjective.GetDisplayType() == ObjectiveManager.MissionObjectiveInProgressDisplayType.ObjectCount)
             {
                 // The count is only shown while in progress and is blanked once the objective
                 // completes or fails.
