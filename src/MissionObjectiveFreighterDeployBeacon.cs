@@ -78,10 +78,13 @@ public class MissionObjectiveFreighterDeployBeacon : MissionObjectiveBase
     protected override void OnEnable()
     {
         base.OnEnable();
-        // Registering here instead of in Start means each enable adds one more count, while only
-        // one success ever signals. A disable and re-enable leaves the counter permanently above
-        // zero.
-        m_defendFreighterObjective.SignalRegisterFreighterObjective();
+        // Registers only on the first enable, since only one success ever signals. A disable and
+        // re-enable does not add another count.
+        if (!m_hasRegisteredFreighterObjective)
+        {
+            m_hasRegisteredFreighterObjective = true;
+            m_defendFreighterObjective.SignalRegisterFreighterObjective();
+        }
     }
 
     private void Update()
@@ -106,6 +109,7 @@ public class MissionObjectiveFreighterDeployBeacon : MissionObjectiveBase
 	private bool m_isDone;
 	private bool m_failedToDeploy;
     private bool m_didFinalizeAtDestination;
+    private bool m_hasRegisteredFreighterObjective;
     private float m_timeSinceNotInArea;
     private ProcessedLanguageData.ProcessedString m_cachedText;
 }
