@@ -16,7 +16,7 @@ public class MissionObjectiveTransportPassengerToBase : MissionObjectiveBase
 			{
 				num++;
 			}
-			if (characterAvatar.GetMovementController().IsOnBoardShip())
+			if (characterAvatar.GetHealthState().GetCurrentState() != CharacterHealthState.CharacterState.Dead && characterAvatar.GetMovementController().IsOnBoardShip())
 			{
 				num2++;
 			}
