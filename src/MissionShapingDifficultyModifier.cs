@@ -11,6 +11,11 @@ public class MissionShapingDifficultyModifier : MonoBehaviour
 		JalreFen.Singleton<AreaManager>.Instance.OnEnterArea += this.UpdateValues;
 	}
 
+	private void OnDestroy()
+	{
+		JalreFen.Singleton<AreaManager>.Instance.OnEnterArea -= this.UpdateValues;
+	}
+
 	public void UpdateValues(AreaData ad)
 	{
 		float num = JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_shapingDifficultyModifierOffset;
