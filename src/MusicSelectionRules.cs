@@ -545,6 +545,7 @@ public class MusicSelectionRules : JalreFen.Singleton<MusicSelectionRules>
         m_beenPlayingFor += Time.deltaTime;
         m_beenPlayingForLoopable += Time.deltaTime;
         m_timeInMission += Time.deltaTime;
+        m_shouldRefreshValid = true;
     }
 
 }
