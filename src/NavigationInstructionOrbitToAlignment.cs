@@ -95,7 +95,7 @@ public class NavigationInstructionOrbitToAlignment : NavigationInstructionBase
 
             foreach(Vector3 aligment in m_validAlignments)
             {
-                Vector3 navToPlayer = GetNavigationObject().transform.position - GetPlayerShip().transform.position;
+                Vector3 navToPlayer = GetPlayerShip().transform.position - GetNavigationObject().transform.position;
                 Vector3 navToPlayerDirection = navToPlayer.normalized;
                 // The alignment vector isn't normalized here, so the 0.995 test (about 6 degrees)
                 // assumes unit-length alignments.

@@ -52,7 +52,7 @@ public class PlayerShipMotionInstructionDoLanding : PlayerShipMotionInstructionB
     }
 
     private bool IsAligned() {
-        Vector3 targetToShip = m_relatedObject.transform.position - GetPlayerShip().transform.position;
+        Vector3 targetToShip = GetPlayerShip().transform.position - m_relatedObject.transform.position;
         // Alignment needs the ship inside orbitSize + 40 and within about 5.7 degrees (dot >
         // 0.995) of an alignment direction; no alignment directions means any approach counts.
         if (targetToShip.magnitude < m_orbitSize + 40f) {
