@@ -151,6 +151,7 @@ public class NonDirectionalShipMotionController : ShipMotionControllerBase, Upda
         // Velocity is taken from the world-space displacement, so the parent's own motion is
         // included.
         m_currentVelocity = d / Time.deltaTime;
+        m_lastVelocity = m_currentVelocity;
 
         m_lastPosition = transform.position;
     }
