@@ -66,10 +66,10 @@ public class NonPlayerShipInstructionAmbientInMission : NonPlayerShipInstruction
     public override InstructionBaseRunResult Run()
     {
         ShipSystems playership = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems();
-        FighterWingMember lead = m_fighterWingDetails.GetFighterWing().GetLeadMember();
+        FighterWingMember lead = m_fighterWingDetails != null ? m_fighterWingDetails.GetFighterWing().GetLeadMember() : null;
         
         
-        // Only the wing leader steers by the player; every other member just flocks to the leader.
+        // Only the wing leader (or a ship with no wing) steers by the player; every other member just flocks to the leader.
         if (lead == m_fighterWingDetails)
         {
             //We are the leader, this is the idle form of this
