@@ -61,7 +61,10 @@ public class NonPlayerShipInstructionFlyByAttack : NonPlayerShipInstructionBase
         // Picked once per run in the target's local space and rotated with the target each frame,
         // so every pass aims at one fixed spot on the hull.
         m_randomOffset = targetShip.GetRandomPositionWithin();
-        m_evasivenessHelpers.StartAttackRun();
+        if (m_evasivenessHelpers != null)
+        {
+            m_evasivenessHelpers.StartAttackRun();
+        }
     }
 
     public override void DoCancel()
@@ -124,7 +127,7 @@ public class NonPlayerShipInstructionFlyByAttack : NonPlayerShipInstructionBase
 
         if (m_useEnemyInaccuracyScaling)
         {
-            MissionManager.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
+            enemyAccuracyScaling = MissionManager.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
         }
 
         if (m_evasivenessHelpers != null)
