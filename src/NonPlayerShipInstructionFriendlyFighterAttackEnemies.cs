@@ -155,6 +155,7 @@ public class NonPlayerShipInstructionFriendlyFighterAttackEnemies : NonPlayerShi
                 if(m_backoffTime > m_timeToBackoffFor)
                 {
                     m_targetShip = m_ship.GetTargetFinder().GetBestTarget();
+                    m_backoffTime = 0f;
                     m_currentState = State.ApproachingEnemy;
                 }
 
