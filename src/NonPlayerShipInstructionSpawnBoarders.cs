@@ -65,6 +65,7 @@ public class NonPlayerShipInstructionSpawnBoarders : NonPlayerShipInstructionBas
         m_dockingAnimator.SetBool("IsDocking", true);
         m_dockingAnimator.SetBool("IsDocked", false);
         m_state = State.PreSpawn;
+        m_numSpawned = 0;
         m_time = 0f;
         TargetIdentifier playerShip = JalreFen.Singleton<TargetManager>.Instance.GetPlayerShip();
         m_ship.GetMovementBehaviour().GetGenericMotionController().EnterParentedMode(playerShip.transform, m_dockVector);
