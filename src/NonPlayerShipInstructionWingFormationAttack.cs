@@ -63,7 +63,10 @@ public class NonPlayerShipInstructionWingFormationAttack : NonPlayerShipInstruct
         m_time = 0f;
         m_firingTime = 0f;
         m_randomOffset = identifier.GetRandomPositionWithin();
-        m_evasivenessHelpers.StartAttackRun();
+        if (m_evasivenessHelpers != null)
+        {
+            m_evasivenessHelpers.StartAttackRun();
+        }
         m_isJoiningLeader = true;
         m_wingDetails.SetStateIfLeader(FighterWing.WingFormationState.FormedAttacking);
 
@@ -175,7 +178,7 @@ public class NonPlayerShipInstructionWingFormationAttack : NonPlayerShipInstruct
             float enemyAccuracy = 1f;
             if (m_useEnemyInaccuracyScaling)
             {
-                JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
+                enemyAccuracy = JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
             }
 
             if (m_evasivenessHelpers != null)
