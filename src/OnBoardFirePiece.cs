@@ -207,8 +207,8 @@ public class OnBoardFirePiece : IFire, UpdateList.ManualUpdateable
                 m_effectController.SetState(FireEffectController.State.Extinguished);
 
                 // A breached room already counted its fire as a decompression extinguish, so this
-                // count is skipped for it. This line assumes m_relatedRoom is not null.
-                if (!m_gridSquare.m_relatedRoom.GetAtmosphere().IsBreached())
+                // count is skipped for it. A square without a room always counts.
+                if (m_gridSquare.m_relatedRoom == null || !m_gridSquare.m_relatedRoom.GetAtmosphere().IsBreached())
                 {
                     JalreFen.Singleton<AchievementSystem>.Instance.GetUserStat("FiresExtinguished").ModifyValue(1);
                 }

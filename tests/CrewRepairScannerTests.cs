@@ -317,6 +317,15 @@ public class CrewRepairScannerTests : System.IDisposable
         Assert.True(EngineLoop.RunUntil(() => fires.GetFireCount() == 0, 60 * 8));
         Assert.Equal(2, AchievementSystem.Instance.GetUserStat("FiresExtinguished").GetValue());
         Assert.Equal(2, engineer.GetCrewMemberData().GetStats().GetFiresExtinguished().Get());
+
+        // A fire on a square outside any room, at (3, 0, 3), is sprayed out the same way and counts.
+        m_grid.GetGridSquare(8, 8).m_relatedRoom = null;
+        Assert.True(fires.SpawnFire(8, 8));
+        EngineLoop.Frame();
+        CrewScene.ClickAt(m_camera, new Vector3(3, 0.2f, 3));
+        Assert.False(engineer.GetInstructionRunner().IsIdle());
+        Assert.True(EngineLoop.RunUntil(() => fires.GetFireCount() == 0, 60 * 8));
+        Assert.Equal(3, AchievementSystem.Instance.GetUserStat("FiresExtinguished").GetValue());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
