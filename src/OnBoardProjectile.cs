@@ -116,7 +116,7 @@ public class OnBoardProjectile : MonoBehaviour, UpdateList.ManualUpdateable
             {
                 // Moves the projectile onto the hit point so the impact effect and damage start
                 // from there.
-                transform.position += (worldDirection * s_tmpBuffer[closestIndex].distance);
+                transform.position = rayOrigin + (worldDirection * s_tmpBuffer[closestIndex].distance);
 
                 DamageableCollider damageCollider = s_tmpBuffer[closestIndex].collider.GetComponent<DamageableCollider>();
 
