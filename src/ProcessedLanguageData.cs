@@ -291,18 +291,28 @@ public class ProcessedLanguageData: CatalogueScriptableObject
 
 					// A colour marker is removed entirely, and its effect lands on the character
 					// that followed it. A marker at the very end of the string leaves no such
-					// character, so the error is logged and the next assignment then throws.
+					// character, so the error is logged and the marker has no effect.
 					if (color.IsReturnToDefault())
 					{
 						if (colorLookup.Count <= subStart)
 						{
 							Debug.LogError("Error in string: " + initialText);
 						}
-						colorLookup[subStart] = new ProcessedLanguageData.FontColor(true);
+						else
+						{
+							colorLookup[subStart] = new ProcessedLanguageData.FontColor(true);
+						}
 					}
 					else
 					{
-						colorLookup[subStart] = new ProcessedLanguageData.FontColor(color.GetColor());
+						if (colorLookup.Count <= subStart)
+						{
+							Debug.LogError("Error in string: " + initialText);
+						}
+						else
+						{
+							colorLookup[subStart] = new ProcessedLanguageData.FontColor(color.GetColor());
+						}
 					}
 				}
 			}
