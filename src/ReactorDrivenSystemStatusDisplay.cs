@@ -66,7 +66,14 @@ public class ReactorDrivenSystemStatusDisplay : MonoBehaviour
 		{
 			m_thisSystem = rds;
 
-			// Pips created here are added to any already in the list, and the list is indexed from
+			foreach (GameObject oldPip in m_currentPowerUnits)
+			{
+				oldPip.transform.parent = null;
+				GameObject.Destroy(oldPip);
+			}
+			m_currentPowerUnits.Clear();
+
+			// Pips from any previously bound system are removed first, and the list is indexed from
 			// 0 up to the new system's max units.
 			for (int i = 0; i < m_thisSystem.GetMaxUnits(); i++)
 			{
