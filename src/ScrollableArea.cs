@@ -62,6 +62,9 @@ public class ScrollableArea : UISelectable
     public void ResetForRepopulate()
     {
         m_movingNode.localPosition = Vector3.zero;
+        m_currentScroll = 0.0f;
+        m_currentVelocity = 0.0f;
+        m_lastMovement = 0.0f;
         m_thumb.SetThumbPosition(0.0f);
         m_thumb.SetThumbSize(0.0f, m_scrollableAreaCollider.size.y);
     }
