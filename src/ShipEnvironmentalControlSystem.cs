@@ -189,13 +189,14 @@ public class ShipEnvironmentalControlSystem : MonoBehaviour
     {
         // for each room, we await how many 'islands' of open connected rooms there are
         // Then, we total the volume, and balance it
+        m_unbreachedAtmosphereIslands.Clear();
         foreach (ShipRoomArea room in m_shipSystems.GetShipRoomLookup().GetAllRooms())
         {
             ShipRoomAtmosphere atmosphere = room.GetAtmosphere();
 
             List<ShipRoomAtmosphere> existingIsland = null;
-            // Islands are kept from frame to frame. A room joins an island only once and is taken
-            // out only when it becomes breached, so a door closing later does not split an island.
+            // Islands are rebuilt every frame from the doors that are open now, and breached rooms
+            // are left out of them.
             foreach (List<ShipRoomAtmosphere> roomGroup in m_unbreachedAtmosphereIslands)
             {
                 if (roomGroup.Contains(atmosphere))
@@ -233,14 +234,20 @@ public class ShipEnvironmentalControlSystem : MonoBehaviour
                         {
                             if (roomGroup.Contains(atm))
                             {
-                                atmosphereIsland = roomGroup;
+                                if (atmosphereIsland == null)
+                                {
+                                    atmosphereIsland = roomGroup;
+                                }
+                                else if (atmosphereIsland != roomGroup)
+                                {
+                                    atmosphereIsland.AddRange(roomGroup);
+                                    roomGroup.Clear();
+                                }
                             }
                         }
                     }
-                    // The room joins the first island found through any open door, and islands are
-                    // never merged.
-                    if (atmosphereIsland != null)
-                        break;
+                    // The room joins the first island found through any open door, and any other
+                    // islands reached through open doors are merged into it.
                 }
 
                 if (atmosphereIsland == null)
