@@ -42,7 +42,7 @@ public class OnBoardGrenade : MonoBehaviour
         m_detonedHierarchy.transform.localRotation = Quaternion.identity;
         // Applies ship-relative gravity only while inside an intact, attached room; otherwise it
         // drifts freely.
-        if (!m_looseItem.IsDetachedFromShip() && !m_looseItem.GetRoomArea().GetAtmosphere().IsBreached())
+        if (!m_looseItem.IsDetachedFromShip() && m_looseItem.GetRoomArea() != null && !m_looseItem.GetRoomArea().GetAtmosphere().IsBreached())
         {
             m_rigidbody.AddForce(-9.8f * JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().transform.up);
             if (m_hitSomething)

@@ -44,7 +44,7 @@ public class ShipLooseItem : MonoBehaviour
 	public ShipRoomArea GetRoomArea()
 	{
 		// With no overlapping room, the last room left is returned; this is null if the item never
-		// entered one, and Update then dereferences it.
+		// entered one.
 		if (m_allShipRoomAreas.Count == 0)
 		{
 			return m_lastShipRoomArea;
@@ -110,7 +110,7 @@ public class ShipLooseItem : MonoBehaviour
 		{
 			DetachFromShip();
 		}
-		if (GetRoomArea().GetAtmosphere().IsPurgingObjects())
+		if (GetRoomArea() != null && GetRoomArea().GetAtmosphere().IsPurgingObjects())
 		{
 			Vector3 position = GetRoomArea().GetAtmosphere().GetPullToPosition();
 			Vector3 vector = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems()
