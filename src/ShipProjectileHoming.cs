@@ -54,8 +54,8 @@ public class ShipProjectileHoming : ShipProjectile
 		// The ray starts half a step behind and runs 1.5 steps, overlapping the previous frame so
 		// a hit at a frame boundary is not skipped.
 		m_rayInformation.m_startPos = base.transform.position - m_movementDir * 0.5f;
-		// The ray direction stays the launch direction, not the steered forward.
-		m_rayInformation.m_direction = m_direction;
+		// The ray direction follows this frame's travel step, including the steered forward.
+		m_rayInformation.m_direction = m_movementDir.normalized;
 		m_rayInformation.m_maxLength = m_movementDir.magnitude * 1.5f;
 		switch (m_damageInformation.GetDamageTeam())
 		{
