@@ -136,7 +136,7 @@ public class ShipProjectileMine : ShipProjectile
 		}
 		m_movementDir = (m_inheritedVelocity + m_velocity) * Time.deltaTime;
 		m_rayInformation.m_startPos = m_transform.position - m_movementDir * 0.5f;
-		m_rayInformation.m_direction = m_direction;
+		m_rayInformation.m_direction = m_movementDir.normalized;
 		m_rayInformation.m_maxLength = m_movementDir.magnitude * 1.5f;
 		switch (m_damageInformation.GetDamageTeam())
 		{
