@@ -104,8 +104,8 @@ public class ShipProximityScanner : MonoBehaviour
 
 	public void RemoveObject(ShipProximityScannerObject obj)
 	{
-		// The list stays sorted, but distances change as things move and it is only re-sorted when
-		// an object registers.
+		// The list stays sorted, but distances change as things move, so it is re-sorted when
+		// an object registers and on each blip update.
 		m_objects.Remove(obj);
 	}
 
@@ -267,6 +267,7 @@ public class ShipProximityScanner : MonoBehaviour
 		float num2 = Mathf.Lerp(m_minSkillValues.m_detectionDistance, m_maxSkillValues.m_detectionDistance, num);
 		int num3 = m_objects.Count;
 		Transform baseTransform = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetBaseTransform();
+		m_objects.Sort((ShipProximityScannerObject a, ShipProximityScannerObject b) => Vector3.Distance(baseTransform.position, a.transform.position).CompareTo(Vector3.Distance(baseTransform.position, b.transform.position)));
 		for (int i = 0; i < m_objects.Count; i++)
 		{
 			if (Vector3.Distance(baseTransform.position, m_objects[i].transform.position) < num2)
