@@ -67,8 +67,8 @@ public class ShipShieldRechargeReactorPower : ShipShieldRechargeSettingBase
         }
 
         // One unit maps to the min value and max units to the max, e.g. 3 of 5 units gives f = 2/4
-        // = 0.5. A reactor with one max unit makes the divisor zero.
-        float f = (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1);
+        // = 0.5. A reactor with one max unit uses the max value.
+        float f = m_reactorSystem.GetMaxUnits() > 1 ? (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1) : 1.0f;
         return Mathf.Lerp(m_rechargeRateMinPower, m_rechargeRateMaxPower, f);
     }
 
@@ -85,7 +85,7 @@ public class ShipShieldRechargeReactorPower : ShipShieldRechargeSettingBase
             return 0.0f;
         }
 
-        float f = (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1);
+        float f = m_reactorSystem.GetMaxUnits() > 1 ? (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1) : 1.0f;
         return f;
     }
 
@@ -105,7 +105,7 @@ public class ShipShieldRechargeReactorPower : ShipShieldRechargeSettingBase
             return 0.0f;
         }
 
-        float f = (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1);
+        float f = m_reactorSystem.GetMaxUnits() > 1 ? (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1) : 1.0f;
         return Mathf.Lerp(m_noHitRechargeTimeMinPower, m_noHitRechargeTimeMaxPower, f);
     }
 
@@ -133,7 +133,7 @@ public class ShipShieldRechargeReactorPower : ShipShieldRechargeSettingBase
             return 0.0f;
         }
 
-        float f = (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1);
+        float f = m_reactorSystem.GetMaxUnits() > 1 ? (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1) : 1.0f;
         return Mathf.Lerp(m_zeroHealthRechargeTimeMinPower, m_zeroHealthRechargeTimeMaxPower, f);
     }
 }
