@@ -260,7 +260,7 @@ public class ShipStandaloneTurret : MonoBehaviour, UpdateList.ManualUpdateable
 				float num = 1f;
 				if (m_useEnemyInaccuracyScaling)
 				{
-					JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
+					num = JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
 				}
 				if ((bool)m_evasivenessHelper)
 				{
