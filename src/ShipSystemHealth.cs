@@ -248,7 +248,7 @@ public class ShipSystemHealth : IShipSystemHealth, UpdateList.ManualUpdateable
 	public void SetUnreliable(bool isUnreliable)
 	{
 		m_currentReliabilityCountup = 0f;
-		if (m_isCurrentlyUnreliable != isUnreliable && m_currentHealth > 0f)
+		if (m_isCurrentlyUnreliable != isUnreliable && (m_currentHealth > 0f || !isUnreliable))
 		{
 			if (isUnreliable && UnreliableIsActive())
 			{
@@ -294,8 +294,8 @@ public class ShipSystemHealth : IShipSystemHealth, UpdateList.ManualUpdateable
 					m_emissiveIcon[i].SetColorDestroyed();
 				}
 				JalreFen.Singleton<BalanceReactionState>.Instance.DoBalanceAdjust(1f, 1f, 30f, "System Break Kick");
-				// Unreliable is cleared while health is still above zero, since SetUnreliable
-				// ignores changes at zero health.
+				// Unreliable is cleared here; SetUnreliable still allows leaving the unreliable
+				// state at zero health.
 				SetUnreliable(isUnreliable: false);
 				m_damageFlash.DoLowHealth(instant: true, once: true);
 				JalreFen.Singleton<ControllerRumble>.Instance.GetRumbleMixerHit().Kick();

@@ -240,6 +240,27 @@ public class ShipHazardsTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Damage and repair: an unreliable system broken by hits leaves the unreliable state.
+    [Fact]
+    public void AForcedUnreliableSystemBrokenByHitsIsNoLongerUnreliable()
+    {
+        Ship ship = LoadMission(s => s.System.Set("m_doReliability", true).Set("m_timeFromUnreliableToBreak", 2f));
+        MissionEventActionForceSystemUnreliable unreliable = null;
+        EngineLoop.LoadObjects(() => unreliable = Host.Add<MissionEventActionForceSystemUnreliable>("ForceUnreliable").Set("m_chance", 1f));
+        EngineLoop.Frame();
+        ship.Systems.GetMotionController().SetState(PlayerShipMotionControl.CurrentShipState.NormalFlight);
+        unreliable.PerformAction();
+        Assert.True(ship.System.IsUnreliable());
+
+        Hit(ship.SystemCollider, 60f);
+        Hit(ship.SystemCollider, 60f);
+        EngineLoop.Frame();
+        Assert.True(ship.System.IsDestroyed());
+        Assert.False(ship.System.IsUnreliable());
+        Assert.Equal(1, WingroveRoot.PostedEventNames.Count(e => e == "OXYGEN_DESTROYED"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Fact]
     public void AFireGrowsDamagesTheSystemOnItsSquareAndDiesOnceTheBrokenOxygenSystemLetsTheAirGo()
     {
