@@ -331,20 +331,20 @@ public class ShipSystems : MonoBehaviour
     }
 
     /// <summary>
-    /// Multiplies by the inverse ship rotation on the right; the order matters because quaternion
+    /// Multiplies by the inverse ship rotation on the left; the order matters because quaternion
     /// multiplication is not commutative.
     /// </summary>
     public Quaternion WorldRotationToLocalRotation(Quaternion worldRot)
     {
-        return worldRot * Quaternion.Inverse(transform.rotation);
+        return Quaternion.Inverse(transform.rotation) * worldRot;
     }
 
     /// <summary>
-    /// Applies the ship rotation on the right, undoing WorldRotationToLocalRotation.
+    /// Applies the ship rotation on the left, undoing WorldRotationToLocalRotation.
     /// </summary>
     public Quaternion LocalRotationToWorldRotation(Quaternion localRot)
     {
-        return localRot * transform.rotation;
+        return transform.rotation * localRot;
     }
 
     public Transform GetBaseTransform()
