@@ -717,9 +717,12 @@ public class ShipUpgradeScreenController : MonoBehaviour
 				m_selectedItemStats[i].gameObject.SetActive(true);
 				m_selectedItemStats[i].SetSprite(statSprites[i]);
 				// The index into the installed part's stats is clamped, so a shorter stat array
-				// repeats its last value. An empty installed array would give index -1; the check
+				// repeats its last value. An empty installed array is skipped here; the check
 				// below hides the stats parent in that case.
-				m_selectedItemStats[i].SetDisplayStat(statValues[i], upgradeStatValues[Mathf.Clamp(i, 0, upgradeStatValues.Length - 1)]);
+				if (upgradeStatValues.Length > 0)
+				{
+					m_selectedItemStats[i].SetDisplayStat(statValues[i], upgradeStatValues[Mathf.Clamp(i, 0, upgradeStatValues.Length - 1)]);
+				}
 			}
 			else
 			{
