@@ -340,7 +340,7 @@ public class SoftCollider : MonoBehaviour, UpdateList.ManualUpdateable
             var pointInRange = 1f - (actualDist - minDist) / (thisRad + otherRad - minDist);
             var magnetStrength = other.GetMagnetStrength(pointInRange);
 
-            m_velocity += magnetStrength * Time.deltaTime * -diff.normalized * magnetScale - m_velocity * m_damp;
+            m_velocity += magnetStrength * Time.deltaTime * diff.normalized * magnetScale - m_velocity * m_damp;
         }
     }
 }
