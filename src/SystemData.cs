@@ -48,6 +48,9 @@ public class SystemData : GenericDataSaveable
         m_sensitivityTargeting = original.m_sensitivityTargeting;
         m_sensitivityCamera = original.m_sensitivityCamera;
         m_sensitivityInternalCamera = original.m_sensitivityInternalCamera;
+        m_sensitivityTargetingController = original.m_sensitivityTargetingController;
+        m_sensitivityCameraController = original.m_sensitivityCameraController;
+        m_sensitivityInternalCameraController = original.m_sensitivityInternalCameraController;
         m_horizontalInvertInBomber = original.m_horizontalInvertInBomber;
         m_musicVolume = original.m_musicVolume;
         m_sfxVolume = original.m_sfxVolume;
