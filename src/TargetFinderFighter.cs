@@ -92,7 +92,7 @@ public class TargetFinderFighter : TargetFinderBase, UpdateList.ManualUpdateable
 			// regular logic!
 			if (m_onlyLookForPlayerShip) {
 				TargetIdentifier tid = TargetManager.Instance.GetPlayerShip();
-				if (DoVisibilityCheck(tid, posn)) {
+				if (tid != null && DoVisibilityCheck(tid, posn)) {
 					m_bestTarget = tid;
 					m_currentState = CurrentState.FoundCurrently;
 				} else {
@@ -129,7 +129,7 @@ public class TargetFinderFighter : TargetFinderBase, UpdateList.ManualUpdateable
 						}
 						
 						if (m_targetTypeToLookFor == TargetManager.TargetType.PlayerTeam) {
-							if (!isPlayer) {
+							if (!isPlayer && playerId != null) {
 								// always favour the player target...
 								Vector3 delta2 =
 									FastVectors.Subtract(playerId.GetPosition(), tid.GetPosition());
