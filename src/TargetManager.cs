@@ -21,7 +21,7 @@ public class TargetManager : JalreFen.Singleton<TargetManager>
     private bool m_currentWeirdTrigger;
     private bool m_currentMidTrigger;
     /// <summary>
-    /// Three clusters, matching the k passed to the k-means run.
+    /// Three cluster slots, matching the largest k passed to the k-means run.
     /// </summary>
     private Vector3[] m_currentEnemyClusters = new Vector3[3];
     private int[] m_numInCluster = new int[3];
@@ -336,13 +336,20 @@ public class TargetManager : JalreFen.Singleton<TargetManager>
                 alglib.clusterizersetpoints(s, xy, 2);
                 // Arguments are the k-means restarts and the iteration limit.
                 alglib.clusterizersetkmeanslimits(s, 2, 4);
-                alglib.clusterizerrunkmeans(s, 3, out alglib.kmeansreport rep);
+                int clusterCount = Mathf.Min(3, taggedCount);
+                alglib.clusterizerrunkmeans(s, clusterCount, out alglib.kmeansreport rep);
                 // On any other termination type the previous centres and counts are kept, and the
                 // timer still resets.
                 if (rep.terminationtype == 1)
                 {
                     for (int j = 0; j < 3; j++)
                     {
+                        if (j >= clusterCount)
+                        {
+                            this.m_currentEnemyClusters[j] = Vector3.zero;
+                            this.m_numInCluster[j] = 0;
+                            continue;
+                        }
                         // Y is cleared here to be a sum of member heights, turned into a mean
                         // below.
                         this.m_currentEnemyClusters[j] = new Vector3((float)rep.c[j, 0], 0f, (float)rep.c[j, 1]);
