@@ -121,7 +121,7 @@ public class TargetingCameraAdjust : ShipCamera
 		this.m_orbitNode.position = this.m_heightNode.position + Mathf.Abs(num5) * num9 * vector6.normalized;
 		float num10 = Mathf.Clamp(this.m_pitch, -this.m_maxArmAngle, this.m_maxArmAngle);
 		float num11 = Mathf.Cos(0.017453292f * num10);
-		Vector3 normalized = new Vector3(num11 * Mathf.Sin(0.017453292f * this.m_yaw), Mathf.Sin(0.017453292f * this.m_pitch), num11 * Mathf.Cos(0.017453292f * this.m_yaw)).normalized;
+		Vector3 normalized = new Vector3(num11 * Mathf.Sin(0.017453292f * this.m_yaw), Mathf.Sin(0.017453292f * num10), num11 * Mathf.Cos(0.017453292f * this.m_yaw)).normalized;
 		this.m_cameraArm.position = this.m_orbitNode.position - normalized * this.m_armLength;
 		this.m_cameraArm.rotation = Quaternion.LookRotation(this.m_orbitNode.position - this.m_cameraArm.position, Vector3.up);
 		float num12 = 0f;
