@@ -44,8 +44,8 @@ public class TopBarMissionTipsConstant : Singleton<TopBarMissionTipsConstant>
         SaveData data = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData();
         foreach (TopBarMissionTip tip in m_allMissionTips)
         {
-            // Copies each tip's stored campaign total into the tip. Only tips already in
-            // m_allMissionTips when this runs get a value. Tips added later keep the default of 0.
+            // Copies each tip's stored campaign total into the tip. Start calls this again after
+            // creating the tips, since the list is empty on the first enable.
             tip.SetSecondsShownForEver(data.GetTimeHintShownFor(tip.m_identifier));
         }
     }
@@ -517,6 +517,8 @@ public class TopBarMissionTipsConstant : Singleton<TopBarMissionTipsConstant>
         {
             CreateHint(CheckCallFighters, "topbarhint_comms_fighters", new string[] { "STATION_COMMS" });
         }
+
+        OnEnable();
     }
 
     bool DoNormalChecks(bool checkStealth)
