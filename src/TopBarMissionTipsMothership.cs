@@ -113,8 +113,8 @@ public class TopBarMissionTipsMothership : MonoBehaviour
     private List<TopBarMissionTip> m_allMissionTips = new List<TopBarMissionTip>();
 
     /// <summary>
-    /// Reads lifetime totals before the first Update; tips made in Start are not in the list yet on
-    /// the first enable, so this only covers later re-enables.
+    /// Reads lifetime totals into the tips; Start calls this again after creating them, since the
+    /// list is empty on the first enable.
     /// </summary>
     void OnEnable()
     {
@@ -231,6 +231,7 @@ public class TopBarMissionTipsMothership : MonoBehaviour
         CreateHint(() => m_shield.IsPowered(), "topbarhint_mothership_first_stage");
         CreateHint(() => m_shield.IsPowered(), "topbarhint_mothership_first_stage_part2");
         CreateHint(() => !m_shield.IsPowered(), "topbarhint_mothership_second_stage");
+        OnEnable();
 
         if (Application.isEditor) {
             List<string> listedIds = new List<string>();
