@@ -137,8 +137,8 @@ public class TopBarSpeakerGenericCharacter : TopBarSpeaker
 
     public override bool IsFriendly()
     {
-        // Returns the inverse of the serialized flag.
-        return !m_isFriendly;
+        // Returns the serialized flag.
+        return m_isFriendly;
     }
 
     public override void SetSpeechStart()
