@@ -22,7 +22,7 @@ public class TutorialInstructionSelectCharacterForInfo : TutorialInstructionBase
     [SerializeField] private GameFeatureBlockSettings.GameFeatureBlockSettingsMask m_blockFeatures;
 
     /// <summary>
-    /// Never incremented in the shown code, so finishing depends on m_maxTime being negative.
+    /// Seconds accumulated in Run; the step finishes once this exceeds m_maxTime.
     /// </summary>
     private float m_waitTime = 0.0f;
     /// <summary>
@@ -97,6 +97,7 @@ public class TutorialInstructionSelectCharacterForInfo : TutorialInstructionBase
             m_currentRoleShowing = thisRole;
         }
 
+        m_waitTime += Time.deltaTime;
         if (m_waitTime > m_maxTime)
         {
             return InstructionBaseRunResult.IsFinished;

@@ -311,8 +311,8 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
     }
 
     // Job 33: the tutorial's steps run in order through its runner: an objective appears, the
-    // speed controls are blocked, a wait, then the objective is ticked off and the tutorial is
-    // recorded as done.
+    // speed controls are blocked, a wait, a timed select-a-crew-member info step, then the
+    // objective is ticked off and the tutorial is recorded as done.
     [Fact]
     public void TutorialCreatesItsObjectiveBlocksSpeedWaitsAndCompletesIt()
     {
@@ -329,6 +329,9 @@ public class TutorialSpeedAchievementsTests : System.IDisposable
                 Host.Add<TutorialInstructionBlockSpeedControls>("Block", root).Set("m_setBlocked", true),
                 Host.Add<TutorialInstructionWaitDuration>("Wait", root).Set("m_minTime", 2f)
                     .Set("m_blockFeatures", new GameFeatureBlockSettings.GameFeatureBlockSettingsMask { m_blockCCTV = true }).Set("m_removeObjectives", new TutorialInstructionBase[0]),
+                Host.Add<TutorialInstructionSelectCharacterForInfo>("CrewInfo", root).Set("m_maxTime", 0.5f)
+                    .Set("m_crewPairings", new TutorialInstructionSelectCharacterForInfo.CrewMemberInfo[0]).Set("m_promptNamedTextsMouse", new string[0])
+                    .Set("m_promptNamedTextsController", new string[0]).Set("m_blockFeatures", new GameFeatureBlockSettings.GameFeatureBlockSettingsMask()),
                 Host.Add<TutorialInstructionCompleteObjective>("Complete", root).Set("m_forInstruction", create)
                     .Set("m_blockFeatures", new GameFeatureBlockSettings.GameFeatureBlockSettingsMask()),
             };
