@@ -31,6 +31,7 @@ public class TutorialInstructionBaseCommanderSpeech : TutorialInstructionBase
 
     public override void DoBegin()
     {
+        m_waitTime = 0f;
         if (m_controllerOnly && !JalreFen.Singleton<UIInteractionStack>.Instance.IsControllerStack())
         {
             // No request is made here, so Run must also check the controller condition before

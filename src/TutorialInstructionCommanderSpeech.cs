@@ -29,6 +29,7 @@ public class TutorialInstructionCommanderSpeech : TutorialInstructionBase
 
     public override void DoBegin()
     {
+        m_waitTime = 0f;
         // Cancels any pending hyperjump computer speech so it does not compete with the commander.
         JalreFen.Singleton<ShipComputerSpeechHooks>.Instance.CancelHyperjumpSpeech();
         m_thisRequest = TopBarInfoQueue.TopBarRequest.Speech

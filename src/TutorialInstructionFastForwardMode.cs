@@ -35,6 +35,7 @@ public class TutorialInstructionFastForwardMode : TutorialInstructionBase
 
     public override void DoBegin()
     {
+        m_waitTime = 0f;
         ShowText();
         JalreFen.Singleton<GameFeatureBlockSettings>.Instance.PushSettings(m_blockFeatures);   
     }

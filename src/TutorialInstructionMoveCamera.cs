@@ -30,6 +30,7 @@ public class TutorialInstructionMoveCamera : TutorialInstructionBase
 
     public override void DoBegin()
     {
+        m_waitTime = 0f;
         m_zoomOutObjective = new MissionObjectiveTutorial(ObjectiveManager.MissionObjectiveInProgressDisplayType.Blank, 1, JalreFen.Singleton<LanguageCatalogue>.Instance.GetNamedText("tutorial_objective_zoom_out").GetProcessed());
         m_rotateCameraObjective = new MissionObjectiveTutorial(ObjectiveManager.MissionObjectiveInProgressDisplayType.HealthBar, 1, JalreFen.Singleton<LanguageCatalogue>.Instance.GetNamedText("tutorial_objective_rotate_camera").GetProcessed());
 

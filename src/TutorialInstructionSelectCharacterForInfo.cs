@@ -33,6 +33,7 @@ public class TutorialInstructionSelectCharacterForInfo : TutorialInstructionBase
 
     public override void DoBegin()
     {
+        m_waitTime = 0f;
         ShowNone();
         JalreFen.Singleton<GameFeatureBlockSettings>.Instance.PushSettings(m_blockFeatures);
     }

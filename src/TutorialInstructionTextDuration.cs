@@ -28,8 +28,9 @@ public class TutorialInstructionTextDuration : TutorialInstructionBase {
 
 	public override void	DoBegin() {
 		
-		// Cleared so a rerun of this step does not keep requests from an earlier begin.
+		// Cleared so a rerun of this step does not keep requests or time from an earlier begin.
 		m_allRequests.Clear();
+		m_waitTime = 0f;
 
 		for (int i = 0; i < m_promptNamedTextsMouse.Length; ++i) {
 			// In button mode all prompts start at 0 with a step of 0, so each waits for its own

@@ -17,6 +17,7 @@ public class TutorialInstructionWaitDuration : TutorialInstructionBase {
 	////////////////////////////////////////////////////////////////////////////////////////////////////////////////
 
 	public override void	DoBegin() {
+		m_waitTime = 0f;
 		
 		JalreFen.Singleton<GameFeatureBlockSettings>.Instance.PushSettings(m_blockFeatures);
 	}

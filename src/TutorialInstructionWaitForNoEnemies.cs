@@ -17,6 +17,7 @@ public class TutorialInstructionWaitForNoEnemies : TutorialInstructionBase {
 	////////////////////////////////////////////////////////////////////////////////////////////////////////////////
 
 	public override void	DoBegin() {
+		m_waitTime = 0f;
 		
 		// The objective is only registered when m_doObjective is set.
 		JalreFen.Singleton<GameFeatureBlockSettings>.Instance.PushSettings(m_blockFeatures);

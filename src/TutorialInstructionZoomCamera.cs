@@ -26,6 +26,7 @@ public class TutorialInstructionZoomCamera : TutorialInstructionBase
 
     public override void DoBegin()
     {
+        m_waitTime = 0f;
         // The objective counts up to m_minZooms - 1, because the first camera check is counted as
         // a change even though no zoom happened yet.
         m_objective = new MissionObjectiveTutorial(ObjectiveManager.MissionObjectiveInProgressDisplayType.ObjectCount, m_minZooms-1, Singleton<LanguageCatalogue>.Instance.GetNamedText("tutorial_objective_zoom_camera").GetProcessed());
