@@ -152,8 +152,11 @@ public class TwoStateButton : UISelectable
     public virtual void SetText(ProcessedLanguageData.ProcessedString textToSet)
     {
         m_textSetter.SetText(textToSet);
-        // Only the flag is cleared, so OnDestroy will not unsubscribe; RefreshDefaultText can
-        // still overwrite this text on a language change while m_setDefaultNamedText is true.
+        // Custom text stops following language changes, so the default text cannot overwrite it.
+        if (m_isRegisteredForUpdate)
+        {
+            JalreFen.Singleton<LanguageCatalogue>.Instance.OnLanguageChanged -= RefreshDefaultText;
+        }
         m_isRegisteredForUpdate = false;
     }
 
