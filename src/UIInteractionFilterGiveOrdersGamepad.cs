@@ -244,6 +244,7 @@ public class UIInteractionFilterGiveOrdersGamepad : UIInteractionFilter
 			m_currentlyPointedAtCharacter = null;
 			m_currentScreenSpacePosition = bestScreenPosition;
 			m_currentlyPointedAtOffset = Vector3.zero;
+			m_hasMovedSincePoint = false;
 			m_currentMagnet = null;
 			// The pointed-at target is set after SwitchToPointAt, because that method can clear
 			// m_currentlyPointedAt.
@@ -326,6 +327,7 @@ public class UIInteractionFilterGiveOrdersGamepad : UIInteractionFilter
 					Vector3 screenPosition = mainCamera.WorldToScreenPoint(hotkeyItem.transform.position);
 					m_currentScreenSpacePosition = screenPosition;
 					m_currentlyPointedAtCharacter = null;
+					m_hasMovedSincePoint = false;
 					m_currentlyPointedAtOffset = Vector3.zero;
 					if (m_currentTarget != null)
 					{
