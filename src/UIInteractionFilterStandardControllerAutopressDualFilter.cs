@@ -237,7 +237,6 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 		if ((bool)m_hoveredItem)
 		{
 			m_hoveredItem.HoverOff();
-			m_hoveredItem = null;
 		}
 		if (m_downItem != null)
 		{
