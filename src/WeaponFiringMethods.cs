@@ -187,6 +187,7 @@ public static class WeaponFiringMethods
 				}
 				beamStarted = true;
 				ws.m_beamIsActive = true;
+				ws.m_beamTime = 0f;
 				for (int i = 0; i < wd.GetNumProjectilesToFire(); i++)
 				{
 					GameObject gameObject = JalreFen.Singleton<PoolManager>.Instance.GetFromPoolNoReparent(wd.GetProjectile(), wd.GetProjectileObjectId());
