@@ -65,7 +65,7 @@ public class WorldMapBuilder : MonoBehaviour
         AreaData[] paths = currentNode.GetPaths();
         foreach (AreaData path in paths)
         {
-            if (!alreadyExplored.Contains(path))
+            if (path != null && !alreadyExplored.Contains(path))
             {
                 FillJumpDistances(toFill, path, alreadyExplored, val + 1);
             }
