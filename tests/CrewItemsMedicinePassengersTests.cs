@@ -6,7 +6,7 @@ using UnityEngine;
 using WingroveAudio;
 using Xunit;
 
-/// Jobs 17, 27 and 28 (issue #12's remaining parts): carrying items, the crew's default behaviour,
+/// Parts of jobs 17, 27 and 28: carrying items, the crew's default behaviour,
 /// medkits, revive, the defibrillator, the medical bay, passengers. The crew's mission scene of
 /// CrewScene, the deck one room; the avatars are CrewScene's armed crew avatar (target finder and
 /// fire controller) with a defibrillator pack and revive point added.

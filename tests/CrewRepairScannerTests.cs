@@ -7,7 +7,7 @@ using UnityEngine;
 using WingroveAudio;
 using Xunit;
 
-/// Issue #14's remaining parts of jobs 23–26: a crewman ordered by a click to repair a broken
+/// Parts of jobs 23–26: a crewman ordered by a click to repair a broken
 /// system or to put out a fire with an extinguisher he takes from a rack; a crewman catching fire;
 /// the proximity scanner at the comms station; hazardous areas and area radiation acting on the
 /// spawned crew. The crew's mission scene from CrewScene, as CrewStationsItemsTests has it (the crew

@@ -7,7 +7,7 @@ using UnityEngine;
 using WingroveAudio;
 using Xunit;
 
-/// Jobs 17, 27 and 28 (issue #12's remaining parts): manning a station and launching an escape pod,
+/// Parts of jobs 17, 27 and 28: manning a station and launching an escape pod,
 /// through the animator state machines the scene's controller assets hold. The mission scene of
 /// CrewInMissionTests (copied), with the crew's animator controller filled with the states and tags
 /// CharacterAnimation and the CharacterInstruction classes expect.

@@ -5,7 +5,7 @@ using UnityEngine;
 using WingroveAudio;
 using Xunit;
 
-/// Job 28 (issue #12): passengers embark at the station the ship is landed at, and disembark at
+/// Job 28: passengers embark at the station the ship is landed at, and disembark at
 /// their destination. The crew's mission scene (CrewScene) with a cargo bay and its door, the
 /// passenger enter nodes, one passenger seat, the CCTV with its camera controller, and the ship
 /// landed at the mission's start station.
