@@ -134,36 +134,36 @@ public class CurrencyCounterDisplay : MonoBehaviour
 			m_creditDelay -= Time.deltaTime;
 			if (m_creditDelay < 0f)
 			{
-				int num = value - m_currentValue;
-				float num2 = Mathf.Abs(num);
+				int difference = value - m_currentValue;
+				float gap = Mathf.Abs(difference);
 				// The rate grows tenfold per step with the gap, e.g. a gap of 5000 counts at 20000
 				// per second, so a 60 fps frame moves about 333.
-				float num3 = 200f;
-				if (num2 > 100000f)
+				float countRate = 200f;
+				if (gap > 100000f)
 				{
-					num3 = 2000000f;
+					countRate = 2000000f;
 				}
-				else if (num2 > 10000f)
+				else if (gap > 10000f)
 				{
-					num3 = 200000f;
+					countRate = 200000f;
 				}
-				else if (num2 > 1000f)
+				else if (gap > 1000f)
 				{
-					num3 = 20000f;
+					countRate = 20000f;
 				}
-				else if (num2 > 100f)
+				else if (gap > 100f)
 				{
-					num3 = 2000f;
+					countRate = 2000f;
 				}
 				// The step is clamped to the gap so the count never overshoots the live value.
-				float num4 = Mathf.Sign(num) * Mathf.Clamp(num3 * Mathf.Clamp01(Time.deltaTime), 0f - Mathf.Abs(num), Mathf.Abs(num));
+				float step = Mathf.Sign(difference) * Mathf.Clamp(countRate * Mathf.Clamp01(Time.deltaTime), 0f - Mathf.Abs(difference), Mathf.Abs(difference));
 				// Steps under one unit would round to zero and stall the count, so they are forced
 				// to a whole unit.
-				if (Mathf.Abs(num4) < 1f)
+				if (Mathf.Abs(step) < 1f)
 				{
-					num4 = Mathf.Sign(num4);
+					step = Mathf.Sign(step);
 				}
-				m_currentValue += Mathf.RoundToInt(num4);
+				m_currentValue += Mathf.RoundToInt(step);
 				SetText();
 				SetShouldBePlayingAudio(shouldPlay: true);
 				// Only a rise above the highest value flashed so far restarts the flash; decreases

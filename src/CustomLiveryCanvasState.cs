@@ -220,11 +220,11 @@ public class CustomLiveryCanvasState : MonoBehaviour
 		{
 			// One button per configured tool, in inspector order; the first spawned becomes the
 			// default in Setup.
-			GameObject obj = UnityEngine.Object.Instantiate(m_toolButtonPrefab);
-			obj.transform.parent = m_toolLayout.transform;
-			CustomLiveryTool component = obj.GetComponent<CustomLiveryTool>();
-			component.Setup(this, toolInfo);
-			m_spawnedTools.Add(component);
+			GameObject toolButton = UnityEngine.Object.Instantiate(m_toolButtonPrefab);
+			toolButton.transform.parent = m_toolLayout.transform;
+			CustomLiveryTool tool = toolButton.GetComponent<CustomLiveryTool>();
+			tool.Setup(this, toolInfo);
+			m_spawnedTools.Add(tool);
 		}
 		m_toolLayout.RepositionChildren();
 		m_switchToCanvasHook.OnAction += delegate
@@ -318,49 +318,49 @@ public class CustomLiveryCanvasState : MonoBehaviour
 	/// </summary>
 	private void DoFill(Vector3 uvSamplePoint)
 	{
-		Color pixelBilinear = m_texture.GetPixelBilinear(uvSamplePoint.x, uvSamplePoint.y);
+		Color seedColor = m_texture.GetPixelBilinear(uvSamplePoint.x, uvSamplePoint.y);
 		// Filling with a colour already matching the seed would change nothing, so return before
 		// pushing an undo state.
-		if (CompareRGB(pixelBilinear, m_selectedColor))
+		if (CompareRGB(seedColor, m_selectedColor))
 		{
 			return;
 		}
-		List<int> list = new List<int>();
-		HashSet<int> hashSet = new HashSet<int>();
-		list.Add(CoordToIndex(Mathf.FloorToInt(uvSamplePoint.x * (float)m_texture.width), Mathf.FloorToInt(uvSamplePoint.y * (float)m_texture.height)));
+		List<int> pending = new List<int>();
+		HashSet<int> visited = new HashSet<int>();
+		pending.Add(CoordToIndex(Mathf.FloorToInt(uvSamplePoint.x * (float)m_texture.width), Mathf.FloorToInt(uvSamplePoint.y * (float)m_texture.height)));
 		Color[] pixels = m_texture.GetPixels();
-		while (list.Count > 0)
+		while (pending.Count > 0)
 		{
-			int num = list[0];
+			int index = pending[0];
 			int x = 0;
 			int y = 0;
-			IndexToCoord(num, out x, out y);
+			IndexToCoord(index, out x, out y);
 			// Marking visited on dequeue means a pixel can sit in the queue more than once; the
 			// visited check only stops re-adding it after it has been processed.
-			hashSet.Add(num);
-			list.RemoveAt(0);
-			if (CompareRGB(pixels[num], pixelBilinear))
+			visited.Add(index);
+			pending.RemoveAt(0);
+			if (CompareRGB(pixels[index], seedColor))
 			{
-				pixels[num] = m_selectedColor;
-				int num2 = CoordToIndex(x + 1, y);
-				if (num2 != -1 && !hashSet.Contains(num2))
+				pixels[index] = m_selectedColor;
+				int rightIndex = CoordToIndex(x + 1, y);
+				if (rightIndex != -1 && !visited.Contains(rightIndex))
 				{
-					list.Add(num2);
+					pending.Add(rightIndex);
 				}
-				int num3 = CoordToIndex(x - 1, y);
-				if (num3 != -1 && !hashSet.Contains(num3))
+				int leftIndex = CoordToIndex(x - 1, y);
+				if (leftIndex != -1 && !visited.Contains(leftIndex))
 				{
-					list.Add(num3);
+					pending.Add(leftIndex);
 				}
-				int num4 = CoordToIndex(x, y - 1);
-				if (num4 != -1 && !hashSet.Contains(num4))
+				int downIndex = CoordToIndex(x, y - 1);
+				if (downIndex != -1 && !visited.Contains(downIndex))
 				{
-					list.Add(num4);
+					pending.Add(downIndex);
 				}
-				int num5 = CoordToIndex(x, y + 1);
-				if (num5 != -1 && !hashSet.Contains(num5))
+				int upIndex = CoordToIndex(x, y + 1);
+				if (upIndex != -1 && !visited.Contains(upIndex))
 				{
-					list.Add(num5);
+					pending.Add(upIndex);
 				}
 			}
 		}
@@ -379,10 +379,10 @@ public class CustomLiveryCanvasState : MonoBehaviour
 	/// </summary>
 	private bool CompareRGB(Color colA, Color colB)
 	{
-		bool flag = Mathf.Abs(colA.r - colB.r) < 0.01f;
-		bool flag2 = Mathf.Abs(colA.b - colB.b) < 0.01f;
-		bool flag3 = Mathf.Abs(colA.g - colB.g) < 0.01f;
-		return flag && flag2 && flag3;
+		bool redMatches = Mathf.Abs(colA.r - colB.r) < 0.01f;
+		bool blueMatches = Mathf.Abs(colA.b - colB.b) < 0.01f;
+		bool greenMatches = Mathf.Abs(colA.g - colB.g) < 0.01f;
+		return redMatches && blueMatches && greenMatches;
 	}
 
 	/// <summary>

@@ -76,13 +76,13 @@ public class DamageUtils : JalreFen.Singleton<DamageUtils>
 			{
 				break;
 			}
-			DamageableCollider component = raycastHit.collider.GetComponent<DamageableCollider>();
+			DamageableCollider receiver = raycastHit.collider.GetComponent<DamageableCollider>();
 			// Only external, stickable receivers that accept damage count, and the nearest of them
 			// wins.
-			if (component.UnsafeExistsCheck() && component.AcceptDamage() && component.IsExternalCollider() && component.CanStick() && raycastHit.distance < closestDistance)
+			if (receiver.UnsafeExistsCheck() && receiver.AcceptDamage() && receiver.IsExternalCollider() && receiver.CanStick() && raycastHit.distance < closestDistance)
 			{
 				closestPoint = raycastHit.point;
-				result = component;
+				result = receiver;
 				closestDistance = raycastHit.distance;
 				colliderresult = raycastHit.collider;
 			}
@@ -138,11 +138,11 @@ public class DamageUtils : JalreFen.Singleton<DamageUtils>
 			{
 				// Non-alloc results are in no particular order, so every hit is checked for the
 				// smallest distance.
-				DamageableCollider component = this.m_results[this.m_hitBuffer][i].collider.GetComponent<DamageableCollider>();
-				if (component.UnsafeExistsCheck() && component.AcceptDamage() && component.IsExternalCollider() && component.CanStick() && this.m_results[this.m_hitBuffer][i].distance < closestDistance)
+				DamageableCollider receiver = this.m_results[this.m_hitBuffer][i].collider.GetComponent<DamageableCollider>();
+				if (receiver.UnsafeExistsCheck() && receiver.AcceptDamage() && receiver.IsExternalCollider() && receiver.CanStick() && this.m_results[this.m_hitBuffer][i].distance < closestDistance)
 				{
 					closestPoint = this.m_results[this.m_hitBuffer][i].point;
-					result = component;
+					result = receiver;
 					colliderOutput = this.m_results[this.m_hitBuffer][i].collider;
 					closestDistance = this.m_results[this.m_hitBuffer][i].distance;
 					found = true;
@@ -199,11 +199,11 @@ public class DamageUtils : JalreFen.Singleton<DamageUtils>
 			Vector2 closestUV = Vector2.zero;
 			for (int i = 0; i < hitCount; i++)
 			{
-				DamageableCollider component = this.m_results[this.m_hitBuffer][i].collider.GetComponent<DamageableCollider>();
-				if (component.UnsafeExistsCheck() && component.AcceptDamage() && component.IsExternalCollider() && component.CanStick() && this.m_results[this.m_hitBuffer][i].distance < closestDistance)
+				DamageableCollider receiver = this.m_results[this.m_hitBuffer][i].collider.GetComponent<DamageableCollider>();
+				if (receiver.UnsafeExistsCheck() && receiver.AcceptDamage() && receiver.IsExternalCollider() && receiver.CanStick() && this.m_results[this.m_hitBuffer][i].distance < closestDistance)
 				{
 					closestPoint = this.m_results[this.m_hitBuffer][i].point;
-					damageableCollider = component;
+					damageableCollider = receiver;
 					closestNormal = this.m_results[this.m_hitBuffer][i].normal;
 					closestUV = this.m_results[this.m_hitBuffer][i].textureCoord;
 					closestDistance = this.m_results[this.m_hitBuffer][i].distance;
@@ -249,14 +249,14 @@ public class DamageUtils : JalreFen.Singleton<DamageUtils>
 			{
 				break;
 			}
-			DamageableCollider component = hits[index].collider.GetComponent<DamageableCollider>();
+			DamageableCollider receiver = hits[index].collider.GetComponent<DamageableCollider>();
 			// Unlike the stick-only variants, any receiver that accepts damage counts here,
 			// external or not.
-			if (component.UnsafeExistsCheck() && component.AcceptDamage() && hits[index].distance < closestDistance)
+			if (receiver.UnsafeExistsCheck() && receiver.AcceptDamage() && hits[index].distance < closestDistance)
 			{
 				found = true;
 				closestPoint = hits[index].point;
-				damageableCollider = component;
+				damageableCollider = receiver;
 				closestNormal = hits[index].normal;
 				closestUV = hits[index].textureCoord;
 				closestDistance = hits[index].distance;
@@ -316,13 +316,13 @@ public class DamageUtils : JalreFen.Singleton<DamageUtils>
 			Vector2 closestUV = Vector2.zero;
 			for (int i = 0; i < hitCount; i++)
 			{
-				DamageableCollider component = this.m_results[this.m_hitBuffer][i].collider.GetComponent<DamageableCollider>();
+				DamageableCollider receiver = this.m_results[this.m_hitBuffer][i].collider.GetComponent<DamageableCollider>();
 				// The nearest accepting receiver takes the hit even if nearer colliders without
 				// one are in the way.
-				if (component != null && component.AcceptDamage() && this.m_results[this.m_hitBuffer][i].distance < closestDistance)
+				if (receiver != null && receiver.AcceptDamage() && this.m_results[this.m_hitBuffer][i].distance < closestDistance)
 				{
 					closestPoint = this.m_results[this.m_hitBuffer][i].point;
-					damageableCollider = component;
+					damageableCollider = receiver;
 					closestNormal = this.m_results[this.m_hitBuffer][i].normal;
 					closestUV = this.m_results[this.m_hitBuffer][i].textureCoord;
 					closestDistance = this.m_results[this.m_hitBuffer][i].distance;
@@ -363,8 +363,8 @@ public class DamageUtils : JalreFen.Singleton<DamageUtils>
 		int hitCount = Physics.OverlapSphereNonAlloc(startPoint, radius, this.m_resultsSphere, this.m_damageLayersAll);
 		for (int i = 0; i < hitCount; i++)
 		{
-			DamageableCollider component = this.m_resultsSphere[i].GetComponent<DamageableCollider>();
-			if (component != null && component.AcceptDamage() && component != toIgnore)
+			DamageableCollider receiver = this.m_resultsSphere[i].GetComponent<DamageableCollider>();
+			if (receiver != null && receiver.AcceptDamage() && receiver != toIgnore)
 			{
 				// Distance is measured to the bounds, so large targets overlapping the centre take
 				// near-maximum damage.
@@ -375,7 +375,7 @@ public class DamageUtils : JalreFen.Singleton<DamageUtils>
 					float damage = Mathf.Lerp(di.GetMaxDamage(), di.GetMinDamage(), this.GetSplashRangeDamageMultiplier(distance, di.GetSplashRange()));
 					// The ignored receiver, usually the one first hit, never takes its own
 					// pass-through damage.
-					component.DoPassThroughDamage(damage * ratio, di);
+					receiver.DoPassThroughDamage(damage * ratio, di);
 				}
 			}
 		}
@@ -387,18 +387,18 @@ public class DamageUtils : JalreFen.Singleton<DamageUtils>
 		int hitCount = Physics.OverlapSphereNonAlloc(startPoint, radius, this.m_resultsSphere, useLayerMask);
 		for (int i = 0; i < hitCount; i++)
 		{
-			DamageableCollider component = this.m_resultsSphere[i].GetComponent<DamageableCollider>();
-			if (component != null && component.AcceptDamage() && component != toIgnore)
+			DamageableCollider receiver = this.m_resultsSphere[i].GetComponent<DamageableCollider>();
+			if (receiver != null && receiver.AcceptDamage() && receiver != toIgnore)
 			{
 				// This overload measures from the target's pivot rather than its bounds, so large
 				// targets can count as farther away.
-				float distance = (component.transform.position - startPoint).magnitude;
+				float distance = (receiver.transform.position - startPoint).magnitude;
 				// With loose distance, targets beyond the splash range clamp to the minimum damage
 				// instead of being skipped.
 				if (distance < di.GetSplashRange() || di.UseLooseDistance())
 				{
 					float damage = Mathf.Lerp(di.GetMaxDamage(), di.GetMinDamage(), this.GetSplashRangeDamageMultiplier(distance, di.GetSplashRange()));
-					component.DoPassThroughDamage(damage * ratio, di);
+					receiver.DoPassThroughDamage(damage * ratio, di);
 				}
 			}
 		}

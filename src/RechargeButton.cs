@@ -259,7 +259,7 @@ public class RechargeButton : UISelectable
 	{
 		// The clamped value drives the fill; the charge-up bar gets the raw value, so input above
 		// 1 gives it a negative value.
-		float num = Mathf.Clamp01(progress);
+		float clampedProgress = Mathf.Clamp01(progress);
 		if (m_isChargeUp)
 		{
 			SetFillSpriteSize(1f);
@@ -268,7 +268,7 @@ public class RechargeButton : UISelectable
 		}
 		else
 		{
-			SetFillSpriteSize(num);
+			SetFillSpriteSize(clampedProgress);
 		}
 		// Stays enabled while running only when cancel is both supported and allowed now, so
 		// PressUp then acts as cancel.
@@ -390,12 +390,12 @@ public class RechargeButton : UISelectable
 	/// </summary>
 	private void SetState()
 	{
-		bool flag = IsInteractionEnabled();
+		bool isEnabled = IsInteractionEnabled();
 		// Records what was drawn so SetState(state, enabled) can tell when a redraw is due.
-		m_isDisplayingEnabled = flag;
+		m_isDisplayingEnabled = isEnabled;
 		if (m_currentState == State.FullyCharged)
 		{
-			if (flag)
+			if (isEnabled)
 			{
 				m_textSetter.SetColor(m_textColorStandard);
 				tk2dBaseSprite[] additionalTintSprites = m_additionalTintSprites;
@@ -452,7 +452,7 @@ public class RechargeButton : UISelectable
 			{
 				m_ActiveHighlight.SetActive(value: true);
 			}
-			if (flag)
+			if (isEnabled)
 			{
 				if (m_cancellable)
 				{

@@ -105,24 +105,24 @@ public class ShipPurgeAtmosphereSystem : MonoBehaviour
 		if (CanPurge())
 		{
 			m_alignment = m_slotBooking.BookShipAlignment(ShipAlignmentSlotBooking.ShipAlignmentHintType.CargoBayDock);
-			bool flag = false;
+			bool crewInPurgedRoom = false;
 			// Picks the crew speech line from whether any crew member is in a room being purged.
-			foreach (CharacterAvatar allCrew in JalreFen.Singleton<ContextControl>.Instance.GetCrewSpawner().GetAllCrew())
+			foreach (CharacterAvatar crewMember in JalreFen.Singleton<ContextControl>.Instance.GetCrewSpawner().GetAllCrew())
 			{
 				foreach (ShipRoomArea room in purgeConfig.GetRooms())
 				{
-					if (allCrew.GetMovementController().GetRoomArea() == room)
+					if (crewMember.GetMovementController().GetRoomArea() == room)
 					{
-						flag = true;
+						crewInPurgedRoom = true;
 						break;
 					}
 				}
-				if (flag)
+				if (crewInPurgedRoom)
 				{
 					break;
 				}
 			}
-			if (flag)
+			if (crewInPurgedRoom)
 			{
 				JalreFen.Singleton<CrewMiscSpeechTriggers>.Instance.DoExternalTrigger(CrewMiscSpeechTriggers.SpeechExternalTrigger.PurgeAtmosphereCrewInArea, null, null);
 			}
@@ -173,9 +173,9 @@ public class ShipPurgeAtmosphereSystem : MonoBehaviour
 			if (m_cancelPurge)
 			{
 				m_currentState = PurgeState.Ready;
-				foreach (ShipRoomArea room2 in purgeConfig.GetRooms())
+				foreach (ShipRoomArea room in purgeConfig.GetRooms())
 				{
-					room2.RemoveAlert();
+					room.RemoveAlert();
 				}
 				// Cancelling must return the booked alignment, or later CanPurge calls fail.
 				m_slotBooking.ReturnAlignment(m_alignment);
@@ -191,16 +191,16 @@ public class ShipPurgeAtmosphereSystem : MonoBehaviour
 			m_currentCountdown -= Time.deltaTime;
 		}
 		m_currentState = PurgeState.Purging;
-		foreach (ShipRoomArea room3 in purgeConfig.GetRooms())
+		foreach (ShipRoomArea room in purgeConfig.GetRooms())
 		{
-			foreach (ShipRoomArea.ShipRoomConnection connectedRoom in room3.GetConnectedRooms())
+			foreach (ShipRoomArea.ShipRoomConnection connectedRoom in room.GetConnectedRooms())
 			{
 				// Doors between two purged rooms are opened to join them; doors leading out of the
 				// set are locked so air stays contained.
-				bool flag = purgeConfig.GetRooms().Contains(connectedRoom.GetConnectedToRoom());
+				bool leadsToPurgedRoom = purgeConfig.GetRooms().Contains(connectedRoom.GetConnectedToRoom());
 				foreach (ShipOpenableDoor door in connectedRoom.GetAllDoors())
 				{
-					if (flag)
+					if (leadsToPurgedRoom)
 					{
 						door.RequestOpen();
 					}
@@ -210,11 +210,11 @@ public class ShipPurgeAtmosphereSystem : MonoBehaviour
 					}
 				}
 			}
-			foreach (ShipExternalDoor externalDoor in room3.GetExternalDoors())
+			foreach (ShipExternalDoor externalDoor in room.GetExternalDoors())
 			{
 				externalDoor.RequestOpen();
 			}
-			room3.RemoveAlert();
+			room.RemoveAlert();
 		}
 		for (float drainTime = m_purgeDrainTime; drainTime >= 0f; drainTime -= Time.deltaTime)
 		{
@@ -222,26 +222,26 @@ public class ShipPurgeAtmosphereSystem : MonoBehaviour
 		}
 		// Mirror of the opening pass: every RequestOpen gets its RequestOpenFinished and every
 		// lock is released, keeping door request counts balanced.
-		foreach (ShipRoomArea room4 in purgeConfig.GetRooms())
+		foreach (ShipRoomArea room in purgeConfig.GetRooms())
 		{
-			foreach (ShipRoomArea.ShipRoomConnection connectedRoom2 in room4.GetConnectedRooms())
+			foreach (ShipRoomArea.ShipRoomConnection connectedRoom in room.GetConnectedRooms())
 			{
-				bool flag2 = purgeConfig.GetRooms().Contains(connectedRoom2.GetConnectedToRoom());
-				foreach (ShipOpenableDoor door2 in connectedRoom2.GetAllDoors())
+				bool leadsToPurgedRoom = purgeConfig.GetRooms().Contains(connectedRoom.GetConnectedToRoom());
+				foreach (ShipOpenableDoor door in connectedRoom.GetAllDoors())
 				{
-					if (flag2)
+					if (leadsToPurgedRoom)
 					{
-						door2.RequestOpenFinished();
+						door.RequestOpenFinished();
 					}
 					else
 					{
-						door2.SetLocked(locked: false);
+						door.SetLocked(locked: false);
 					}
 				}
 			}
-			foreach (ShipExternalDoor externalDoor2 in room4.GetExternalDoors())
+			foreach (ShipExternalDoor externalDoor in room.GetExternalDoors())
 			{
-				externalDoor2.EndOpenRequest();
+				externalDoor.EndOpenRequest();
 			}
 		}
 		m_currentPurgeConfig = null;
