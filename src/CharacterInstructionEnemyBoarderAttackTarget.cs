@@ -63,33 +63,33 @@ public class CharacterInstructionEnemyBoarderAttackTarget : CharacterInstruction
 			// The target is between grid squares; wait until it stands on one again.
 			return InstructionBaseRunResult.IsStillRunning;
 		}
-		bool flag = false;
+		bool needsNewSquare = false;
 		if (m_thisTargetShipGridSquare != null)
 		{
 			if (JalreFen.Singleton<OnBoardCombatShipTacticalGrid>.Instance.IsSquareFull(m_thisTargetShipGridSquare, GetAvatar().GetSelfTarget()))
 			{
-				flag = true;
+				needsNewSquare = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			needsNewSquare = true;
 		}
 		// A new square is only picked when the old one is gone or taken by someone else, or the
 		// target changed or moved square, so the boarder does not re-path every frame.
-		if (flag || currentTarget != m_previousTarget || currentGridSquare != m_previousTargetShipGridSquare)
+		if (needsNewSquare || currentTarget != m_previousTarget || currentGridSquare != m_previousTargetShipGridSquare)
 		{
 			m_thisTargetShipGridSquare = JalreFen.Singleton<OnBoardCombatShipTacticalGrid>.Instance.GetFreeSquareNearest(currentGridSquare.m_lineOfSightToThisPositions, GetAvatar().GetPositionConverter().GetShipLocalPosition());
 		}
 		m_previousTarget = currentTarget;
 		m_previousTargetShipGridSquare = currentGridSquare;
-		Vector3 vector = currentTarget.GetAvatar().GetPositionConverter().GetShipLocalPosition() - GetAvatar().GetPositionConverter().GetShipLocalPosition();
+		Vector3 toTarget = currentTarget.GetAvatar().GetPositionConverter().GetShipLocalPosition() - GetAvatar().GetPositionConverter().GetShipLocalPosition();
 		if (m_thisTargetShipGridSquare != null)
 		{
 			CharacterMovementController.WalkPath walkPath = GetAvatar().GetMovementController().GetWalkPath(m_thisTargetShipGridSquare.m_shipLocalCentrePosition);
 			// An attack is counted and queued only once the walk has arrived and line of sight is
 			// confirmed; arriving without sight queues nothing.
-			if (GetAvatar().GetMovementController().StrafeWalkRelativeToTarget(walkPath, 0.2f, vector, asFinish: false) && GetAvatar().GetTargetFinder().HasLineOfSight())
+			if (GetAvatar().GetMovementController().StrafeWalkRelativeToTarget(walkPath, 0.2f, toTarget, asFinish: false) && GetAvatar().GetTargetFinder().HasLineOfSight())
 			{
 				m_currentAttacks++;
 				GetAvatar().GetEnemyBoarderController().QueueAttack(this);

@@ -8,20 +8,20 @@ public class MissionObjectiveTransportPassengerToBase : MissionObjectiveBase
 {
 	public override ObjectiveManager.MissionObjectiveState GetCurrentObjectiveStateInternal()
 	{
-		int num = 0;
-		int num2 = 0;
+		int aliveCount = 0;
+		int aliveOnBoardCount = 0;
 		foreach (CharacterAvatar characterAvatar in JalreFen.Singleton<PassengerSpawner>.Instance.GetAllPassengers())
 		{
 			if (characterAvatar.GetHealthState().GetCurrentState() != CharacterHealthState.CharacterState.Dead)
 			{
-				num++;
+				aliveCount++;
 			}
 			if (characterAvatar.GetHealthState().GetCurrentState() != CharacterHealthState.CharacterState.Dead && characterAvatar.GetMovementController().IsOnBoardShip())
 			{
-				num2++;
+				aliveOnBoardCount++;
 			}
 		}
-		if (num >= this.m_rescueMinimum)
+		if (aliveCount >= this.m_rescueMinimum)
 		{
 			PlayerShipMotionControl.CurrentShipState currentState = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController().GetCurrentState();
 			LandableStation landedAt = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetNavigationSystem().GetLandedAt();
@@ -29,7 +29,7 @@ public class MissionObjectiveTransportPassengerToBase : MissionObjectiveBase
 			// station; until then the objective stays in progress.
 			if (currentState == PlayerShipMotionControl.CurrentShipState.Landed && landedAt != null && landedAt.IsMissionEnd())
 			{
-				if (num2 >= this.m_rescueMinimum)
+				if (aliveOnBoardCount >= this.m_rescueMinimum)
 				{
 					return ObjectiveManager.MissionObjectiveState.Complete;
 				}

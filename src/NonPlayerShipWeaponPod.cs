@@ -28,11 +28,11 @@ public class NonPlayerShipWeaponPod : MonoBehaviour
     {
         // The pod is spawned as a child of the spawn node. Its firing transforms and animator are
         // then handed to the turret.
-        GameObject gameObject = Object.Instantiate(m_weaponToUse.GetPrefabs()[0], m_spawnNode);
-        WeaponPod component = gameObject.GetComponent<WeaponPod>();
+        GameObject podObject = Object.Instantiate(m_weaponToUse.GetPrefabs()[0], m_spawnNode);
+        WeaponPod weaponPod = podObject.GetComponent<WeaponPod>();
         m_weapon.SelectWeapon(m_weaponToUse.GetWeaponDefinitions()[0]);
-        m_weapon.SelectTransforms(component.GetFiringTransforms());
-        m_weapon.SelectAnimators(component.GetAnimator());
+        m_weapon.SelectTransforms(weaponPod.GetFiringTransforms());
+        m_weapon.SelectAnimators(weaponPod.GetAnimator());
         m_weapon.SelectParticleSystem(m_useMuzzleParticleSystems, m_muzzleParticleSytems, m_numToEmit);
     }
 }

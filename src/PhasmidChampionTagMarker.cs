@@ -18,8 +18,8 @@ public class PhasmidChampionTagMarker : MonoBehaviour {
     /// Re-reads the champion's name from the tracked item each frame.
     /// </summary>
     private void SetName() {
-        EnemyChampionInMission component = m_tagMarker.GetTaggableItem().GetComponent<EnemyChampionInMission>();
-        m_nameTextSetter.SetTextFromLanguageString(component.GetChampionData().GetName());
+        EnemyChampionInMission champion = m_tagMarker.GetTaggableItem().GetComponent<EnemyChampionInMission>();
+        m_nameTextSetter.SetTextFromLanguageString(champion.GetChampionData().GetName());
     }
 
     /// <summary>
@@ -28,10 +28,10 @@ public class PhasmidChampionTagMarker : MonoBehaviour {
     /// </summary>
     private void Update() {
         SetName();
-        EnemyChampionInMission component = m_tagMarker.GetTaggableItem().GetComponent<EnemyChampionInMission>();
-        float num = component.GetShieldHealth().GetNormalisedHealth();
-        float healthNormalised = component.GetHealthNormalised();
-        m_shieldHealthBar.SetValue(num);
+        EnemyChampionInMission champion = m_tagMarker.GetTaggableItem().GetComponent<EnemyChampionInMission>();
+        float shieldHealthNormalised = champion.GetShieldHealth().GetNormalisedHealth();
+        float healthNormalised = champion.GetHealthNormalised();
+        m_shieldHealthBar.SetValue(shieldHealthNormalised);
         m_hullHealthBar.SetValue(healthNormalised);
     }
 }

@@ -38,13 +38,13 @@ public class ShieldSectionRechargeAnimController : MonoBehaviour
 		if (this.m_playing)
 		{
 			float animSyncTimer = this.m_shieldSectionStatusColours.GetAnimSyncTimer();
-			float num = animSyncTimer - Time.deltaTime;
+			float previousTimer = animSyncTimer - Time.deltaTime;
 			// Compares the timer's position within the loop now and one frame ago. If the position
 			// went down, a loop boundary was crossed this frame. A m_currentRate of zero would
 			// make these modulo steps undefined.
-			float num2 = animSyncTimer - (float)Mathf.FloorToInt(animSyncTimer / this.m_currentRate) * this.m_currentRate;
-			float num3 = num - (float)Mathf.FloorToInt(num / this.m_currentRate) * this.m_currentRate;
-			if (num3 > num2)
+			float loopPosition = animSyncTimer - (float)Mathf.FloorToInt(animSyncTimer / this.m_currentRate) * this.m_currentRate;
+			float previousLoopPosition = previousTimer - (float)Mathf.FloorToInt(previousTimer / this.m_currentRate) * this.m_currentRate;
+			if (previousLoopPosition > loopPosition)
 			{
 				this.m_spriteAnimator.StopAndResetFrame();
 				this.m_spriteAnimator.Play();
