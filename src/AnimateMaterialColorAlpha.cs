@@ -36,7 +36,7 @@ public class AnimateMaterialColorAlpha : MonoBehaviour, UpdateList.ManualUpdatea
         // every re-enable.
         if (m_materialInstantiated == false)
         {
-            Material instanceMat = (Material)GameObject.Instantiate(m_renderer.sharedMaterial);
+            Material instanceMat = GameObject.Instantiate(m_renderer.sharedMaterial);
             m_renderer.sharedMaterial = instanceMat;
 
             for (int i = 0; i < m_additionalRenderers.Length; i++)

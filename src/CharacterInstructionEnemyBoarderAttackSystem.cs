@@ -109,10 +109,10 @@ public class CharacterInstructionEnemyBoarderAttackSystem : CharacterInstruction
             CharacterMovementController.WalkPath walkPath = GetAvatar().GetMovementController().GetWalkPath(m_targetsGridSquare.m_shipLocalCentrePosition, m_currentTarget.GetNavMeshArea(), null);
 
             // Work out the position we need to face
-            Vector3 vector = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().WorldToNavMeshPoint(m_currentTarget.transform.position) - GetAvatar().GetPositionConverter().GetShipLocalPosition();
+            Vector3 toTarget = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().WorldToNavMeshPoint(m_currentTarget.transform.position) - GetAvatar().GetPositionConverter().GetShipLocalPosition();
             
             // Walk towards the point we need to get to
-            if (GetAvatar().GetMovementController().StrafeWalkRelativeToTarget(walkPath, 0.2f, vector, false))
+            if (GetAvatar().GetMovementController().StrafeWalkRelativeToTarget(walkPath, 0.2f, toTarget, false))
             {
                 // Counted when the attack is queued, so m_maxAttacks limits queued attacks.
                 m_currentAttacks++;

@@ -36,16 +36,16 @@ public class CrewMemberBackstoryCatalogue : JalreFen.Singleton<CrewMemberBacksto
     }
 
     /// <summary>
-    /// Picks without replacement, weighted by each group. Returns fewer than num when there are too
+    /// Picks without replacement, weighted by each group. Returns fewer than count when there are too
     /// few groups.
     /// </summary>
-    public List<CrewMemberBackstoryGroupType> GetRandomGroups(int num)
+    public List<CrewMemberBackstoryGroupType> GetRandomGroups(int count)
     {
         List<CrewMemberBackstoryGroupType> poolCopy = new List<CrewMemberBackstoryGroupType>();
         poolCopy.AddRange(m_allGroupTypes);
 
         List<CrewMemberBackstoryGroupType> returnVal = new List<CrewMemberBackstoryGroupType>();
-        while(returnVal.Count < num && poolCopy.Count > 0)
+        while(returnVal.Count < count && poolCopy.Count > 0)
         {
             CrewMemberBackstoryGroupType selected = RandomWeighting.GetRandomFromSet(poolCopy);
             returnVal.Add(selected);

@@ -424,17 +424,17 @@ public class CrewMiscSpeechTriggers : Singleton<CrewMiscSpeechTriggers>
         List<CharacterAvatar> cap = new List<CharacterAvatar>();
         List<CharacterAvatar> backups = new List<CharacterAvatar>();
 
-        foreach (CharacterAvatar allCrew in spawner.GetAllCrew())
+        foreach (CharacterAvatar crewMember in spawner.GetAllCrew())
         {
-            if (allCrew != avoidCrewman && allCrew.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal)
+            if (crewMember != avoidCrewman && crewMember.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal)
             {
-                if (CheckEligibility(allowedSkills, stationTypes, allCrew) == true)
+                if (CheckEligibility(allowedSkills, stationTypes, crewMember) == true)
                 {
-                    cap.Add(allCrew);
+                    cap.Add(crewMember);
                 }
                 else if (allowAnyStation == true)
                 {
-                    backups.Add(allCrew);
+                    backups.Add(crewMember);
                     continue;
                 }
             }
@@ -463,17 +463,17 @@ public class CrewMiscSpeechTriggers : Singleton<CrewMiscSpeechTriggers>
         List<CharacterAvatar> cap = new List<CharacterAvatar>();
         List<CharacterAvatar> backups = new List<CharacterAvatar>();
 
-        foreach (CharacterAvatar allCrew in spawner.GetAllCrew())
+        foreach (CharacterAvatar crewMember in spawner.GetAllCrew())
         {
-            if (allCrew != avoidCrewman && allCrew.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal)
+            if (crewMember != avoidCrewman && crewMember.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Normal)
             {
-                if (CheckEligibility(genTrigger.m_allowedSkillTypes, genTrigger.m_allowedStations, allCrew) == true)
+                if (CheckEligibility(genTrigger.m_allowedSkillTypes, genTrigger.m_allowedStations, crewMember) == true)
                 {
-                    cap.Add(allCrew);
+                    cap.Add(crewMember);
                 }
                 else if (genTrigger.m_allowAnyStation == true)
                 {
-                    backups.Add(allCrew);
+                    backups.Add(crewMember);
                     continue;
                 }
             }

@@ -112,11 +112,11 @@ public class EditCharacterPopup : MonoBehaviour
 	/// </summary>
 	void CheckFacialHair()
 	{
-        List<CharacterAppearanceCatalogueItem> list = Singleton<CharacterAppearanceCatalogue>.Instance.GetItemsApplicableForModel(CharacterAppearanceCatalogueItem.CharacterAppearanceType.FacialHair, m_currentData.GetAppearance().GetModelType().GetModelIndex());
+        List<CharacterAppearanceCatalogueItem> facialHairOptions = Singleton<CharacterAppearanceCatalogue>.Instance.GetItemsApplicableForModel(CharacterAppearanceCatalogueItem.CharacterAppearanceType.FacialHair, m_currentData.GetAppearance().GetModelType().GetModelIndex());
 
         bool isActive = true;
 
-        if (list.Count <= 1)
+        if (facialHairOptions.Count <= 1)
         {
             isActive = false;
             foreach(UISelectable item in m_facialHairDownChangeSource)
@@ -261,18 +261,18 @@ public class EditCharacterPopup : MonoBehaviour
     void CycleItem(bool backwards, CharacterAppearanceSetUp.CharacterAppearanceTrait at)
     {
         CharacterAppearanceCatalogueItem current = m_currentData.GetAppearance().GetItem(at);
-        List<CharacterAppearanceCatalogueItem> list = Singleton<CharacterAppearanceCatalogue>.Instance.GetItemsApplicableForModel(GetAppearanceTypeForTrait(at), m_currentData.GetAppearance().GetModelType().GetModelIndex());
+        List<CharacterAppearanceCatalogueItem> options = Singleton<CharacterAppearanceCatalogue>.Instance.GetItemsApplicableForModel(GetAppearanceTypeForTrait(at), m_currentData.GetAppearance().GetModelType().GetModelIndex());
 
-        if (list.Count > 0)
+        if (options.Count > 0)
         {
 
 			// An item not in the model's list counts as index 0, so it steps to 1 forward or to
 			// the last item backward. Wraps the same way as eye colour.
-			int index = (Mathf.Max(list.IndexOf(current), 0) + (backwards ? -1 : 1)) % list.Count;
+			int index = (Mathf.Max(options.IndexOf(current), 0) + (backwards ? -1 : 1)) % options.Count;
 			if (index < 0)
-				index = list.Count - 1;
+				index = options.Count - 1;
 
-            CharacterAppearanceCatalogueItem next = list[index];
+            CharacterAppearanceCatalogueItem next = options[index];
 
 			m_currentData.GetAppearance().SetItem(at, next);
 

@@ -86,8 +86,8 @@ public class HoldToConfirmButton : UIInteractionFilter
 				// Divides out timeScale so the hold is measured in real time. For example, at
 				// timeScale 0.5, deltaTime 0.01 counts as 0.02. While paused, the unscaled delta
 				// is used instead.
-				float num = ((!(Time.timeScale == 0f)) ? (Time.deltaTime / Time.timeScale) : Time.unscaledDeltaTime);
-				m_heldCounter += num;
+				float realDelta = ((!(Time.timeScale == 0f)) ? (Time.deltaTime / Time.timeScale) : Time.unscaledDeltaTime);
+				m_heldCounter += realDelta;
 				WingroveRoot.Instance.SetParameterForGameObject(m_cachedProgressParameter, m_audioVoice.GetAudioVoiceTarget(), Mathf.Clamp01(m_heldCounter / m_holdTime));
 				if (!m_clickButton.IsInteractionEnabled())
 				{
