@@ -55,9 +55,9 @@ public class ExteriorOrbitCamera : ShipCamera
 		this.m_didInit = true;
 		// The camera sits opposite its view direction, so the negated forward gives its offset
 		// from the ship.
-		Vector3 vector = -Singleton<ContextControl>.Instance.GetMainCamera().transform.forward;
-		this.m_yaw = Mathf.Atan2(vector.x, vector.z) * 57.29578f;
-		this.m_pitch = Mathf.Clamp(Mathf.Asin(vector.y) * 57.29578f, -this.m_maxPitch, this.m_maxPitch);
+		Vector3 cameraOffset = -Singleton<ContextControl>.Instance.GetMainCamera().transform.forward;
+		this.m_yaw = Mathf.Atan2(cameraOffset.x, cameraOffset.z) * Mathf.Rad2Deg;
+		this.m_pitch = Mathf.Clamp(Mathf.Asin(cameraOffset.y) * Mathf.Rad2Deg, -this.m_maxPitch, this.m_maxPitch);
 		this.SetPosition();
 	}
 
@@ -67,26 +67,26 @@ public class ExteriorOrbitCamera : ShipCamera
 	/// </summary>
 	public void SetPitchAndYaw(Vector3 forward, float yawOffset, float pitchOffset)
 	{
-		this.m_yaw = Mathf.Atan2(forward.x, forward.z) * 57.29578f + yawOffset;
-		this.m_pitch = Mathf.Clamp(Mathf.Asin(forward.y) * 57.29578f + pitchOffset, -this.m_maxPitch, this.m_maxPitch);
+		this.m_yaw = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg + yawOffset;
+		this.m_pitch = Mathf.Clamp(Mathf.Asin(forward.y) * Mathf.Rad2Deg + pitchOffset, -this.m_maxPitch, this.m_maxPitch);
 	}
 
 	private void Update()
 	{
-		Vector2 a = new Vector2(this.m_motion.x * this.m_sensitivityHorizontal, this.m_motion.y * this.m_sensitivityVertical) * Singleton<SaveTypeAccess>.Instance.GetSystemData().GetData().GetSensitivityCameraActual();
+		Vector2 input = new Vector2(this.m_motion.x * this.m_sensitivityHorizontal, this.m_motion.y * this.m_sensitivityVertical) * Singleton<SaveTypeAccess>.Instance.GetSystemData().GetData().GetSensitivityCameraActual();
 		if (Singleton<SaveTypeAccess>.Instance.GetSystemData().GetData().GetInvert())
 		{
-			a.y = -a.y;
+			input.y = -input.y;
 		}
 		// The first term pulls velocity toward the scaled input, with the frame factor capped at 2
 		// (for example 1 at 60 fps, 2 at 30 fps or slower); the second term adds raw input.
-		Vector2 vector = (a - this.m_moveVelocity) * this.m_accelerationFactorDelta * Mathf.Clamp(Time.unscaledDeltaTime * 60f, 0f, 2f) + a * this.m_accelerationFactorRaw;
-		if (vector.magnitude > this.m_maxAcceleration)
+		Vector2 acceleration = (input - this.m_moveVelocity) * this.m_accelerationFactorDelta * Mathf.Clamp(Time.unscaledDeltaTime * 60f, 0f, 2f) + input * this.m_accelerationFactorRaw;
+		if (acceleration.magnitude > this.m_maxAcceleration)
 		{
-			vector = vector.normalized * this.m_maxAcceleration;
+			acceleration = acceleration.normalized * this.m_maxAcceleration;
 		}
 		// Unscaled time keeps the orbit moving while the game is paused or slowed.
-		this.m_moveVelocity += vector * Time.unscaledDeltaTime;
+		this.m_moveVelocity += acceleration * Time.unscaledDeltaTime;
 		this.m_yaw += this.m_moveVelocity.x;
 		// Wraps yaw into -180..180; a single step is enough only while one frame's yaw change
 		// stays under 360.
@@ -110,26 +110,26 @@ public class ExteriorOrbitCamera : ShipCamera
 		Vector3 position = Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().transform.position;
 		// Spherical to Cartesian: at pitch 0 the camera lies on the horizontal circle, and at
 		// pitch 90 it sits directly above the ship.
-		float num = this.m_orbitRadius * Mathf.Cos(this.m_pitch * 0.017453292f);
-		this.m_transform.position = position + new Vector3(num * Mathf.Sin(this.m_yaw * 0.017453292f), this.m_orbitRadius * Mathf.Sin(this.m_pitch * 0.017453292f), num * Mathf.Cos(this.m_yaw * 0.017453292f));
+		float horizontalRadius = this.m_orbitRadius * Mathf.Cos(this.m_pitch * Mathf.Deg2Rad);
+		this.m_transform.position = position + new Vector3(horizontalRadius * Mathf.Sin(this.m_yaw * Mathf.Deg2Rad), this.m_orbitRadius * Mathf.Sin(this.m_pitch * Mathf.Deg2Rad), horizontalRadius * Mathf.Cos(this.m_yaw * Mathf.Deg2Rad));
 	}
 
 	private void OnDrawGizmos()
 	{
 		Gizmos.DrawWireSphere(base.transform.position, this.m_orbitRadius);
 		// Draws the pitch limit as two rings, above and below the sphere's equator.
-		float num = this.m_maxPitch * 0.017453292f;
-		float num2 = this.m_orbitRadius * Mathf.Cos(num);
+		float pitchLimitRad = this.m_maxPitch * Mathf.Deg2Rad;
+		float ringRadius = this.m_orbitRadius * Mathf.Cos(pitchLimitRad);
 		Gizmos.color = Color.red;
-		int num3 = 16;
-		for (int i = 0; i < num3; i++)
+		int segmentCount = 16;
+		for (int i = 0; i < segmentCount; i++)
 		{
-			float num4 = (float)i / (float)num3 * 2f * 3.1415927f;
-			float num5 = (float)((i + 1) % num3) / (float)num3 * 2f * 3.1415927f;
-			Vector3 vector = new Vector3(num2 * Mathf.Sin(num4), this.m_orbitRadius * Mathf.Sin(num), num2 * Mathf.Cos(num4));
-			Vector3 vector2 = new Vector3(num2 * Mathf.Sin(num5), this.m_orbitRadius * Mathf.Sin(num), num2 * Mathf.Cos(num5));
-			Gizmos.DrawLine(base.transform.position + vector, base.transform.position + vector2);
-			Gizmos.DrawLine(base.transform.position - vector, base.transform.position - vector2);
+			float angle = (float)i / (float)segmentCount * 2f * Mathf.PI;
+			float nextAngle = (float)((i + 1) % segmentCount) / (float)segmentCount * 2f * Mathf.PI;
+			Vector3 point = new Vector3(ringRadius * Mathf.Sin(angle), this.m_orbitRadius * Mathf.Sin(pitchLimitRad), ringRadius * Mathf.Cos(angle));
+			Vector3 nextPoint = new Vector3(ringRadius * Mathf.Sin(nextAngle), this.m_orbitRadius * Mathf.Sin(pitchLimitRad), ringRadius * Mathf.Cos(nextAngle));
+			Gizmos.DrawLine(base.transform.position + point, base.transform.position + nextPoint);
+			Gizmos.DrawLine(base.transform.position - point, base.transform.position - nextPoint);
 		}
 	}
 }

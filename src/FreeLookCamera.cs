@@ -173,29 +173,29 @@ public class FreeLookCamera : Singleton<FreeLookCamera>
 			return;
 		}
 		this.m_moveDelta.Normalize();
-		float num = this.m_maxVelocity;
+		float targetSpeed = this.m_maxVelocity;
 		if (this.m_isBoosting)
 		{
-			num = this.m_maxBoostVelocity;
+			targetSpeed = this.m_maxBoostVelocity;
 		}
 		if (this.m_slow)
 		{
-			num = this.m_slowVelocity;
+			targetSpeed = this.m_slowVelocity;
 		}
 		// Velocity is a per-frame displacement and is added without a delta-time factor.
-		this.m_velocity = Vector3.MoveTowards(this.m_velocity, this.m_moveDelta * num, this.m_acceleration * Time.unscaledDeltaTime);
+		this.m_velocity = Vector3.MoveTowards(this.m_velocity, this.m_moveDelta * targetSpeed, this.m_acceleration * Time.unscaledDeltaTime);
 		this.m_virtualCamera.transform.position = this.m_virtualCamera.transform.position + this.m_velocity;
 		this.m_velocity -= this.m_velocityDamping * this.m_velocity * Time.unscaledDeltaTime;
 		this.m_moveDelta = Vector3.zero;
-		this.m_yaw += this.m_lookDelta.x * this.m_lookSensitivity * 0.017453292f;
-		this.m_pitch += this.m_lookDelta.y * this.m_lookSensitivity * 0.017453292f;
-		float num2 = Mathf.Cos(this.m_pitch);
-		this.m_virtualCamera.transform.localRotation = Quaternion.LookRotation(new Vector3(num2 * Mathf.Sin(this.m_yaw), Mathf.Sin(this.m_pitch), num2 * Mathf.Cos(this.m_yaw)), Vector3.up);
+		this.m_yaw += this.m_lookDelta.x * this.m_lookSensitivity * Mathf.Deg2Rad;
+		this.m_pitch += this.m_lookDelta.y * this.m_lookSensitivity * Mathf.Deg2Rad;
+		float cosPitch = Mathf.Cos(this.m_pitch);
+		this.m_virtualCamera.transform.localRotation = Quaternion.LookRotation(new Vector3(cosPitch * Mathf.Sin(this.m_yaw), Mathf.Sin(this.m_pitch), cosPitch * Mathf.Cos(this.m_yaw)), Vector3.up);
 		this.m_lookDelta = Vector3.zero;
 		this.m_fovAdjustVel = this.m_fovAdjustVel + this.m_fovAdjust * this.m_fovIncrementAccel * Time.unscaledDeltaTime;
-		float num3 = this.m_virtualCamera.m_Lens.FieldOfView;
-		num3 += this.m_fovAdjustVel * Time.unscaledDeltaTime;
-		this.m_virtualCamera.m_Lens.FieldOfView = num3;
+		float fieldOfView = this.m_virtualCamera.m_Lens.FieldOfView;
+		fieldOfView += this.m_fovAdjustVel * Time.unscaledDeltaTime;
+		this.m_virtualCamera.m_Lens.FieldOfView = fieldOfView;
 		// Damping acts only in frames with no FOV input (m_fovAdjust of 0), so held input keeps
 		// accelerating.
 		this.m_fovAdjustVel -= (1f - Mathf.Abs(this.m_fovAdjust)) * this.m_fovAdjustVel * Mathf.Clamp01(this.m_fovIncrementDamp * Time.unscaledDeltaTime);

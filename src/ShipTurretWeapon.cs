@@ -245,28 +245,28 @@ public class ShipTurretWeapon : MonoBehaviour, UpdateList.ManualUpdateable
 	{
 		// Read every tick, even with no weapon selected, so m_powerProvider must always be
 		// assigned.
-		bool flag = this.m_powerProvider.IsPowered();
-		float num = 1f;
+		bool isPowered = this.m_powerProvider.IsPowered();
+		float speedMultiplier = 1f;
 		if (this.m_hasCurrentWeaponDefinition)
 		{
 			// Reactor speed applies only to weapons that need power; focus applies either way.
 			// Example: reactor 0.5 and focus 1.2 give speed 0.6 when powered, 1.2 when not.
 			if (this.m_currentWeaponDefinition.RequiresPower())
 			{
-				num *= this.m_powerProvider.GetSpeedMultiplier() * this.m_focusSpeedMultiplier;
+				speedMultiplier *= this.m_powerProvider.GetSpeedMultiplier() * this.m_focusSpeedMultiplier;
 			}
 			else
 			{
-				num *= this.m_focusSpeedMultiplier;
+				speedMultiplier *= this.m_focusSpeedMultiplier;
 			}
 		}
 		this.m_weaponInfo.SetCharacterAvatar(this.m_gunnerOptional);
-		float num2 = 1f;
+		float difficultyMultiplier = 1f;
 		if (this.m_useDifficultyMultiplier)
 		{
-			num2 = Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_enemyDamageMultiplier.GetKickResult();
+			difficultyMultiplier = Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_enemyDamageMultiplier.GetKickResult();
 		}
-		bool flag2 = this.m_isFiring;
+		bool isFiring = this.m_isFiring;
 		// Latched fire: a press starting while idle is held as firing until a shot goes out, and
 		// then for as long as shots keep coming; the first tick without a shot returns to
 		// NotFiring.
@@ -283,7 +283,7 @@ public class ShipTurretWeapon : MonoBehaviour, UpdateList.ManualUpdateable
 				break;
 			case StickyFireState.WaitingForFiring:
 			case StickyFireState.WaitingForNotFiring:
-				flag2 = true;
+				isFiring = true;
 				break;
 			}
 		}
@@ -291,7 +291,7 @@ public class ShipTurretWeapon : MonoBehaviour, UpdateList.ManualUpdateable
 		{
 			// Difficulty and external damage multipliers are combined here, e.g. 1.5 times 0.8
 			// gives 1.2.
-			if (WeaponFiringMethods.UpdateWeapon(this.m_currentWeaponDefinition, this.m_currentWeaponState, num2 * this.m_damageMultiplier, num, flag2, flag, this.m_weaponInfo, this.m_powerScale))
+			if (WeaponFiringMethods.UpdateWeapon(this.m_currentWeaponDefinition, this.m_currentWeaponState, difficultyMultiplier * this.m_damageMultiplier, speedMultiplier, isFiring, isPowered, this.m_weaponInfo, this.m_powerScale))
 			{
 				if (this.OnFireWeapon != null)
 				{
@@ -312,15 +312,15 @@ public class ShipTurretWeapon : MonoBehaviour, UpdateList.ManualUpdateable
 			// delay and the fire delay. Example: timer 0.25 over a delay of 1 gives 0.75. If both
 			// delays are 0, the division yields a non-finite value that Clamp01 does not bring
 			// into range.
-			float num3 = Mathf.Clamp01(1f - this.m_currentWeaponState.m_currentTimer / Mathf.Max(this.m_currentWeaponDefinition.GetMinInitialDelay(), this.m_currentWeaponDefinition.GetFireDelay()));
-			if (flag2)
+			float chargeProgress = Mathf.Clamp01(1f - this.m_currentWeaponState.m_currentTimer / Mathf.Max(this.m_currentWeaponDefinition.GetMinInitialDelay(), this.m_currentWeaponDefinition.GetFireDelay()));
+			if (isFiring)
 			{
 				if (this.m_hasChargeAnimation)
 				{
 					this.m_chargeAnimation[this.m_chargeWeaponAnimationClip.name].enabled = true;
 					// Progress is used as clip time in seconds, so the charge clip is expected to
 					// last about one second.
-					this.m_chargeAnimation[this.m_chargeWeaponAnimationClip.name].time = num3;
+					this.m_chargeAnimation[this.m_chargeWeaponAnimationClip.name].time = chargeProgress;
 					this.m_chargeAnimation.Sample();
 				}
 			}
