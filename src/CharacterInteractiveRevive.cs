@@ -11,18 +11,18 @@ public class CharacterInteractiveRevive : InteractiveItem
 	private void Start()
 	{
 		// Each instance creates its own overlay, hides it, and makes it track this transform.
-		Transform transform = global::UnityEngine.Object.Instantiate<GameObject>(this.m_healOverlayPrefab).transform;
-		this.m_healOverlay = transform.GetComponent<ShipSystemOverlayWithProgress>();
+		Transform overlayTransform = global::UnityEngine.Object.Instantiate<GameObject>(this.m_healOverlayPrefab).transform;
+		this.m_healOverlay = overlayTransform.GetComponent<ShipSystemOverlayWithProgress>();
 		this.m_healOverlay.SetEnabled(false);
-		transform.GetComponent<TrackUIElementToWorldObject>().SetUp(base.transform);
+		overlayTransform.GetComponent<TrackUIElementToWorldObject>().SetUp(base.transform);
 	}
 
 	// Token: 0x0600167F RID: 5759 RVA: 0x0004FEB0 File Offset: 0x0004E0B0
 	public override InteractiveItem.InteractionOption GetInteraction(CharacterAvatar forCharacter)
 	{
 		CarryableItem currentCarriedItem = forCharacter.GetInMissionController().GetCurrentCarriedItem();
-		bool flag = currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit;
-		if (this.m_characterSelf.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Incapacitated && flag)
+		bool hasMedicalKit = currentCarriedItem != null && currentCarriedItem.GetItemCategory() == CarryableItem.CarryableItemCategory.MedicalKit;
+		if (this.m_characterSelf.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Incapacitated && hasMedicalKit)
 		{
 			return this.m_interaction;
 		}
@@ -55,15 +55,15 @@ public class CharacterInteractiveRevive : InteractiveItem
 		ic.m_forCharacter.GetMovementController().SetAnchoringFactorForFrame(0.8f);
 		// This has to be called every frame the revive continues.
 		this.m_characterSelf.GetHealthState().SetIsRevivingThisFrame();
-		float num = 1f;
+		float healRate = 1f;
 		// A defibrillator doubles the rate. The revive takes 5 s by hand and 2.5 s with one.
 		if (ic.m_forCharacter.GetDefibrillator().HasDefibrilator())
 		{
-			num = 2f;
+			healRate = 2f;
 			ic.m_forCharacter.GetAnimation().SetIsHoldingHolsterItem();
 			ic.m_forCharacter.GetAnimation().EnableHolsterParticleSystem();
 		}
-		this.m_healTime += Time.deltaTime * num;
+		this.m_healTime += Time.deltaTime * healRate;
 		this.m_healOverlay.SetEnabled(true);
 		this.m_healOverlay.SetProgress(Mathf.Clamp01(this.m_healTime / 5f));
 		if (this.m_healTime > 5f)

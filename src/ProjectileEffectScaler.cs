@@ -31,23 +31,23 @@ public class ProjectileEffectScaler : MonoBehaviour
         {
             // inScale 0..1 maps to min..max, e.g. 0.5 gives 1.0 with the defaults. Mathf.Lerp
             // clamps inScale to 0..1.
-            float num = Mathf.Lerp(m_minScale, m_maxScale, inScale);
+            float scale = Mathf.Lerp(m_minScale, m_maxScale, inScale);
             // Each axis weight blends between no scaling (1) and the full scale, so a weight of 0
             // leaves that axis untouched.
-            Vector3 localScale = new Vector3(Mathf.Lerp(1f, num, m_scaleOnAxes.x), Mathf.Lerp(1f, num, m_scaleOnAxes.y), Mathf.Lerp(1f, num, m_scaleOnAxes.z));
-            if (num != m_lastScale)
+            Vector3 localScale = new Vector3(Mathf.Lerp(1f, scale, m_scaleOnAxes.x), Mathf.Lerp(1f, scale, m_scaleOnAxes.y), Mathf.Lerp(1f, scale, m_scaleOnAxes.z));
+            if (scale != m_lastScale)
             {
                 m_scaleNode.transform.localScale = localScale;
-                m_lastScale = num;
+                m_lastScale = scale;
             }
         }
         // Picks a brightness bucket. With 4 materials, 0.6 gives floor(2.4) = 2, and 1.0 gives 4,
         // which is clamped to 3. At least one material is required.
-        int num2 = Mathf.Clamp(Mathf.FloorToInt(Mathf.Clamp01(inScale) * (float)m_brightnessMaterials.Length), 0, m_brightnessMaterials.Length - 1);
+        int materialIndex = Mathf.Clamp(Mathf.FloorToInt(Mathf.Clamp01(inScale) * (float)m_brightnessMaterials.Length), 0, m_brightnessMaterials.Length - 1);
         Renderer[] materialsToUpdate = m_materialsToUpdate;
         for (int i = 0; i < materialsToUpdate.Length; i++)
         {
-            materialsToUpdate[i].sharedMaterial = m_brightnessMaterials[num2];
+            materialsToUpdate[i].sharedMaterial = m_brightnessMaterials[materialIndex];
         }
     }
 }

@@ -83,8 +83,8 @@ public class ShipProjectileBatch : JalreFen.Singleton<ShipProjectileBatch>, Upda
     {
         // Works on a copy because projectiles may add or remove themselves, for example when
         // pooled, during the callbacks.
-        List<IProjectile> list = new List<IProjectile>(m_allActiveProjectiles);
-        int count = list.Count;
+        List<IProjectile> projectiles = new List<IProjectile>(m_allActiveProjectiles);
+        int count = projectiles.Count;
         if (count <= 0)
         {
             return;
@@ -92,30 +92,30 @@ public class ShipProjectileBatch : JalreFen.Singleton<ShipProjectileBatch>, Upda
         // Runs in chunks of up to 128 rays, e.g. 300 projectiles become chunks of 128, 128 and 44.
         for (int i = 0; i < count; i += Mathf.Min(m_maxProjectiles, count - i))
         {
-            int num = 0;
+            int slot = 0;
             for (int j = i; j < i + Mathf.Min(m_maxProjectiles, count - i) && j < count; j++)
             {
-                RayInformation rayInformation = list[j].DoPreUpdate();
-                commandsCSharp[num] = new RaycastCommand(rayInformation.m_startPos, rayInformation.m_direction, rayInformation.m_maxLength, rayInformation.m_layerMask, m_maxHits);
-                num++;
+                RayInformation rayInformation = projectiles[j].DoPreUpdate();
+                commandsCSharp[slot] = new RaycastCommand(rayInformation.m_startPos, rayInformation.m_direction, rayInformation.m_maxLength, rayInformation.m_layerMask, m_maxHits);
+                slot++;
             }
             // Unused slots get zero distance, so commands left over from earlier chunks hit
             // nothing.
-            for (; num < m_maxProjectiles; num++)
+            for (; slot < m_maxProjectiles; slot++)
             {
-                commandsCSharp[num].distance = 0f;
+                commandsCSharp[slot].distance = 0f;
             }
             commands.CopyFrom(commandsCSharp);
             JobHandle handle = RaycastCommand.ScheduleBatch(commands, results, 1, default(JobHandle));
             // Completed immediately because the results are needed in this same step.
             handle.Complete();
             results.CopyTo(resultsCSharp);
-            num = 0;
+            slot = 0;
             for (int k = i; k < i + Mathf.Min(m_maxProjectiles, count - i) && k < count; k++)
             {
                 // Each projectile reads the hits belonging to its own slot in this chunk.
-                list[k].DoPostUpdate(resultsCSharp, num * m_maxHits, m_maxHits);
-                num++;
+                projectiles[k].DoPostUpdate(resultsCSharp, slot * m_maxHits, m_maxHits);
+                slot++;
             }
         }
     }

@@ -96,7 +96,7 @@ public class TractorBeamStationPanel : StationPanel
 		ShipAlignmentSlotBooking alignmentBooking = ContextControl.Instance.GetShipSpawner().GetShipSystems().GetAlignmentBooking();
 		// Buttons that would otherwise be enabled become clickable only while someone occupies the
 		// station.
-		bool flag = this.GetStation().GetOccupiedBy() != null;
+		bool isOccupied = this.GetStation().GetOccupiedBy() != null;
 		ITractorBeamAlignmentTarget target = tractorBeam.GetTarget();
 		// The Object casts make the null checks use Unity's equality, so destroyed targets count
 		// as missing. The displayed target falls back from the beam target to the station's align
@@ -109,10 +109,10 @@ public class TractorBeamStationPanel : StationPanel
 		{
 			target = tractorBeam.GetBlockingItem();
 		}
-		bool flag2 = (UnityEngine.Object)target != null;
-		this.m_noTargetText.SetActiveFast(!flag2);
-		this.m_targetName.SetActiveFast(flag2);
-		if (flag2)
+		bool hasTarget = (UnityEngine.Object)target != null;
+		this.m_noTargetText.SetActiveFast(!hasTarget);
+		this.m_targetName.SetActiveFast(hasTarget);
+		if (hasTarget)
 		{
 			this.m_targetNameText.SetText(target.GetObjectName());
 		}
@@ -137,7 +137,7 @@ public class TractorBeamStationPanel : StationPanel
 			}
 			if (tractorBeam.CanGrab())
 			{
-				this.m_activateButton.SetInteractionEnabled(flag);
+				this.m_activateButton.SetInteractionEnabled(isOccupied);
 				this.m_disabledTextActiveWrapper.SetActiveFast(false);
 			}
 			else
@@ -169,7 +169,7 @@ public class TractorBeamStationPanel : StationPanel
 					if (tractorBeam.WillDeposit())
 					{
 						this.m_disabledTextDepositActiveWrapper.SetActiveFast(false);
-						this.m_ejectButton.SetInteractionEnabled(flag);
+						this.m_ejectButton.SetInteractionEnabled(isOccupied);
 					}
 					else
 					{
@@ -185,7 +185,7 @@ public class TractorBeamStationPanel : StationPanel
 					if (tractorBeam.CanEject())
 					{
 						this.m_disabledTextDepositActiveWrapper.SetActiveFast(false);
-						this.m_ejectButton.SetInteractionEnabled(flag);
+						this.m_ejectButton.SetInteractionEnabled(isOccupied);
 					}
 					else
 					{
