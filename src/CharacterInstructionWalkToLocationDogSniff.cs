@@ -58,7 +58,7 @@ public class CharacterInstructionWalkToLocationDogSniff : CharacterInstructionBa
 
 	public override InstructionBaseRunResult Run()
 	{
-		float num = (this.m_isSoft ? 0.1f : 0.2f);
+		float threshold = (this.m_isSoft ? 0.1f : 0.2f);
 		this.m_cachedWalkPath = base.GetAvatar().GetMovementController().GetWalkPath(this.m_navMeshLocation, this.m_targetNavMeshArea, this.m_cachedWalkPath);
 		// Any path shorter than 5 counts as arrival, so the dog stops well before a close target
 		// instead of going all the way.
@@ -114,7 +114,7 @@ public class CharacterInstructionWalkToLocationDogSniff : CharacterInstructionBa
 			// earlier does not carry into this walk.
 			base.GetAvatar().GetMovementController().SetSpeedMultiplier(1f, false);
 		}
-		if (base.GetAvatar().GetMovementController().WalkTowardsWithThresholdIsFinished(this.m_cachedWalkPath, num, this, this.m_isSoft))
+		if (base.GetAvatar().GetMovementController().WalkTowardsWithThresholdIsFinished(this.m_cachedWalkPath, threshold, this, this.m_isSoft))
 		{
 			return InstructionBaseRunResult.IsFinished;
 		}

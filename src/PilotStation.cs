@@ -167,20 +167,20 @@ public class PilotStation : Station
 	private void Update()
 	{
 		// Highlight while any active skill runs; the stance skills do not count.
-		bool flag = m_evasiveManeuverSkill.GetCurrentState() == SystemTimedSkill.SkillState.Running || m_inspireSkill.GetCurrentState() == SystemTimedSkill.SkillState.Running || m_fastChargeSkill.GetCurrentState() == SystemTimedSkill.SkillState.Running;
-		SetSkillHighlighted(flag);
-		bool enabled = m_evasiveManeuverSkill.GetCurrentState() == SystemTimedSkill.SkillState.Running;
+		bool anySkillRunning = m_evasiveManeuverSkill.GetCurrentState() == SystemTimedSkill.SkillState.Running || m_inspireSkill.GetCurrentState() == SystemTimedSkill.SkillState.Running || m_fastChargeSkill.GetCurrentState() == SystemTimedSkill.SkillState.Running;
+		SetSkillHighlighted(anySkillRunning);
+		bool isEvasiveRunning = m_evasiveManeuverSkill.GetCurrentState() == SystemTimedSkill.SkillState.Running;
 		// Effects are toggled only when the evasive state changes, not every frame.
-		if (enabled != m_evasiveEffectShowing)
+		if (isEvasiveRunning != m_evasiveEffectShowing)
 		{
-			m_evasiveEffectShowing = enabled;
+			m_evasiveEffectShowing = isEvasiveRunning;
 			SkillEffectEnabler[] skillEffectsEvasive = m_skillEffectsEvasive;
 			foreach (SkillEffectEnabler skillEffectEnabler in skillEffectsEvasive)
 			{
-				skillEffectEnabler.SetSkillEnabled(enabled);
+				skillEffectEnabler.SetSkillEnabled(isEvasiveRunning);
 			}
 		}
-		if (flag && GetOccupiedBy() != null)
+		if (anySkillRunning && GetOccupiedBy() != null)
 		{
 			GetOccupiedBy().GetAnimation().SetAtStationSittingActive();
 		}

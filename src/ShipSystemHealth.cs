@@ -135,9 +135,9 @@ public class ShipSystemHealth : IShipSystemHealth, UpdateList.ManualUpdateable
 				// InverseLerp clamps, so fewer fires than the minimum add nothing and more than
 				// the maximum add m_stressIncreaseMax. With min 2, max 6 and 4 fires, the countup
 				// runs at 1 + half the max extra rate.
-				float t = Mathf.InverseLerp(m_minFiresStressIncrease, m_maxFiresStressIncrease, fireCount);
-				float num = Mathf.Lerp(0f, m_stressIncreaseMax, t);
-				m_currentReliabilityCountup += Time.deltaTime * num;
+				float fireFactor = Mathf.InverseLerp(m_minFiresStressIncrease, m_maxFiresStressIncrease, fireCount);
+				float extraStressRate = Mathf.Lerp(0f, m_stressIncreaseMax, fireFactor);
+				m_currentReliabilityCountup += Time.deltaTime * extraStressRate;
 			}
 			m_currentReliabilityCountup += Time.deltaTime;
 			// The start threshold is checked before the duration, so a threshold below
@@ -232,8 +232,8 @@ public class ShipSystemHealth : IShipSystemHealth, UpdateList.ManualUpdateable
 			m_timeUntilUnreliableStart = float.MaxValue;
 			return;
 		}
-		float num = UnityEngine.Random.Range(0f, m_reliabilityTimeDuration / (1f - m_reliabilityFactor));
-		m_timeUntilUnreliableStart = num + m_timeFromUnreliableToBreak * 1.5f;
+		float randomDelay = UnityEngine.Random.Range(0f, m_reliabilityTimeDuration / (1f - m_reliabilityFactor));
+		m_timeUntilUnreliableStart = randomDelay + m_timeFromUnreliableToBreak * 1.5f;
 	}
 
 	public bool IsUnreliable()

@@ -22,22 +22,22 @@ public class ShipUpgradeCustomColourPopup : MonoBehaviour
 		JalreFen.Singleton<BattleStationNavigation>.Instance.SetHidden(true);
 		// Picker 0 must exist; pickers 1 and 2 are optional, so one or three pickers are
 		// supported.
-		this.m_colorPicker[0].OnColorChange += delegate(Color a)
+		this.m_colorPicker[0].OnColorChange += delegate(Color color)
 		{
-			this.SetColor(0, a);
+			this.SetColor(0, color);
 		};
 		if (this.m_colorPicker.Length > 1)
 		{
-			this.m_colorPicker[1].OnColorChange += delegate(Color a)
+			this.m_colorPicker[1].OnColorChange += delegate(Color color)
 			{
-				this.SetColor(1, a);
+				this.SetColor(1, color);
 			};
 		}
 		if (this.m_colorPicker.Length > 2)
 		{
-			this.m_colorPicker[2].OnColorChange += delegate(Color a)
+			this.m_colorPicker[2].OnColorChange += delegate(Color color)
 			{
-				this.SetColor(2, a);
+				this.SetColor(2, color);
 			};
 		}
 	}
@@ -106,13 +106,13 @@ public class ShipUpgradeCustomColourPopup : MonoBehaviour
 	private void RefreshView()
 	{
 		ShipUpgradeData shipUpgradeData = JalreFen.Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetShipUpgradeData();
-		string extraInfo = shipUpgradeData.GetExtraInfo(this.m_currentSlotReference, "Color1");
-		string extraInfo2 = shipUpgradeData.GetExtraInfo(this.m_currentSlotReference, "Color2");
-		string extraInfo3 = shipUpgradeData.GetExtraInfo(this.m_currentSlotReference, "Color3");
+		string savedColor1 = shipUpgradeData.GetExtraInfo(this.m_currentSlotReference, "Color1");
+		string savedColor2 = shipUpgradeData.GetExtraInfo(this.m_currentSlotReference, "Color2");
+		string savedColor3 = shipUpgradeData.GetExtraInfo(this.m_currentSlotReference, "Color3");
 		// A missing or unparsable value falls back to white for each of the three colours.
-		if (!string.IsNullOrEmpty(extraInfo))
+		if (!string.IsNullOrEmpty(savedColor1))
 		{
-			if (!ColorUtility.TryParseHtmlString(extraInfo, out this.m_currentColor1))
+			if (!ColorUtility.TryParseHtmlString(savedColor1, out this.m_currentColor1))
 			{
 				this.m_currentColor1 = Color.white;
 			}
@@ -121,9 +121,9 @@ public class ShipUpgradeCustomColourPopup : MonoBehaviour
 		{
 			this.m_currentColor1 = Color.white;
 		}
-		if (!string.IsNullOrEmpty(extraInfo2))
+		if (!string.IsNullOrEmpty(savedColor2))
 		{
-			if (!ColorUtility.TryParseHtmlString(extraInfo2, out this.m_currentColor2))
+			if (!ColorUtility.TryParseHtmlString(savedColor2, out this.m_currentColor2))
 			{
 				this.m_currentColor2 = Color.white;
 			}
@@ -132,9 +132,9 @@ public class ShipUpgradeCustomColourPopup : MonoBehaviour
 		{
 			this.m_currentColor2 = Color.white;
 		}
-		if (!string.IsNullOrEmpty(extraInfo3))
+		if (!string.IsNullOrEmpty(savedColor3))
 		{
-			if (!ColorUtility.TryParseHtmlString(extraInfo3, out this.m_currentColor3))
+			if (!ColorUtility.TryParseHtmlString(savedColor3, out this.m_currentColor3))
 			{
 				this.m_currentColor3 = Color.white;
 			}
