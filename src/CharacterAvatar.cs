@@ -107,29 +107,29 @@ public class CharacterAvatar : MonoBehaviour
 		}
 		// Armour, radiation and vacuum resistance add up. Speed boosts multiply: boosts of 0.1 and
 		// 0.2 give 1.1 * 1.2 = 1.32. Gravity applies if any item provides it.
-		float num = 0f;
-		float num2 = 1f;
-		float num3 = 0f;
-		float num4 = 0f;
-		bool flag = false;
-		foreach (CrewEquipmentCatalogueItem allItem in m_memberData.GetEquipment().GetAllItems())
+		float totalArmor = 0f;
+		float speedMultiplier = 1f;
+		float radiationResistance = 0f;
+		float vacuumResistance = 0f;
+		bool providesGravity = false;
+		foreach (CrewEquipmentCatalogueItem equipmentItem in m_memberData.GetEquipment().GetAllItems())
 		{
-			num += allItem.GetArmorValue();
-			num2 *= 1f + allItem.GetSpeedBoost();
-			num3 += allItem.GetRadiationResistanceValue();
-			num4 += allItem.GetVacuumResistanceValue();
-			flag |= allItem.ProvidesGravity();
+			totalArmor += equipmentItem.GetArmorValue();
+			speedMultiplier *= 1f + equipmentItem.GetSpeedBoost();
+			radiationResistance += equipmentItem.GetRadiationResistanceValue();
+			vacuumResistance += equipmentItem.GetVacuumResistanceValue();
+			providesGravity |= equipmentItem.ProvidesGravity();
 		}
 		if (m_healthState != null)
 		{
 			// The defence skill boost is looked up through the role catalogue for this avatar and
 			// passed in with the equipment totals.
 			float boostForSkill = Singleton<CrewRoleCatalogue>.Instance.GetBoostForSkill(m_onboardDefenseSkill, this);
-			m_healthState.SetDefenseStats(num, num3, num4, boostForSkill);
+			m_healthState.SetDefenseStats(totalArmor, radiationResistance, vacuumResistance, boostForSkill);
 		}
 		if (m_characterMovement != null)
 		{
-			m_characterMovement.SetSpeedMultiplier(num2, flag);
+			m_characterMovement.SetSpeedMultiplier(speedMultiplier, providesGravity);
 		}
 	}
 
@@ -142,27 +142,27 @@ public class CharacterAvatar : MonoBehaviour
 		{
 			m_tractorBeamGrabbable.SetObjectName(m_memberData.GetFullName());
 		}
-		float num = 0f;
-		float num2 = 1f;
-		float num3 = 0f;
-		float num4 = 0f;
-		bool flag = false;
-		foreach (CrewEquipmentCatalogueItem allItem in m_memberData.GetEquipment().GetAllItems())
+		float totalArmor = 0f;
+		float speedMultiplier = 1f;
+		float radiationResistance = 0f;
+		float vacuumResistance = 0f;
+		bool providesGravity = false;
+		foreach (CrewEquipmentCatalogueItem equipmentItem in m_memberData.GetEquipment().GetAllItems())
 		{
-			num += allItem.GetArmorValue();
-			num2 *= 1f + allItem.GetSpeedBoost();
-			num3 += allItem.GetRadiationResistanceValue();
-			num4 += allItem.GetVacuumResistanceValue();
-			flag |= allItem.ProvidesGravity();
+			totalArmor += equipmentItem.GetArmorValue();
+			speedMultiplier *= 1f + equipmentItem.GetSpeedBoost();
+			radiationResistance += equipmentItem.GetRadiationResistanceValue();
+			vacuumResistance += equipmentItem.GetVacuumResistanceValue();
+			providesGravity |= equipmentItem.ProvidesGravity();
 		}
 		if (m_healthState != null)
 		{
 			float boostForSkill = Singleton<CrewRoleCatalogue>.Instance.GetBoostForSkill(m_onboardDefenseSkill, this);
-			m_healthState.SetDefenseStats(num, num3, num4, boostForSkill);
+			m_healthState.SetDefenseStats(totalArmor, radiationResistance, vacuumResistance, boostForSkill);
 		}
 		if (m_characterMovement != null)
 		{
-			m_characterMovement.SetSpeedMultiplier(num2, flag);
+			m_characterMovement.SetSpeedMultiplier(speedMultiplier, providesGravity);
 		}
 	}
 
@@ -290,26 +290,26 @@ public class CharacterAvatar : MonoBehaviour
 	/// </summary>
 	public bool TakesEscapePodPriorityOver(CharacterAvatar other)
 	{
-		bool flag = GetInstructionRunner().IsIdle();
-		bool flag2 = other.GetInstructionRunner().IsIdle();
-		if (flag && !flag2)
+		bool isIdle = GetInstructionRunner().IsIdle();
+		bool otherIsIdle = other.GetInstructionRunner().IsIdle();
+		if (isIdle && !otherIsIdle)
 		{
 			return true;
 		}
-		if (!flag && flag2)
+		if (!isIdle && otherIsIdle)
 		{
 			return false;
 		}
-		int num = GetCrewMemberData().GetRolePrimary().GetXP();
+		int totalXP = GetCrewMemberData().GetRolePrimary().GetXP();
 		if (GetCrewMemberData().GetRoleSecondary() != null)
 		{
-			num += GetCrewMemberData().GetRoleSecondary().GetXP();
+			totalXP += GetCrewMemberData().GetRoleSecondary().GetXP();
 		}
-		int num2 = other.GetCrewMemberData().GetRolePrimary().GetXP();
+		int otherXP = other.GetCrewMemberData().GetRolePrimary().GetXP();
 		if (other.GetCrewMemberData().GetRoleSecondary() != null)
 		{
-			num2 += other.GetCrewMemberData().GetRoleSecondary().GetXP();
+			otherXP += other.GetCrewMemberData().GetRoleSecondary().GetXP();
 		}
-		return num >= num2;
+		return totalXP >= otherXP;
 	}
 }

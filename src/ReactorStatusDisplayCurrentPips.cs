@@ -48,37 +48,37 @@ public class ReactorStatusDisplayCurrentPips : MonoBehaviour
 		{
 			this.m_reactorSprite.SetSprite(this.m_reactorSpriteAlert);
 		}
-		bool flag = false;
-		int num = allPowerUnits.Count;
-		int num2 = 0;
+		bool addedPips = false;
+		int column1Count = allPowerUnits.Count;
+		int column2Count = 0;
 		// With 10 or more units the second column takes the smaller half. For example, 11 units
 		// gives 6 in column 1 and 5 in column 2.
-		if (num >= 10)
+		if (column1Count >= 10)
 		{
-			num2 = num / 2;
-			num -= num2;
+			column2Count = column1Count / 2;
+			column1Count -= column2Count;
 		}
 		// Pips are created on demand and never destroyed, so a shrinking unit count only hides the
 		// extra pips.
-		while (num > this.m_createdPowerUnitsColumn1.Count)
+		while (column1Count > this.m_createdPowerUnitsColumn1.Count)
 		{
-			GameObject gameObject = Instantiate<GameObject>(this.m_powerUnitPrefab);
-			gameObject.transform.parent = this.m_layoutGrid1.transform;
-			this.m_createdPowerUnitsColumn1.Add(gameObject);
-			flag = true;
+			GameObject newPip = Instantiate<GameObject>(this.m_powerUnitPrefab);
+			newPip.transform.parent = this.m_layoutGrid1.transform;
+			this.m_createdPowerUnitsColumn1.Add(newPip);
+			addedPips = true;
 		}
-		while (num2 > this.m_createdPowerUnitsColumn2.Count)
+		while (column2Count > this.m_createdPowerUnitsColumn2.Count)
 		{
-			GameObject gameObject2 = Instantiate<GameObject>(this.m_powerUnitPrefab);
-			gameObject2.transform.parent = this.m_layoutGrid2.transform;
-			this.m_createdPowerUnitsColumn2.Add(gameObject2);
-			flag = true;
+			GameObject newPip = Instantiate<GameObject>(this.m_powerUnitPrefab);
+			newPip.transform.parent = this.m_layoutGrid2.transform;
+			this.m_createdPowerUnitsColumn2.Add(newPip);
+			addedPips = true;
 		}
 		if (shipReactor.GetHealthStatus().GetCurrentState() == ShipSystemHealthReactor.CurrentState.Normal)
 		{
 			for (int i = 0; i < this.m_createdPowerUnitsColumn1.Count; i++)
 			{
-				if (i < num)
+				if (i < column1Count)
 				{
 					this.m_createdPowerUnitsColumn1[i].SetActive(true);
 				}
@@ -89,7 +89,7 @@ public class ReactorStatusDisplayCurrentPips : MonoBehaviour
 			}
 			for (int j = 0; j < this.m_createdPowerUnitsColumn2.Count; j++)
 			{
-				if (j < num2)
+				if (j < column2Count)
 				{
 					this.m_createdPowerUnitsColumn2[j].SetActive(true);
 				}
@@ -98,7 +98,7 @@ public class ReactorStatusDisplayCurrentPips : MonoBehaviour
 					this.m_createdPowerUnitsColumn2[j].SetActive(false);
 				}
 			}
-			if (num2 != 0)
+			if (column2Count != 0)
 			{
 				this.m_movementTransform.localPosition = this.m_offsetForTwoGrids;
 			}
@@ -107,31 +107,31 @@ public class ReactorStatusDisplayCurrentPips : MonoBehaviour
 				this.m_movementTransform.localPosition = Vector3.zero;
 			}
 			// The sort reorders the list returned by the reactor in place. Each index then maps to
-			// a pip: column 1 first, then column 2 starting at num.
+			// a pip: column 1 first, then column 2 starting at column1Count.
 			allPowerUnits.Sort(new Comparison<ShipReactor.ShipReactorPowerUnit>(this.SortForDisplay));
 			// Grids are repositioned only when new pips were added this frame.
-			if (flag)
+			if (addedPips)
 			{
 				this.m_layoutGrid1.RepositionChildren();
 				this.m_layoutGrid2.RepositionChildren();
 			}
 			for (int k = 0; k < allPowerUnits.Count; k++)
 			{
-				GameObject gameObject3 = (k < num) ? this.m_createdPowerUnitsColumn1[k] : this.m_createdPowerUnitsColumn2[k - num];
+				GameObject pip = (k < column1Count) ? this.m_createdPowerUnitsColumn1[k] : this.m_createdPowerUnitsColumn2[k - column1Count];
 				if (allPowerUnits[k].IsCurrentlyActive())
 				{
 					if (allPowerUnits[k].IsRegisteredToSystem())
 					{
-						gameObject3.GetComponent<ReactorPowerUnitDisplay>().SetEmpty();
+						pip.GetComponent<ReactorPowerUnitDisplay>().SetEmpty();
 					}
 					else
 					{
-						gameObject3.GetComponent<ReactorPowerUnitDisplay>().SetFull(false, allPowerUnits[k].IsAdditionalBoostUnit());
+						pip.GetComponent<ReactorPowerUnitDisplay>().SetFull(false, allPowerUnits[k].IsAdditionalBoostUnit());
 					}
 				}
 				else
 				{
-					gameObject3.GetComponent<ReactorPowerUnitDisplay>().SetDeactivated(false);
+					pip.GetComponent<ReactorPowerUnitDisplay>().SetDeactivated(false);
 				}
 			}
 		}

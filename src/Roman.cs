@@ -41,12 +41,12 @@ public static class Roman
 	{
 		// Greedy: 14 gives X, then IV, so "XIV". Zero or a negative number gives an empty string.
 		StringBuilder stringBuilder = new StringBuilder();
-		foreach (KeyValuePair<int, string> keyValuePair in Roman.m_numberRomanDictionary)
+		foreach (KeyValuePair<int, string> entry in Roman.m_numberRomanDictionary)
 		{
-			while (number >= keyValuePair.Key)
+			while (number >= entry.Key)
 			{
-				stringBuilder.Append(keyValuePair.Value);
-				number -= keyValuePair.Key;
+				stringBuilder.Append(entry.Value);
+				number -= entry.Key;
 			}
 		}
 		return stringBuilder.ToString();
@@ -56,11 +56,11 @@ public static class Roman
 	public static int RomanNumberDictionary(char roman)
 	{
 		// Characters that are not numerals count as 0.
-		foreach (KeyValuePair<char, int> keyValuePair in Roman.m_romanNumberDictionary)
+		foreach (KeyValuePair<char, int> entry in Roman.m_romanNumberDictionary)
 		{
-			if (keyValuePair.Key == roman)
+			if (entry.Key == roman)
 			{
-				return keyValuePair.Value;
+				return entry.Value;
 			}
 		}
 		return 0;
@@ -69,35 +69,35 @@ public static class Roman
 	// Token: 0x06000D61 RID: 3425 RVA: 0x0005B950 File Offset: 0x00059D50
 	public static int From(string roman)
 	{
-		int num = 0;
-		int num2 = 0;
-		int result = 0;
-		char c = '\0';
+		int total = 0;
+		int previousValue = 0;
+		int currentValue = 0;
+		char previousChar = '\0';
 		for (int i = 0; i < roman.Length; i++)
 		{
-			char c2 = roman[i];
-			if (c != '\0')
+			char currentChar = roman[i];
+			if (previousChar != '\0')
 			{
-				// num2 is the value of the previous character, or 0 for the first one.
-				num2 = Roman.RomanNumberDictionary(c);
+				// previousValue is the value of the previous character, or 0 for the first one.
+				previousValue = Roman.RomanNumberDictionary(previousChar);
 			}
 			else
 			{
-				num2 = 0;
+				previousValue = 0;
 			}
-			result = Roman.RomanNumberDictionary(c2);
-			if (num2 != 0 && result > num2)
+			currentValue = Roman.RomanNumberDictionary(currentChar);
+			if (previousValue != 0 && currentValue > previousValue)
 			{
 				// A larger value after a smaller one is subtractive: the smaller was already added
 				// once, so remove it twice. "IX" gives 1, then 1 - 2 + 10 = 9.
-				num = num - 2 * num2 + result;
+				total = total - 2 * previousValue + currentValue;
 			}
 			else
 			{
-				num += result;
+				total += currentValue;
 			}
-			c = c2;
+			previousChar = currentChar;
 		}
-		return num;
+		return total;
 	}
 }

@@ -99,20 +99,20 @@ public class ShipUpgradeSpecification : ScriptableObject
 
             if( randomIndex < m_randomItemsMustMatch.Length )
             {
-                ShipUpgradeEquippableCatalogueItem[] array = new ShipUpgradeEquippableCatalogueItem[m_slotReferences.Length];
+                ShipUpgradeEquippableCatalogueItem[] items = new ShipUpgradeEquippableCatalogueItem[m_slotReferences.Length];
 
-                for( int i = 0; i < array.Length; i++ )
+                for( int i = 0; i < items.Length; i++ )
                 {
-                    array[i] = m_randomItemsMustMatch[randomIndex];
+                    items[i] = m_randomItemsMustMatch[randomIndex];
                 }
 
-                return array;
+                return items;
             }
             else
             {
-                ShipUpgradeEquippableCatalogueItem[] array = new ShipUpgradeEquippableCatalogueItem[m_slotReferences.Length];
+                ShipUpgradeEquippableCatalogueItem[] items = new ShipUpgradeEquippableCatalogueItem[m_slotReferences.Length];
 
-                for( int i = 0; i < array.Length; i++ )
+                for( int i = 0; i < items.Length; i++ )
                 {
                     // Each slot after the first has an even chance of copying the first slot or
                     // drawing its own non-matching item.
@@ -120,20 +120,20 @@ public class ShipUpgradeSpecification : ScriptableObject
                     {
 						if( Random.Range( 0f, 1f ) < 0.5f )
 						{
-							array[i] = m_randomItemsNonMatching[Random.Range( 0, m_randomItemsNonMatching.Length )];
+							items[i] = m_randomItemsNonMatching[Random.Range( 0, m_randomItemsNonMatching.Length )];
 						}
 						else
 						{
-							array[i] = array[0];
+							items[i] = items[0];
 						}
                     }
                     else
                     {
-                        array[i] = m_randomItemsNonMatching[Random.Range( 0, m_randomItemsNonMatching.Length )];
+                        items[i] = m_randomItemsNonMatching[Random.Range( 0, m_randomItemsNonMatching.Length )];
                     }
                 }
 
-                return array;
+                return items;
             }
 		}
     }

@@ -185,14 +185,14 @@ public class WeaponStationPanel : StationPanel
     private void SetCurrentWeaponInfo()
     {
         int currentWeapon = m_currentStation.GetPodSelection().GetCurrentWeapon();
-        bool flag = m_currentStation.GetPodSelection().GetWeaponDefinition(currentWeapon).RequiresPower();
+        bool requiresPower = m_currentStation.GetPodSelection().GetWeaponDefinition(currentWeapon).RequiresPower();
         for (int i = 0; i < m_energyWeapon.Length; i++)
         {
-            m_energyWeapon[i].SetActiveFast(flag);
+            m_energyWeapon[i].SetActiveFast(requiresPower);
         }
         for (int j = 0; j < m_nonEnergyWeapon.Length; j++)
         {
-            m_nonEnergyWeapon[j].SetActiveFast(!flag);
+            m_nonEnergyWeapon[j].SetActiveFast(!requiresPower);
         }
     }
 
@@ -220,13 +220,13 @@ public class WeaponStationPanel : StationPanel
         }
         // The multipliers are shown as whole percentages, e.g. 0.857 shows as 86. The same rounded
         // value picks the colour, so the text and colour always agree.
-        int num = Mathf.RoundToInt(m_currentStation.GetEffectivenessMultiplier() * 100f);
-        m_effectivenessValue.SetValue(num);
+        int effectivenessPercent = Mathf.RoundToInt(m_currentStation.GetEffectivenessMultiplier() * 100f);
+        m_effectivenessValue.SetValue(effectivenessPercent);
         m_effectivenessText.SetText(m_effectivenessValue.GetProcessed());
-        m_effectivenessColor.SetColor(num);
-        int num2 = Mathf.RoundToInt(m_currentStation.GetAimSkill(m_aimSkillBase) * 100f);
-        m_aimValue.SetValue(num2);
+        m_effectivenessColor.SetColor(effectivenessPercent);
+        int aimPercent = Mathf.RoundToInt(m_currentStation.GetAimSkill(m_aimSkillBase) * 100f);
+        m_aimValue.SetValue(aimPercent);
         m_aimText.SetText(m_aimValue.GetProcessed());
-        m_aimColor.SetColor(num2);
+        m_aimColor.SetColor(aimPercent);
     }
 }
