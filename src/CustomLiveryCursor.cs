@@ -92,13 +92,13 @@ public class CustomLiveryCursor : MonoBehaviour
 	/// </summary>
 	public void SetPosition(Vector3 position)
 	{
-		Vector3 vector = base.transform.worldToLocalMatrix.MultiplyPoint(position);
-		float num = (vector.x + 0.5f * m_canvasWidth) / m_canvasWidth;
-		float num2 = (vector.y + 0.5f * m_canvasHeight) / m_canvasHeight;
-		float t = Mathf.Round(num * m_textureWidth) / m_textureWidth;
-		float t2 = Mathf.Round(num2 * m_textureHeight) / m_textureHeight;
-		float x = Mathf.Clamp(t * m_canvasWidth - 0.5f * m_toolOffset, 0.5f * m_toolOffset, m_canvasWidth) - 0.5f * m_canvasWidth;
-		float y = Mathf.Clamp(t2 * m_canvasHeight + 0.5f * m_toolOffset, 0f, m_canvasHeight - 0.5f * m_toolOffset) - 0.5f * m_canvasHeight;
+		Vector3 localPosition = base.transform.worldToLocalMatrix.MultiplyPoint(position);
+		float fractionX = (localPosition.x + 0.5f * m_canvasWidth) / m_canvasWidth;
+		float fractionY = (localPosition.y + 0.5f * m_canvasHeight) / m_canvasHeight;
+		float snappedFractionX = Mathf.Round(fractionX * m_textureWidth) / m_textureWidth;
+		float snappedFractionY = Mathf.Round(fractionY * m_textureHeight) / m_textureHeight;
+		float x = Mathf.Clamp(snappedFractionX * m_canvasWidth - 0.5f * m_toolOffset, 0.5f * m_toolOffset, m_canvasWidth) - 0.5f * m_canvasWidth;
+		float y = Mathf.Clamp(snappedFractionY * m_canvasHeight + 0.5f * m_toolOffset, 0f, m_canvasHeight - 0.5f * m_toolOffset) - 0.5f * m_canvasHeight;
 		m_moveTransform.localPosition = new Vector3(x, y, -10f);
 	}
 

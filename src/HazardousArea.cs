@@ -50,12 +50,12 @@ public class HazardousArea : MonoBehaviour
 				}
 				else
 				{
-					bool flag = false;
+					bool alreadyLost = false;
 					foreach (LostObject lostObject in m_lostObjects)
 					{
-						flag |= (lostObject.m_character == characterAvatar);
+						alreadyLost |= (lostObject.m_character == characterAvatar);
 					}
-					if (!flag)
+					if (!alreadyLost)
 					{
 						m_lostObjects.Add(new LostObject(characterAvatar, characterAvatar.transform));
 						Singleton<SpeechPrioritiser>.Instance.RequestNewSpeechYelp(StaticSpeechSets.CrewJettisonedNoSuit, characterAvatar);
@@ -65,20 +65,20 @@ public class HazardousArea : MonoBehaviour
 		}
 		if (m_pullTowardEnvironmentObject)
 		{
-			foreach (LostObject lostObject2 in m_lostObjects)
+			foreach (LostObject lostObject in m_lostObjects)
 			{
-				lostObject2.m_currentSpeed += m_pullAcceleration * Time.deltaTime;
+				lostObject.m_currentSpeed += m_pullAcceleration * Time.deltaTime;
 				// The direction is the environment object's world position, normalized, so lost
 				// objects move away from the world origin along that line.
-				Vector3 normalized = Singleton<AreaManager>.Instance.GetCurrentAreaInformation().GetMainEnvironmentalObject().transform.position.normalized;
-				lostObject2.m_moveTransform.position += lostObject2.m_currentSpeed * normalized * Time.deltaTime;
+				Vector3 pullDirection = Singleton<AreaManager>.Instance.GetCurrentAreaInformation().GetMainEnvironmentalObject().transform.position.normalized;
+				lostObject.m_moveTransform.position += lostObject.m_currentSpeed * pullDirection * Time.deltaTime;
 				// Incapacitation fires once, on the frame elapsed time crosses 3 seconds.
-				float num = lostObject2.m_timeSinceDetached + Time.deltaTime;
-				if (num >= 3f && lostObject2.m_timeSinceDetached < 3f)
+				float newTimeSinceDetached = lostObject.m_timeSinceDetached + Time.deltaTime;
+				if (newTimeSinceDetached >= 3f && lostObject.m_timeSinceDetached < 3f)
 				{
-					lostObject2.m_character.GetHealthState().InstantIncapacitate(true);
+					lostObject.m_character.GetHealthState().InstantIncapacitate(true);
 				}
-				lostObject2.m_timeSinceDetached = num;
+				lostObject.m_timeSinceDetached = newTimeSinceDetached;
 			}
 		}
 	}

@@ -33,13 +33,13 @@ public class ShortcutKeyDisplay : MonoBehaviour
 	{
 		// Matching the UI camera's rotation keeps the hint facing the camera.
 		base.transform.rotation = ContextControl.Instance.GetMainUICamera().transform.rotation;
-		bool flag = ContextControl.Instance.GetShouldShowUIOverlays();
+		bool showHint = ContextControl.Instance.GetShouldShowUIOverlays();
 		if (UIInteractionStack.Instance.IsControllerStack())
 		{
 			// On a controller stack, hints show only in movement mode.
 			if (!ContextControl.Instance.IsInMovementMode())
 			{
-				flag = false;
+				showHint = false;
 			}
 			this.m_pcHierarchy.SetActiveFast(false);
 			this.m_gamepadHierarchy.SetActiveFast(true);
@@ -49,18 +49,18 @@ public class ShortcutKeyDisplay : MonoBehaviour
 			this.m_gamepadHierarchy.SetActiveFast(false);
 			this.m_pcHierarchy.SetActiveFast(true);
 		}
-		if (flag)
+		if (showHint)
 		{
 			CharacterAvatar currentlySelectedCrewCharacter = ContextControl.Instance.GetCurrentlySelectedCrewCharacter();
 			if (currentlySelectedCrewCharacter == null)
 			{
-				flag = false;
+				showHint = false;
 			}
 			else if (currentlySelectedCrewCharacter.GetHealthState().GetCurrentHealthTotal() / currentlySelectedCrewCharacter.GetHealthState().GetMaxHealth() >= 1f || this.m_interactiveItem.GetInteraction(currentlySelectedCrewCharacter) == null)
 			{
-				flag = false;
+				showHint = false;
 			}
 		}
-		this.m_enableNode.SetActiveFast(flag);
+		this.m_enableNode.SetActiveFast(showHint);
 	}
 }

@@ -95,17 +95,17 @@ public class UIFilterCanvasPixelArtEditor : UIInteractionFilter
 		{
 			if (this.m_isDown)
 			{
-				UISelectable.InteractionData interactionData2 = new UISelectable.InteractionData(this.m_currentCursorPosition);
-				interactionData2.m_texCoord = this.GetTexCoord();
-				this.m_canvas.Drag(interactionData2);
+				UISelectable.InteractionData interactionData = new UISelectable.InteractionData(this.m_currentCursorPosition);
+				interactionData.m_texCoord = this.GetTexCoord();
+				this.m_canvas.Drag(interactionData);
 			}
 		}
 		// A Release without an earlier Press is ignored, so PressUp never comes without PressDown.
 		if (buttonEvent.m_actionType == UIInteractionStack.ButtonPressType.Release && this.m_isDown)
 		{
 			this.m_isDown = false;
-			UISelectable.InteractionData interactionData3 = new UISelectable.InteractionData(this.m_currentCursorPosition);
-			this.m_canvas.PressUp(interactionData3);
+			UISelectable.InteractionData interactionData = new UISelectable.InteractionData(this.m_currentCursorPosition);
+			this.m_canvas.PressUp(interactionData);
 		}
 		return UIInteractionStack.EventResponse.BlockEventPass;
 	}
@@ -117,22 +117,22 @@ public class UIFilterCanvasPixelArtEditor : UIInteractionFilter
 		// not depend on frame rate.
 		if (axisInput.m_axis == UIInteractionStack.StandardAxis.LeftStickAnalogOnly)
 		{
-			float d = axisInput.m_axisValue.x * Time.deltaTime * this.m_movementSpeed;
-			float d2 = axisInput.m_axisValue.y * Time.deltaTime * this.m_movementSpeed;
-			this.m_currentCursorPosition += new Vector3(d, d2, 0f);
+			float deltaX = axisInput.m_axisValue.x * Time.deltaTime * this.m_movementSpeed;
+			float deltaY = axisInput.m_axisValue.y * Time.deltaTime * this.m_movementSpeed;
+			this.m_currentCursorPosition += new Vector3(deltaX, deltaY, 0f);
 		}
 		else if (axisInput.m_axis == UIInteractionStack.StandardAxis.LeftStickDigitalOnly)
 		{
 			// Digital movement steps one canvas pixel at a time: span divided by the pixel count,
 			// e.g. a span of 6.4 over 64 pixels gives 0.1 per step.
-			Vector3 vector = this.m_worldMax.position - this.m_worldMin.position;
+			Vector3 worldSpan = this.m_worldMax.position - this.m_worldMin.position;
 			// Only repeat ticks move the cursor, which keeps a held direction from moving it every
 			// frame.
 			if (axisInput.m_axisValueRepeat)
 			{
-				float d3 = axisInput.m_axisValue.x * (vector.x / this.m_pixelSize.x);
-				float d4 = axisInput.m_axisValue.y * (vector.y / this.m_pixelSize.y);
-				this.m_currentCursorPosition += new Vector3(d3, d4);
+				float stepX = axisInput.m_axisValue.x * (worldSpan.x / this.m_pixelSize.x);
+				float stepY = axisInput.m_axisValue.y * (worldSpan.y / this.m_pixelSize.y);
+				this.m_currentCursorPosition += new Vector3(stepX, stepY);
 			}
 		}
 		// Clamping runs for every axis event, whatever the axis, so the cursor can never leave the

@@ -110,43 +110,43 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 			return;
 		}
 		System.Collections.Generic.List<UISelectable> allSelectable = m_currentFilterMask.GetAllSelectable();
-		System.Collections.Generic.List<UISelectable> list = new System.Collections.Generic.List<UISelectable>();
+		System.Collections.Generic.List<UISelectable> candidates = new System.Collections.Generic.List<UISelectable>();
 		UIInteractionCamera cameraFor = JalreFen.Singleton<UIInteractionStack>.Instance.GetCameraFor(m_hoveredItem);
-		foreach (UISelectable item in allSelectable)
+		foreach (UISelectable selectable in allSelectable)
 		{
-			if (JalreFen.Singleton<UIInteractionStack>.Instance.GetCameraFor(item) == cameraFor)
+			if (JalreFen.Singleton<UIInteractionStack>.Instance.GetCameraFor(selectable) == cameraFor)
 			{
-				list.Add(item);
+				candidates.Add(selectable);
 			}
 		}
 		Vector3 posRef = cameraFor.GetCamera().WorldToScreenPoint(m_hoveredItem.transform.position);
-		list.Remove(m_hoveredItem);
-		list.Sort((UISelectable a, UISelectable b) => (int)Mathf.Clamp((cameraFor.GetCamera().WorldToScreenPoint(a.transform.position) - posRef).magnitude - (cameraFor.GetCamera().WorldToScreenPoint(b.transform.position) - posRef).magnitude, -1f, 1f));
-		float num = 0.75f;
-		UISelectable uISelectable = m_hoveredItem;
-		foreach (UISelectable item2 in list)
+		candidates.Remove(m_hoveredItem);
+		candidates.Sort((UISelectable a, UISelectable b) => (int)Mathf.Clamp((cameraFor.GetCamera().WorldToScreenPoint(a.transform.position) - posRef).magnitude - (cameraFor.GetCamera().WorldToScreenPoint(b.transform.position) - posRef).magnitude, -1f, 1f));
+		float requiredDot = 0.75f;
+		UISelectable bestItem = m_hoveredItem;
+		foreach (UISelectable candidate in candidates)
 		{
-			if (item2.ExcludeFromDirectionalSearches())
+			if (candidate.ExcludeFromDirectionalSearches())
 			{
 				continue;
 			}
-			Vector2 normalized = ((Vector2)(cameraFor.GetCamera().WorldToScreenPoint(item2.transform.position) - posRef)).normalized;
-			float num2 = Vector2.Dot(normalized, normDir);
-			if (num2 > num)
+			Vector2 toCandidate = ((Vector2)(cameraFor.GetCamera().WorldToScreenPoint(candidate.transform.position) - posRef)).normalized;
+			float dot = Vector2.Dot(toCandidate, normDir);
+			if (dot > requiredDot)
 			{
-				uISelectable = item2;
-				num = num2 + 0.125f;
-				if (num > 0.95f && num2 <= 0.95f)
+				bestItem = candidate;
+				requiredDot = dot + 0.125f;
+				if (requiredDot > 0.95f && dot <= 0.95f)
 				{
-					num = 0.95f;
+					requiredDot = 0.95f;
 				}
-				if (num2 > 0.95f)
+				if (dot > 0.95f)
 				{
 					break;
 				}
 			}
 		}
-		if (uISelectable != m_hoveredItem)
+		if (bestItem != m_hoveredItem)
 		{
 			if (m_downItem != null)
 			{
@@ -154,7 +154,7 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 				m_downItem = null;
 			}
 			m_hoveredItem.HoverOff();
-			m_hoveredItem = uISelectable;
+			m_hoveredItem = bestItem;
 			// Group A always autopresses on selection; group B does so only when
 			// m_autoPressFilterB is set.
 			if (m_autoPressFilterB || m_currentFilterMask == m_filterMaskA)
@@ -171,10 +171,10 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 			// direction.
 			if (m_currentFilterMask == m_filterMaskA && Vector2.Dot(normDir, m_toFilterMaskB) > 0.75f)
 			{
-				UISelectable uISelectable2 = m_filterMaskB.GetDefaultItem();
+				UISelectable defaultItem = m_filterMaskB.GetDefaultItem();
 				// If the other group has no default item, the push does nothing and the current
 				// group stays active.
-				if (uISelectable2 != null)
+				if (defaultItem != null)
 				{
 					if (m_downItem != null)
 					{
@@ -183,7 +183,7 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 					}
 					m_currentFilterMask = m_filterMaskB;
 					m_hoveredItem.HoverOff();
-					m_hoveredItem = uISelectable2;
+					m_hoveredItem = defaultItem;
 					if (m_autoPressFilterB)
 					{
 						m_hoveredItem.PressDown();
@@ -195,8 +195,8 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 			}
 			else if (m_currentFilterMask == m_filterMaskB && Vector2.Dot(normDir, m_toFilterMaskA) > 0.75f)
 			{
-				UISelectable uISelectable3 = m_filterMaskA.GetDefaultItem();
-				if (uISelectable3 != null)
+				UISelectable defaultItem = m_filterMaskA.GetDefaultItem();
+				if (defaultItem != null)
 				{
 					if (m_downItem != null)
 					{
@@ -205,7 +205,7 @@ public class UIInteractionFilterStandardControllerAutopressDualFilter : UIIntera
 					}
 					m_currentFilterMask = m_filterMaskA;
 					m_hoveredItem.HoverOff();
-					m_hoveredItem = uISelectable3;
+					m_hoveredItem = defaultItem;
 					// Entering group A always presses its default item, matching group A's
 					// autopress rule.
 					m_hoveredItem.PressDown();
