@@ -20,10 +20,10 @@ public class CharacterRifleAttack : MonoBehaviour
 		}
 		else
 		{
-			OnBoardProjectileLauncher component = m_characterAvatar.GetInMissionController().GetCurrentCarriedItem().GetComponent<OnBoardProjectileLauncher>();
-			if (component != null)
+			OnBoardProjectileLauncher launcher = m_characterAvatar.GetInMissionController().GetCurrentCarriedItem().GetComponent<OnBoardProjectileLauncher>();
+			if (launcher != null)
 			{
-				component.Fire(OnBoardTarget.TargetTeam.PlayerTeam, m_characterAvatar);
+				launcher.Fire(OnBoardTarget.TargetTeam.PlayerTeam, m_characterAvatar);
 			}
 		}
 		// Recoil applies only when the gravity generator was off last frame; with gravity on the

@@ -56,8 +56,8 @@ public class EffectEngineExhaustController : MonoBehaviour, UpdateList.ManualUpd
         // Does nothing until SetUp has been called.
         if (m_isSetUp)
         {
-            float num = m_target - m_follow;
-            m_velocity += num * m_acceleration * Time.deltaTime;
+            float gap = m_target - m_follow;
+            m_velocity += gap * m_acceleration * Time.deltaTime;
             m_follow += m_velocity * Time.deltaTime;
             m_velocity -= m_damping * Time.deltaTime * m_velocity;
 

@@ -29,13 +29,13 @@ public class ExternalRepairableObject : MonoBehaviour
 	/// </summary>
 	public bool IsFullyRepaired()
 	{
-		bool b = true;
+		bool allRepaired = true;
 		for (int i = 0; i < m_moduleSlots.Count; i++)
 		{
-			bool b2 = m_moduleSlots[i].IsOccupiedAndRepaired();
-			b &= b2;
+			bool slotRepaired = m_moduleSlots[i].IsOccupiedAndRepaired();
+			allRepaired &= slotRepaired;
 		}
-		return b;
+		return allRepaired;
 	}
 
 	public List<ExternalRepairableObjectModuleSlot> GetRepairSlots()
@@ -77,10 +77,10 @@ public class ExternalRepairableObject : MonoBehaviour
 	{
 		if (m_useRepairedAnimator)
 		{
-			bool b = IsFullyRepaired();
-			if (m_currentlyFullyRepaired != b)
+			bool isFullyRepaired = IsFullyRepaired();
+			if (m_currentlyFullyRepaired != isFullyRepaired)
 			{
-				m_currentlyFullyRepaired = b;
+				m_currentlyFullyRepaired = isFullyRepaired;
 				m_repairedAnimator.SetBool("ProbeDamaged", !m_currentlyFullyRepaired);
 				m_repairedAnimator.SetBool("ModuleDamaged", !m_currentlyFullyRepaired);
 			}

@@ -58,10 +58,10 @@ public class ShipNavigationSystem : MonoBehaviour
 
 	public NavigationObject GetCurrentlyTaggedNavigationOption()
 	{
-		NavigationInstructionBase navigationInstructionBase = (NavigationInstructionBase)m_instructionRunner.GetFinalInstruction();
-		if (navigationInstructionBase != null)
+		NavigationInstructionBase finalInstruction = (NavigationInstructionBase)m_instructionRunner.GetFinalInstruction();
+		if (finalInstruction != null)
 		{
-			return navigationInstructionBase.GetNavigationObject();
+			return finalInstruction.GetNavigationObject();
 		}
 		return null;
 	}
