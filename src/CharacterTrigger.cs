@@ -21,43 +21,43 @@ public class CharacterTrigger : MonoBehaviour
 	/// </summary>
 	private void OnTriggerEnter(Collider other)
 	{
-		ShipRoomArea component = other.GetComponent<ShipRoomArea>();
-		if (component != null)
+		ShipRoomArea roomArea = other.GetComponent<ShipRoomArea>();
+		if (roomArea != null)
 		{
-			m_movementController.EnterArea(component);
+			m_movementController.EnterArea(roomArea);
 		}
-		ShipExternalDoor component2 = other.GetComponent<ShipExternalDoor>();
-		if (component2 != null)
+		ShipExternalDoor externalDoor = other.GetComponent<ShipExternalDoor>();
+		if (externalDoor != null)
 		{
-			m_movementController.ExternalDoorCollision(component2);
+			m_movementController.ExternalDoorCollision(externalDoor);
 		}
-		ShipOpenableDoor component3 = other.GetComponent<ShipOpenableDoor>();
-		if (component3 != null)
+		ShipOpenableDoor openableDoor = other.GetComponent<ShipOpenableDoor>();
+		if (openableDoor != null)
 		{
 			// Only the most recently entered openable door is kept, and it is released if this
 			// object is destroyed.
-			m_doorOpened = component3;
-			component3.RequestOpen();
+			m_doorOpened = openableDoor;
+			openableDoor.RequestOpen();
 		}
 	}
 
 	private void OnTriggerExit(Collider other)
 	{
-		ShipRoomArea component = other.GetComponent<ShipRoomArea>();
-		if (component != null)
+		ShipRoomArea roomArea = other.GetComponent<ShipRoomArea>();
+		if (roomArea != null)
 		{
-			m_movementController.LeaveArea(component);
+			m_movementController.LeaveArea(roomArea);
 		}
-		ShipExternalDoor component2 = other.GetComponent<ShipExternalDoor>();
-		if (component2 != null)
+		ShipExternalDoor externalDoor = other.GetComponent<ShipExternalDoor>();
+		if (externalDoor != null)
 		{
-			m_movementController.ExternalDoorCollisionEnd(component2);
+			m_movementController.ExternalDoorCollisionEnd(externalDoor);
 		}
-		ShipOpenableDoor component3 = other.GetComponent<ShipOpenableDoor>();
-		if (component3 != null)
+		ShipOpenableDoor openableDoor = other.GetComponent<ShipOpenableDoor>();
+		if (openableDoor != null)
 		{
 			m_doorOpened = null;
-			component3.RequestOpenFinished();
+			openableDoor.RequestOpenFinished();
 		}
 	}
 

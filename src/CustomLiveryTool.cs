@@ -70,28 +70,28 @@ public class CustomLiveryTool : UISelectable
 	/// </summary>
 	public void DoPaint(Texture2D tex, Vector2 fromUv, Vector2 toUv, Color c)
 	{
-		Vector2 vector = new Vector2(tex.width, tex.height) * fromUv;
-		Vector2 vector2 = new Vector2(tex.width, tex.height) * toUv;
+		Vector2 fromPixel = new Vector2(tex.width, tex.height) * fromUv;
+		Vector2 toPixel = new Vector2(tex.width, tex.height) * toUv;
 		Color[] pixels = tex.GetPixels();
-		Color[] pixels2 = m_texture.GetPixels();
-		int num = Mathf.FloorToInt(Vector3.Distance(vector, vector2) / Mathf.Max(1f, 0.5f * (float)m_toolSize)) + 2;
-		for (int i = 0; i < num; i++)
+		Color[] stampPixels = m_texture.GetPixels();
+		int stampCount = Mathf.FloorToInt(Vector3.Distance(fromPixel, toPixel) / Mathf.Max(1f, 0.5f * (float)m_toolSize)) + 2;
+		for (int i = 0; i < stampCount; i++)
 		{
-			Vector3 vector3 = Vector3.Lerp(vector, vector2, (float)i / (float)(num - 1));
+			Vector3 stampCentre = Vector3.Lerp(fromPixel, toPixel, (float)i / (float)(stampCount - 1));
 			// The stamp is centred on the point; stamp pixels falling outside the texture are
 			// skipped.
-			int num2 = Mathf.RoundToInt(Mathf.Clamp(vector3.x, m_toolOffset, tex.width) - 0.5f * m_textureSize.x);
-			int num3 = Mathf.RoundToInt(Mathf.Clamp(vector3.y, 0f, (float)tex.height - m_toolOffset) - 0.5f * m_textureSize.y);
+			int stampX = Mathf.RoundToInt(Mathf.Clamp(stampCentre.x, m_toolOffset, tex.width) - 0.5f * m_textureSize.x);
+			int stampY = Mathf.RoundToInt(Mathf.Clamp(stampCentre.y, 0f, (float)tex.height - m_toolOffset) - 0.5f * m_textureSize.y);
 			for (int j = 0; j < m_texture.height; j++)
 			{
 				for (int k = 0; k < m_texture.width; k++)
 				{
-					int num4 = num2 + k;
-					int num5 = num3 + j;
+					int pixelX = stampX + k;
+					int pixelY = stampY + j;
 					// Stamp pixels with alpha under 0.5 round to zero and are not painted.
-					if (num4 >= 0 && num4 < tex.width && num5 >= 0 && num5 < tex.height && Mathf.Round(pixels2[j * m_texture.width + k].a) > 0f)
+					if (pixelX >= 0 && pixelX < tex.width && pixelY >= 0 && pixelY < tex.height && Mathf.Round(stampPixels[j * m_texture.width + k].a) > 0f)
 					{
-						pixels[num5 * tex.width + num4] = c;
+						pixels[pixelY * tex.width + pixelX] = c;
 					}
 				}
 			}

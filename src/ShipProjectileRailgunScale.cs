@@ -48,9 +48,9 @@ public class ShipProjectileRailgunScale : ShipProjectile
 		m_currentLength = lenTarget;
 		// Length is capped at m_maxLength and scaled by m_scaleAdjust; the mesh is shifted back
 		// half its length so it trails the tip.
-		float num = Mathf.Min(m_currentLength, m_maxLength) * m_scaleAdjust;
-		m_beamScalePosition.localPosition = new Vector3(0f, 0f, (0f - num) / 2f);
-		m_beamScalePosition.localScale = new Vector3(1f, 1f, num);
+		float scaledLength = Mathf.Min(m_currentLength, m_maxLength) * m_scaleAdjust;
+		m_beamScalePosition.localPosition = new Vector3(0f, 0f, (0f - scaledLength) / 2f);
+		m_beamScalePosition.localScale = new Vector3(1f, 1f, scaledLength);
 	}
 
 	public override ShipProjectileBatch.RayInformation DoPreUpdate()
@@ -75,13 +75,13 @@ public class ShipProjectileRailgunScale : ShipProjectile
 		if (!m_hasHit)
 		{
 			Vector3 hitPosition = default(Vector3);
-			bool flag = JalreFen.Singleton<DamageUtils>.Instance.DoRaycastDamageExternalFromList(results, startIndex, max, m_damageInformation, out hitPosition);
+			bool hasHitTarget = JalreFen.Singleton<DamageUtils>.Instance.DoRaycastDamageExternalFromList(results, startIndex, max, m_damageInformation, out hitPosition);
 			m_transform.localPosition += m_movementDir;
 			// Only the weapon's own travel lengthens the beam; the inherited part is removed.
-			float num = m_movementDir.magnitude - m_inheritedVelocity.magnitude * Time.deltaTime;
-			m_totalLength += num;
-			bool flag2 = true;
-			if (flag)
+			float lengthGained = m_movementDir.magnitude - m_inheritedVelocity.magnitude * Time.deltaTime;
+			m_totalLength += lengthGained;
+			bool shouldStretchBeam = true;
+			if (hasHitTarget)
 			{
 				m_hasHit = true;
 				if (!m_hasDoneInitial)
@@ -93,7 +93,7 @@ public class ShipProjectileRailgunScale : ShipProjectile
 				// The inherited component along the shot direction is removed so the spent beam
 				// does not slide forward.
 				m_inheritedVelocity -= m_inheritedVelocity * Vector3.Dot(m_inheritedVelocity.normalized, m_direction.normalized);
-				flag2 = false;
+				shouldStretchBeam = false;
 			}
 			else
 			{
@@ -110,10 +110,10 @@ public class ShipProjectileRailgunScale : ShipProjectile
 					// Each frame removes a tenth of the length per 0.01 second, capped at all of
 					// it.
 					SetLength(m_currentLength - m_currentLength * Mathf.Clamp01(Time.deltaTime * 10f));
-					flag2 = false;
+					shouldStretchBeam = false;
 				}
 			}
-			if (flag2)
+			if (shouldStretchBeam)
 			{
 				SetLength(m_totalLength);
 			}

@@ -21,17 +21,17 @@ public class ShipUpgradeData
 	{
 		// Copies the inner dictionaries one by one so edits to the copy leave the source
 		// unchanged; statistics are not copied.
-		foreach (KeyValuePair<string, string> keyValuePair in copy.m_shipUpgradeSlots)
+		foreach (KeyValuePair<string, string> slotEntry in copy.m_shipUpgradeSlots)
 		{
-			this.m_shipUpgradeSlots[keyValuePair.Key] = keyValuePair.Value;
+			this.m_shipUpgradeSlots[slotEntry.Key] = slotEntry.Value;
 		}
-		foreach (KeyValuePair<string, Dictionary<string, string>> keyValuePair2 in copy.m_shipUpgradeExtraData)
+		foreach (KeyValuePair<string, Dictionary<string, string>> slotExtraData in copy.m_shipUpgradeExtraData)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			this.m_shipUpgradeExtraData[keyValuePair2.Key] = dictionary;
-			foreach (KeyValuePair<string, string> keyValuePair3 in keyValuePair2.Value)
+			Dictionary<string, string> extraDataCopy = new Dictionary<string, string>();
+			this.m_shipUpgradeExtraData[slotExtraData.Key] = extraDataCopy;
+			foreach (KeyValuePair<string, string> extraEntry in slotExtraData.Value)
 			{
-				dictionary[keyValuePair3.Key] = keyValuePair3.Value;
+				extraDataCopy[extraEntry.Key] = extraEntry.Value;
 			}
 		}
 		this.m_shipName = copy.m_shipName;
@@ -131,8 +131,8 @@ public class ShipUpgradeData
 		{
 			if (JalreFen.Singleton<LanguageCatalogue>.Instance.GetCurrentLanguageData().m_allowRomanNumerals)
 			{
-				string arg = Roman.To(numberOfTimesInitialShipNameUsed);
-				shipName = string.Format("{0} {1}", shipName, arg);
+				string romanNumeral = Roman.To(numberOfTimesInitialShipNameUsed);
+				shipName = string.Format("{0} {1}", shipName, romanNumeral);
 			}
 			else
 			{
@@ -239,17 +239,17 @@ public class ShipUpgradeData
 	// Token: 0x0600D243 RID: 53827 RVA: 0x003ECE65 File Offset: 0x003EB265
 	public int GetCurrentValue()
 	{
-		int num = 0;
+		int totalValue = 0;
 		foreach (string key in this.m_shipUpgradeSlots.Keys)
 		{
 			// Names no longer in the catalogue add nothing to the value.
 			ShipUpgradeEquippableCatalogueItem upgrade = this.GetUpgrade(key);
 			if (upgrade != null)
 			{
-				num += upgrade.GetPrice();
+				totalValue += upgrade.GetPrice();
 			}
 		}
-		return num;
+		return totalValue;
 	}
 
 	// Token: 0x0600D244 RID: 53828 RVA: 0x003ECE68 File Offset: 0x003EB268
@@ -266,19 +266,19 @@ public class ShipUpgradeData
 				this.SetUpgrade(randomLiverySetGroup.m_slotReferences[j], items[j], upgradeSpecification.IsFlipSlot(randomLiverySetGroup.m_slotReferences[j]));
 			}
 		}
-		foreach (ShipUpgradeSpecification.RandomLiverySetGroup randomLiverySetGroup2 in upgradeSpecification.GetLiverySetGroups(0, 2, 2, true))
+		foreach (ShipUpgradeSpecification.RandomLiverySetGroup randomLiverySetGroup in upgradeSpecification.GetLiverySetGroups(0, 2, 2, true))
 		{
-			ShipUpgradeEquippableCatalogueItem[] items2 = randomLiverySetGroup2.GetItems();
-			for (int k = 0; k < items2.Length; k++)
+			ShipUpgradeEquippableCatalogueItem[] items = randomLiverySetGroup.GetItems();
+			for (int k = 0; k < items.Length; k++)
 			{
-				this.SetUpgrade(randomLiverySetGroup2.m_slotReferences[k], items2[k], upgradeSpecification.IsFlipSlot(randomLiverySetGroup2.m_slotReferences[k]));
+				this.SetUpgrade(randomLiverySetGroup.m_slotReferences[k], items[k], upgradeSpecification.IsFlipSlot(randomLiverySetGroup.m_slotReferences[k]));
 			}
 		}
 		List<ShipUpgradeLiveryBaseTextureColourGroup> allColours = JalreFen.Singleton<ShipUpgradeEquippableCatalogue>.Instance.GetAllColours();
 		// Computer-controlled ships always get the last colour group; players get a random one.
-		int num = (!isNPC) ? UnityEngine.Random.Range(0, allColours.Count) : (allColours.Count - 1);
-		this.SetExtraInfo("BaseTexture", "ColorSelection", num.ToString());
-		Color defaultTextColor = allColours[num].GetDefaultTextColor();
+		int colourIndex = (!isNPC) ? UnityEngine.Random.Range(0, allColours.Count) : (allColours.Count - 1);
+		this.SetExtraInfo("BaseTexture", "ColorSelection", colourIndex.ToString());
+		Color defaultTextColor = allColours[colourIndex].GetDefaultTextColor();
 		this.SetExtraInfo("MainText", "Color1", "#" + ColorUtility.ToHtmlStringRGB(defaultTextColor));
 		this.SetExtraInfo("ExtraText01", "Color1", "#" + ColorUtility.ToHtmlStringRGB(defaultTextColor));
 		this.SetExtraInfo("ExtraText02", "Color1", "#" + ColorUtility.ToHtmlStringRGB(defaultTextColor));
@@ -300,29 +300,29 @@ public class ShipUpgradeData
 		}
 		foreach (ShipUpgradeSpecification.ShipSlotSpecification shipSlotSpecification in upgradeSpecification.GetAllSlots())
 		{
-			string text = null;
-			this.m_shipUpgradeSlots.TryGetValue(shipSlotSpecification.m_slotReferenceName, out text);
+			string slotItemName = null;
+			this.m_shipUpgradeSlots.TryGetValue(shipSlotSpecification.m_slotReferenceName, out slotItemName);
 			// Only slots missing from the map get defaults and extra keys; existing slots keep
 			// their extra data.
-			if (text == null)
+			if (slotItemName == null)
 			{
 				this.SetUpgrade(shipSlotSpecification.m_slotReferenceName, shipSlotSpecification.GetDefaultItem(), shipSlotSpecification.m_defaultFlipSlot);
 				// Default keys come as heading/value pairs, so the array length must be even.
 				for (int j = 0; j < shipSlotSpecification.m_defaultAdditionalKeys.Length; j += 2)
 				{
-					string text2 = shipSlotSpecification.m_defaultAdditionalKeys[j];
-					string text3 = shipSlotSpecification.m_defaultAdditionalKeys[j + 1];
+					string infoHeading = shipSlotSpecification.m_defaultAdditionalKeys[j];
+					string infoValue = shipSlotSpecification.m_defaultAdditionalKeys[j + 1];
 					// A value starting with "!" is a choice list split on "_"; the first part is
 					// skipped and one of the rest is picked at random.
-					if (text3.StartsWith("!"))
+					if (infoValue.StartsWith("!"))
 					{
-						string[] array = text3.Split("_".ToCharArray());
-						text3 = array[UnityEngine.Random.Range(1, array.Length)];
+						string[] choices = infoValue.Split("_".ToCharArray());
+						infoValue = choices[UnityEngine.Random.Range(1, choices.Length)];
 					}
-					this.SetExtraInfo(shipSlotSpecification.m_slotReferenceName, text2, text3);
+					this.SetExtraInfo(shipSlotSpecification.m_slotReferenceName, infoHeading, infoValue);
 				}
 			}
-			else if (JalreFen.Singleton<ShipUpgradeEquippableCatalogue>.Instance.GetUpgradeByName(text) == null)
+			else if (JalreFen.Singleton<ShipUpgradeEquippableCatalogue>.Instance.GetUpgradeByName(slotItemName) == null)
 			{
 				this.SetUpgrade(shipSlotSpecification.m_slotReferenceName, shipSlotSpecification.GetDefaultItem(), shipSlotSpecification.m_defaultFlipSlot);
 			}
@@ -349,11 +349,11 @@ public class ShipUpgradeData
 	public string GetExtraInfo(string slotReference, string infoHeading)
 	{
 		string result = null;
-		Dictionary<string, string> dictionary = null;
-		this.m_shipUpgradeExtraData.TryGetValue(slotReference, out dictionary);
-		if (dictionary != null)
+		Dictionary<string, string> slotExtraData = null;
+		this.m_shipUpgradeExtraData.TryGetValue(slotReference, out slotExtraData);
+		if (slotExtraData != null)
 		{
-			dictionary.TryGetValue(infoHeading, out result);
+			slotExtraData.TryGetValue(infoHeading, out result);
 		}
 		return result;
 	}
@@ -361,10 +361,10 @@ public class ShipUpgradeData
 	// Token: 0x0600D248 RID: 53832 RVA: 0x003ED204 File Offset: 0x003EB604
 	public void SetExtraInfo(string slotReference, string infoHeading, string value)
 	{
-		Dictionary<string, string> dictionary = null;
-		this.m_shipUpgradeExtraData.TryGetValue(slotReference, out dictionary);
+		Dictionary<string, string> slotExtraData = null;
+		this.m_shipUpgradeExtraData.TryGetValue(slotReference, out slotExtraData);
 		// Creates the inner map for a slot the first time any heading is written to it.
-		if (dictionary == null)
+		if (slotExtraData == null)
 		{
 			this.m_shipUpgradeExtraData[slotReference] = new Dictionary<string, string>();
 		}
