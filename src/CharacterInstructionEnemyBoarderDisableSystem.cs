@@ -31,17 +31,17 @@ public class CharacterInstructionEnemyBoarderDisableSystem : CharacterInstructio
 	/// </summary>
 	private OnBoardSystemTarget GetNearestSystemTarget()
 	{
-		float num = 0f;
+		float nearestDistance = 0f;
 		OnBoardSystemTarget result = null;
-		foreach (OnBoardSystemTarget value in JalreFen.Singleton<OnBoardTargetManager>.Instance.GetPlayerShipSystemTarget())
+		foreach (OnBoardSystemTarget systemTarget in JalreFen.Singleton<OnBoardTargetManager>.Instance.GetPlayerShipSystemTarget())
 		{
-			if (value.CanHack())
+			if (systemTarget.CanHack())
 			{
-				float num2 = Vector3.Distance(value.transform.position, GetAvatar().transform.position);
-				if (result == null || num2 < num)
+				float distance = Vector3.Distance(systemTarget.transform.position, GetAvatar().transform.position);
+				if (result == null || distance < nearestDistance)
 				{
-					result = value;
-					num = num2;
+					result = systemTarget;
+					nearestDistance = distance;
 				}
 			}
 		}
@@ -54,8 +54,8 @@ public class CharacterInstructionEnemyBoarderDisableSystem : CharacterInstructio
 	/// </summary>
 	private OnBoardCombatShipTacticalGrid.ShipGridSquare GetGridSquare()
 	{
-		Vector3 v = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().WorldToNavMeshPoint(m_currentTarget.transform.position);
-		OnBoardCombatShipTacticalGrid.ShipGridSquare gridSquare = JalreFen.Singleton<OnBoardCombatShipTacticalGrid>.Instance.GetGridSquare(v);
+		Vector3 systemNavMeshPoint = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().WorldToNavMeshPoint(m_currentTarget.transform.position);
+		OnBoardCombatShipTacticalGrid.ShipGridSquare gridSquare = JalreFen.Singleton<OnBoardCombatShipTacticalGrid>.Instance.GetGridSquare(systemNavMeshPoint);
 		return JalreFen.Singleton<OnBoardCombatShipTacticalGrid>.Instance.GetFreeSquareNearest(gridSquare.m_lineOfSightToThisPositions, gridSquare.m_shipLocalCentrePosition);
 	}
 
@@ -74,8 +74,8 @@ public class CharacterInstructionEnemyBoarderDisableSystem : CharacterInstructio
 		if (m_targetsGridSquare != null)
 		{
 			CharacterMovementController.WalkPath walkPath = GetAvatar().GetMovementController().GetWalkPath(m_targetsGridSquare.m_shipLocalCentrePosition, m_currentTarget.GetNavMeshArea());
-			Vector3 vector = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().WorldToNavMeshPoint(m_currentTarget.transform.position) - GetAvatar().GetPositionConverter().GetShipLocalPosition();
-			if (GetAvatar().GetMovementController().StrafeWalkRelativeToTarget(walkPath, 0.2f, vector, asFinish: false))
+			Vector3 toSystem = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().WorldToNavMeshPoint(m_currentTarget.transform.position) - GetAvatar().GetPositionConverter().GetShipLocalPosition();
+			if (GetAvatar().GetMovementController().StrafeWalkRelativeToTarget(walkPath, 0.2f, toSystem, asFinish: false))
 			{
 				// Called every frame while in position; the disable and the beam are both undone
 				// by finish, cancel or runner disable below.

@@ -50,25 +50,25 @@ public class EquipmentRack : InteractiveItem
 
 	public int GetFreeSlots()
 	{
-		int num = 0;
+		int freeSlots = 0;
 		foreach (EquipmentRackSlot equipmentSlot in m_equipmentSlots)
 		{
 			if (equipmentSlot.m_currentlyStoredItem == null)
 			{
-				num++;
+				freeSlots++;
 			}
 		}
-		return num;
+		return freeSlots;
 	}
 
 	public override void Awake()
 	{
 		base.Awake();
 		Transform[] equipmentPositions = m_equipmentPositions;
-		foreach (Transform transform in equipmentPositions)
+		foreach (Transform slotPosition in equipmentPositions)
 		{
 			EquipmentRackSlot equipmentRackSlot = new EquipmentRackSlot();
-			equipmentRackSlot.m_position = transform;
+			equipmentRackSlot.m_position = slotPosition;
 			equipmentRackSlot.m_parentRack = this;
 			m_equipmentSlots.Add(equipmentRackSlot);
 		}
@@ -134,19 +134,19 @@ public class EquipmentRack : InteractiveItem
 	{
 		// Only the first two slots drive the highlight: it spans the full width when both are
 		// empty or both are filled, otherwise half-width over the free side.
-		bool flag = m_equipmentSlots[0].m_currentlyStoredItem != null;
-		bool flag2 = m_equipmentSlots[1].m_currentlyStoredItem != null;
-		if (flag == flag2)
+		bool firstSlotFilled = m_equipmentSlots[0].m_currentlyStoredItem != null;
+		bool secondSlotFilled = m_equipmentSlots[1].m_currentlyStoredItem != null;
+		if (firstSlotFilled == secondSlotFilled)
 		{
 			m_selectableTransformMove.transform.localScale = Vector3.one;
 			m_selectableTransformMove.transform.position = base.transform.localToWorldMatrix.MultiplyPoint(new Vector3(0f, m_yOffset, 0f));
 		}
-		else if (!flag2)
+		else if (!secondSlotFilled)
 		{
 			m_selectableTransformMove.transform.localScale = new Vector3(0.5f, 1f, 1f);
 			m_selectableTransformMove.transform.position = base.transform.localToWorldMatrix.MultiplyPoint(new Vector3(0f - m_moveBy, m_yOffset, 0f));
 		}
-		else if (!flag)
+		else if (!firstSlotFilled)
 		{
 			m_selectableTransformMove.transform.localScale = new Vector3(0.5f, 1f, 1f);
 			m_selectableTransformMove.transform.position = base.transform.localToWorldMatrix.MultiplyPoint(new Vector3(m_moveBy, m_yOffset, 0f));

@@ -406,8 +406,8 @@ public class PlayerShipMotionControl : MonoBehaviour, UpdateList.ManualUpdateabl
 
     private float GetChargeRate()
     {
-        int num = JalreFen.Singleton<TargetManager>.Instance.GetNumNonDroneEnemies();
-        if (num == 0)
+        int enemyCount = JalreFen.Singleton<TargetManager>.Instance.GetNumNonDroneEnemies();
+        if (enemyCount == 0)
         {
             // With no non-drone enemies the full charge takes about 3 seconds at the default 0.33
             // per second.
@@ -418,7 +418,7 @@ public class PlayerShipMotionControl : MonoBehaviour, UpdateList.ManualUpdateabl
             // Enemy counts map onto 0..1 starting at one enemy. With 3 fighters required, 1 enemy
             // gives 0, 2 give 0.5 and 3 or more give 1. A required count of 1 divides by zero
             // here.
-            float mag = Mathf.Clamp01(((float)(num - 1) )/ (float)(m_fightersRequiredForMinChargeRate - 1));
+            float mag = Mathf.Clamp01(((float)(enemyCount - 1) )/ (float)(m_fightersRequiredForMinChargeRate - 1));
             // The square root makes the rate drop fastest for the first extra enemies. With mag
             // 0.5 the lerp factor is about 0.71, so about 0.022 per second with the default rates.
             float res =  Mathf.Lerp(m_hyperspaceChargeRateMaxOneFighter, m_hyperspaceChargeRateMin, Mathf.Pow(mag, 0.5f));

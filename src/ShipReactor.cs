@@ -497,11 +497,11 @@ public class ShipReactor : MonoBehaviour
 		ReactorDrivenSystem systemThatUnitIsAttachedTo = null;
 		foreach (ReactorDrivenSystem rds in m_allSystems)
 		{
-			int num = rds.GetCurrentBoostPowerUnits();
-			if (num > numDamageOnSystem)
+			int boostUnits = rds.GetCurrentBoostPowerUnits();
+			if (boostUnits > numDamageOnSystem)
 			{
 				systemThatUnitIsAttachedTo = rds;
-				numDamageOnSystem = num;
+				numDamageOnSystem = boostUnits;
 			}
 		}
 

@@ -107,8 +107,8 @@ public class ShipSystemHealthReactor : IShipSystemHealth
 				// Near invincibility scales damage by overall health: full at 100%, none at or
 				// below 80%, so the reactor cannot be driven lower this way.
 				float t = Mathf.Clamp01(Mathf.InverseLerp(0.8f, 1f, GetOverallNormalised()));
-				float num = Mathf.Lerp(0f, 1f, t);
-				amt *= num;
+				float damageScale = Mathf.Lerp(0f, 1f, t);
+				amt *= damageScale;
 			}
 			m_damageFlash.DoFlash();
 			m_currentHealth -= amt;
@@ -301,7 +301,7 @@ public class ShipSystemHealthReactor : IShipSystemHealth
 
 	private void Update()
 	{
-		float num = 1f;
+		float musicProgressTarget = 1f;
 		switch (m_currentState)
 		{
 		case CurrentState.Normal:
@@ -314,7 +314,7 @@ public class ShipSystemHealthReactor : IShipSystemHealth
 			if (!m_repairedThisFrame)
 			{
 				m_currentCountdown -= Time.deltaTime;
-				num = m_currentCountdown / m_subcriticalTime;
+				musicProgressTarget = m_currentCountdown / m_subcriticalTime;
 			}
 			if (m_currentCountdown < 0.5f * (m_currentCountdown / m_criticalTime))
 			{
@@ -326,7 +326,7 @@ public class ShipSystemHealthReactor : IShipSystemHealth
 			}
 			break;
 		case CurrentState.Critical:
-			num = 0f;
+			musicProgressTarget = 0f;
 			m_balanceInfluencer.SetDifficultyValue(1f);
 			m_currentCountdown -= Time.deltaTime;
 			if (m_currentCountdown < 0f)
@@ -337,7 +337,7 @@ public class ShipSystemHealthReactor : IShipSystemHealth
 			}
 			break;
 		case CurrentState.Destroyed:
-			num = 0f;
+			musicProgressTarget = 0f;
 			break;
 		}
 		// Subcritical repair progress decays at one per second while nobody is repairing.
@@ -351,7 +351,7 @@ public class ShipSystemHealthReactor : IShipSystemHealth
 		}
 		// Eases the music parameter towards the target at a rate tied to frame time, not in a set
 		// number of seconds.
-		m_musicSubcriticalReactorProgress = Mathf.Lerp(m_musicSubcriticalReactorProgress, num, Time.deltaTime);
+		m_musicSubcriticalReactorProgress = Mathf.Lerp(m_musicSubcriticalReactorProgress, musicProgressTarget, Time.deltaTime);
 		WingroveAudio.WingroveRoot.Instance.SetParameterGlobal(AudioNames.MusicAudioEvents.GlobalParameters.CacheVal_ReactorSubcriticalProgress(), m_musicSubcriticalReactorProgress);
 		m_repairedThisFrame = false;
 	}
