@@ -51,11 +51,11 @@ public class CharacterInstructionWalkToLocation : CharacterInstructionBase
 	public override InstructionBaseRunResult Run()
 	{
 		// The soft walk finishes within 0.1 of the target; the normal walk uses 0.2.
-		float num = (this.m_isSoft ? 0.1f : 0.2f);
+		float finishThreshold = (this.m_isSoft ? 0.1f : 0.2f);
 		// The previous path is passed back in so the movement controller can reuse it instead of
 		// planning a new one every frame.
 		this.m_cachedWalkPath = base.GetAvatar().GetMovementController().GetWalkPath(this.m_navMeshLocation, this.m_targetNavMeshArea, this.m_cachedWalkPath);
-		if (base.GetAvatar().GetMovementController().WalkTowardsWithThresholdIsFinished(this.m_cachedWalkPath, num, this, this.m_isSoft))
+		if (base.GetAvatar().GetMovementController().WalkTowardsWithThresholdIsFinished(this.m_cachedWalkPath, finishThreshold, this, this.m_isSoft))
 		{
 			return InstructionBaseRunResult.IsFinished;
 		}

@@ -160,15 +160,15 @@ public class FreighterInstructionHyperjump : FreighterInstructionBase
   /// </summary>
   private float GetChargeRate()
   {
-    var num = JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.EnemyTeam).Count;
-    if (num == 0)
+    var enemyCount = JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.EnemyTeam).Count;
+    if (enemyCount == 0)
     {
       return m_hyperspaceChargeRateMax;
     }
 
-    // Casting is required because num is an int; the float divisor keeps the division in floating
+    // Casting is required because enemyCount is an int; the float divisor keeps the division in floating
     // point.
-    float t = Mathf.Clamp01((num - 1) / (m_fightersRequiredForMinChargeRate - 1f));
+    float t = Mathf.Clamp01((enemyCount - 1) / (m_fightersRequiredForMinChargeRate - 1f));
     return Mathf.Lerp(m_hyperspaceChargeRateMaxOneFighter, m_hyperspaceChargeRateMin, Mathf.Pow(t, 0.5f));
   }
 
@@ -273,9 +273,9 @@ public class FreighterInstructionHyperjump : FreighterInstructionBase
     // changes the current area.
     HyperspaceWaypoint hyperspaceWaypoint = areaInformation.FindWaypoint(JalreFen.Singleton<AreaManager>.Instance.GetCurrentAreaInformation().GetAreaData());
 
-    Quaternion quaternion = Quaternion.LookRotation(-hyperspaceWaypoint.GetForwardDirection(), Vector3.up);
+    Quaternion arrivalRotation = Quaternion.LookRotation(-hyperspaceWaypoint.GetForwardDirection(), Vector3.up);
     GetFreighter().GetShip().transform.position = hyperspaceWaypoint.GetIncomingSpawnPosition() + hyperspaceWaypoint.GetForwardDirection() * -100f;
-    GetFreighter().GetShip().transform.rotation = quaternion;
+    GetFreighter().GetShip().transform.rotation = arrivalRotation;
     
     m_routePlanner.MoveToNextArea();
     m_routePlanner.SetCurrentAreaProgress(0);

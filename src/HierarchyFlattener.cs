@@ -39,19 +39,19 @@ public class HierarchyFlattener : MonoBehaviour {
                 }
             }
 
-            foreach (Transform item in m_childrenToFlatten)
+            foreach (Transform child in m_childrenToFlatten)
             {
-                item.name = gameObject.name + "**" + item.name;
-                item.parent = transform.parent;
+                child.name = gameObject.name + "**" + child.name;
+                child.parent = transform.parent;
             }
             // Set before recursing. Child flatteners run after the move, so their own children
             // land beside them under the same parent.
             m_hasFlattened = true;
-            foreach (Transform item in m_childrenToFlatten)
+            foreach (Transform child in m_childrenToFlatten)
             {
-                if (item.GetComponent<HierarchyFlattener>() != null)
+                if (child.GetComponent<HierarchyFlattener>() != null)
                 {
-                    item.GetComponent<HierarchyFlattener>().Flatten();
+                    child.GetComponent<HierarchyFlattener>().Flatten();
                 }
             }
         }

@@ -78,8 +78,8 @@ public class HoldToConfirmMouseClick : UIInteractionFilter
 		{
 			// Real-time hold: the timeScale is divided out, and the unscaled delta is used when
 			// paused.
-			float num = ((!(Time.timeScale == 0f)) ? (Time.deltaTime / Time.timeScale) : Time.unscaledDeltaTime);
-			m_heldCounter += num;
+			float realDeltaTime = ((!(Time.timeScale == 0f)) ? (Time.deltaTime / Time.timeScale) : Time.unscaledDeltaTime);
+			m_heldCounter += realDeltaTime;
 			WingroveRoot.Instance.SetParameterForGameObject(m_cachedProgressParameter, m_audioVoice.GetAudioVoiceTarget(), Mathf.Clamp01(m_heldCounter / m_holdTime));
 			// A confirm clears m_isDown and sets m_hasBeenPressed, so holding on does not click
 			// again.

@@ -227,8 +227,8 @@ public class UIInteractionStack : Singleton<UIInteractionStack> {
 			}
 			GUILayout.BeginArea(new Rect(640,0,640,720));
 			GUILayout.Label(name);
-			var num = m_currentStack.GetNumEntries();
-			for(int i=0;i<num;i++)
+			var entryCount = m_currentStack.GetNumEntries();
+			for(int i=0;i<entryCount;i++)
 			{
 				var entry = m_currentStack.GetByIndex(i);
 				GUILayout.Label(entry.name+" ("+entry.GetType()+")");
