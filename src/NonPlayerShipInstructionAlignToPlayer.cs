@@ -184,23 +184,23 @@ public class NonPlayerShipInstructionAlignToPlayer : NonPlayerShipInstructionBas
 			return InstructionBaseRunResult.IsFinished;
 		}
 		TargetIdentifier playerShip = JalreFen.Singleton<TargetManager>.Instance.GetPlayerShip();
-		Vector3 vector2 = m_currentBooking.m_offset;
+		Vector3 slotOffset = m_currentBooking.m_offset;
 		if (m_overrideDistance)
 		{
 			// Keeps the slot's direction but replaces its length, for example an offset of (0, 0,
 			// 40) with a distance of 20 gives (0, 0, 20).
-			vector2 = vector2.normalized * m_distance;
+			slotOffset = slotOffset.normalized * m_distance;
 		}
-		Vector3 position = playerShip.GetPosition();
+		Vector3 playerPosition = playerShip.GetPosition();
 		// The slot offset is in the player's local space, so the target point turns and moves with
 		// the player's ship.
-		Vector3 position2 = position + playerShip.transform.localToWorldMatrix.MultiplyVector(vector2);
+		Vector3 slotPosition = playerPosition + playerShip.transform.localToWorldMatrix.MultiplyVector(slotOffset);
 		// The last argument grows with time spent in position, for example 1.5 after half a second
 		// close.
-		m_ship.GetMovementBehaviour().DoAlign(position2, playerShip.GetVelocity(), 15f, 0f, m_getNearDistance, playerShip.transform.forward, playerShip, pushToPlayerAtTheEnd: false, 1f + m_timeClose);
-		Vector3 vector3 = position2 - base.transform.position;
-		bool flag = false;
-		if (vector3.magnitude < m_turnOnWeaponsDistance)
+		m_ship.GetMovementBehaviour().DoAlign(slotPosition, playerShip.GetVelocity(), 15f, 0f, m_getNearDistance, playerShip.transform.forward, playerShip, pushToPlayerAtTheEnd: false, 1f + m_timeClose);
+		Vector3 toSlot = slotPosition - base.transform.position;
+		bool isInPosition = false;
+		if (toSlot.magnitude < m_turnOnWeaponsDistance)
 		{
 			m_hadAlign = true;
 			m_timeClose += Time.deltaTime;
@@ -209,7 +209,7 @@ public class NonPlayerShipInstructionAlignToPlayer : NonPlayerShipInstructionBas
 			// ship passing through the slot does not fire.
 			if (m_timeClose > 0.5f)
 			{
-				flag = true;
+				isInPosition = true;
 				ShipStandaloneTurret[] turretsToToggle = m_turretsToToggle;
 				for (int i = 0; i < turretsToToggle.Length; i++)
 				{
@@ -255,11 +255,11 @@ public class NonPlayerShipInstructionAlignToPlayer : NonPlayerShipInstructionBas
 		{
 			if (m_weaponToFire != null)
 			{
-				m_weaponToFire.SetIsFiring(flag, null);
+				m_weaponToFire.SetIsFiring(isInPosition, null);
 			}
 			if (m_disableBeam != null)
 			{
-				m_disableBeam.SetEnabled(flag);
+				m_disableBeam.SetEnabled(isInPosition);
 			}
 			if (m_numTimesFired >= m_numTimesToFire)
 			{

@@ -178,49 +178,49 @@ public class NonPlayerShipInstructionAlignToPlayerSmart : NonPlayerShipInstructi
 		{
 			// Prefers slots beside free weapon stations: front adds in front and below, rear adds
 			// behind and above, and each side adds its own slot.
-			List<ShipAlignmentSlotBooking.ShipAlignmentHintType> list = new List<ShipAlignmentSlotBooking.ShipAlignmentHintType>();
+			List<ShipAlignmentSlotBooking.ShipAlignmentHintType> freeStationSlots = new List<ShipAlignmentSlotBooking.ShipAlignmentHintType>();
 			if (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipStations()
 				.GetFrontWeaponStation()
 				.GetOccupiedBy() == null)
 			{
-				list.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.InFront);
-				list.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Below);
+				freeStationSlots.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.InFront);
+				freeStationSlots.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Below);
 			}
 			if (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipStations()
 				.GetLeftWeaponStation()
 				.GetOccupiedBy() == null)
 			{
-				list.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Left);
+				freeStationSlots.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Left);
 			}
 			if (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipStations()
 				.GetRightWeaponStation()
 				.GetOccupiedBy() == null)
 			{
-				list.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Right);
+				freeStationSlots.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Right);
 			}
 			if (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipStations()
 				.GetRearWeaponStation()
 				.GetOccupiedBy() == null)
 			{
-				list.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Behind);
-				list.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Above);
+				freeStationSlots.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Behind);
+				freeStationSlots.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Above);
 			}
 			// With the flip trick on, above and below are added as well, even if they are already
 			// listed.
 			if (m_doFlipTrickOnAboveAlign)
 			{
-				list.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Above);
-				list.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Below);
+				freeStationSlots.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Above);
+				freeStationSlots.Add(ShipAlignmentSlotBooking.ShipAlignmentHintType.Below);
 			}
 			// With no free weapon station the inspector preferences are used, and they also serve
 			// as the fallback when no preferred slot is free.
-			if (list.Count == 0)
+			if (freeStationSlots.Count == 0)
 			{
 				m_currentBooking = alignmentBooking.BookShipAlignment(m_alignmentTypePreferences, useAlignmentLimit: false);
 			}
 			else
 			{
-				m_currentBooking = alignmentBooking.BookShipAlignment(list, useAlignmentLimit: false);
+				m_currentBooking = alignmentBooking.BookShipAlignment(freeStationSlots, useAlignmentLimit: false);
 				if (m_currentBooking == null)
 				{
 					m_currentBooking = alignmentBooking.BookShipAlignment(m_alignmentTypePreferences, useAlignmentLimit: false);
@@ -232,27 +232,27 @@ public class NonPlayerShipInstructionAlignToPlayerSmart : NonPlayerShipInstructi
 			return InstructionBaseRunResult.IsFinished;
 		}
 		TargetIdentifier playerShip = JalreFen.Singleton<TargetManager>.Instance.GetPlayerShip();
-		Vector3 vector = playerShip.GetPosition() - base.transform.position;
-		m_lastDistance = vector.magnitude;
-		Vector3 vector2 = m_currentBooking.m_offset;
+		Vector3 toPlayer = playerShip.GetPosition() - base.transform.position;
+		m_lastDistance = toPlayer.magnitude;
+		Vector3 slotOffset = m_currentBooking.m_offset;
 		if (m_overrideDistance)
 		{
-			vector2 = vector2.normalized * m_distance;
+			slotOffset = slotOffset.normalized * m_distance;
 		}
-		Vector3 position = playerShip.GetPosition();
-		Vector3 position2 = position + playerShip.transform.localToWorldMatrix.MultiplyVector(vector2);
-		m_ship.GetMovementBehaviour().DoAlign(position2, playerShip.GetVelocity(), 15f, 0f, m_getNearDistance, playerShip.transform.forward, playerShip, pushToPlayerAtTheEnd: false, 1f + m_timeClose);
-		Vector3 vector3 = position2 - base.transform.position;
-		bool flag = false;
+		Vector3 playerPosition = playerShip.GetPosition();
+		Vector3 slotPosition = playerPosition + playerShip.transform.localToWorldMatrix.MultiplyVector(slotOffset);
+		m_ship.GetMovementBehaviour().DoAlign(slotPosition, playerShip.GetVelocity(), 15f, 0f, m_getNearDistance, playerShip.transform.forward, playerShip, pushToPlayerAtTheEnd: false, 1f + m_timeClose);
+		Vector3 toSlot = slotPosition - base.transform.position;
+		bool isInPosition = false;
 		// This variant counts the ship as in position within 10 units.
-		if (vector3.magnitude < 10f)
+		if (toSlot.magnitude < 10f)
 		{
 			m_hadAlign = true;
 			m_timeClose += Time.deltaTime;
 			m_timeCloseTotal += Time.deltaTime;
 			if (m_timeClose > 0.5f)
 			{
-				flag = true;
+				isInPosition = true;
 				ShipStandaloneTurret[] turretsToToggle = m_turretsToToggle;
 				for (int i = 0; i < turretsToToggle.Length; i++)
 				{
@@ -306,7 +306,7 @@ public class NonPlayerShipInstructionAlignToPlayerSmart : NonPlayerShipInstructi
 		{
 			// Unlike the other variants, this call does not check for a missing weapon, so
 			// fire-until-done mode needs one assigned.
-			m_weaponToFire.SetIsFiring(flag, null);
+			m_weaponToFire.SetIsFiring(isInPosition, null);
 			if (m_numTimesFired >= m_numTimesToFire)
 			{
 				return InstructionBaseRunResult.IsFinished;

@@ -54,35 +54,35 @@ public class ShipLooseItem : MonoBehaviour
 
 	private void OnTriggerEnter(Collider other)
 	{
-		ShipRoomArea component = other.GetComponent<ShipRoomArea>();
-		if (component != null)
+		ShipRoomArea roomArea = other.GetComponent<ShipRoomArea>();
+		if (roomArea != null)
 		{
-			m_allShipRoomAreas.Add(component);
+			m_allShipRoomAreas.Add(roomArea);
 		}
-		ShipExternalDoor component2 = other.GetComponent<ShipExternalDoor>();
-		if (component2 != null)
+		ShipExternalDoor externalDoor = other.GetComponent<ShipExternalDoor>();
+		if (externalDoor != null)
 		{
-			m_externalDoorCollision = component2;
+			m_externalDoorCollision = externalDoor;
 		}
 	}
 
 	private void OnTriggerExit(Collider other)
 	{
-		ShipRoomArea component = other.GetComponent<ShipRoomArea>();
-		if (component != null)
+		ShipRoomArea roomArea = other.GetComponent<ShipRoomArea>();
+		if (roomArea != null)
 		{
 			// Remember the room only when leaving the last one, so GetRoomArea still has an answer
 			// between volumes.
 			if (m_allShipRoomAreas.Count == 1)
 			{
-				m_lastShipRoomArea = component;
+				m_lastShipRoomArea = roomArea;
 			}
-			m_allShipRoomAreas.Remove(component);
+			m_allShipRoomAreas.Remove(roomArea);
 		}
-		ShipExternalDoor component2 = other.GetComponent<ShipExternalDoor>();
+		ShipExternalDoor externalDoor = other.GetComponent<ShipExternalDoor>();
 		// Only clear the door this item is currently touching; leaving some other door keeps the
 		// current reference.
-		if (component2 != null && m_externalDoorCollision == component2)
+		if (externalDoor != null && m_externalDoorCollision == externalDoor)
 		{
 			m_externalDoorCollision = null;
 		}
@@ -113,7 +113,7 @@ public class ShipLooseItem : MonoBehaviour
 		if (GetRoomArea() != null && GetRoomArea().GetAtmosphere().IsPurgingObjects())
 		{
 			Vector3 position = GetRoomArea().GetAtmosphere().GetPullToPosition();
-			Vector3 vector = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems()
+			Vector3 pullTarget = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems()
 				.WorldToNavMeshPoint(position);
 			Vector3 start = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems()
 				.WorldToNavMeshPoint(base.transform.position);
@@ -121,18 +121,18 @@ public class ShipLooseItem : MonoBehaviour
 			// by hover height.
 			start.y = 0f;
 			NavMeshPath navMeshPath = new NavMeshPath();
-			NavMesh.CalculatePath(start, vector, int.MaxValue, navMeshPath);
+			NavMesh.CalculatePath(start, pullTarget, int.MaxValue, navMeshPath);
 			if (navMeshPath.corners.Length != 0)
 			{
 				Vector3[] corners = navMeshPath.corners;
-				foreach (Vector3 vector2 in corners)
+				foreach (Vector3 corner in corners)
 				{
-					Vector3 vector3 = vector2 - start;
+					Vector3 toCorner = corner - start;
 					// Corners within 0.2 of the item are skipped, so it pushes toward the first
 					// corner still ahead instead of one it already reached.
-					if (vector3.magnitude > 0.2f)
+					if (toCorner.magnitude > 0.2f)
 					{
-						m_rigidBody.AddForce(JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().NavMeshDirectionToWorldDirection(vector3.normalized) * m_vacuumForce);
+						m_rigidBody.AddForce(JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().NavMeshDirectionToWorldDirection(toCorner.normalized) * m_vacuumForce);
 						break;
 					}
 				}

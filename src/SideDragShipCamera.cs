@@ -36,23 +36,23 @@ public class SideDragShipCamera : ShipCamera
 
 	private void Update()
 	{
-		Transform transform = Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().transform;
-		Vector3 vector = Singleton<ContextControl>.Instance.GetMainCamera().WorldToScreenPoint(transform.position);
+		Transform shipTransform = Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().transform;
+		Vector3 shipScreenPoint = Singleton<ContextControl>.Instance.GetMainCamera().WorldToScreenPoint(shipTransform.position);
 		// The ship's forward direction projected to screen space, so only the drag component along
 		// the ship on screen pans.
-		Vector3 normalized = (Singleton<ContextControl>.Instance.GetMainCamera().WorldToScreenPoint(transform.position + transform.forward) - vector).normalized;
-		float num = Vector3.Dot(this.m_motion, normalized);
-		float num2 = -1f;
+		Vector3 screenForward = (Singleton<ContextControl>.Instance.GetMainCamera().WorldToScreenPoint(shipTransform.position + shipTransform.forward) - shipScreenPoint).normalized;
+		float dragAlongShip = Vector3.Dot(this.m_motion, screenForward);
+		float panSign = -1f;
 		if (Singleton<SaveTypeAccess>.Instance.GetSystemData().GetData().GetHorizontalZoomedFlip())
 		{
-			num2 = 1f;
+			panSign = 1f;
 		}
-		float num3 = num2 * this.m_panSpeedNormalised * Singleton<SaveTypeAccess>.Instance.GetSystemData().GetData().GetSensitivityInternalCameraActual() * num * Time.deltaTime;
+		float panDelta = panSign * this.m_panSpeedNormalised * Singleton<SaveTypeAccess>.Instance.GetSystemData().GetData().GetSensitivityInternalCameraActual() * dragAlongShip * Time.deltaTime;
 		// Input strong enough pans directly; weaker input lets the last velocity coast and decay.
-		if (Mathf.Abs(num3) >= this.m_panApplyVelocityThreshold)
+		if (Mathf.Abs(panDelta) >= this.m_panApplyVelocityThreshold)
 		{
-			this.m_currentPan = Mathf.Clamp01(this.m_currentPan + num3);
-			this.m_currentPanVelocity = num3;
+			this.m_currentPan = Mathf.Clamp01(this.m_currentPan + panDelta);
+			this.m_currentPanVelocity = panDelta;
 		}
 		else
 		{
@@ -60,11 +60,11 @@ public class SideDragShipCamera : ShipCamera
 			// Damping is applied per frame without delta time, so the decay depends on frame rate.
 			this.m_currentPanVelocity -= this.m_currentPanVelocity * this.m_panVelocityDamp;
 		}
-		foreach (CinemachineDollyCart cinemachineDollyCart in this.m_dollyCarts)
+		foreach (CinemachineDollyCart dollyCart in this.m_dollyCarts)
 		{
 			// A pan in 0..1 maps to cart positions 0..m_dollyCartMax, for example 0.5 with a max
 			// of 20 gives 10.
-			cinemachineDollyCart.m_Position = Mathf.Clamp01(this.m_currentPan) * this.m_dollyCartMax;
+			dollyCart.m_Position = Mathf.Clamp01(this.m_currentPan) * this.m_dollyCartMax;
 		}
 	}
 }

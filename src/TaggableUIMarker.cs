@@ -165,26 +165,26 @@ public class TaggableUIMarker : MonoBehaviour, UpdateList.ManualUpdateable {
         if (m_objectToTrack != null) {
             Camera mainCamera = Singleton<ContextControl>.Instance.GetMainCamera();
             Transform mainCameraTransform = mainCamera.transform;
-            Vector3 vector = m_objectToTrack.position;
-            dist = (Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().transform.position - vector).magnitude;
+            Vector3 targetPosition = m_objectToTrack.position;
+            dist = (Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().transform.position - targetPosition).magnitude;
             Vector3 position = mainCameraTransform.position;
-            Vector3 vector2 = FastVectors.Subtract(vector, in position);
-            float num = Vector3.Dot(mainCameraTransform.forward, FastVectors.SafeNormalized(vector2));
+            Vector3 toTarget = FastVectors.Subtract(targetPosition, in position);
+            float facingDot = Vector3.Dot(mainCameraTransform.forward, FastVectors.SafeNormalized(toTarget));
             // Behind or level with the camera view. The vertical offset is squashed toward 25% as
             // the object gets straight behind, so rear markers lean toward the sides.
-            if (num <= 0f) {
+            if (facingDot <= 0f) {
                 isBehind = true;
-                // For example a dot of -1 gives num2 = 1 and keeps 25% of y, while a dot of 0
+                // For example a dot of -1 gives behindAmount = 1 and keeps 25% of y, while a dot of 0
                 // keeps all of y.
-                float num2 = Mathf.Sqrt(Mathf.Clamp01(-num));
-                Vector3 vector3 = mainCameraTransform.worldToLocalMatrix.MultiplyVector(vector2);
-                vector3.y *= 0.25f + (1f - num2) * 0.75f;
-                vector = mainCameraTransform.localToWorldMatrix.MultiplyVector(vector3) + position;
+                float behindAmount = Mathf.Sqrt(Mathf.Clamp01(-facingDot));
+                Vector3 localOffset = mainCameraTransform.worldToLocalMatrix.MultiplyVector(toTarget);
+                localOffset.y *= 0.25f + (1f - behindAmount) * 0.75f;
+                targetPosition = mainCameraTransform.localToWorldMatrix.MultiplyVector(localOffset) + position;
             } else {
                 isBehind = false;
             }
-            Vector3 vector4 = mainCamera.WorldToScreenPoint(vector);
-            return Singleton<ContextControl>.Instance.GetMainUICamera().ScreenToWorldPoint(vector4);
+            Vector3 screenPoint = mainCamera.WorldToScreenPoint(targetPosition);
+            return Singleton<ContextControl>.Instance.GetMainUICamera().ScreenToWorldPoint(screenPoint);
         }
         dist = 0f;
         isBehind = true;
@@ -192,30 +192,30 @@ public class TaggableUIMarker : MonoBehaviour, UpdateList.ManualUpdateable {
     }
 
     public void Tick() {
-        bool flag = false;
+        bool onEdge = false;
         Rect screenExtents = Singleton<ContextControl>.Instance.GetMainUICamera().GetComponent<tk2dCamera>().ScreenExtents;
         // Half-extents inset by m_edgeOffset bound the on-screen area; the marker is centred, so
         // these are ± limits.
-        float num = screenExtents.width / 2f - m_edgeOffset;
-        float num2 = screenExtents.height / 2f - m_edgeOffset;
+        float halfWidth = screenExtents.width / 2f - m_edgeOffset;
+        float halfHeight = screenExtents.height / 2f - m_edgeOffset;
         bool isBehind = false;
-        float num3 = 0f;
-        Vector3 position = GetPosition(out isBehind, out num3);
+        float distance = 0f;
+        Vector3 position = GetPosition(out isBehind, out distance);
         if (m_distanceText != null) {
-            if (num3 > 1000f) {
+            if (distance > 1000f) {
                 // Formatters are also created lazily here, in case Tick runs before Start.
                 if (m_distanceDisplayKM == null) {
                     var formatKM = Singleton<LanguageCatalogue>.Instance.GetNamedText("tagmarker_distance_format_km");
                     m_distanceDisplayKM = new ProcessedLanguageDataHelpers.ProcessedLanguageFormattedFloat(1, formatKM);
                 }
-                m_distanceDisplayKM.SetValue(num3 / 1000f);
+                m_distanceDisplayKM.SetValue(distance / 1000f);
                 m_distanceText.SetText(m_distanceDisplayKM.GetProcessed());
             } else {
                 if (m_distanceDisplayM == null) {
                     var formatM = Singleton<LanguageCatalogue>.Instance.GetNamedText("tagmarker_distance_format_m");
                     m_distanceDisplayM = new ProcessedLanguageDataHelpers.ProcessedLanguageFormattedInt("{0:N0}", formatM);
                 }
-                m_distanceDisplayM.SetValue(Mathf.RoundToInt(num3));
+                m_distanceDisplayM.SetValue(Mathf.RoundToInt(distance));
                 m_distanceText.SetText(m_distanceDisplayM.GetProcessed());
             }
         }
@@ -225,18 +225,18 @@ public class TaggableUIMarker : MonoBehaviour, UpdateList.ManualUpdateable {
             position.y = -position.y;
             position.x = -position.x;
         }
-        if (isBehind || position.x > num || position.y > num2 || position.x < -num || position.y < -num2) {
+        if (isBehind || position.x > halfWidth || position.y > halfHeight || position.x < -halfWidth || position.y < -halfHeight) {
             // Scales y into a square space, normalises, then pushes the larger axis to 1, which
-            // puts the point on the rectangle border in the same direction. On a 16:9 screen, num4
+            // puts the point on the rectangle border in the same direction. On a 16:9 screen, aspect
             // is about 1.78.
-            float num4 = num / num2;
-            position.y *= num4;
+            float aspect = halfWidth / halfHeight;
+            position.y *= aspect;
             position = FastVectors.UnsafeNormalized(position);
-            float num5 = Mathf.Max(Mathf.Abs(position.x), Mathf.Abs(position.y));
-            FastVectors.MultiplyModify(ref position, 1f / num5);
-            position.x *= num;
-            position.y *= num2;
-            flag = true;
+            float largestAxis = Mathf.Max(Mathf.Abs(position.x), Mathf.Abs(position.y));
+            FastVectors.MultiplyModify(ref position, 1f / largestAxis);
+            position.x *= halfWidth;
+            position.y *= halfHeight;
+            onEdge = true;
         }
         position.z = 0f;
         transform.position = position;
@@ -245,7 +245,7 @@ public class TaggableUIMarker : MonoBehaviour, UpdateList.ManualUpdateable {
             // Ring values run opposite to progress, going from 1 untagged to 0 fully tagged.
             progressSprites[i].SetValue(1f - m_taggableItem.GetProgress());
         }
-        SetState(flag, m_taggableItem.IsTagComplete());
+        SetState(onEdge, m_taggableItem.IsTagComplete());
         if (m_textSetter != null) {
             ProcessedLanguageData.ProcessedString text = m_taggableItem.GetText();
             // A null text keeps whatever the setter last showed.

@@ -58,48 +58,48 @@ public class UIInteractionFilterStandardControllerAutopress : UIInteractionFilte
 			return;
 		}
 		System.Collections.Generic.List<UISelectable> allSelectable = m_filterMask.GetAllSelectable();
-		System.Collections.Generic.List<UISelectable> list = new System.Collections.Generic.List<UISelectable>();
+		System.Collections.Generic.List<UISelectable> candidates = new System.Collections.Generic.List<UISelectable>();
 		UIInteractionCamera cameraFor = JalreFen.Singleton<UIInteractionStack>.Instance.GetCameraFor(m_hoveredItem);
 		foreach (UISelectable item in allSelectable)
 		{
 			if (JalreFen.Singleton<UIInteractionStack>.Instance.GetCameraFor(item) == cameraFor)
 			{
-				list.Add(item);
+				candidates.Add(item);
 			}
 		}
 		Vector3 posRef = cameraFor.GetCamera().WorldToScreenPoint(m_hoveredItem.transform.position);
-		list.Remove(m_hoveredItem);
-		list.Sort((UISelectable a, UISelectable b) => (int)Mathf.Clamp((cameraFor.GetCamera().WorldToScreenPoint(a.transform.position) - posRef).magnitude - (cameraFor.GetCamera().WorldToScreenPoint(b.transform.position) - posRef).magnitude, -1f, 1f));
-		float num = 0.75f;
-		UISelectable uISelectable = m_hoveredItem;
-		foreach (UISelectable item2 in list)
+		candidates.Remove(m_hoveredItem);
+		candidates.Sort((UISelectable a, UISelectable b) => (int)Mathf.Clamp((cameraFor.GetCamera().WorldToScreenPoint(a.transform.position) - posRef).magnitude - (cameraFor.GetCamera().WorldToScreenPoint(b.transform.position) - posRef).magnitude, -1f, 1f));
+		float threshold = 0.75f;
+		UISelectable bestItem = m_hoveredItem;
+		foreach (UISelectable candidate in candidates)
 		{
 			// Items flagged as excluded are skipped here but stay in the list; they can still be
 			// reached as the default item.
-			if (item2.ExcludeFromDirectionalSearches())
+			if (candidate.ExcludeFromDirectionalSearches())
 			{
 				continue;
 			}
-			Vector2 normalized = ((Vector2)(cameraFor.GetCamera().WorldToScreenPoint(item2.transform.position) - posRef)).normalized;
-			float num2 = Vector2.Dot(normalized, normDir);
-			if (num2 > num)
+			Vector2 toCandidate = ((Vector2)(cameraFor.GetCamera().WorldToScreenPoint(candidate.transform.position) - posRef)).normalized;
+			float dot = Vector2.Dot(toCandidate, normDir);
+			if (dot > threshold)
 			{
-				uISelectable = item2;
-				num = num2 + 0.125f;
-				if (num > 0.95f && num2 <= 0.95f)
+				bestItem = candidate;
+				threshold = dot + 0.125f;
+				if (threshold > 0.95f && dot <= 0.95f)
 				{
-					num = 0.95f;
+					threshold = 0.95f;
 				}
-				if (num2 > 0.95f)
+				if (dot > 0.95f)
 				{
 					break;
 				}
 			}
 		}
-		if (uISelectable != m_hoveredItem)
+		if (bestItem != m_hoveredItem)
 		{
 			m_hoveredItem.HoverOff();
-			m_hoveredItem = uISelectable;
+			m_hoveredItem = bestItem;
 			// The press is a full down and up at once, so the new item fires as soon as it is
 			// chosen.
 			m_hoveredItem.PressDown();
