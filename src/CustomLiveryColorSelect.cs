@@ -33,8 +33,8 @@ public class CustomLiveryColorSelect : MonoBehaviour
 		{
 			if (obj is VagueColor)
 			{
-				VagueColor vagueColor = (VagueColor)obj;
-				return m_r == vagueColor.m_r && m_g == vagueColor.m_g && m_b == vagueColor.m_b;
+				VagueColor other = (VagueColor)obj;
+				return m_r == other.m_r && m_g == other.m_g && m_b == other.m_b;
 			}
 			return false;
 		}
@@ -80,44 +80,44 @@ public class CustomLiveryColorSelect : MonoBehaviour
 	/// </summary>
 	public void InitialiseFromColors(Color[] cIn)
 	{
-		List<ColorPair> list = new List<ColorPair>();
-		Dictionary<VagueColor, ColorPair> dictionary = new Dictionary<VagueColor, ColorPair>();
+		List<ColorPair> pairs = new List<ColorPair>();
+		Dictionary<VagueColor, ColorPair> pairsByColour = new Dictionary<VagueColor, ColorPair>();
 		Color[] defaultColors = m_defaultColors;
 		foreach (Color color in defaultColors)
 		{
 			ColorPair colorPair = new ColorPair();
 			colorPair.m_colour = color;
 			VagueColor key = new VagueColor(color);
-			list.Add(colorPair);
-			dictionary[key] = colorPair;
+			pairs.Add(colorPair);
+			pairsByColour[key] = colorPair;
 		}
-		Color[] array = cIn;
-		foreach (Color color2 in array)
+		Color[] pixels = cIn;
+		foreach (Color pixel in pixels)
 		{
 			// Fully transparent pixels are left out of the counts.
-			if (!(color2.a == 0f))
+			if (!(pixel.a == 0f))
 			{
-				new Color(color2.r, color2.g, color2.b);
-				ColorPair value = null;
-				VagueColor key2 = new VagueColor(color2);
-				dictionary.TryGetValue(key2, out value);
-				if (value == null)
+				new Color(pixel.r, pixel.g, pixel.b);
+				ColorPair pair = null;
+				VagueColor pixelKey = new VagueColor(pixel);
+				pairsByColour.TryGetValue(pixelKey, out pair);
+				if (pair == null)
 				{
-					value = new ColorPair();
+					pair = new ColorPair();
 					// The first pixel seen in each quantised bucket is the colour shown for it.
-					value.m_colour = color2;
-					list.Add(value);
-					dictionary[key2] = value;
+					pair.m_colour = pixel;
+					pairs.Add(pair);
+					pairsByColour[pixelKey] = pair;
 				}
-				value.m_count++;
+				pair.m_count++;
 			}
 		}
-		list.Sort((ColorPair a, ColorPair b) => b.m_count - a.m_count);
+		pairs.Sort((ColorPair a, ColorPair b) => b.m_count - a.m_count);
 		for (int j = 0; j < m_recentColours.Length; j++)
 		{
-			if (j < list.Count)
+			if (j < pairs.Count)
 			{
-				m_recentColours[j].SetData(list[j].m_colour);
+				m_recentColours[j].SetData(pairs[j].m_colour);
 			}
 		}
 	}
@@ -131,16 +131,16 @@ public class CustomLiveryColorSelect : MonoBehaviour
 		if (m_hasChanged)
 		{
 			m_hasChanged = false;
-			bool flag = false;
+			bool alreadySaved = false;
 			CustomLiveryRecentColour[] recentColours = m_recentColours;
-			foreach (CustomLiveryRecentColour customLiveryRecentColour in recentColours)
+			foreach (CustomLiveryRecentColour recentColour in recentColours)
 			{
-				if (customLiveryRecentColour.GetColour() == m_colorPicker.GetColor())
+				if (recentColour.GetColour() == m_colorPicker.GetColor())
 				{
-					flag = true;
+					alreadySaved = true;
 				}
 			}
-			if (!flag)
+			if (!alreadySaved)
 			{
 				for (int j = m_recentColours.Length - 1; j > 0; j--)
 				{
@@ -172,18 +172,18 @@ public class CustomLiveryColorSelect : MonoBehaviour
 		};
 		for (int i = 0; i < m_recentColours.Length; i++)
 		{
-			CustomLiveryRecentColour obj = m_recentColours[i];
+			CustomLiveryRecentColour swatch = m_recentColours[i];
 			// Each swatch starts white and only the first is highlighted.
-			obj.Setup(i, i == 0);
-			obj.OnClickCallback = HandleRecentColor;
+			swatch.Setup(i, i == 0);
+			swatch.OnClickCallback = HandleRecentColor;
 		}
 	}
 
 	private void HandleRecentColor(int index)
 	{
-		CustomLiveryRecentColour customLiveryRecentColour = m_recentColours[index];
-		m_canvasState.SelectColor(customLiveryRecentColour.GetColour());
-		m_colorPicker.FromColor(customLiveryRecentColour.GetColour());
+		CustomLiveryRecentColour selected = m_recentColours[index];
+		m_canvasState.SelectColor(selected.GetColour());
+		m_colorPicker.FromColor(selected.GetColour());
 		for (int i = 0; i < m_recentColours.Length; i++)
 		{
 			m_recentColours[i].SetActive(i == index);

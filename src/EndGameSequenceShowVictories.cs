@@ -59,15 +59,15 @@ public class EndGameSequenceShowVictories : MonoBehaviour
 		List<SaveData.FirstCompletionDetails> allFirstCompletions = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetAllFirstCompletions();
 		// Champion defeats are always shown. Other completions are shown only if their mission
 		// reference is in m_missionEndingsToShow.
-		foreach (SaveData.FirstCompletionDetails item in allFirstCompletions)
+		foreach (SaveData.FirstCompletionDetails completion in allFirstCompletions)
 		{
-			if (item.m_isChampionDefeat)
+			if (completion.m_isChampionDefeat)
 			{
-				m_completionsToShow.Add(item);
+				m_completionsToShow.Add(completion);
 			}
-			else if (m_missionEndingsToShow.Contains(item.m_missionReference))
+			else if (m_missionEndingsToShow.Contains(completion.m_missionReference))
 			{
-				m_completionsToShow.Add(item);
+				m_completionsToShow.Add(completion);
 			}
 		}
 		// Per-instance material copy, so the photo textures assigned below never touch the shared
@@ -128,34 +128,34 @@ public class EndGameSequenceShowVictories : MonoBehaviour
 			m_activeTexture = Singleton<TexturePool>.Instance.GetAssociatedTexture(taskId);
 			m_activeTexture.Use();
 			m_renderer.sharedMaterial.mainTexture = m_activeTexture.GetTexture();
-			int num = 0;
+			int crewIndex = 0;
 			// One panel per crew member, in order, so m_crewDetails needs at least as many panels
 			// as the largest crew.
-			foreach (CrewMemberData item in completion.m_crewUsedToComplete)
+			foreach (CrewMemberData crewMember in completion.m_crewUsedToComplete)
 			{
-				m_crewDetails[num].SetUp(num, item);
-				num++;
+				m_crewDetails[crewIndex].SetUp(crewIndex, crewMember);
+				crewIndex++;
 			}
 			// Each completion takes 0.5 s in, m_timePerCompletion on screen and 0.5 s out. With
 			// the default of 4 s that is 5 s per completion.
 			yield return new WaitForSeconds(0.5f);
 			m_showHierarchy.CustomActivate(true);
 			BattleStationCrewPanel[] crewDetails = m_crewDetails;
-			foreach (BattleStationCrewPanel obj in crewDetails)
+			foreach (BattleStationCrewPanel panel in crewDetails)
 			{
-				obj.gameObject.CustomActivate(true);
+				panel.gameObject.CustomActivate(true);
 			}
 			yield return new WaitForSeconds(m_timePerCompletion);
 			crewDetails = m_crewDetails;
-			foreach (BattleStationCrewPanel obj2 in crewDetails)
+			foreach (BattleStationCrewPanel panel in crewDetails)
 			{
-				obj2.gameObject.CustomActivate(false);
+				panel.gameObject.CustomActivate(false);
 			}
 			m_showHierarchy.CustomActivate(false);
 			yield return new WaitForSeconds(0.5f);
 			m_WinSequenceCameras[camIndex % m_WinSequenceCameras.Length].SetActive(false);
-			int num2 = camIndex;
-			camIndex = num2 + 1;
+			int lastCamIndex = camIndex;
+			camIndex = lastCamIndex + 1;
 			m_WinSequenceCameras[camIndex % m_WinSequenceCameras.Length].SetActive(true);
 		}
 		// With no completions the loop is skipped and the credits open at once.

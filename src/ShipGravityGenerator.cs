@@ -61,18 +61,18 @@ public class ShipGravityGenerator : MonoBehaviour
 	private void Update()
 	{
 		m_t += Time.deltaTime;
-		bool flag = IsGravityOn_SlowCheck();
+		bool hasGravity = IsGravityOn_SlowCheck();
 		// Events fire only on a change between frames, so a listener sees one OnGravityLost per
 		// outage rather than one per frame.
-		if (m_hadGravity && !flag && OnGravityLost != null)
+		if (m_hadGravity && !hasGravity && OnGravityLost != null)
 		{
 			OnGravityLost();
 		}
-		if (!m_hadGravity && flag && OnGravityRestored != null)
+		if (!m_hadGravity && hasGravity && OnGravityRestored != null)
 		{
 			OnGravityRestored();
 		}
-		m_hadGravity = flag;
+		m_hadGravity = hasGravity;
 	}
 
 	public Vector3 GetGravityDriftForce()
@@ -82,10 +82,10 @@ public class ShipGravityGenerator : MonoBehaviour
 		{
 			// Summed sines and cosines of slow, unrelated rates give a wandering direction; each
 			// axis stays within -2..2 before scaling.
-			Vector3 vector = new Vector3(Mathf.Sin(m_t * 0.2f) + Mathf.Cos(m_t * 0.07f), Mathf.Sin(m_t * 0.18f) + Mathf.Cos(m_t * 0.06f), Mathf.Sin(m_t * 0.16f) + Mathf.Cos(m_t * 0.09f));
+			Vector3 driftDirection = new Vector3(Mathf.Sin(m_t * 0.2f) + Mathf.Cos(m_t * 0.07f), Mathf.Sin(m_t * 0.18f) + Mathf.Cos(m_t * 0.06f), Mathf.Sin(m_t * 0.16f) + Mathf.Cos(m_t * 0.09f));
 			// Subtracting ship velocity times m_driftInvMotionStrength makes loose objects lag
 			// behind the ship's motion; the total is scaled by deltaTime as a per-frame step.
-			return (vector * m_driftAmbientStrengthMax + -JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController()
+			return (driftDirection * m_driftAmbientStrengthMax + -JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController()
 				.GetVelocity() * m_driftInvMotionStrength) * Time.deltaTime;
 		}
 		return Vector3.zero;

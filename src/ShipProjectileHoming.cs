@@ -37,13 +37,13 @@ public class ShipProjectileHoming : ShipProjectile
 		m_target = m_targetFinder.GetBestTarget();
 		if ((bool)m_target)
 		{
-			Vector3 vector = m_target.GetPosition() - base.transform.position;
+			Vector3 toTarget = m_target.GetPosition() - base.transform.position;
 			// Targets more than about 84 degrees off the nose (dot 0.1) are dropped, so the
 			// missile never turns back on something it has passed.
-			if (Vector3.Dot(vector.normalized, base.transform.forward) > 0.1f)
+			if (Vector3.Dot(toTarget.normalized, base.transform.forward) > 0.1f)
 			{
-				Quaternion to = Quaternion.LookRotation(vector.normalized);
-				base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, to, m_maxRotateSpeed * Time.deltaTime);
+				Quaternion targetRotation = Quaternion.LookRotation(toTarget.normalized);
+				base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, targetRotation, m_maxRotateSpeed * Time.deltaTime);
 			}
 			else
 			{

@@ -30,11 +30,11 @@ public class TractorBeamTaggableItem : NavigationObject
 		{
 			m_taggableItem.ClearTag();
 		}
-		bool flag = IsInRange();
+		bool inRange = IsInRange();
 		// Taggable is set only on change, keeping it in step with range each Tick.
-		if (m_taggableItem.IsTaggable() != flag)
+		if (m_taggableItem.IsTaggable() != inRange)
 		{
-			m_taggableItem.SetTaggable(flag);
+			m_taggableItem.SetTaggable(inRange);
 		}
 	}
 
