@@ -574,38 +574,38 @@ public class CarryableItem : InteractiveItem, UpdateList.ManualUpdateable
 
     void LateUpdate()
     {
-        Color newColor = m_outsideRimColor;
-        Color newColor2 = m_outsideHighlightColor;
-        Color newColor3 = m_outsideShadowColor;
+        Color rimColor = m_outsideRimColor;
+        Color highlightColor = m_outsideHighlightColor;
+        Color shadowColor = m_outsideShadowColor;
 
         if(GetRoomArea() != null)
         {
-            newColor = GetRoomArea().GetEmissiveLighting();
-            newColor2 = GetRoomArea().GetHighlightLighting();
-            newColor3 = GetRoomArea().GetShadowLighting();
+            rimColor = GetRoomArea().GetEmissiveLighting();
+            highlightColor = GetRoomArea().GetHighlightLighting();
+            shadowColor = GetRoomArea().GetShadowLighting();
         }
 
         // Each colour is pushed to the property block only when it changes, to avoid marking the
         // block dirty every frame.
-        if(newColor.FastEquals(m_previousColorRim) == false)
+        if(rimColor.FastEquals(m_previousColorRim) == false)
         {
-            m_flashManager.GetMaterialPropertyBlock().SetColor("_RimColorPRD", newColor);
+            m_flashManager.GetMaterialPropertyBlock().SetColor("_RimColorPRD", rimColor);
             m_flashManager.SetPropertyBlockChanged();
-            m_previousColorRim = newColor;
+            m_previousColorRim = rimColor;
         }
 
-        if(newColor2.FastEquals(m_previousColorHighlight) == false)
+        if(highlightColor.FastEquals(m_previousColorHighlight) == false)
         {
-            m_flashManager.GetMaterialPropertyBlock().SetColor("_HighlightColorPRD", newColor2);
+            m_flashManager.GetMaterialPropertyBlock().SetColor("_HighlightColorPRD", highlightColor);
             m_flashManager.SetPropertyBlockChanged();
-            m_previousColorHighlight = newColor2;
+            m_previousColorHighlight = highlightColor;
         }
 
-        if(newColor3.FastEquals(m_previousColorShadow) == false)
+        if(shadowColor.FastEquals(m_previousColorShadow) == false)
         {
-            m_flashManager.GetMaterialPropertyBlock().SetColor("_ShadowColorPRD", newColor3);
+            m_flashManager.GetMaterialPropertyBlock().SetColor("_ShadowColorPRD", shadowColor);
             m_flashManager.SetPropertyBlockChanged();
-            m_previousColorShadow = newColor3;
+            m_previousColorShadow = shadowColor;
         }
     }
 

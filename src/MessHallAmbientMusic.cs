@@ -84,9 +84,9 @@ public class MessHallAmbientMusic : MonoBehaviour
     /// Picks a uniformly random event from the array. An empty array would make the index out of
     /// range.
     /// </summary>
-    private void DoFrom(string[] array, List<ActiveCue> cuesOut )
+    private void DoFrom(string[] eventNames, List<ActiveCue> cuesOut )
     {
-        WingroveRoot.Instance.PostEventGO(array[UnityEngine.Random.Range(0, array.Length)], m_audioVoice.GetAudioVoiceTarget(), cuesOut);
+        WingroveRoot.Instance.PostEventGO(eventNames[UnityEngine.Random.Range(0, eventNames.Length)], m_audioVoice.GetAudioVoiceTarget(), cuesOut);
     }
 
     /// <summary>

@@ -27,21 +27,21 @@ public class NPCCruiserGraphics : MonoBehaviour
 		this.m_shipUpgradeData.SetNewLiverySettings(true);
 		// Random.Range with ints excludes the upper bound, so the name key suffix is 0..9.
 		string id = string.Format("npcship_default_name_{0}", UnityEngine.Random.Range(0, 10));
-		string @string = JalreFen.Singleton<LanguageCatalogue>.Instance.GetNamedText(id).GetProcessed().GetString();
-		string text;
+		string baseName = JalreFen.Singleton<LanguageCatalogue>.Instance.GetNamedText(id).GetProcessed().GetString();
+		string numeral;
 		if (!JalreFen.Singleton<LanguageCatalogue>.Instance.GetCurrentLanguageData().m_allowRomanNumerals)
 		{
 			// The number is 1..12; the upper bound is exclusive.
-			int num = UnityEngine.Random.Range(1, 13);
-			text = num.ToString();
+			int number = UnityEngine.Random.Range(1, 13);
+			numeral = number.ToString();
 		}
 		else
 		{
-			text = Roman.To(UnityEngine.Random.Range(1, 13));
+			numeral = Roman.To(UnityEngine.Random.Range(1, 13));
 		}
-		string str = text;
+		string shipNumber = numeral;
 		// SetShipNameNew may append a second number when this full name has been used before.
-		this.m_shipUpgradeData.SetShipNameNew(string.Format("{0} {1}", @string, str));
+		this.m_shipUpgradeData.SetShipNameNew(string.Format("{0} {1}", baseName, shipNumber));
 		this.m_livery.SetFromShipUpgrade(this.m_shipUpgradeData);
 		EffectEngineExhaustController[] engineEffects = this.m_engineEffects;
 		for (int i = 0; i < engineEffects.Length; i++)
