@@ -75,17 +75,17 @@ public class CharacterInstructionEnemyBoarderMixedAttackSearch : CharacterInstru
 
 	private OnBoardSystemTarget GetNearestSystemTarget()
 	{
-		float num = 0f;
+		float nearestDistance = 0f;
 		OnBoardSystemTarget result = null;
-		foreach (OnBoardSystemTarget value in JalreFen.Singleton<OnBoardTargetManager>.Instance.GetPlayerShipSystemTarget())
+		foreach (OnBoardSystemTarget systemTarget in JalreFen.Singleton<OnBoardTargetManager>.Instance.GetPlayerShipSystemTarget())
 		{
-			if (value.IsTargetable())
+			if (systemTarget.IsTargetable())
 			{
-				float num2 = Vector3.Distance(value.transform.position, GetAvatar().transform.position);
-				if (result == null || num2 < num)
+				float distance = Vector3.Distance(systemTarget.transform.position, GetAvatar().transform.position);
+				if (result == null || distance < nearestDistance)
 				{
-					result = value;
-					num = num2;
+					result = systemTarget;
+					nearestDistance = distance;
 				}
 			}
 		}
@@ -105,20 +105,20 @@ public class CharacterInstructionEnemyBoarderMixedAttackSearch : CharacterInstru
 		{
 			ShipRoomArea[] allRooms = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipRoomLookup()
 				.GetAllRooms();
-			List<ShipRoomArea> list = new List<ShipRoomArea>();
-			list.AddRange(allRooms);
+			List<ShipRoomArea> candidateRooms = new List<ShipRoomArea>();
+			candidateRooms.AddRange(allRooms);
 			foreach (ShipRoomArea exploredRoom in m_exploredRooms)
 			{
-				list.Remove(exploredRoom);
+				candidateRooms.Remove(exploredRoom);
 			}
 			// Once every room has been explored the history resets and all rooms become candidates
 			// again, so the random pick never sees an empty list.
-			if (list.Count == 0)
+			if (candidateRooms.Count == 0)
 			{
 				m_exploredRooms.Clear();
-				list.AddRange(allRooms);
+				candidateRooms.AddRange(allRooms);
 			}
-			m_targetRoomArea = list[UnityEngine.Random.Range(0, list.Count)];
+			m_targetRoomArea = candidateRooms[UnityEngine.Random.Range(0, candidateRooms.Count)];
 		}
 		if (!m_exploredRooms.Contains(GetAvatar().GetMovementController().GetRoomArea()))
 		{
@@ -165,8 +165,8 @@ public class CharacterInstructionEnemyBoarderMixedAttackSearch : CharacterInstru
 		case SearchStates.MoveToAnotherRoom:
 			if (m_countdownTime < 0f)
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool attackCrew = false;
+				bool attackSystem = false;
 				OnBoardSystemTarget nearestSystemTarget = GetNearestSystemTarget();
 				if (GetAvatar().GetTargetFinder().GetCurrentTarget() != null)
 				{
@@ -182,39 +182,39 @@ public class CharacterInstructionEnemyBoarderMixedAttackSearch : CharacterInstru
 								// Very dangerous boarders pick crew only one time in four and
 								// otherwise go for the system; plain boarders hit within the last
 								// 5 seconds always fight back against crew.
-								flag = UnityEngine.Random.Range(0, 4) == 0;
+								attackCrew = UnityEngine.Random.Range(0, 4) == 0;
 							}
 							else if (m_dangerousVariant)
 							{
-								flag = UnityEngine.Random.Range(0, 2) == 1;
+								attackCrew = UnityEngine.Random.Range(0, 2) == 1;
 							}
 							else if (m_timeSinceDamageTaken < 5f)
 							{
-								flag = true;
+								attackCrew = true;
 							}
 							else
 							{
-								flag = UnityEngine.Random.Range(0, 2) == 1;
+								attackCrew = UnityEngine.Random.Range(0, 2) == 1;
 							}
-							flag2 = !flag;
+							attackSystem = !attackCrew;
 						}
 						else
 						{
-							flag = true;
+							attackCrew = true;
 						}
 					}
 					else
 					{
-						flag = true;
+						attackCrew = true;
 					}
 				}
 				else
 				{
 					// With no crew target the system branch is taken, which is handed a null
 					// target when no system is targetable.
-					flag2 = true;
+					attackSystem = true;
 				}
-				if (flag)
+				if (attackCrew)
 				{
 					// Random.Range on ints excludes the upper bound: with bump 0 this gives 1 or 2
 					// attacks, with bump 5 gives 6 or 7.
@@ -223,7 +223,7 @@ public class CharacterInstructionEnemyBoarderMixedAttackSearch : CharacterInstru
 					m_currentState = SearchStates.MoveToAnotherRoom;
 					m_countdownTime = UnityEngine.Random.Range(1.5f, 6f);
 				}
-				else if (flag2)
+				else if (attackSystem)
 				{
 					GetAvatar().GetInstructionRunner().QueueSubAction(new CharacterInstructionEnemyBoarderAttackSystem(GetAvatar(), UnityEngine.Random.Range(1 + m_lethalBump, 4 + m_lethalBump), nearestSystemTarget), this);
 					m_targetRoomArea = null;

@@ -149,8 +149,8 @@ public class MedicalBayStation : Station
 			}
 			// Healing this frame is capped by what is left, so the supply never goes negative;
 			// e.g. rate 5 at 0.02 s gives 0.1, or less if only 0.05 remains.
-			float num = Mathf.Min(m_healRate * Time.deltaTime, m_remainingCapacity);
-			m_remainingCapacity -= num;
+			float healAmount = Mathf.Min(m_healRate * Time.deltaTime, m_remainingCapacity);
+			m_remainingCapacity -= healAmount;
 			m_capacitySprite.SetValue(1f - Mathf.Clamp01(m_remainingCapacity / m_capacity));
 			if (m_remainingCapacity <= 0f)
 			{
@@ -159,21 +159,21 @@ public class MedicalBayStation : Station
 			// Maps remaining fraction onto -1..1: full supply gives 1, half gives 0, empty gives
 			// -1.
 			m_balance.SetDifficultyValue(-1f + 2f * (m_remainingCapacity / m_capacity));
-			CharacterHealthState component = occupiedBy.GetComponent<CharacterHealthState>();
-			component.Heal(num);
+			CharacterHealthState healthState = occupiedBy.GetComponent<CharacterHealthState>();
+			healthState.Heal(healAmount);
 			CharacterGraphics characterGraphics = occupiedBy.GetCharacterGraphics();
 			// Charring clears at its own fixed rate, independent of the heal rate and the supply.
 			characterGraphics.SetCharredAmount(Mathf.Clamp01(characterGraphics.GetCharredAmount() - m_antiCharRate * Time.deltaTime));
-			if (component.GetCurrentHealthTotal() / component.GetMaxHealth() >= 1f || m_remainingCapacity <= 0f)
+			if (healthState.GetCurrentHealthTotal() / healthState.GetMaxHealth() >= 1f || m_remainingCapacity <= 0f)
 			{
 				// Read before LeaveStation, which may change it; if the crew member was already
 				// leaving, no return order is issued.
-				bool num2 = occupiedBy.GetInMissionController().IsLeavingStation();
+				bool wasLeaving = occupiedBy.GetInMissionController().IsLeavingStation();
 				occupiedBy.GetInMissionController().LeaveStation(this, false, false);
-				component.GetDamageFlash().StopHealingFlash(immediate: false);
+				healthState.GetDamageFlash().StopHealingFlash(immediate: false);
 				m_flashIsStarted = false;
-				bool flag = false;
-				if ((bool)m_returnToStation && !num2)
+				bool returnOrdered = false;
+				if ((bool)m_returnToStation && !wasLeaving)
 				{
 					InteractiveItem.InteractionOption interactionOption = m_returnToStation.GetInteraction(occupiedBy);
 					if (interactionOption != null && m_returnToStation.GetNumCurrentContracts() == 0)
@@ -181,11 +181,11 @@ public class MedicalBayStation : Station
 						InteractiveItem.InteractionContract contract = m_returnToStation.CreateContract(occupiedBy, interactionOption);
 						occupiedBy.GetInMissionController().GiveInteractionOrder(contract);
 						JalreFen.Singleton<SpeechPrioritiser>.Instance.RequestNewSpeech(StaticSpeechSets.FinishedInMedbayWillReturn, occupiedBy);
-						flag = true;
+						returnOrdered = true;
 					}
 				}
 				// Falls back to the plain finished line when no return order was given.
-				if (!flag)
+				if (!returnOrdered)
 				{
 					JalreFen.Singleton<SpeechPrioritiser>.Instance.RequestNewSpeech(StaticSpeechSets.FinishedInMedbay, occupiedBy);
 				}

@@ -90,15 +90,15 @@ public class PhasmidOutpost : MonoBehaviour
 
 	public int GetNumberShieldGeneratorsAlive()
 	{
-		int num = 0;
+		int aliveCount = 0;
 		foreach (DamageableHierarchy damageableHierarchy in this.m_shieldGenerators)
 		{
 			if (!damageableHierarchy.IsDestroyed())
 			{
-				num++;
+				aliveCount++;
 			}
 		}
-		return num;
+		return aliveCount;
 	}
 
 	/// <summary>
@@ -107,16 +107,16 @@ public class PhasmidOutpost : MonoBehaviour
 	/// </summary>
 	private void OnShieldGeneratorDestroyed()
 	{
-		bool flag = false;
+		bool anyAlive = false;
 		foreach (DamageableHierarchy damageableHierarchy in this.m_shieldGenerators)
 		{
 			if (!damageableHierarchy.IsDestroyed())
 			{
-				flag = true;
+				anyAlive = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!anyAlive)
 		{
 			// Zero recharge and no power stop the shields coming back before they are marked
 			// destroyed.
@@ -135,10 +135,10 @@ public class PhasmidOutpost : MonoBehaviour
 		WingroveRoot.Instance.PostEvent("STING_MOTHERSHIP_DEFEAT");
 		foreach (TargetIdentifier targetIdentifier in Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.EnemyTeam))
 		{
-			NonPlayerShipStandardAIPlaylist component = targetIdentifier.GetComponent<NonPlayerShipStandardAIPlaylist>();
-			if (component != null && component.CanFlee())
+			NonPlayerShipStandardAIPlaylist aiPlaylist = targetIdentifier.GetComponent<NonPlayerShipStandardAIPlaylist>();
+			if (aiPlaylist != null && aiPlaylist.CanFlee())
 			{
-				component.Flee();
+				aiPlaylist.Flee();
 			}
 		}
 		// The explosion coroutine is started before OnDestroyed listeners run, so the sequence

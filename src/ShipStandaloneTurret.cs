@@ -124,30 +124,30 @@ public class ShipStandaloneTurret : MonoBehaviour, UpdateList.ManualUpdateable
 		float angleX = m_angleX;
 		float angleY = m_angleY;
 		// Angle errors are wrapped into -180 to 180 so the turret turns the short way.
-		float num = aimYTarget - m_angleY;
-		if (num > 180f)
+		float yError = aimYTarget - m_angleY;
+		if (yError > 180f)
 		{
-			num -= 360f;
+			yError -= 360f;
 		}
-		else if (num < -180f)
+		else if (yError < -180f)
 		{
-			num += 360f;
+			yError += 360f;
 		}
 		// Acceleration grows with the error, full at 90 degrees, and speed is clamped to
 		// m_aimSpeedDegrees.
-		m_yRotateVelocity += deltaTime * m_aimAcceleration * (num / 90f);
+		m_yRotateVelocity += deltaTime * m_aimAcceleration * (yError / 90f);
 		m_yRotateVelocity = Mathf.Clamp(m_yRotateVelocity, 0f - m_aimSpeedDegrees, m_aimSpeedDegrees);
 		m_angleY += m_yRotateVelocity * deltaTime;
-		float num2 = aimXTarget - m_angleX;
-		if (num2 > 180f)
+		float xError = aimXTarget - m_angleX;
+		if (xError > 180f)
 		{
-			num2 -= 360f;
+			xError -= 360f;
 		}
-		else if (num2 < -180f)
+		else if (xError < -180f)
 		{
-			num2 += 360f;
+			xError += 360f;
 		}
-		m_xRotateVelocity += deltaTime * m_aimAcceleration * (num2 / 90f);
+		m_xRotateVelocity += deltaTime * m_aimAcceleration * (xError / 90f);
 		m_xRotateVelocity = Mathf.Clamp(m_xRotateVelocity, 0f - m_aimSpeedDegrees, m_aimSpeedDegrees);
 		m_angleX += m_xRotateVelocity * deltaTime;
 		m_xRotateVelocity -= deltaTime * m_xRotateVelocity * m_damping;
@@ -168,29 +168,29 @@ public class ShipStandaloneTurret : MonoBehaviour, UpdateList.ManualUpdateable
 		{
 			m_angleX += 360f;
 		}
-		float num3 = 5f;
-		float num4 = aimXTarget - m_angleX;
-		float num5 = aimYTarget - m_angleY;
-		if (num4 > 180f)
+		float easeRate = 5f;
+		float remainingXError = aimXTarget - m_angleX;
+		float remainingYError = aimYTarget - m_angleY;
+		if (remainingXError > 180f)
 		{
-			num4 -= 360f;
+			remainingXError -= 360f;
 		}
-		else if (num4 < -180f)
+		else if (remainingXError < -180f)
 		{
-			num4 += 360f;
+			remainingXError += 360f;
 		}
-		if (num5 > 180f)
+		if (remainingYError > 180f)
 		{
-			num5 -= 360f;
+			remainingYError -= 360f;
 		}
-		else if (num5 < -180f)
+		else if (remainingYError < -180f)
 		{
-			num5 += 360f;
+			remainingYError += 360f;
 		}
 		// A direct ease of 5 per second toward the target is added on top of the velocity, so
 		// small errors settle.
-		m_angleX += num4 * Mathf.Clamp01(num3 * deltaTime);
-		m_angleY += num5 * Mathf.Clamp01(num3 * deltaTime);
+		m_angleX += remainingXError * Mathf.Clamp01(easeRate * deltaTime);
+		m_angleY += remainingYError * Mathf.Clamp01(easeRate * deltaTime);
 		m_angleX = Mathf.Clamp(m_angleX, m_minRotationX, m_maxRotationX);
 		m_angleY = Mathf.Clamp(m_angleY, m_minRotationY, m_maxRotationY);
 		// m_angleY is pitch and drives the X node; m_angleX is yaw and drives the Y node.
@@ -216,7 +216,7 @@ public class ShipStandaloneTurret : MonoBehaviour, UpdateList.ManualUpdateable
 
 	public void Tick()
 	{
-		bool flag = false;
+		bool shouldFire = false;
 		// Disabled, or while the enable animation runs, the turret returns to rest and does not
 		// fire.
 		if (!m_enabled || m_animationCountdown > 0f)
@@ -250,46 +250,46 @@ public class ShipStandaloneTurret : MonoBehaviour, UpdateList.ManualUpdateable
 					// The random point inside the target is kept for 10 seconds.
 					m_timeToNewRandomOffset = 10f;
 				}
-				Vector3 v = bestTarget.transform.TransformDirection(m_randomOffset);
-				Vector3 position2 = position;
-				Vector3 add = FastVectors.Add(bestTarget.GetPosition(), in v);
+				Vector3 worldRandomOffset = bestTarget.transform.TransformDirection(m_randomOffset);
+				Vector3 origin = position;
+				Vector3 targetPoint = FastVectors.Add(bestTarget.GetPosition(), in worldRandomOffset);
 				Vector3 velocity = bestTarget.GetVelocity();
-				Vector3 subtract = m_thisIdentifier.GetVelocity();
+				Vector3 ownVelocity = m_thisIdentifier.GetVelocity();
 				// The lead uses relative velocity and only the first weapon's projectile speed.
-				Vector3 b = JalreFen.AimingUtils.GetAimAheadTarget(position2, add, velocity - subtract, m_shipTurrets[0].GetWeaponVelocity(), m_shipTurrets[0].GetAimAheadFrame());
-				float num = 1f;
+				Vector3 aimPoint = JalreFen.AimingUtils.GetAimAheadTarget(origin, targetPoint, velocity - ownVelocity, m_shipTurrets[0].GetWeaponVelocity(), m_shipTurrets[0].GetAimAheadFrame());
+				float accuracy = 1f;
 				if (m_useEnemyInaccuracyScaling)
 				{
-					num = JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
+					accuracy = JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_enemyAccuracy.GetKickResult();
 				}
 				if ((bool)m_evasivenessHelper)
 				{
-					b += m_evasivenessHelper.GetPhaseOffset(bestTarget, num);
+					aimPoint += m_evasivenessHelper.GetPhaseOffset(bestTarget, accuracy);
 				}
-				Vector3 vector = FastVectors.Subtract(b, in position);
-				Vector3 v2 = vector;
-				Vector3 vector2 = base.transform.worldToLocalMatrix.MultiplyVector(v2);
-				float x = 0f - vector2.y;
-				vector2 = new Vector3(vector2.x, 0f, vector2.z);
+				Vector3 toAimPoint = FastVectors.Subtract(aimPoint, in position);
+				Vector3 aimDirection = toAimPoint;
+				Vector3 localDirection = base.transform.worldToLocalMatrix.MultiplyVector(aimDirection);
+				float x = 0f - localDirection.y;
+				localDirection = new Vector3(localDirection.x, 0f, localDirection.z);
 				// 57.29578 converts radians to degrees; the pitch sign is flipped for the node.
-				float num2 = Mathf.Atan2(x, vector2.magnitude) * 57.29578f;
-				float num3 = Mathf.Atan2(vector2.x, vector2.z) * 57.29578f;
-				if (!float.IsNaN(num3) && !float.IsNaN(num2))
+				float pitch = Mathf.Atan2(x, localDirection.magnitude) * Mathf.Rad2Deg;
+				float yaw = Mathf.Atan2(localDirection.x, localDirection.z) * Mathf.Rad2Deg;
+				if (!float.IsNaN(yaw) && !float.IsNaN(pitch))
 				{
-					UpdateAim(num3, num2);
+					UpdateAim(yaw, pitch);
 				}
 				// Firing needs the target under 1000 units and within about 26 degrees of the
 				// barrel (dot 0.9).
-				if (vector.magnitude < 1000f && Vector3.Dot(vector.normalized, m_currentAimingDirectionNode.forward) > 0.9f)
+				if (toAimPoint.magnitude < 1000f && Vector3.Dot(toAimPoint.normalized, m_currentAimingDirectionNode.forward) > 0.9f)
 				{
-					flag = true;
+					shouldFire = true;
 				}
 			}
 		}
 		ShipTurretWeapon[] shipTurrets = m_shipTurrets;
 		foreach (ShipTurretWeapon shipTurretWeapon in shipTurrets)
 		{
-			shipTurretWeapon.SetIsFiring(flag);
+			shipTurretWeapon.SetIsFiring(shouldFire);
 		}
 	}
 }
