@@ -48,14 +48,14 @@ public class CharacterInstructionWalkToLocationOptionalWarp : CharacterInstructi
 	{
 		// Returns true when a point is inside the camera's field of view plus a 10 degree margin
 		// and no PlayerTeamDamageReceiver collider blocks the ray to it.
-		Vector3 vector = pos - this.m_mainCamera.transform.position;
-		Vector3 normalized = vector.normalized;
+		Vector3 toPoint = pos - this.m_mainCamera.transform.position;
+		Vector3 direction = toPoint.normalized;
 		// The test compares the dot product against the cosine of the angle. For example, FOV 60
 		// gives cos(70°) ≈ 0.34.
-		if (Vector3.Dot(normalized, this.m_mainCamera.transform.forward) > Mathf.Cos(0.017453292f * (this.m_mainCamera.fieldOfView + 10f)))
+		if (Vector3.Dot(direction, this.m_mainCamera.transform.forward) > Mathf.Cos(Mathf.Deg2Rad * (this.m_mainCamera.fieldOfView + 10f)))
 		{
-			Debug.DrawLine(this.m_mainCamera.transform.position, this.m_mainCamera.transform.position + vector, Color.red);
-			if (Physics.Raycast(this.m_mainCamera.transform.position, normalized, vector.magnitude, 1 << LayerMask.NameToLayer("PlayerTeamDamageReceiver")))
+			Debug.DrawLine(this.m_mainCamera.transform.position, this.m_mainCamera.transform.position + toPoint, Color.red);
+			if (Physics.Raycast(this.m_mainCamera.transform.position, direction, toPoint.magnitude, 1 << LayerMask.NameToLayer("PlayerTeamDamageReceiver")))
 			{
 				return false;
 			}
@@ -75,11 +75,11 @@ public class CharacterInstructionWalkToLocationOptionalWarp : CharacterInstructi
 		}
 		if (!this.m_hasWarped)
 		{
-			bool flag = this.CheckIsVisible(base.GetAvatar().transform.position);
-			bool flag2 = this.CheckIsVisible(this.m_warpPosition.position);
+			bool avatarVisible = this.CheckIsVisible(base.GetAvatar().transform.position);
+			bool warpPointVisible = this.CheckIsVisible(this.m_warpPosition.position);
 			// Both ends must be hidden from the camera, so the player never sees the avatar vanish
 			// or appear.
-			if (!flag && !flag2)
+			if (!avatarVisible && !warpPointVisible)
 			{
 				base.GetAvatar().GetMovementController().WarpToPosition(this.m_warpPosition.position, this.m_warpPosition.rotation);
 				base.GetAvatar().GetAnimation().BattlestationWarp();

@@ -96,29 +96,29 @@ public class NonPlayerShipInstructionAlignToPlayerFriendlyShip : NonPlayerShipIn
 		{
 			return InstructionBaseRunResult.IsFinished;
 		}
-		NavigationObject systems = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetNavigationSystem()
+		NavigationObject taggedNavigationObject = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetNavigationSystem()
 			.GetCurrentlyTaggedNavigationOption();
 		// While the player's tagged navigation object is being orbited, this ship orbits it too
 		// instead of holding its slot.
-		if (systems != null && systems.IsBeingOrbited())
+		if (taggedNavigationObject != null && taggedNavigationObject.IsBeingOrbited())
 		{
-			m_ship.GetMovementBehaviour().DoOrbit(systems.transform.position, Vector3.zero, 200f, 350f, 1f);
+			m_ship.GetMovementBehaviour().DoOrbit(taggedNavigationObject.transform.position, Vector3.zero, 200f, 350f, 1f);
 		}
 		else
 		{
 			TargetIdentifier playerShip = JalreFen.Singleton<TargetManager>.Instance.GetPlayerShip();
-			Vector3 vector2 = m_currentBooking.m_offset;
+			Vector3 slotOffset = m_currentBooking.m_offset;
 			if (m_overrideDistance)
 			{
-				vector2 = vector2.normalized * m_distance;
+				slotOffset = slotOffset.normalized * m_distance;
 			}
-			Vector3 position = playerShip.GetPosition();
-			Vector3 position2 = position + playerShip.transform.localToWorldMatrix.MultiplyVector(vector2);
-			m_ship.GetMovementBehaviour().DoAlign(position2, playerShip.GetVelocity(), 15f, 0f, m_getNearDistance, playerShip.transform.forward, playerShip, pushToPlayerAtTheEnd: false, 1f + m_timeClose);
-			Vector3 vector3 = position2 - base.transform.position;
+			Vector3 playerPosition = playerShip.GetPosition();
+			Vector3 alignPoint = playerPosition + playerShip.transform.localToWorldMatrix.MultiplyVector(slotOffset);
+			m_ship.GetMovementBehaviour().DoAlign(alignPoint, playerShip.GetVelocity(), 15f, 0f, m_getNearDistance, playerShip.transform.forward, playerShip, pushToPlayerAtTheEnd: false, 1f + m_timeClose);
+			Vector3 toAlignPoint = alignPoint - base.transform.position;
 			// Coming back within 5 units clears the lost timer, so only 10 continuous seconds away
 			// ends the instruction.
-			if (vector3.magnitude < 5f)
+			if (toAlignPoint.magnitude < 5f)
 			{
 				m_hadAlign = true;
 				m_timeClose += Time.deltaTime;

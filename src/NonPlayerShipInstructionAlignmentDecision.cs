@@ -43,17 +43,17 @@ public class NonPlayerShipInstructionAlignmentDecision : NonPlayerShipInstructio
 	/// </summary>
 	public override InstructionBaseRunResult Run()
 	{
-		bool flag = false;
+		bool isWingLead = false;
 		// A wing's lead member never takes an alignment slot, so it always gets the no-align
 		// instruction.
 		if (m_wingMember != null && m_wingMember.GetFighterWing().GetLeadMember() == m_wingMember)
 		{
-			flag = true;
+			isWingLead = true;
 		}
 		TargetIdentifier playerShip = JalreFen.Singleton<TargetManager>.Instance.GetPlayerShip();
 		// Alignment also needs the player to be visible; a stealthed player sends every ship to
 		// the fallback.
-		if (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetAlignmentBooking().IsAlignmentAvailable(m_slotsToLookFor, m_useAlignmentLimit) && !playerShip.IsStealthed() && !flag)
+		if (JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetAlignmentBooking().IsAlignmentAvailable(m_slotsToLookFor, m_useAlignmentLimit) && !playerShip.IsStealthed() && !isWingLead)
 		{
 			m_instructionRunner.QueueAction(m_instructionIfCanAlign, true);
 		}

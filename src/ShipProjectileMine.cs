@@ -48,8 +48,8 @@ public class ShipProjectileMine : ShipProjectile
 		m_target = null;
 		m_hasHit = false;
 		// Random yaw and pitch, each within plus or minus m_initialRandomAngle, spread a volley.
-		Quaternion rhs = Quaternion.AngleAxis(Random.Range(0f - m_initialRandomAngle, m_initialRandomAngle), Vector3.up) * Quaternion.AngleAxis(Random.Range(0f - m_initialRandomAngle, m_initialRandomAngle), Vector3.right);
-		m_transform.rotation = rhs * m_transform.rotation;
+		Quaternion randomSpread = Quaternion.AngleAxis(Random.Range(0f - m_initialRandomAngle, m_initialRandomAngle), Vector3.up) * Quaternion.AngleAxis(Random.Range(0f - m_initialRandomAngle, m_initialRandomAngle), Vector3.right);
+		m_transform.rotation = randomSpread * m_transform.rotation;
 		m_velocity = m_transform.forward * m_weaponDefinition.GetMovementSpeed();
 		m_disabledByEmp = false;
 		m_trailRenderer.emitting = true;
@@ -80,16 +80,16 @@ public class ShipProjectileMine : ShipProjectile
 		// m_hasHit is cleared before the check below, so only the else branch runs and the push
 		// adds to the current velocity.
 		m_hasHit = false;
-		Vector3 normalized = (m_transform.position - empSource).normalized;
+		Vector3 pushDirection = (m_transform.position - empSource).normalized;
 		if (m_hasHit)
 		{
-			m_velocity = velocity * 0.25f + normalized * m_weaponDefinition.GetMovementSpeed();
+			m_velocity = velocity * 0.25f + pushDirection * m_weaponDefinition.GetMovementSpeed();
 		}
 		else
 		{
-			m_velocity += normalized * m_weaponDefinition.GetMovementSpeed();
+			m_velocity += pushDirection * m_weaponDefinition.GetMovementSpeed();
 		}
-		m_transform.rotation = Quaternion.LookRotation(normalized);
+		m_transform.rotation = Quaternion.LookRotation(pushDirection);
 		m_trailRenderer.emitting = true;
 		// An EMP leaves at most one second of life, unless less remains already.
 		m_currentTime = Mathf.Max(m_maxLifetime - 1f, m_currentTime);
@@ -106,13 +106,13 @@ public class ShipProjectileMine : ShipProjectile
 			m_target = m_targetFinder.GetBestTarget();
 			if ((bool)m_target)
 			{
-				Vector3 vector = m_target.GetPosition() - m_transform.position;
-				if (vector.magnitude < 200f)
+				Vector3 toTarget = m_target.GetPosition() - m_transform.position;
+				if (toTarget.magnitude < 200f)
 				{
 					// Pull grows linearly as the target nears, from 0 at 200 units to full at
 					// contact: at 50 units it is 0.75.
-					float d = 1f - vector.magnitude / 200f;
-					m_velocity += vector.normalized * d * Time.deltaTime * m_magnetAcceleration;
+					float pullStrength = 1f - toTarget.magnitude / 200f;
+					m_velocity += toTarget.normalized * pullStrength * Time.deltaTime * m_magnetAcceleration;
 				}
 				else
 				{
@@ -181,7 +181,7 @@ public class ShipProjectileMine : ShipProjectile
 				{
 					base.transform.parent = damageColliderFromRayStickOnly.transform;
 				}
-				Vector3 position = hitCollider.ClosestPointOnBounds(base.transform.position - m_movementDir);
+				Vector3 closestPoint = hitCollider.ClosestPointOnBounds(base.transform.position - m_movementDir);
 				// A zero hit position is read as no contact point, and the closest bounds point
 				// behind the mine is used.
 				if (hitPosition != Vector3.zero)
@@ -190,19 +190,19 @@ public class ShipProjectileMine : ShipProjectile
 				}
 				else
 				{
-					base.transform.position = position;
+					base.transform.position = closestPoint;
 				}
 				m_trailRenderer.emitting = false;
 				WingroveRoot.Instance.PostEventGO("SHIPTOSHIP_WEAPON_MINE_HIT", m_audioVoice.GetAudioVoiceTarget());
 				Rigidbody attachedRigidbody = hitCollider.attachedRigidbody;
 				if ((bool)attachedRigidbody)
 				{
-					GenericShipMotionController component = attachedRigidbody.GetComponent<GenericShipMotionController>();
-					if ((bool)component)
+					GenericShipMotionController motionController = attachedRigidbody.GetComponent<GenericShipMotionController>();
+					if ((bool)motionController)
 					{
 						// The target ship takes a kick from the mine's velocity at the contact
 						// point.
-						component.Kick(m_velocity, base.transform.position);
+						motionController.Kick(m_velocity, base.transform.position);
 					}
 				}
 			}
