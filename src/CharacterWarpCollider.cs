@@ -9,12 +9,12 @@ public class CharacterWarpCollider : MonoBehaviour
 	{
 		// Only objects carrying a CharacterTrigger are warped; any other collider that enters is
 		// ignored.
-		CharacterTrigger component = other.GetComponent<CharacterTrigger>();
-		if (component != null)
+		CharacterTrigger characterTrigger = other.GetComponent<CharacterTrigger>();
+		if (characterTrigger != null)
 		{
 			// Both position and rotation are taken from the target transform at the moment of
 			// entry.
-			component.GetCharacterAvatar().GetMovementController()
+			characterTrigger.GetCharacterAvatar().GetMovementController()
 				.WarpToPosition(m_warpToPosition.position, m_warpToPosition.rotation);
 		}
 	}

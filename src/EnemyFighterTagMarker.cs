@@ -68,10 +68,10 @@ public class EnemyFighterTagMarker : MonoBehaviour, UpdateList.ManualUpdateable 
         // Read before the alpha moves, so renderers follow last frame's alpha and switch off one
         // tick after it reaches zero.
         bool enabled = m_currentAlpha > 0f;
-        float num = m_alphaTarget - m_currentAlpha;
+        float alphaGap = m_alphaTarget - m_currentAlpha;
         // Eases a tenth of the gap per 0.01 s, capped at the full gap; at 60 fps about 17% of the
         // gap closes per frame.
-        m_currentAlpha += num * Mathf.Clamp01(Time.deltaTime * 10f);
+        m_currentAlpha += alphaGap * Mathf.Clamp01(Time.deltaTime * 10f);
         if (m_alphaTarget > 0f) {
             // The target itself falls 0.25 per second, so a pulse to 1 fades out over about four
             // seconds.
@@ -86,8 +86,8 @@ public class EnemyFighterTagMarker : MonoBehaviour, UpdateList.ManualUpdateable 
         // Sprite colours are rewritten only when alpha changed; m_lastAlpha starts at -1 so the
         // first tick always writes.
         if (m_currentAlpha != m_lastAlpha) {
-            foreach (tk2dBaseSprite tk2dBaseSprite in m_scannerSprites) {
-                tk2dBaseSprite.color = new Color(m_pulseColor.r, m_pulseColor.g, m_pulseColor.b, m_currentAlpha);
+            foreach (tk2dBaseSprite sprite in m_scannerSprites) {
+                sprite.color = new Color(m_pulseColor.r, m_pulseColor.g, m_pulseColor.b, m_currentAlpha);
             }
             m_lastAlpha = m_currentAlpha;
         }

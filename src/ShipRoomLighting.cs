@@ -86,9 +86,9 @@ public class ShipRoomLighting : MonoBehaviour
 		// through the flash manager's own property block; writing ours would overwrite theirs.
 		foreach (FlashManager flashManager in this.m_flashableObjects)
 		{
-			foreach (MeshRenderer item in flashManager.GetRenderers())
+			foreach (MeshRenderer flashRenderer in flashManager.GetRenderers())
 			{
-				this.m_meshesWithoutFlashableObjects.Remove(item);
+				this.m_meshesWithoutFlashableObjects.Remove(flashRenderer);
 			}
 		}
 		for (;;)
@@ -98,44 +98,44 @@ public class ShipRoomLighting : MonoBehaviour
 			// its colours here outside a fade.
 			if (this.m_currentLighting != null && this.m_transitions.Count == 0 && this.m_currentLighting.pulseRate > 0f)
 			{
-				Color color = this.m_currentLighting.emissive.Evaluate(t);
-				Color color2 = this.m_currentLighting.highlights.Evaluate(t);
-				Color color3 = this.m_currentLighting.shadow.Evaluate(t);
+				Color emissiveColor = this.m_currentLighting.emissive.Evaluate(t);
+				Color highlightColor = this.m_currentLighting.highlights.Evaluate(t);
+				Color shadowColor = this.m_currentLighting.shadow.Evaluate(t);
 				// Property blocks are only written when a colour actually changed, so a steady
 				// configuration costs nothing per frame.
-				if (!this.m_currentEmissionColor.FastEquals(color) || !this.m_currentHighlightColor.FastEquals(color2) || !this.m_currentShadowColor.FastEquals(color3))
+				if (!this.m_currentEmissionColor.FastEquals(emissiveColor) || !this.m_currentHighlightColor.FastEquals(highlightColor) || !this.m_currentShadowColor.FastEquals(shadowColor))
 				{
-					if (!this.m_currentEmissionColor.FastEquals(color))
+					if (!this.m_currentEmissionColor.FastEquals(emissiveColor))
 					{
-						this.m_materialPropertyBlock.SetColor("_EmissionColorPRD", color);
-						foreach (FlashManager flashManager2 in this.m_flashableObjects)
+						this.m_materialPropertyBlock.SetColor("_EmissionColorPRD", emissiveColor);
+						foreach (FlashManager flashManager in this.m_flashableObjects)
 						{
-							flashManager2.GetMaterialPropertyBlock().SetColor("_EmissionColorPRD", color);
-							flashManager2.SetPropertyBlockChanged();
+							flashManager.GetMaterialPropertyBlock().SetColor("_EmissionColorPRD", emissiveColor);
+							flashManager.SetPropertyBlockChanged();
 						}
 					}
-					if (!this.m_currentHighlightColor.FastEquals(color2))
+					if (!this.m_currentHighlightColor.FastEquals(highlightColor))
 					{
-						this.m_materialPropertyBlock.SetColor("_HighlightColorPRD", color2);
-						foreach (FlashManager flashManager3 in this.m_flashableObjects)
+						this.m_materialPropertyBlock.SetColor("_HighlightColorPRD", highlightColor);
+						foreach (FlashManager flashManager in this.m_flashableObjects)
 						{
-							flashManager3.GetMaterialPropertyBlock().SetColor("_HighlightColorPRD", color2);
-							flashManager3.SetPropertyBlockChanged();
+							flashManager.GetMaterialPropertyBlock().SetColor("_HighlightColorPRD", highlightColor);
+							flashManager.SetPropertyBlockChanged();
 						}
 					}
-					if (!this.m_currentShadowColor.FastEquals(color3))
+					if (!this.m_currentShadowColor.FastEquals(shadowColor))
 					{
-						this.m_materialPropertyBlock.SetColor("_ShadowColorPRD", color3);
-						foreach (FlashManager flashManager4 in this.m_flashableObjects)
+						this.m_materialPropertyBlock.SetColor("_ShadowColorPRD", shadowColor);
+						foreach (FlashManager flashManager in this.m_flashableObjects)
 						{
-							flashManager4.GetMaterialPropertyBlock().SetColor("_ShadowColorPRD", color3);
-							flashManager4.SetPropertyBlockChanged();
+							flashManager.GetMaterialPropertyBlock().SetColor("_ShadowColorPRD", shadowColor);
+							flashManager.SetPropertyBlockChanged();
 						}
 					}
 					this.UpdatePropertyBlock();
-					this.m_currentEmissionColor = color;
-					this.m_currentShadowColor = color3;
-					this.m_currentHighlightColor = color2;
+					this.m_currentEmissionColor = emissiveColor;
+					this.m_currentShadowColor = shadowColor;
+					this.m_currentHighlightColor = highlightColor;
 				}
 				// The rim colour is only stored for GetCurrentCharacterRimColor and is never
 				// written to a property block.
@@ -164,33 +164,33 @@ public class ShipRoomLighting : MonoBehaviour
 					// the whole fade, and m_t does not advance until it ends.
 					for (float i = 0f; i < ShipRoomLighting.s_transitionRate; i += Time.deltaTime)
 					{
-						Color color4 = this.m_currentLighting.emissive.Evaluate(t);
-						Color color5 = this.m_currentLighting.highlights.Evaluate(t);
-						Color color6 = this.m_currentLighting.shadow.Evaluate(t);
-						Color color7 = this.m_currentLighting.characterRim.Evaluate(t);
+						Color targetEmissive = this.m_currentLighting.emissive.Evaluate(t);
+						Color targetHighlight = this.m_currentLighting.highlights.Evaluate(t);
+						Color targetShadow = this.m_currentLighting.shadow.Evaluate(t);
+						Color targetCharacterRim = this.m_currentLighting.characterRim.Evaluate(t);
 						// The lerp factor i / s_transitionRate runs from 0 up to just under 1, so
 						// the final exact target colour comes from the pulse branch on a later
 						// frame.
-						Color value = Color.Lerp(prevColEmissive, color4, i / ShipRoomLighting.s_transitionRate);
-						Color value2 = Color.Lerp(prevColHighlight, color5, i / ShipRoomLighting.s_transitionRate);
-						Color value3 = Color.Lerp(prevColShadow, color6, i / ShipRoomLighting.s_transitionRate);
-						Color value4 = Color.Lerp(prevColCharacterRim, color7, i / ShipRoomLighting.s_transitionRate);
-						this.m_materialPropertyBlock.SetColor("_EmissionColorPRD", value);
-						this.m_materialPropertyBlock.SetColor("_HighlightColorPRD", value2);
-						this.m_materialPropertyBlock.SetColor("_ShadowColorPRD", value3);
-						foreach (FlashManager flashManager5 in this.m_flashableObjects)
+						Color fadedEmissive = Color.Lerp(prevColEmissive, targetEmissive, i / ShipRoomLighting.s_transitionRate);
+						Color fadedHighlight = Color.Lerp(prevColHighlight, targetHighlight, i / ShipRoomLighting.s_transitionRate);
+						Color fadedShadow = Color.Lerp(prevColShadow, targetShadow, i / ShipRoomLighting.s_transitionRate);
+						Color fadedCharacterRim = Color.Lerp(prevColCharacterRim, targetCharacterRim, i / ShipRoomLighting.s_transitionRate);
+						this.m_materialPropertyBlock.SetColor("_EmissionColorPRD", fadedEmissive);
+						this.m_materialPropertyBlock.SetColor("_HighlightColorPRD", fadedHighlight);
+						this.m_materialPropertyBlock.SetColor("_ShadowColorPRD", fadedShadow);
+						foreach (FlashManager flashManager in this.m_flashableObjects)
 						{
-							flashManager5.GetMaterialPropertyBlock().SetColor("_EmissionColorPRD", value);
-							flashManager5.GetMaterialPropertyBlock().SetColor("_HighlightColorPRD", value2);
-							flashManager5.GetMaterialPropertyBlock().SetColor("_ShadowColorPRD", value3);
-							flashManager5.SetPropertyBlockChanged();
+							flashManager.GetMaterialPropertyBlock().SetColor("_EmissionColorPRD", fadedEmissive);
+							flashManager.GetMaterialPropertyBlock().SetColor("_HighlightColorPRD", fadedHighlight);
+							flashManager.GetMaterialPropertyBlock().SetColor("_ShadowColorPRD", fadedShadow);
+							flashManager.SetPropertyBlockChanged();
 						}
 						this.UpdatePropertyBlock();
-						this.m_currentEmissionColor = color4;
-						this.m_currentHighlightColor = value2;
-						this.m_currentShadowColor = value3;
-						this.m_currentEmissionColor = value;
-						this.m_currentCharacterRimColor = value4;
+						this.m_currentEmissionColor = targetEmissive;
+						this.m_currentHighlightColor = fadedHighlight;
+						this.m_currentShadowColor = fadedShadow;
+						this.m_currentEmissionColor = fadedEmissive;
+						this.m_currentCharacterRimColor = fadedCharacterRim;
 						yield return null;
 					}
 				}
