@@ -271,7 +271,7 @@ public class ShipStandaloneTurret : MonoBehaviour, UpdateList.ManualUpdateable
 				Vector3 localDirection = base.transform.worldToLocalMatrix.MultiplyVector(aimDirection);
 				float x = 0f - localDirection.y;
 				localDirection = new Vector3(localDirection.x, 0f, localDirection.z);
-				// 57.29578 converts radians to degrees; the pitch sign is flipped for the node.
+				// The pitch sign is flipped for the node.
 				float pitch = Mathf.Atan2(x, localDirection.magnitude) * Mathf.Rad2Deg;
 				float yaw = Mathf.Atan2(localDirection.x, localDirection.z) * Mathf.Rad2Deg;
 				if (!float.IsNaN(yaw) && !float.IsNaN(pitch))
