@@ -30,57 +30,57 @@ public class CrewSpawner : MonoBehaviour
   public void Spawn(PlayerShipSpawner forShip)
   {
     List<CrewMemberData> allCrew = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetAllCrew();
-    for (int index1 = 0; index1 < allCrew.Count; ++index1)
+    for (int index = 0; index < allCrew.Count; ++index)
     {
-      CrewMemberData crewMemberData = allCrew[index1];
-      GameObject instance = Object.Instantiate<GameObject>(this.m_crewmanPrefab);
-      CharacterAvatar component1 = instance.GetComponent<CharacterAvatar>();
-      component1.SetUpFromMemberData(crewMemberData);
-      instance.GetComponent<CharacterMovementController>().SetNavMeshArea(forShip.GetShipSystems().GetDefaultNavMeshArea());
-      this.m_spawnedCrew.Add(component1);
+      CrewMemberData crewMemberData = allCrew[index];
+      GameObject avatarObject = Object.Instantiate<GameObject>(this.m_crewmanPrefab);
+      CharacterAvatar avatar = avatarObject.GetComponent<CharacterAvatar>();
+      avatar.SetUpFromMemberData(crewMemberData);
+      avatarObject.GetComponent<CharacterMovementController>().SetNavMeshArea(forShip.GetShipSystems().GetDefaultNavMeshArea());
+      this.m_spawnedCrew.Add(avatar);
       // The avatar is parented to the ship systems at local origin first. Crew given a starting
       // station are then warped into place below.
-      instance.transform.parent = forShip.GetShipSystems().transform;
-      instance.transform.localPosition = Vector3.zero;
-      GameObject instance2 = Object.Instantiate<GameObject>(this.m_crewUIPanelPrefab);
-      CrewMemberDisplayUIPanel component2 = instance2.GetComponent<CrewMemberDisplayUIPanel>();
+      avatarObject.transform.parent = forShip.GetShipSystems().transform;
+      avatarObject.transform.localPosition = Vector3.zero;
+      GameObject panelObject = Object.Instantiate<GameObject>(this.m_crewUIPanelPrefab);
+      CrewMemberDisplayUIPanel panel = panelObject.GetComponent<CrewMemberDisplayUIPanel>();
       // Panel numbers start at 1, while the loop index starts at 0.
-      component2.Setup(index1 + 1, component1);
-      component2.transform.parent = this.m_uiHierarchy;
-      this.m_spawnedDisplays.Add(component2);
-      component1.GetComponent<HintArrowNamedPointable>().SetName("CrewMember_" + crewMemberData.GetRolePrimary().GetRoleType());
-      instance2.GetComponent<HintArrowNamedPointable>().SetName("Panel_" + crewMemberData.GetRolePrimary().GetRoleType());
-      component1.GetComponentInChildren<CharacterSelectable>(true).SetMatchingUISelectable(instance2.GetComponentInChildren<CrewMemberUISelectable>(true));
-      instance2.GetComponentInChildren<CrewMemberUISelectable>(true).SetMatchingSelectable(component1.GetComponentInChildren<CharacterSelectable>(true));
+      panel.Setup(index + 1, avatar);
+      panel.transform.parent = this.m_uiHierarchy;
+      this.m_spawnedDisplays.Add(panel);
+      avatar.GetComponent<HintArrowNamedPointable>().SetName("CrewMember_" + crewMemberData.GetRolePrimary().GetRoleType());
+      panelObject.GetComponent<HintArrowNamedPointable>().SetName("Panel_" + crewMemberData.GetRolePrimary().GetRoleType());
+      avatar.GetComponentInChildren<CharacterSelectable>(true).SetMatchingUISelectable(panelObject.GetComponentInChildren<CrewMemberUISelectable>(true));
+      panelObject.GetComponentInChildren<CrewMemberUISelectable>(true).SetMatchingSelectable(avatar.GetComponentInChildren<CharacterSelectable>(true));
       // There must be at least as many shortcut buttons as saved crew, or this indexing throws.
-      this.m_shortcutButtons[index1].SetUISelectable(instance2.GetComponentInChildren<CrewMemberUISelectable>(true));
+      this.m_shortcutButtons[index].SetUISelectable(panelObject.GetComponentInChildren<CrewMemberUISelectable>(true));
     }
     Station[] startingStations = forShip.GetShipSystems().GetShipStations().GetStartingStations();
-    List<CharacterAvatar> all = new List<CharacterAvatar>();
-    all.AddRange(this.m_spawnedCrew);
+    List<CharacterAvatar> unassignedCrew = new List<CharacterAvatar>();
+    unassignedCrew.AddRange(this.m_spawnedCrew);
     // Each starting station takes the first unassigned crew member whose primary role matches.
     // Removing that member from the list stops them being given a second station.
-    foreach (Station stat in startingStations)
+    foreach (Station station in startingStations)
     {
-      stat.GetAssociatedRoleType();
-      CharacterAvatar characterAvatar = null;
-      foreach (CharacterAvatar element in all)
+      station.GetAssociatedRoleType();
+      CharacterAvatar matchingCrew = null;
+      foreach (CharacterAvatar crewMember in unassignedCrew)
       {
-        if (element.GetCrewMemberData().GetRolePrimary().GetRoleType() == stat.GetAssociatedRoleType().GetIdentifierName())
+        if (crewMember.GetCrewMemberData().GetRolePrimary().GetRoleType() == station.GetAssociatedRoleType().GetIdentifierName())
         {
-          characterAvatar = element;
+          matchingCrew = crewMember;
           break;
         }
       }
-      if (characterAvatar != null)
+      if (matchingCrew != null)
       {
-        all.Remove(characterAvatar);
-        InteractionPosition interactionStartPosition = stat.GetInteractionStartPosition();
-        InteractiveItem.InteractionOption interaction = stat.GetInteraction(characterAvatar);
-        characterAvatar.GetMovementController().WarpToPosition(forShip.GetShipSystems().WorldToNavMeshPoint(interactionStartPosition.transform.position), interactionStartPosition.transform, false);
-        InteractiveItem.InteractionContract iaContract = stat.CreateContract(characterAvatar, interaction);
-        characterAvatar.GetInMissionController().GiveInteractionOrder(iaContract);
-        characterAvatar.GetMovementController().SetInitialRoom(stat.GetRoomAreaOverride());
+        unassignedCrew.Remove(matchingCrew);
+        InteractionPosition interactionStartPosition = station.GetInteractionStartPosition();
+        InteractiveItem.InteractionOption interaction = station.GetInteraction(matchingCrew);
+        matchingCrew.GetMovementController().WarpToPosition(forShip.GetShipSystems().WorldToNavMeshPoint(interactionStartPosition.transform.position), interactionStartPosition.transform, false);
+        InteractiveItem.InteractionContract iaContract = station.CreateContract(matchingCrew, interaction);
+        matchingCrew.GetInMissionController().GiveInteractionOrder(iaContract);
+        matchingCrew.GetMovementController().SetInitialRoom(station.GetRoomAreaOverride());
       }
     }
     // Panels are arranged only after all of them have been parented.
@@ -124,15 +124,15 @@ public class CrewSpawner : MonoBehaviour
   /// </summary>
   private void Update()
   {
-    int num = 0;
+    int deadCount = 0;
     foreach (CharacterAvatar characterAvatar in this.m_spawnedCrew)
     {
       characterAvatar.GetHealthState().DoHealthUpdate();
       if (characterAvatar.GetHealthState().GetCurrentState() == CharacterHealthState.CharacterState.Dead)
-        ++num;
+        ++deadCount;
     }
     // When two or more are already dead, the single-loss cue is never triggered.
-    if (num == 1)
+    if (deadCount == 1)
     {
       if (this.m_crewLostTriggered)
         return;
@@ -141,7 +141,7 @@ public class CrewSpawner : MonoBehaviour
     }
     else
     {
-      if (num < 2 || this.m_crewLostMultipleTriggered)
+      if (deadCount < 2 || this.m_crewLostMultipleTriggered)
         return;
       Singleton<MusicSelectionRules>.Instance.Trigger(this.m_crewLostMultiple);
       this.m_crewLostMultipleTriggered = true;

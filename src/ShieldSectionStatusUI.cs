@@ -39,37 +39,37 @@ public class ShieldSectionStatusUI : MonoBehaviour
 		if (this.m_hullSections == null)
 		{
 			this.m_hullSections = new List<DamageableShipHullSection>();
-			foreach (DamageableShipHullSection damageableShipHullSection in ContextControl.Instance.GetShipSpawner().GetShipSystems().GetAllHullSections())
+			foreach (DamageableShipHullSection hullSection in ContextControl.Instance.GetShipSpawner().GetShipSystems().GetAllHullSections())
 			{
-				if (damageableShipHullSection.GetUIDisplayGroupIndex() == this.m_shieldSectionIndex)
+				if (hullSection.GetUIDisplayGroupIndex() == this.m_shieldSectionIndex)
 				{
-					this.m_hullSections.Add(damageableShipHullSection);
+					this.m_hullSections.Add(hullSection);
 				}
 			}
 		}
-		bool flag = false;
-		float currentRechargeSpeed = shieldSection.GetCurrentRechargeSpeed(out flag);
+		bool isRecharging = false;
+		float currentRechargeSpeed = shieldSection.GetCurrentRechargeSpeed(out isRecharging);
 		float normalisedHealth = shieldSection.GetNormalisedHealth();
 		// The recharge animation plays only while recharging and below full health.
-		this.m_animControl.SetPlaying(flag && normalisedHealth != 1f, currentRechargeSpeed);
-		float num = 0f;
-		float num2 = 1f;
-		foreach (DamageableShipHullSection damageableShipHullSection2 in this.m_hullSections)
+		this.m_animControl.SetPlaying(isRecharging && normalisedHealth != 1f, currentRechargeSpeed);
+		float hullHealth = 0f;
+		float weakestHullHealth = 1f;
+		foreach (DamageableShipHullSection hullSection in this.m_hullSections)
 		{
-			float healthNormalised = damageableShipHullSection2.GetHealthNormalised();
-			num += healthNormalised;
-			num2 = Mathf.Min(num2, healthNormalised);
+			float healthNormalised = hullSection.GetHealthNormalised();
+			hullHealth += healthNormalised;
+			weakestHullHealth = Mathf.Min(weakestHullHealth, healthNormalised);
 		}
 		// If no hull section matches this index, the count is zero and the average becomes NaN.
-		num /= (float)this.m_hullSections.Count;
+		hullHealth /= (float)this.m_hullSections.Count;
 		// Hull colour blends the average and the weakest section, so one badly damaged section
 		// pulls the colour down. For example, healths of 1.0 and 0.2 give an average of 0.6, and
 		// (0.6 + 0.2) / 2 = 0.4.
-		num = (num + num2) / 2f;
-		Color color = this.m_colourSettings.GetColorGradientForShield().Evaluate(Mathf.Clamp01(normalisedHealth));
-		this.m_sectionSprite.color = color;
-		Color color2 = this.m_colourSettings.GetColorGradientForHull().Evaluate(Mathf.Clamp01(num));
-		this.m_hullSectionSprite.color = color2;
+		hullHealth = (hullHealth + weakestHullHealth) / 2f;
+		Color shieldColour = this.m_colourSettings.GetColorGradientForShield().Evaluate(Mathf.Clamp01(normalisedHealth));
+		this.m_sectionSprite.color = shieldColour;
+		Color hullColour = this.m_colourSettings.GetColorGradientForHull().Evaluate(Mathf.Clamp01(hullHealth));
+		this.m_hullSectionSprite.color = hullColour;
 		// While overdrive is active with shield remaining, the percentage text is cleared and the
 		// full-health text colour is used.
 		if (shieldSection.IsOverdriveActive() && normalisedHealth > 0f)

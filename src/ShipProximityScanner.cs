@@ -142,21 +142,21 @@ public class ShipProximityScanner : MonoBehaviour
 		Transform baseTransform = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetBaseTransform();
 		// Blip parent is oriented from the camera's view of world up and the ship's right axis, so
 		// the display tracks the camera rather than the ship.
-		Vector3 inForward = m_cameraTransform.InverseTransformDirection(Vector3.up);
-		Vector3 inForward2 = Vector3.Cross(m_cameraTransform.InverseTransformDirection(baseTransform.right), inForward);
-		m_blipParent.rotation = Quaternion.LookRotation(inForward2, inForward);
+		Vector3 cameraUp = m_cameraTransform.InverseTransformDirection(Vector3.up);
+		Vector3 lookForward = Vector3.Cross(m_cameraTransform.InverseTransformDirection(baseTransform.right), cameraUp);
+		m_blipParent.rotation = Quaternion.LookRotation(lookForward, cameraUp);
 		m_shipModelTransform.localRotation = Quaternion.AngleAxis(Vector3.Angle(Vector3.up, baseTransform.forward), Vector3.right);
 		float incomingTime = JalreFen.Singleton<TargetManager>.Instance.GetIncomingTime();
 		// Incoming time is read then reset every frame, whether or not the scanner is manned.
 		JalreFen.Singleton<TargetManager>.Instance.ResetIncomingTime();
 		if (m_enabled)
 		{
-			bool flag = false;
-			foreach (ShipProximityScannerObject @object in m_objects)
+			bool anyHostile = false;
+			foreach (ShipProximityScannerObject scannerObject in m_objects)
 			{
-				flag |= @object.IsHostile();
+				anyHostile |= scannerObject.IsHostile();
 			}
-			if (!flag)
+			if (!anyHostile)
 			{
 				SetBorderActive(active: false);
 				// The incoming warning shows only when no hostile is registered and the incoming
@@ -188,47 +188,47 @@ public class ShipProximityScanner : MonoBehaviour
 				{
 					return;
 				}
-				float num = Mathf.Lerp(m_minSkillValues.m_pingSpreadTime, m_maxSkillValues.m_pingSpreadTime, boostForSkill);
-				float num2 = Mathf.Lerp(m_minSkillValues.m_maxRadarRange, m_maxSkillValues.m_maxRadarRange, boostForSkill);
-				if (m_time < num)
+				float pingSpreadTime = Mathf.Lerp(m_minSkillValues.m_pingSpreadTime, m_maxSkillValues.m_pingSpreadTime, boostForSkill);
+				float radarRange = Mathf.Lerp(m_minSkillValues.m_maxRadarRange, m_maxSkillValues.m_maxRadarRange, boostForSkill);
+				if (m_time < pingSpreadTime)
 				{
 					// The ping band covers distances swept this frame: from range*t/spread to
 					// range*(t+dt)/spread. E.g. range 100, spread 2, t 1.0, dt 0.1 gives 50 to 55.
-					float num3 = Mathf.Max(0f, m_time + Time.deltaTime);
-					float num4 = num2 * m_time / num;
-					float num5 = num2 * num3 / num;
-					if (num3 > num)
+					float nextTime = Mathf.Max(0f, m_time + Time.deltaTime);
+					float bandStart = radarRange * m_time / pingSpreadTime;
+					float bandEnd = radarRange * nextTime / pingSpreadTime;
+					if (nextTime > pingSpreadTime)
 					{
 						// On the last frame of the sweep the outer edge becomes the detection
 						// distance, catching everything further out.
-						num5 = Mathf.Lerp(m_minSkillValues.m_detectionDistance, m_maxSkillValues.m_detectionDistance, boostForSkill);
+						bandEnd = Mathf.Lerp(m_minSkillValues.m_detectionDistance, m_maxSkillValues.m_detectionDistance, boostForSkill);
 					}
 					float fadeVisibleTime = Mathf.Lerp(m_minSkillValues.m_fadeDelay, m_maxSkillValues.m_fadeDelay, boostForSkill);
 					for (int i = 0; i < m_blips.Count; i++)
 					{
-						ShipProximityScannerBlip shipProximityScannerBlip = m_blips[i];
+						ShipProximityScannerBlip blip = m_blips[i];
 						// Blips and objects share indices; UpdateBlips keeps blip i tied to object
 						// i, and m_blips is never longer than m_objects.
-						ShipProximityScannerObject shipProximityScannerObject = m_objects[i];
+						ShipProximityScannerObject scannerObject = m_objects[i];
 						// Distance is capped at the range so objects beyond it are caught by the
 						// final band.
-						float num6 = Mathf.Min(Vector3.Distance(shipProximityScannerObject.GetPosition(), baseTransform.position), num2);
-						if (num6 >= num4 && num6 <= num5)
+						float distance = Mathf.Min(Vector3.Distance(scannerObject.GetPosition(), baseTransform.position), radarRange);
+						if (distance >= bandStart && distance <= bandEnd)
 						{
-							shipProximityScannerObject.DoScannerPulse();
-							Vector3 vector = Vector3.ClampMagnitude(baseTransform.InverseTransformPoint(shipProximityScannerObject.GetPosition()), num2);
+							scannerObject.DoScannerPulse();
+							Vector3 blipPosition = Vector3.ClampMagnitude(baseTransform.InverseTransformPoint(scannerObject.GetPosition()), radarRange);
 							// Ship-local position clamped to the range, then scaled into the
 							// display radius, e.g. 50 of 100 at radius 0.4 gives 0.2.
-							vector = vector / num2 * m_radius;
-							shipProximityScannerBlip.DoPulse(vector, fadeVisibleTime);
-							if (shipProximityScannerObject.IsHostile())
+							blipPosition = blipPosition / radarRange * m_radius;
+							blip.DoPulse(blipPosition, fadeVisibleTime);
+							if (scannerObject.IsHostile())
 							{
 								SetBorderActive(active: true);
 							}
 						}
 					}
-					m_pingTransform.localScale = Vector3.one * m_time / num;
-					m_time = num3;
+					m_pingTransform.localScale = Vector3.one * m_time / pingSpreadTime;
+					m_time = nextTime;
 				}
 				else
 				{
@@ -258,19 +258,19 @@ public class ShipProximityScanner : MonoBehaviour
 			.GetCommsStation()
 			.GetOccupiedBy();
 		// Skill is recomputed only when the operator changes.
-		float num = m_lastSkill;
+		float skill = m_lastSkill;
 		if (occupiedBy != m_lastOccupiedBy)
 		{
 			m_lastOccupiedBy = occupiedBy;
-			num = (m_lastSkill = JalreFen.Singleton<CrewRoleCatalogue>.Instance.GetBoostForSkill(m_scannerSkill, occupiedBy));
+			skill = (m_lastSkill = JalreFen.Singleton<CrewRoleCatalogue>.Instance.GetBoostForSkill(m_scannerSkill, occupiedBy));
 		}
-		float num2 = Mathf.Lerp(m_minSkillValues.m_detectionDistance, m_maxSkillValues.m_detectionDistance, num);
-		int num3 = m_objects.Count;
+		float detectionDistance = Mathf.Lerp(m_minSkillValues.m_detectionDistance, m_maxSkillValues.m_detectionDistance, skill);
+		int inRangeCount = m_objects.Count;
 		Transform baseTransform = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetBaseTransform();
 		m_objects.Sort((ShipProximityScannerObject a, ShipProximityScannerObject b) => Vector3.Distance(baseTransform.position, a.transform.position).CompareTo(Vector3.Distance(baseTransform.position, b.transform.position)));
 		for (int i = 0; i < m_objects.Count; i++)
 		{
-			if (Vector3.Distance(baseTransform.position, m_objects[i].transform.position) < num2)
+			if (Vector3.Distance(baseTransform.position, m_objects[i].transform.position) < detectionDistance)
 			{
 				if (m_blips.Count <= i)
 				{
@@ -278,26 +278,26 @@ public class ShipProximityScanner : MonoBehaviour
 					GameObject fromPool = JalreFen.Singleton<PoolManager>.Instance.GetFromPool(m_blipPrefab, m_blipPrefabInstanceId);
 					fromPool.transform.SetParent(m_blipParent);
 					fromPool.transform.localScale = Vector3.one;
-					ShipProximityScannerBlip component = fromPool.GetComponent<ShipProximityScannerBlip>();
-					component.Initialize();
-					m_blips.Add(component);
+					ShipProximityScannerBlip blip = fromPool.GetComponent<ShipProximityScannerBlip>();
+					blip.Initialize();
+					m_blips.Add(blip);
 				}
 				m_blips[i].SetAssociatedObject(m_objects[i]);
 			}
 			else
 			{
-				num3 = i;
+				inRangeCount = i;
 				break;
 			}
 		}
-		int num4 = m_blips.Count - num3;
-		if (num4 > 0)
+		int excessCount = m_blips.Count - inRangeCount;
+		if (excessCount > 0)
 		{
-			for (int j = num3; j < m_blips.Count; j++)
+			for (int j = inRangeCount; j < m_blips.Count; j++)
 			{
 				JalreFen.Singleton<PoolManager>.Instance.ReturnToPool(m_blips[j].gameObject);
 			}
-			m_blips.RemoveRange(num3, num4);
+			m_blips.RemoveRange(inRangeCount, excessCount);
 		}
 	}
 

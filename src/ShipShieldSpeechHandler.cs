@@ -55,22 +55,22 @@ public class ShipShieldSpeechHandler : MonoBehaviour
 		// delay does not tick down and the line fires once the cooldown passes.
 		if (this.m_timeSinceShieldsOutAnnounce > this.m_minTimeSinceShieldsOutAnnounce && this.m_shieldQueueGroupOut.UpdateShouldFire())
 		{
-			int num = 0;
-			foreach (ShipShieldSpeechHandler.ShieldSpeech shieldSpeech2 in this.m_speech)
+			int outCount = 0;
+			foreach (ShipShieldSpeechHandler.ShieldSpeech speech in this.m_speech)
 			{
-				if (shieldSpeech2.GetHealth() == 0f)
+				if (speech.GetHealth() == 0f)
 				{
-					num++;
+					outCount++;
 				}
 			}
 			// A single affected shield gets its own line only when at most one shield is down;
 			// exactly four down uses the all-shields line, anything else the generic line.
-			if (this.m_shieldQueueGroupOut.m_affectedShields.Count == 1 && num <= 1)
+			if (this.m_shieldQueueGroupOut.m_affectedShields.Count == 1 && outCount <= 1)
 			{
-				ShipShieldSpeechHandler.ShieldSpeech shieldSpeech3 = this.m_shieldQueueGroupOut.m_affectedShields[0];
-				shieldSpeech3.DoOutSpeech();
+				ShipShieldSpeechHandler.ShieldSpeech affectedShield = this.m_shieldQueueGroupOut.m_affectedShields[0];
+				affectedShield.DoOutSpeech();
 			}
-			else if (num == 4)
+			else if (outCount == 4)
 			{
 				Singleton<CrewMiscSpeechTriggers>.Instance.DoExternalTrigger(this.m_speechTriggerAllHealth0, null, null);
 			}
@@ -84,8 +84,8 @@ public class ShipShieldSpeechHandler : MonoBehaviour
 		{
 			if (this.m_shieldQueueGroupLow.m_affectedShields.Count == 1)
 			{
-				ShipShieldSpeechHandler.ShieldSpeech shieldSpeech4 = this.m_shieldQueueGroupLow.m_affectedShields[0];
-				shieldSpeech4.DoLowSpeech();
+				ShipShieldSpeechHandler.ShieldSpeech affectedShield = this.m_shieldQueueGroupLow.m_affectedShields[0];
+				affectedShield.DoLowSpeech();
 			}
 			else
 			{
@@ -95,22 +95,22 @@ public class ShipShieldSpeechHandler : MonoBehaviour
 		}
 		if (this.m_timeSinceShieldsRechargeAnnounce > this.m_minTimeSinceShieldsRechargeAnnounce && this.m_shieldQueueGroupRecharged.UpdateShouldFire())
 		{
-			int num2 = 0;
-			foreach (ShipShieldSpeechHandler.ShieldSpeech shieldSpeech5 in this.m_speech)
+			int fullCount = 0;
+			foreach (ShipShieldSpeechHandler.ShieldSpeech speech in this.m_speech)
 			{
-				if (shieldSpeech5.GetHealth() == 1f)
+				if (speech.GetHealth() == 1f)
 				{
-					num2++;
+					fullCount++;
 				}
 			}
 			// A single recharged shield gets its own line unless that completes all four, which
 			// uses the all-recharged line instead.
-			if (this.m_shieldQueueGroupRecharged.m_affectedShields.Count == 1 && num2 != 4)
+			if (this.m_shieldQueueGroupRecharged.m_affectedShields.Count == 1 && fullCount != 4)
 			{
-				ShipShieldSpeechHandler.ShieldSpeech shieldSpeech6 = this.m_shieldQueueGroupRecharged.m_affectedShields[0];
-				shieldSpeech6.DoRechargeSpeech();
+				ShipShieldSpeechHandler.ShieldSpeech affectedShield = this.m_shieldQueueGroupRecharged.m_affectedShields[0];
+				affectedShield.DoRechargeSpeech();
 			}
-			else if (num2 == 4)
+			else if (fullCount == 4)
 			{
 				Singleton<CrewMiscSpeechTriggers>.Instance.DoExternalTrigger(this.m_speechTriggerAllRecharged, null, null);
 			}

@@ -33,61 +33,61 @@ public class TagManager : MonoBehaviour {
 
     private void Update() {
         if (m_isInTaggingMode) {
-            float num = 1f;
+            float radiusScale = 1f;
             // Small UI on screens over 720 px tall widens the radius by 1.5.
             if (Singleton<SaveTypeAccess>.Instance.GetSystemData().GetData().GetSmallUI() && Screen.height > 720) {
-                num = 1.5f;
+                radiusScale = 1.5f;
             }
-            TaggableItem taggableItem = null;
-            float num2 = m_uiScreenSizeTagRadius * num;
-            foreach (TaggableItem taggableItem2 in m_activeTaggableItems) {
-                if (!taggableItem2.IsTagComplete() && !taggableItem2.IsNavigationTaggable()) {
-                    float distanceFromScreenCentre = taggableItem2.GetDistanceFromScreenCentre();
-                    if (distanceFromScreenCentre < m_uiScreenSizeTagRadius * num) {
-                        if (taggableItem2 == m_currentlyTaggingItem) {
+            TaggableItem bestItem = null;
+            float bestDistance = m_uiScreenSizeTagRadius * radiusScale;
+            foreach (TaggableItem candidate in m_activeTaggableItems) {
+                if (!candidate.IsTagComplete() && !candidate.IsNavigationTaggable()) {
+                    float distanceFromScreenCentre = candidate.GetDistanceFromScreenCentre();
+                    if (distanceFromScreenCentre < m_uiScreenSizeTagRadius * radiusScale) {
+                        if (candidate == m_currentlyTaggingItem) {
                             // Halving the current item's distance gives it stickiness, so a nearby
                             // rival must be twice as close to take over.
                             distanceFromScreenCentre *= 0.5f;
                         }
-                        float num3 = num2;
-                        if (distanceFromScreenCentre < num3) {
-                            num2 = distanceFromScreenCentre;
-                            taggableItem = taggableItem2;
+                        float bestSoFar = bestDistance;
+                        if (distanceFromScreenCentre < bestSoFar) {
+                            bestDistance = distanceFromScreenCentre;
+                            bestItem = candidate;
                         }
                     }
                 }
             }
-            m_currentlyTaggingItem = taggableItem;
+            m_currentlyTaggingItem = bestItem;
             if (m_currentlyTaggingItem == null) {
-                TaggableItem taggableItem3 = null;
-                float num4 = m_uiScreenSizeTagRadius * num;
+                TaggableItem bestNavItem = null;
+                float bestNavDistance = m_uiScreenSizeTagRadius * radiusScale;
                 // If a navigation item is already tagged, another must be closer to centre than it
                 // to be chosen; with several tagged, the last in the list sets the bound.
-                foreach (TaggableItem taggableItem4 in m_activeTaggableItems) {
-                    if (taggableItem4.IsNavigationTaggable() && taggableItem4.IsTagComplete()) {
-                        num4 = taggableItem4.GetDistanceFromScreenCentre();
+                foreach (TaggableItem navItem in m_activeTaggableItems) {
+                    if (navItem.IsNavigationTaggable() && navItem.IsTagComplete()) {
+                        bestNavDistance = navItem.GetDistanceFromScreenCentre();
                     }
                 }
-                foreach (TaggableItem taggableItem5 in m_activeTaggableItems) {
-                    if (taggableItem5.IsNavigationTaggable() && !taggableItem5.IsTagComplete()) {
-                        float distanceFromScreenCentre2 = taggableItem5.GetDistanceFromScreenCentre();
-                        if (distanceFromScreenCentre2 < m_uiScreenSizeTagRadius * num && distanceFromScreenCentre2 < num4) {
-                            num4 = distanceFromScreenCentre2;
-                            taggableItem3 = taggableItem5;
+                foreach (TaggableItem navCandidate in m_activeTaggableItems) {
+                    if (navCandidate.IsNavigationTaggable() && !navCandidate.IsTagComplete()) {
+                        float navDistance = navCandidate.GetDistanceFromScreenCentre();
+                        if (navDistance < m_uiScreenSizeTagRadius * radiusScale && navDistance < bestNavDistance) {
+                            bestNavDistance = navDistance;
+                            bestNavItem = navCandidate;
                         }
                     }
                 }
-                m_currentlyTaggingItem = taggableItem3;
+                m_currentlyTaggingItem = bestNavItem;
             }
-            bool flag = false;
+            bool isTagging = false;
             if (m_currentlyTaggingItem != null) {
                 m_currentlyTaggingItem.SetTaggedThisFrame();
-                flag = true;
+                isTagging = true;
             }
             // Start and stop sounds fire only on transitions.
-            if (flag != m_wasTaggingLastFrame) {
-                m_wasTaggingLastFrame = flag;
-                if (flag) {
+            if (isTagging != m_wasTaggingLastFrame) {
+                m_wasTaggingLastFrame = isTagging;
+                if (isTagging) {
                     WingroveAudio.WingroveRoot.Instance.PostEvent("TAGGING_START");
                     return;
                 }
