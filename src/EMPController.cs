@@ -78,10 +78,10 @@ public class EMPController : MonoBehaviour
 		}
 		// Example: with 3 seconds on the countdown at 60 fps, cancellation is checked about 180
 		// times before the pulse fires.
-		float num = m_activationCountdown;
-		while (num > 0f)
+		float countdown = m_activationCountdown;
+		while (countdown > 0f)
 		{
-			num -= Time.deltaTime;
+			countdown -= Time.deltaTime;
 			if (m_hasCancelled)
 			{
 				break;
@@ -89,10 +89,10 @@ public class EMPController : MonoBehaviour
 			yield return null;
 		}
 		// Alerts are removed whether the countdown ran out or was cancelled.
-		ShipRoomArea[] array = m_ship.GetShipRoomLookup().GetAllRooms();
-		for (int i = 0; i < array.Length; i++)
+		ShipRoomArea[] roomsToClear = m_ship.GetShipRoomLookup().GetAllRooms();
+		for (int i = 0; i < roomsToClear.Length; i++)
 		{
-			array[i].RemoveAlert();
+			roomsToClear[i].RemoveAlert();
 		}
 		if (m_hasCancelled)
 		{
@@ -108,28 +108,28 @@ public class EMPController : MonoBehaviour
 		{
 			target.SetDisabledFromEMP(isDisabled: true);
 		}
-		foreach (TargetIdentifier target2 in JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.PlayerTeam))
+		foreach (TargetIdentifier target in JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.PlayerTeam))
 		{
-			target2.SetDisabledFromEMP(isDisabled: true);
+			target.SetDisabledFromEMP(isDisabled: true);
 		}
 		// Mines are only disabled here and are never re-enabled later; they receive the player
 		// ship's velocity as a reference.
-		foreach (ShipProjectileMine m_activeMine in m_activeMines)
+		foreach (ShipProjectileMine mine in m_activeMines)
 		{
-			m_activeMine.DisableFromEMP(base.transform.position, JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController()
+			mine.DisableFromEMP(base.transform.position, JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetMotionController()
 				.GetVelocity());
 		}
 		WingroveRoot.Instance.PostEventGO("ACTIVATE_EMP", m_audioVoice.GetAudioVoiceTarget());
 		yield return new WaitForSeconds(m_timeAffected);
 		JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetShipReactor()
 			.SetShouldKnockOutAll(shouldKO: false);
-		foreach (TargetIdentifier target3 in JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.EnemyTeam))
+		foreach (TargetIdentifier target in JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.EnemyTeam))
 		{
-			target3.SetDisabledFromEMP(isDisabled: false);
+			target.SetDisabledFromEMP(isDisabled: false);
 		}
-		foreach (TargetIdentifier target4 in JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.PlayerTeam))
+		foreach (TargetIdentifier target in JalreFen.Singleton<TargetManager>.Instance.GetTargetList(TargetManager.TargetType.PlayerTeam))
 		{
-			target4.SetDisabledFromEMP(isDisabled: false);
+			target.SetDisabledFromEMP(isDisabled: false);
 		}
 		m_customActivateObject.SetActive(value: false);
 		m_running = false;

@@ -53,22 +53,22 @@ public class PlayerShipMotionInstructionStartHyperSpace : PlayerShipMotionInstru
 		AreaData targetArea = m_waypoint.GetTargetArea();
 		// Set when any incomplete objective belongs to the destination area; it overrides the
 		// area's own music hint.
-		bool flag = false;
+		bool hasObjectiveInTargetArea = false;
 		if (JalreFen.Singleton<ObjectiveManager>.Instance.DoAnyOutwardsMissionObjectivesRemain())
 		{
-			foreach (MissionObjective allObjective in JalreFen.Singleton<ObjectiveManager>.Instance.GetAllObjectives())
+			foreach (MissionObjective objective in JalreFen.Singleton<ObjectiveManager>.Instance.GetAllObjectives())
 			{
-				if (allObjective.GetCurrentObjectiveState() == ObjectiveManager.MissionObjectiveState.InProgress)
+				if (objective.GetCurrentObjectiveState() == ObjectiveManager.MissionObjectiveState.InProgress)
 				{
-					AreaData associatedArea = allObjective.GetAssociatedArea();
+					AreaData associatedArea = objective.GetAssociatedArea();
 					if (associatedArea != null && associatedArea == targetArea)
 					{
-						flag = true;
+						hasObjectiveInTargetArea = true;
 					}
 				}
 			}
 		}
-		if (flag)
+		if (hasObjectiveInTargetArea)
 		{
 			// Objective music wins, so the area hint switch below is skipped completely.
 			JalreFen.Singleton<MusicSelectionRules>.Instance.TriggerHyperjumpAction();

@@ -42,37 +42,37 @@ public class ShipAlarm : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		ShipAlarmType shipAlarmType = null;
-		bool flag = false;
-		bool flag2 = false;
+		ShipAlarmType alarm = null;
+		bool anyAlert = false;
+		bool anyBreached = false;
 		ShipRoomArea[] allRooms = m_allRooms;
-		foreach (ShipRoomArea shipRoomArea in allRooms)
+		foreach (ShipRoomArea room in allRooms)
 		{
-			if (shipRoomArea.GetAtmosphere().IsBreached())
+			if (room.GetAtmosphere().IsBreached())
 			{
-				flag2 = true;
+				anyBreached = true;
 			}
-			if (shipRoomArea.IsShowingAlert())
+			if (room.IsShowingAlert())
 			{
-				flag = true;
+				anyAlert = true;
 			}
 		}
-		if (flag2)
+		if (anyBreached)
 		{
-			shipAlarmType = m_breachAlarm;
+			alarm = m_breachAlarm;
 		}
-		else if (flag)
+		else if (anyAlert)
 		{
-			shipAlarmType = m_warningAlarm;
+			alarm = m_warningAlarm;
 		}
 		// Audio events are posted only on change: stop the old alarm, then start the new one.
-		if (shipAlarmType != m_currentAlarm)
+		if (alarm != m_currentAlarm)
 		{
 			if (m_currentAlarm != null)
 			{
 				WingroveRoot.Instance.PostEventGO(m_currentAlarm.m_alarmStop, m_audioVoice.GetAudioVoiceTarget());
 			}
-			m_currentAlarm = shipAlarmType;
+			m_currentAlarm = alarm;
 			if (m_currentAlarm != null)
 			{
 				WingroveRoot.Instance.PostEventGO(m_currentAlarm.m_alarmStart, m_audioVoice.GetAudioVoiceTarget());

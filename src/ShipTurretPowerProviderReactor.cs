@@ -34,18 +34,18 @@ public class ShipTurretPowerProviderReactor : ShipTurretPowerProviderBase
 
 	private void Update()
 	{
-		int num = m_reactorSetting.GetCurrentFunctionalPowerUnits();
+		int powerUnits = m_reactorSetting.GetCurrentFunctionalPowerUnits();
 		if (m_hasBackupPower)
 		{
 			// Backup power adds one unit but never past the reactor maximum.
-			num = Mathf.Min(num + 1, m_reactorSetting.GetMaxUnits());
+			powerUnits = Mathf.Min(powerUnits + 1, m_reactorSetting.GetMaxUnits());
 		}
-		if (num != 0)
+		if (powerUnits != 0)
 		{
 			m_hasPower = true;
 			// The first unit gives speed 1; each further unit adds
 			// m_rechargeSpeedIncreasePerReactorBar: 3 units at 0.25 give 1.5.
-			m_speedMultiplier = 1f + (float)(num - 1) * m_rechargeSpeedIncreasePerReactorBar;
+			m_speedMultiplier = 1f + (float)(powerUnits - 1) * m_rechargeSpeedIncreasePerReactorBar;
 		}
 		else
 		{

@@ -124,51 +124,51 @@ public class UIInteractionFilterStandardControllerAllowHoverDisabled : UIInterac
 			return;
 		}
 		System.Collections.Generic.List<UISelectable> allSelectable = m_filterMask.GetAllSelectable();
-		System.Collections.Generic.List<UISelectable> list = new System.Collections.Generic.List<UISelectable>();
+		System.Collections.Generic.List<UISelectable> candidates = new System.Collections.Generic.List<UISelectable>();
 		UIInteractionCamera cameraFor = JalreFen.Singleton<UIInteractionStack>.Instance.GetCameraFor(m_hoveredItem);
-		foreach (UISelectable item in allSelectable)
+		foreach (UISelectable selectable in allSelectable)
 		{
-			if (JalreFen.Singleton<UIInteractionStack>.Instance.GetCameraFor(item) == cameraFor)
+			if (JalreFen.Singleton<UIInteractionStack>.Instance.GetCameraFor(selectable) == cameraFor)
 			{
-				list.Add(item);
+				candidates.Add(selectable);
 			}
 		}
 		Vector3 posRef = cameraFor.GetCamera().WorldToScreenPoint(m_hoveredItem.transform.position);
-		list.Remove(m_hoveredItem);
+		candidates.Remove(m_hoveredItem);
 		// Orders candidates nearest first by screen distance; the comparer clamps to -1..1 and
 		// truncates, so items whose distances differ by less than one pixel compare as equal.
-		list.Sort((UISelectable a, UISelectable b) => (int)Mathf.Clamp((cameraFor.GetCamera().WorldToScreenPoint(a.transform.position) - posRef).magnitude - (cameraFor.GetCamera().WorldToScreenPoint(b.transform.position) - posRef).magnitude, -1f, 1f));
+		candidates.Sort((UISelectable a, UISelectable b) => (int)Mathf.Clamp((cameraFor.GetCamera().WorldToScreenPoint(a.transform.position) - posRef).magnitude - (cameraFor.GetCamera().WorldToScreenPoint(b.transform.position) - posRef).magnitude, -1f, 1f));
 		// A candidate needs a dot above 0.75, about 41 degrees off the pushed direction. Each pick
 		// raises the bar by 0.125, so a farther item replaces a nearer one only when it lines up
 		// clearly better. For example, a dot of 0.8 sets the bar to 0.925.
-		float num = 0.75f;
-		UISelectable uISelectable = m_hoveredItem;
-		foreach (UISelectable item2 in list)
+		float minDot = 0.75f;
+		UISelectable bestItem = m_hoveredItem;
+		foreach (UISelectable candidate in candidates)
 		{
-			Vector2 normalized = ((Vector2)(cameraFor.GetCamera().WorldToScreenPoint(item2.transform.position) - posRef)).normalized;
-			float num2 = Vector2.Dot(normalized, normDir);
-			if (num2 > num)
+			Vector2 direction = ((Vector2)(cameraFor.GetCamera().WorldToScreenPoint(candidate.transform.position) - posRef)).normalized;
+			float dot = Vector2.Dot(direction, normDir);
+			if (dot > minDot)
 			{
-				uISelectable = item2;
-				num = num2 + 0.125f;
+				bestItem = candidate;
+				minDot = dot + 0.125f;
 				// Caps the bar at 0.95 after a pick below 0.95, so a farther item that is almost
 				// straight on can still win.
-				if (num > 0.95f && num2 <= 0.95f)
+				if (minDot > 0.95f && dot <= 0.95f)
 				{
-					num = 0.95f;
+					minDot = 0.95f;
 				}
 				// An item nearly straight along the direction ends the search, because every later
 				// item is farther away.
-				if (num2 > 0.95f)
+				if (dot > 0.95f)
 				{
 					break;
 				}
 			}
 		}
-		if (uISelectable != m_hoveredItem)
+		if (bestItem != m_hoveredItem)
 		{
 			m_hoveredItem.HoverOff();
-			m_hoveredItem = uISelectable;
+			m_hoveredItem = bestItem;
 			m_hoveredItem.HoverOver();
 		}
 	}
