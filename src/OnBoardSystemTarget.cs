@@ -71,12 +71,12 @@ public class OnBoardSystemTarget : MonoBehaviour, UpdateList.ManualUpdateable
 
     private void OnEnable()
     {
-        UpdateList.RegisterUpdate((UpdateList.ManualUpdateable)this);
+        UpdateList.RegisterUpdate(this);
     }
 
     private void OnDisable()
     {
-        UpdateList.DeregisterUpdate((UpdateList.ManualUpdateable)this);
+        UpdateList.DeregisterUpdate(this);
     }
 
     public void Tick()
