@@ -70,10 +70,10 @@ public class ExternalRepairableObjectModuleInteractive : InteractiveItem
 	{
 		if (m_repairOverlayPrefabOptional != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(m_repairOverlayPrefabOptional);
-			m_repairOverlay = gameObject.GetComponent<ShipSystemOverlayWithProgress>();
+			GameObject overlayObject = UnityEngine.Object.Instantiate<GameObject>(m_repairOverlayPrefabOptional);
+			m_repairOverlay = overlayObject.GetComponent<ShipSystemOverlayWithProgress>();
 			m_repairOverlay.SetEnabled(false);
-			gameObject.GetComponent<TrackUIElementToWorldObject>().SetUp(base.transform);
+			overlayObject.GetComponent<TrackUIElementToWorldObject>().SetUp(base.transform);
 		}
 		m_health = m_initialHealth;
 		if (m_damageableOptional != null)
@@ -107,15 +107,15 @@ public class ExternalRepairableObjectModuleInteractive : InteractiveItem
 	/// </summary>
 	private void Update()
 	{
-		bool flag = true;
+		bool isRepaired = true;
 		if (m_requiresRepair && m_health < m_maxHealth && !m_wasRepaired)
 		{
-			flag = false;
+			isRepaired = false;
 			m_repairOverlay.SetEnabled(true);
 		}
-		if (flag != m_isRepairedAnimatorSet)
+		if (isRepaired != m_isRepairedAnimatorSet)
 		{
-			m_isRepairedAnimatorSet = flag;
+			m_isRepairedAnimatorSet = isRepaired;
 			m_repairedAnimator.SetBool("ProbeDamaged", !m_isRepairedAnimatorSet);
 			m_repairedAnimator.SetBool("ModuleDamaged", !m_isRepairedAnimatorSet);
 		}
@@ -232,12 +232,12 @@ public class ExternalRepairableObjectModuleInteractive : InteractiveItem
 		{
 			return;
 		}
-		float num = maxDmg;
+		float damage = maxDmg;
 		if (!isDirect)
 		{
-			num = Mathf.Lerp(di.GetMaxDamage(), di.GetMinDamage(), (base.transform.position - srcPosition).magnitude / di.GetSplashRange());
+			damage = Mathf.Lerp(di.GetMaxDamage(), di.GetMinDamage(), (base.transform.position - srcPosition).magnitude / di.GetSplashRange());
 		}
 		// Health stays within 0 to max.
-		m_health = Mathf.Clamp(m_health - num, 0f, m_maxHealth);
+		m_health = Mathf.Clamp(m_health - damage, 0f, m_maxHealth);
 	}
 }

@@ -18,7 +18,7 @@ public class MissionShapingDifficultyModifier : MonoBehaviour
 
 	public void UpdateValues(AreaData ad)
 	{
-		float num = JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_shapingDifficultyModifierOffset;
+		float difficulty = JalreFen.Singleton<MissionManager>.Instance.GetCurrentDifficultySetting().m_shapingDifficultyModifierOffset;
 		if (JalreFen.Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetResearch() > 8000)
 		{
 			// Example: risk 0 with offset 0.2 gives 0.6 before the fade term; risk 2 and unlisted
@@ -26,26 +26,26 @@ public class MissionShapingDifficultyModifier : MonoBehaviour
 			switch (JalreFen.Singleton<CurrentGameState>.Instance.GetCurrentMissionData().m_campaignMissionData.m_riskValue)
 			{
 			case 0:
-				num += 0.4f;
+				difficulty += 0.4f;
 				break;
 			case 1:
-				num += 0.3f;
+				difficulty += 0.3f;
 				break;
 			case 3:
 			case 4:
-				num -= 0.1f;
+				difficulty -= 0.1f;
 				break;
 			case 5:
-				num -= 0.15f;
+				difficulty -= 0.15f;
 				break;
 			}
 		}
 		// The index is clamped, so after the array is used up its last entry repeats. An empty
 		// array throws here.
-		float num2 = this.m_offsetsDiminish[Mathf.Clamp(this.m_index, 0, this.m_offsetsDiminish.Length - 1)];
+		float fadeOffset = this.m_offsetsDiminish[Mathf.Clamp(this.m_index, 0, this.m_offsetsDiminish.Length - 1)];
 		if (JalreFen.Singleton<MissionManager>.Instance.GetCurrentMission().GetTargetArea() == ad)
 		{
-			num2 = 0f;
+			fadeOffset = 0f;
 		}
 		// Every entry except into the start area advances the index, and it is read before it is
 		// incremented.
@@ -53,7 +53,7 @@ public class MissionShapingDifficultyModifier : MonoBehaviour
 		{
 			this.m_index++;
 		}
-		this.m_influencer.SetDifficultyValue(Mathf.Clamp01(num + num2));
+		this.m_influencer.SetDifficultyValue(Mathf.Clamp01(difficulty + fadeOffset));
 	}
 
 	[SerializeField]

@@ -80,10 +80,10 @@ public class ShipOpenableDoor : MonoBehaviour, UpdateList.ManualUpdateable
 	{
 		m_breachEffectEnabled = false;
 		m_doorBreachEffect.SetActive(false);
-		GameObject gameObject = Object.Instantiate(m_obstaclePrefab);
+		GameObject obstacleObject = Object.Instantiate(m_obstaclePrefab);
 		// Local transform values are used as world placement for the unparented obstacle.
-		gameObject.transform.SetPositionAndRotation(base.transform.localPosition, base.transform.localRotation);
-		m_obstacle = gameObject.GetComponent<NavMeshObstacle>();
+		obstacleObject.transform.SetPositionAndRotation(base.transform.localPosition, base.transform.localRotation);
+		m_obstacle = obstacleObject.GetComponent<NavMeshObstacle>();
 		m_obstacle.enabled = false;
 	}
 
@@ -104,19 +104,19 @@ public class ShipOpenableDoor : MonoBehaviour, UpdateList.ManualUpdateable
 
 	public void Tick()
 	{
-		bool flag = false;
+		bool shouldOpen = false;
 		if (m_openRequests > 0 && !m_lockedClosed)
 		{
-			flag = true;
+			shouldOpen = true;
 		}
 		else
 		{
-			flag = false;
+			shouldOpen = false;
 		}
 		// Sound and animation fire only on a change, not every tick.
-		if (flag != m_open)
+		if (shouldOpen != m_open)
 		{
-			m_open = flag;
+			m_open = shouldOpen;
 			if (m_open)
 			{
 				WingroveRoot.Instance.PostEventGO("INTERNAL_DOOR_OPEN", m_voiceTarget.GetAudioVoiceTarget());

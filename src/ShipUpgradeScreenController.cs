@@ -218,31 +218,31 @@ public class ShipUpgradeScreenController : MonoBehaviour
 		ShipUpgradeCategoryButtonData[] categories = m_categories;
 		foreach (ShipUpgradeCategoryButtonData c in categories)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_categoryButtonPrefab);
-			gameObject.transform.parent = m_categoryLayoutGrid.transform;
-			TwoStateButton twoStateButton = gameObject.GetComponent<TwoStateButton>();
+			GameObject buttonObject = UnityEngine.Object.Instantiate(m_categoryButtonPrefab);
+			buttonObject.transform.parent = m_categoryLayoutGrid.transform;
+			TwoStateButton twoStateButton = buttonObject.GetComponent<TwoStateButton>();
 			twoStateButton.SetText(Singleton<LanguageCatalogue>.Instance.GetNamedText(c.m_namedText).GetProcessed());
 			m_categoryButtons.Add(twoStateButton);
 			// The loop variable is copied so each click handler keeps its own category.
 			ShipUpgradeCategoryButtonData cat = c;
 			// The alert shows when any category in the filter is marked as unlocked. Clicking the
 			// button clears that mark for every category in the filter.
-			bool flag = false;
+			bool anyCategoryUnlocked = false;
 			ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType[] categoryFilter = cat.m_categoryFilter;
 			foreach (ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType t in categoryFilter)
 			{
 				if (Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().IsShipUpgradeCategoryUnlocked((int)t))
 				{
-					flag = true;
+					anyCategoryUnlocked = true;
 				}
 			}
-			if (flag)
+			if (anyCategoryUnlocked)
 			{
-				gameObject.GetComponent<AlertNotificationDisplay>().ShowAlert(true);
+				buttonObject.GetComponent<AlertNotificationDisplay>().ShowAlert(true);
 			}
 			else
 			{
-				gameObject.GetComponent<AlertNotificationDisplay>().ShowAlert(false);
+				buttonObject.GetComponent<AlertNotificationDisplay>().ShowAlert(false);
 			}
 			twoStateButton.OnClick += delegate
 			{
@@ -294,23 +294,23 @@ public class ShipUpgradeScreenController : MonoBehaviour
 		m_orUpgradeSelectPrefabLivery = m_upgradeSelectPrefabLiveryItem.GetInstanceID();
 		// Several model parts can share one slot reference, so the dictionary key maps to a list
 		// of parts.
-		ShipUpgradeSystemReference[] componentsInChildren = m_shipRoot.GetComponentsInChildren<ShipUpgradeSystemReference>();
-		foreach (ShipUpgradeSystemReference shipUpgradeSystemReference in componentsInChildren)
+		ShipUpgradeSystemReference[] systemReferences = m_shipRoot.GetComponentsInChildren<ShipUpgradeSystemReference>();
+		foreach (ShipUpgradeSystemReference shipUpgradeSystemReference in systemReferences)
 		{
-			List<ShipUpgradeSystemReference> value = null;
-			m_allUpgradeReferences.TryGetValue(shipUpgradeSystemReference.GetSlotReference(), out value);
-			if (value == null)
+			List<ShipUpgradeSystemReference> slotReferences = null;
+			m_allUpgradeReferences.TryGetValue(shipUpgradeSystemReference.GetSlotReference(), out slotReferences);
+			if (slotReferences == null)
 			{
-				value = new List<ShipUpgradeSystemReference>();
-				m_allUpgradeReferences[shipUpgradeSystemReference.GetSlotReference()] = value;
+				slotReferences = new List<ShipUpgradeSystemReference>();
+				m_allUpgradeReferences[shipUpgradeSystemReference.GetSlotReference()] = slotReferences;
 			}
-			value.Add(shipUpgradeSystemReference);
+			slotReferences.Add(shipUpgradeSystemReference);
 			shipUpgradeSystemReference.SetUpForShipUpgrade();
 		}
 		// The true argument includes inactive cameras, since cameras are kept inactive until their
 		// slot is selected.
-		ShipUpgradeCameraReference[] componentsInChildren2 = m_cameraRoot.GetComponentsInChildren<ShipUpgradeCameraReference>(true);
-		foreach (ShipUpgradeCameraReference shipUpgradeCameraReference in componentsInChildren2)
+		ShipUpgradeCameraReference[] cameraReferences = m_cameraRoot.GetComponentsInChildren<ShipUpgradeCameraReference>(true);
+		foreach (ShipUpgradeCameraReference shipUpgradeCameraReference in cameraReferences)
 		{
 			// If two cameras share the same upgrade reference, the later one replaces the earlier
 			// one.
@@ -322,20 +322,20 @@ public class ShipUpgradeScreenController : MonoBehaviour
 	{
 		SaveData data = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData();
 		// Missions flown counts both successful and failed missions.
-		int value = data.GetShipUpgradeData().GetShipStatistics().GetMissionsSuccessful()
+		int missionsFlown = data.GetShipUpgradeData().GetShipStatistics().GetMissionsSuccessful()
 			.Get() + data.GetShipUpgradeData().GetShipStatistics().GetMissionsFailed().Get();
-		m_missionsFlownNumber.SetValue(value);
-		int num = 0;
+		m_missionsFlownNumber.SetValue(missionsFlown);
+		int totalValue = 0;
 		ShipUpgradeSpecification upgradeSpecification = Singleton<CurrentGameState>.Instance.GetCurrentGameMode().GetUpgradeSpecification();
 		IReadOnlyList<ShipUpgradeSpecification.ShipSlotSpecification> allSlots = upgradeSpecification.GetAllSlots();
-		foreach (ShipUpgradeSpecification.ShipSlotSpecification item in allSlots)
+		foreach (ShipUpgradeSpecification.ShipSlotSpecification slot in allSlots)
 		{
 			// Total value is the sum of the full prices of the parts installed in every slot, with
 			// no trade-in reduction. This assumes GetUpgrade returns a part for every slot.
-			int price = data.GetShipUpgradeData().GetUpgrade(item.m_slotReferenceName).GetPrice();
-			num += price;
+			int price = data.GetShipUpgradeData().GetUpgrade(slot.m_slotReferenceName).GetPrice();
+			totalValue += price;
 		}
-		m_totalValueNumber.SetValue(num);
+		m_totalValueNumber.SetValue(totalValue);
 		m_shipStatsInfo.SetText(Singleton<LanguageCatalogue>.Instance.GetNamedText("screen_spacecraft_stats_display").GetProcessed(m_missionsFlownNumber.GetProcessed(), m_totalValueNumber.GetProcessed()));
 	}
 
@@ -399,55 +399,55 @@ public class ShipUpgradeScreenController : MonoBehaviour
 			ShipUpgradeSpecification upgradeSpecification = Singleton<CurrentGameState>.Instance.GetCurrentGameMode().GetUpgradeSpecification();
 			ShipUpgradeData shipUpgradeData = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData()
 				.GetShipUpgradeData();
-			ShipUpgradeSpecification.ShipSlotSpecification shipSlotSpecification = null;
-			TwoStateButton twoStateButton = null;
-			int num = 0;
-			bool flag = false;
+			ShipUpgradeSpecification.ShipSlotSpecification firstSlot = null;
+			TwoStateButton firstSlotButton = null;
+			int slotCount = 0;
+			bool hasLiverySlot = false;
 			ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType[] categoryFilter = category.m_categoryFilter;
 			foreach (ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType shipUpgradeCategoryType in categoryFilter)
 			{
 				IReadOnlyList<ShipUpgradeSpecification.ShipSlotSpecification> allSlots = upgradeSpecification.GetAllSlots();
-				foreach (ShipUpgradeSpecification.ShipSlotSpecification item in allSlots)
+				foreach (ShipUpgradeSpecification.ShipSlotSpecification slot in allSlots)
 				{
-					if (shipUpgradeCategoryType != item.m_category)
+					if (shipUpgradeCategoryType != slot.m_category)
 					{
 						continue;
 					}
-					GameObject gameObject = null;
+					GameObject slotObject = null;
 					// These three categories use the livery slot prefab. One such slot switches
 					// the whole grid to livery spacing.
-					if (item.m_category == ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Livery || item.m_category == ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture || item.m_category == ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.LiveryText)
+					if (slot.m_category == ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Livery || slot.m_category == ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.BaseTexture || slot.m_category == ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.LiveryText)
 					{
-						gameObject = Singleton<PoolManager>.Instance.GetFromPoolNoReparent(m_subCategorySlotPrefabLivery, m_orSubCategorySlotPrefabLivery);
-						flag = true;
+						slotObject = Singleton<PoolManager>.Instance.GetFromPoolNoReparent(m_subCategorySlotPrefabLivery, m_orSubCategorySlotPrefabLivery);
+						hasLiverySlot = true;
 					}
 					else
 					{
-						gameObject = Singleton<PoolManager>.Instance.GetFromPoolNoReparent(m_subCategorySlotPrefab, m_orSubCategorySlotPrefab);
+						slotObject = Singleton<PoolManager>.Instance.GetFromPoolNoReparent(m_subCategorySlotPrefab, m_orSubCategorySlotPrefab);
 					}
-					gameObject.transform.parent = m_subCategorySlotLayoutGrid.transform;
-					TwoStateButton componentInChildren = gameObject.GetComponentInChildren<TwoStateButton>();
+					slotObject.transform.parent = m_subCategorySlotLayoutGrid.transform;
+					TwoStateButton slotTwoStateButton = slotObject.GetComponentInChildren<TwoStateButton>();
 					// Only the first slot created becomes the default button, counted across all
-					// filter types. num is never reset between types.
-					componentInChildren.SetIsDefault(num == 0);
-					m_createdSubCategoryButtons.Add(componentInChildren);
-					ShipUpgradeSlotButton component = gameObject.GetComponent<ShipUpgradeSlotButton>();
-					ShipUpgradeEquippableCatalogueItem upgrade = shipUpgradeData.GetUpgrade(item.m_slotReferenceName);
-					component.SetUp(item.GetFullString(), upgrade.GetFullTextTitle(), item, SelectSubCategory);
-					m_createdSubCategoryObjects.Add(gameObject);
-					if (twoStateButton == null)
+					// filter types. slotCount is never reset between types.
+					slotTwoStateButton.SetIsDefault(slotCount == 0);
+					m_createdSubCategoryButtons.Add(slotTwoStateButton);
+					ShipUpgradeSlotButton slotButton = slotObject.GetComponent<ShipUpgradeSlotButton>();
+					ShipUpgradeEquippableCatalogueItem upgrade = shipUpgradeData.GetUpgrade(slot.m_slotReferenceName);
+					slotButton.SetUp(slot.GetFullString(), upgrade.GetFullTextTitle(), slot, SelectSubCategory);
+					m_createdSubCategoryObjects.Add(slotObject);
+					if (firstSlotButton == null)
 					{
-						twoStateButton = componentInChildren;
+						firstSlotButton = slotTwoStateButton;
 					}
-					if (shipSlotSpecification == null)
+					if (firstSlot == null)
 					{
-						shipSlotSpecification = item;
+						firstSlot = slot;
 					}
-					num++;
+					slotCount++;
 				}
 			}
 			m_categoryIsSelectedArea.SetActive(true);
-			if (flag)
+			if (hasLiverySlot)
 			{
 				m_subCategorySlotLayoutGrid.SetFixedSpacingY(m_layoutGridSpacingYLivery);
 			}
@@ -458,7 +458,7 @@ public class ShipUpgradeScreenController : MonoBehaviour
 			m_subCategorySlotLayoutGrid.RepositionChildren();
 			// This opens the first slot of the category automatically. If the filter matches no
 			// slots, it receives null, which resets the camera and clears the items.
-			SelectSubCategory(shipSlotSpecification, twoStateButton);
+			SelectSubCategory(firstSlot, firstSlotButton);
 		}
 		else
 		{
@@ -482,18 +482,18 @@ public class ShipUpgradeScreenController : MonoBehaviour
 		m_createdUpgradeButtonObjects.Clear();
 		m_createdUpgradeButtons.Clear();
 		m_scrollActiveArea.ResetForRepopulate();
-		ShipUpgradeItemButton shipUpgradeItemButton = null;
+		ShipUpgradeItemButton installedItemButton = null;
 		// The previous slot's model effects are reset before m_currentSlot is replaced, because
 		// the dictionary lookup uses the old slot name.
 		if (m_currentSlot != null)
 		{
-			List<ShipUpgradeSystemReference> value = null;
-			m_allUpgradeReferences.TryGetValue(m_currentSlot.m_slotReferenceName, out value);
-			if (value != null)
+			List<ShipUpgradeSystemReference> slotReferences = null;
+			m_allUpgradeReferences.TryGetValue(m_currentSlot.m_slotReferenceName, out slotReferences);
+			if (slotReferences != null)
 			{
-				foreach (ShipUpgradeSystemReference item in value)
+				foreach (ShipUpgradeSystemReference slotReference in slotReferences)
 				{
-					item.ResetEffect();
+					slotReference.ResetEffect();
 				}
 			}
 		}
@@ -506,41 +506,41 @@ public class ShipUpgradeScreenController : MonoBehaviour
 			// name, so ties always land in the same order. The catalogue list is sorted where it
 			// lives, not in a copy.
 			allItems.Sort((ShipUpgradeEquippableCatalogueItem a, ShipUpgradeEquippableCatalogueItem b) => (a.GetForceSortIndex() != b.GetForceSortIndex()) ? (a.GetForceSortIndex() - b.GetForceSortIndex()) : ((a.GetResearchUnlockThreshold() != b.GetResearchUnlockThreshold()) ? (a.GetResearchUnlockThreshold() - b.GetResearchUnlockThreshold()) : a.GetIdentifierName().CompareTo(b.GetIdentifierName())));
-			foreach (ShipUpgradeEquippableCatalogueItem item2 in allItems)
+			foreach (ShipUpgradeEquippableCatalogueItem catalogueItem in allItems)
 			{
 				// Only items for this slot's category that current research has unlocked are
 				// listed. An unlock threshold equal to research counts as unlocked.
-				if (item2.GetCategoryType() != slot.m_category || item2.GetResearchUnlockThreshold() > research)
+				if (catalogueItem.GetCategoryType() != slot.m_category || catalogueItem.GetResearchUnlockThreshold() > research)
 				{
 					continue;
 				}
-				GameObject gameObject;
-				if (item2.GetCategoryType() == ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Livery)
+				GameObject itemObject;
+				if (catalogueItem.GetCategoryType() == ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType.Livery)
 				{
-					gameObject = Singleton<PoolManager>.Instance.GetFromPoolNoReparent(m_upgradeSelectPrefabLiveryItem, m_orUpgradeSelectPrefabLivery);
+					itemObject = Singleton<PoolManager>.Instance.GetFromPoolNoReparent(m_upgradeSelectPrefabLiveryItem, m_orUpgradeSelectPrefabLivery);
 				}
 				else
 				{
-					gameObject = Singleton<PoolManager>.Instance.GetFromPoolNoReparent(m_upgradeSelectPrefab, m_orUpgradeSelectPrefab);
+					itemObject = Singleton<PoolManager>.Instance.GetFromPoolNoReparent(m_upgradeSelectPrefab, m_orUpgradeSelectPrefab);
 				}
-				gameObject.transform.parent = m_upgradeSelectLayoutGrid.transform;
-				gameObject.transform.localPosition = Vector3.zero;
-				TwoStateButtonScrollableArea component = gameObject.GetComponent<TwoStateButtonScrollableArea>();
-				component.SetScrollArea(m_scrollActiveArea);
-				gameObject.GetComponent<ShipUpgradeItemButton>().SetUp(item2);
+				itemObject.transform.parent = m_upgradeSelectLayoutGrid.transform;
+				itemObject.transform.localPosition = Vector3.zero;
+				TwoStateButtonScrollableArea scrollButton = itemObject.GetComponent<TwoStateButtonScrollableArea>();
+				scrollButton.SetScrollArea(m_scrollActiveArea);
+				itemObject.GetComponent<ShipUpgradeItemButton>().SetUp(catalogueItem);
 				// The installed item is matched by reference, not by name. Its button becomes the
 				// default and is selected after the grid is built.
-				bool flag = item2 == shipUpgradeData.GetUpgrade(slot.m_slotReferenceName);
-				ShipUpgradeItemButton component2 = gameObject.GetComponent<ShipUpgradeItemButton>();
-				component2.SetEquipped(flag);
-				if (flag)
+				bool isInstalled = catalogueItem == shipUpgradeData.GetUpgrade(slot.m_slotReferenceName);
+				ShipUpgradeItemButton itemButton = itemObject.GetComponent<ShipUpgradeItemButton>();
+				itemButton.SetEquipped(isInstalled);
+				if (isInstalled)
 				{
-					shipUpgradeItemButton = component2;
+					installedItemButton = itemButton;
 				}
-				component.SetIsDefault(flag);
-				component2.OnSelectItem += ItemSelect;
-				m_createdUpgradeButtons.Add(component);
-				m_createdUpgradeButtonObjects.Add(gameObject);
+				scrollButton.SetIsDefault(isInstalled);
+				itemButton.OnSelectItem += ItemSelect;
+				m_createdUpgradeButtons.Add(scrollButton);
+				m_createdUpgradeButtonObjects.Add(itemObject);
 			}
 			switch (slot.m_category)
 			{
@@ -555,19 +555,19 @@ public class ShipUpgradeScreenController : MonoBehaviour
 				m_dualFilterAutopress.SetAutoPressFilterB(true);
 				break;
 			}
-			ShipUpgradeCameraReference value2 = null;
-			m_allUpgradeCameras.TryGetValue(slot.m_slotReferenceName, out value2);
+			ShipUpgradeCameraReference slotCamera = null;
+			m_allUpgradeCameras.TryGetValue(slot.m_slotReferenceName, out slotCamera);
 			// Only one upgrade camera is active at a time. This assumes every selectable slot has
-			// a camera entry; if none exists, value2 stays null and the SetActive call on it
+			// a camera entry; if none exists, slotCamera stays null and the SetActive call on it
 			// fails.
-			if (value2 != m_currentCamera)
+			if (slotCamera != m_currentCamera)
 			{
 				if (m_currentCamera != null)
 				{
 					m_currentCamera.gameObject.SetActive(false);
 					m_currentCamera = null;
 				}
-				m_currentCamera = value2;
+				m_currentCamera = slotCamera;
 				m_currentCamera.gameObject.SetActive(true);
 			}
 		}
@@ -580,9 +580,9 @@ public class ShipUpgradeScreenController : MonoBehaviour
 		m_scrollActiveArea.RefreshBounds();
 		// If no listed item is installed (for example, it is still locked by research), nothing is
 		// auto-selected and the detail panel keeps its last state.
-		if (shipUpgradeItemButton != null)
+		if (installedItemButton != null)
 		{
-			ItemSelect(shipUpgradeItemButton.GetItem());
+			ItemSelect(installedItemButton.GetItem());
 		}
 	}
 
@@ -810,27 +810,27 @@ public class ShipUpgradeScreenController : MonoBehaviour
 	{
 		ShipUpgradeData shipUpgradeData = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetShipUpgradeData();
 		string extraInfo = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "Flip");
-		string value = "0";
+		string flipValue = "0";
 		if (!string.IsNullOrEmpty(extraInfo))
 		{
 			// The flip value cycles 0→1→2→3→0. A missing or unrecognised value moves to "0".
 			switch (extraInfo)
 			{
 			case "0":
-				value = "1";
+				flipValue = "1";
 				break;
 			case "1":
-				value = "2";
+				flipValue = "2";
 				break;
 			case "2":
-				value = "3";
+				flipValue = "3";
 				break;
 			default:
-				value = "0";
+				flipValue = "0";
 				break;
 			}
 		}
-		shipUpgradeData.SetExtraInfo(m_currentSlot.m_slotReferenceName, "Flip", value);
+		shipUpgradeData.SetExtraInfo(m_currentSlot.m_slotReferenceName, "Flip", flipValue);
 		shipUpgradeData.RefreshPhotos();
 	}
 
@@ -860,36 +860,36 @@ public class ShipUpgradeScreenController : MonoBehaviour
 	private void RefreshTextEditView()
 	{
 		ShipUpgradeData shipUpgradeData = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetShipUpgradeData();
-		string extraInfo = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "CustomText");
+		string customTextSetting = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "CustomText");
 		// Only the exact value "false" shows the ship name. A missing value is treated as custom
 		// text.
-		if (extraInfo == "false")
+		if (customTextSetting == "false")
 		{
 			m_currentText.SetText(shipUpgradeData.GetShipName());
 			m_useShipNameButton.SetHighlighted(true);
 			return;
 		}
-		string s = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "Text");
-		m_currentText.SetText(new ProcessedLanguageData.ProcessedString(s));
+		string liveryText = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "Text");
+		m_currentText.SetText(new ProcessedLanguageData.ProcessedString(liveryText));
 		m_useShipNameButton.SetHighlighted(false);
 	}
 
 	private void ToggleUseShipName()
 	{
 		ShipUpgradeData shipUpgradeData = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetShipUpgradeData();
-		string extraInfo = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "CustomText");
+		string customTextSetting = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "CustomText");
 		// A missing value is treated as not "true", so the first toggle turns custom text on.
-		if (extraInfo == "true")
+		if (customTextSetting == "true")
 		{
 			shipUpgradeData.SetExtraInfo(m_currentSlot.m_slotReferenceName, "CustomText", "false");
 		}
 		else
 		{
 			shipUpgradeData.SetExtraInfo(m_currentSlot.m_slotReferenceName, "CustomText", "true");
-			string extraInfo2 = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "Text");
+			string liveryText = shipUpgradeData.GetExtraInfo(m_currentSlot.m_slotReferenceName, "Text");
 			// An empty text, or the ##SHIPNAME## marker, is filled in with the current ship name,
 			// and the editor opens.
-			if (string.IsNullOrEmpty(extraInfo2) || extraInfo2 == "##SHIPNAME##")
+			if (string.IsNullOrEmpty(liveryText) || liveryText == "##SHIPNAME##")
 			{
 				shipUpgradeData.SetExtraInfo(m_currentSlot.m_slotReferenceName, "Text", shipUpgradeData.GetShipName().GetString());
 				CustomiseText();
@@ -914,10 +914,10 @@ public class ShipUpgradeScreenController : MonoBehaviour
 		UIPopupData data = new UIPopupData();
 		data.PopupStartCallback += delegate(UIPopUp uip)
 		{
-			EditSingleStringPopup component = uip.GetComponent<EditSingleStringPopup>();
+			EditSingleStringPopup popup = uip.GetComponent<EditSingleStringPopup>();
 			// Input is limited to 25 characters. The same limit applies to ship names.
-			component.SetUp(text, Singleton<LanguageCatalogue>.Instance.GetNamedText("screen_spacecraft_heading_edit_text").GetProcessed(), 25, "keyboard_liverytext", "keyboard_liverytext_sub");
-			component.OnTextChange += delegate(string newText)
+			popup.SetUp(text, Singleton<LanguageCatalogue>.Instance.GetNamedText("screen_spacecraft_heading_edit_text").GetProcessed(), 25, "keyboard_liverytext", "keyboard_liverytext_sub");
+			popup.OnTextChange += delegate(string newText)
 			{
 				// Every edit is written straight to save data and the photos refresh, so changes
 				// show live rather than only when the popup is dismissed.
@@ -939,9 +939,9 @@ public class ShipUpgradeScreenController : MonoBehaviour
 		UIPopupData data = new UIPopupData();
 		data.PopupStartCallback += delegate(UIPopUp uid)
 		{
-			ShipUpgradeCustomColourPopup component = uid.GetComponent<ShipUpgradeCustomColourPopup>();
-			component.SetUp(m_currentSlot.m_slotReferenceName, m_allUpgradeCameras, true);
-			component.OnColoursChanged += delegate
+			ShipUpgradeCustomColourPopup colourPopup = uid.GetComponent<ShipUpgradeCustomColourPopup>();
+			colourPopup.SetUp(m_currentSlot.m_slotReferenceName, m_allUpgradeCameras, true);
+			colourPopup.OnColoursChanged += delegate
 			{
 				Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetShipUpgradeData()
 					.RefreshPhotos();
@@ -953,14 +953,14 @@ public class ShipUpgradeScreenController : MonoBehaviour
 	private void RenameShip()
 	{
 		ShipUpgradeData sud = Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().GetShipUpgradeData();
-		string s = sud.GetShipName().GetString();
+		string shipName = sud.GetShipName().GetString();
 		UIPopupData data = new UIPopupData();
 		data.PopupStartCallback += delegate(UIPopUp uip)
 		{
-			EditSingleStringPopup component = uip.GetComponent<EditSingleStringPopup>();
+			EditSingleStringPopup popup = uip.GetComponent<EditSingleStringPopup>();
 			Debug.Log("Setting up popup!");
-			component.SetUp(s, Singleton<LanguageCatalogue>.Instance.GetNamedText("screen_spacecraft_heading_edit_shipname").GetProcessed(), 25, "keyboard_shipname", "keyboard_shipname_sub");
-			component.OnTextChange += delegate(string newText)
+			popup.SetUp(shipName, Singleton<LanguageCatalogue>.Instance.GetNamedText("screen_spacecraft_heading_edit_shipname").GetProcessed(), 25, "keyboard_shipname", "keyboard_shipname_sub");
+			popup.OnTextChange += delegate(string newText)
 			{
 				sud.SetShipName(newText);
 				m_shipName.SetText(sud.GetShipName());

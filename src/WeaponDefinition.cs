@@ -272,7 +272,7 @@ public class WeaponDefinition : ScriptableObject
 	/// </summary>
 	public float GetDPS(bool adjust)
 	{
-		float num = 0f;
+		float dps = 0f;
 		WeaponFireMethod fireMethod = this.m_weaponFireMethod;
 		if (fireMethod != WeaponFireMethod.Projectile)
 		{
@@ -280,24 +280,24 @@ public class WeaponDefinition : ScriptableObject
 			{
 				// Beam cycle: each burst shot waits for the fire delay and then runs for the full
 				// beam duration, followed by one burst delay. Damage is taken per second of beam.
-				float num2 = (float)this.m_burstCount * (this.m_fireDelay + this.m_maxBeamDuration) + this.m_burstDelay;
+				float beamCycleTime = (float)this.m_burstCount * (this.m_fireDelay + this.m_maxBeamDuration) + this.m_burstDelay;
 				// Example: 1 beam, 2 bursts, 10 damage, duration 1, fire delay 0.5, burst delay 1
 				// gives a cycle of 4 and 20/4 = 5 DPS.
-				num = (float)this.m_numProjectilesToFire * (float)this.m_burstCount * this.m_damage * this.m_maxBeamDuration / num2;
+				dps = (float)this.m_numProjectilesToFire * (float)this.m_burstCount * this.m_damage * this.m_maxBeamDuration / beamCycleTime;
 			}
 		}
 		else
 		{
 			// Example: 1 projectile, 3 bursts, 10 damage, fire delay 0.2, burst delay 1.4 gives a
 			// cycle of 2 and 30/2 = 15 DPS. A burst count of 0 gives 0 DPS.
-			float num3 = (float)this.m_burstCount * this.m_fireDelay + this.m_burstDelay;
-			num = (float)this.m_numProjectilesToFire * (float)this.m_burstCount * this.m_damage / num3;
+			float cycleTime = (float)this.m_burstCount * this.m_fireDelay + this.m_burstDelay;
+			dps = (float)this.m_numProjectilesToFire * (float)this.m_burstCount * this.m_damage / cycleTime;
 		}
 		if (adjust)
 		{
 			// The adjustment only changes the value shown to the player, not the damage dealt.
-			return num * this.m_dpsDisplayAdjust;
+			return dps * this.m_dpsDisplayAdjust;
 		}
-		return num;
+		return dps;
 	}
 }
