@@ -17,10 +17,10 @@ public class CreditsChunk : ScriptableObject
 	private bool IsValid(string[] onlyWithBuildFlags)
 	{
 		bool result = true;
-		string[] array = onlyWithBuildFlags;
-		foreach (string text in array)
+		string[] flags = onlyWithBuildFlags;
+		foreach (string buildFlag in flags)
 		{
-			if (!Singleton<VersionInfo>.Instance.ContainsFlag(text))
+			if (!Singleton<VersionInfo>.Instance.ContainsFlag(buildFlag))
 			{
 				result = false;
 			}
@@ -36,16 +36,16 @@ public class CreditsChunk : ScriptableObject
 	{
 		if (IsValid(m_onlyWithBuildFlags))
 		{
-			List<CreditsPopulator.CreditsItem> list = new List<CreditsPopulator.CreditsItem>();
+			List<CreditsPopulator.CreditsItem> items = new List<CreditsPopulator.CreditsItem>();
 			CreditsPopulator.CreditsItem[] allCredits = m_allCredits;
 			foreach (CreditsPopulator.CreditsItem item in allCredits)
 			{
 				if (IsValid(item.m_onlyWithBuildFlags))
 				{
-					list.Add(item);
+					items.Add(item);
 				}
 			}
-			return list;
+			return items;
 		}
 		return null;
 	}

@@ -26,17 +26,17 @@ public class PhasmidOutpostTaggableItem : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = this.m_copyFromTag.IsTagComplete();
+		bool shouldBeTaggable = this.m_copyFromTag.IsTagComplete();
 		if (this.m_tagAfterShieldsDestroyed)
 		{
-			flag &= (this.m_outpost.GetNumberShieldGeneratorsAlive() == 0);
+			shouldBeTaggable &= (this.m_outpost.GetNumberShieldGeneratorsAlive() == 0);
 		}
 		// Acts only on a change, so InstantTag or ClearTag runs once per transition rather than
 		// every frame.
-		if (this.m_isTaggable != flag)
+		if (this.m_isTaggable != shouldBeTaggable)
 		{
-			this.m_isTaggable = flag;
-			this.m_taggableItem.SetTaggable(flag);
+			this.m_isTaggable = shouldBeTaggable;
+			this.m_taggableItem.SetTaggable(shouldBeTaggable);
 			if (this.m_isTaggable)
 			{
 				this.m_taggableItem.InstantTag();

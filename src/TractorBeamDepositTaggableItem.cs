@@ -33,11 +33,11 @@ public class TractorBeamDepositTaggableItem : NavigationObject
 		base.Tick();
 		TractorBeamGrabbableObject blockingItem = JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetTractorBeam()
 			.GetBlockingItem();
-		bool flag = blockingItem != null && m_tractorBeamDeposit.IsAvailableForDeposit(blockingItem);
-		bool flag2 = m_tractorBeamDeposit.GetOccupiedBy() != null;
+		bool canDeposit = blockingItem != null && m_tractorBeamDeposit.IsAvailableForDeposit(blockingItem);
+		bool isOccupied = m_tractorBeamDeposit.GetOccupiedBy() != null;
 		// The slot can be tagged for drop-off when it is empty and the held item fits, or for
 		// pull-out when it is occupied and extractable.
-		m_taggableItem.SetTaggable((!flag2 && flag) || (flag2 && m_tractorBeamDeposit.IsExtractable()));
+		m_taggableItem.SetTaggable((!isOccupied && canDeposit) || (isOccupied && m_tractorBeamDeposit.IsExtractable()));
 		// A finished tag is cleared once navigation targets something else.
 		if (m_taggableItem.IsTagComplete() && JalreFen.Singleton<ContextControl>.Instance.GetShipSpawner().GetShipSystems().GetNavigationSystem().GetCurrentlyTaggedNavigationOption() != this)
 		{

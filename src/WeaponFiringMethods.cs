@@ -190,26 +190,26 @@ public static class WeaponFiringMethods
 				ws.m_beamTime = 0f;
 				for (int i = 0; i < wd.GetNumProjectilesToFire(); i++)
 				{
-					GameObject gameObject = JalreFen.Singleton<PoolManager>.Instance.GetFromPoolNoReparent(wd.GetProjectile(), wd.GetProjectileObjectId());
+					GameObject beamObject = JalreFen.Singleton<PoolManager>.Instance.GetFromPoolNoReparent(wd.GetProjectile(), wd.GetProjectileObjectId());
 					// Firing transforms are used round-robin, wrapping to 0; each beam records its
 					// barrel index for the per-barrel animator bool and muzzle flash.
-					Transform transform = info.GetFiringTransforms()[ws.m_transformIndex];
+					Transform firingTransform = info.GetFiringTransforms()[ws.m_transformIndex];
 					int transformIndex = ws.m_transformIndex;
 					ws.m_transformIndex++;
 					if (ws.m_transformIndex == info.GetFiringTransforms().Length)
 					{
 						ws.m_transformIndex = 0;
 					}
-					gameObject.transform.parent = transform;
-					gameObject.transform.localPosition = Vector3.zero;
-					gameObject.transform.localRotation = Quaternion.identity;
-					ShipBeam component = gameObject.GetComponent<ShipBeam>();
-					component.SetUp(wd, damageMultiplier, info.GetDamageTeam(), info.GetCharacter(), powerScale);
+					beamObject.transform.parent = firingTransform;
+					beamObject.transform.localPosition = Vector3.zero;
+					beamObject.transform.localRotation = Quaternion.identity;
+					ShipBeam beam = beamObject.GetComponent<ShipBeam>();
+					beam.SetUp(wd, damageMultiplier, info.GetDamageTeam(), info.GetCharacter(), powerScale);
 					// Only four per-barrel beam bools exist, so a beam weapon must use at most
 					// four firing transforms when an animator is set.
 					info.SetBarrelBeamBool(transformIndex, true);
 					info.SetMuzzleFlash(transformIndex);
-					ws.m_createdBeams[i] = component;
+					ws.m_createdBeams[i] = beam;
 				}
 				WingroveAudio.WingroveRoot.Instance.PostEventGO(wd.GetFireAudioEventName(), info.GetVoice());
 				info.SetBeamBool(true);
@@ -328,8 +328,8 @@ public static class WeaponFiringMethods
 			}
 			for (int i = 0; i < wd.GetNumProjectilesToFire(); i++)
 			{
-				GameObject fromPoolNoReparent = JalreFen.Singleton<PoolManager>.Instance.GetFromPoolNoReparent(wd.GetProjectile(), wd.GetProjectileObjectId());
-				Transform transform = info.GetFiringTransforms()[ws.m_transformIndex];
+				GameObject projectileObject = JalreFen.Singleton<PoolManager>.Instance.GetFromPoolNoReparent(wd.GetProjectile(), wd.GetProjectileObjectId());
+				Transform firingTransform = info.GetFiringTransforms()[ws.m_transformIndex];
 				int transformIndex = ws.m_transformIndex;
 				ws.m_transformIndex++;
 				if (ws.m_transformIndex == info.GetFiringTransforms().Length)
@@ -338,8 +338,8 @@ public static class WeaponFiringMethods
 				}
 				// Projectiles start at the barrel with the shooter's velocity, then move to the
 				// area's spawning hierarchy so they no longer follow the turret.
-				fromPoolNoReparent.GetComponent<ShipProjectile>().SetUp(wd, transform.position, transform.forward, info.GetFromTarget().GetVelocity(), damageMultiplier, info.GetDamageTeam(), info.GetCharacter(), powerScale);
-				fromPoolNoReparent.transform.parent = JalreFen.Singleton<AreaManager>.Instance.GetCurrentSpawningHierarchy(false);
+				projectileObject.GetComponent<ShipProjectile>().SetUp(wd, firingTransform.position, firingTransform.forward, info.GetFromTarget().GetVelocity(), damageMultiplier, info.GetDamageTeam(), info.GetCharacter(), powerScale);
+				projectileObject.transform.parent = JalreFen.Singleton<AreaManager>.Instance.GetCurrentSpawningHierarchy(false);
 				if (info.HasAnimator())
 				{
 					// Only six barrel triggers exist, so an animated projectile weapon must have
