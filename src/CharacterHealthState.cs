@@ -506,8 +506,8 @@ public class CharacterHealthState : MonoBehaviour
                     }
                 }
 
-                float val = 0f;
-                bool shouldDoOxygenDamage = ShouldDoOxygenDamage(out val);
+                float oxygenDamageAmount = 0f;
+                bool shouldDoOxygenDamage = ShouldDoOxygenDamage(out oxygenDamageAmount);
 
                 m_damageFlash.SetFrozenDeadFlash(!m_straightToDead && shouldDoOxygenDamage);
 
@@ -517,8 +517,8 @@ public class CharacterHealthState : MonoBehaviour
             }
             if (m_currentState == CharacterState.Dead)
             {
-                float val = 0f;
-                bool shouldDoOxygenDamage = ShouldDoOxygenDamage(out val);
+                float oxygenDamageAmount = 0f;
+                bool shouldDoOxygenDamage = ShouldDoOxygenDamage(out oxygenDamageAmount);
 
                 m_damageFlash.SetFrozenDeadFlash(!m_straightToDead && shouldDoOxygenDamage);
 
@@ -545,12 +545,12 @@ public class CharacterHealthState : MonoBehaviour
                     }
                 }
 
-                float val = 0;
-                var shouldDoOxygenDamage = ShouldDoOxygenDamage(out val);
+                float oxygenDamageAmount = 0;
+                var shouldDoOxygenDamage = ShouldDoOxygenDamage(out oxygenDamageAmount);
 
                 if (shouldDoOxygenDamage)
                 {
-                    m_currentLackOfOxygenDamage += m_oxygenDamageRate * Time.deltaTime * val;
+                    m_currentLackOfOxygenDamage += m_oxygenDamageRate * Time.deltaTime * oxygenDamageAmount;
                     if (!m_straightToDead)
                     {
                         m_damageFlash.DoOxygenDamageFlash();

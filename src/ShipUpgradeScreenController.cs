@@ -229,9 +229,9 @@ public class ShipUpgradeScreenController : MonoBehaviour
 			// button clears that mark for every category in the filter.
 			bool anyCategoryUnlocked = false;
 			ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType[] categoryFilter = cat.m_categoryFilter;
-			foreach (ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType t in categoryFilter)
+			foreach (ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType categoryType in categoryFilter)
 			{
-				if (Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().IsShipUpgradeCategoryUnlocked((int)t))
+				if (Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().IsShipUpgradeCategoryUnlocked((int)categoryType))
 				{
 					anyCategoryUnlocked = true;
 				}
@@ -250,9 +250,9 @@ public class ShipUpgradeScreenController : MonoBehaviour
 				// This reassigns the captured local that is shared with the outer loop. It is only
 				// read again inside this handler.
 				categoryFilter = cat.m_categoryFilter;
-				foreach (ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType t2 in categoryFilter)
+				foreach (ShipUpgradeEquippableCatalogueItem.ShipUpgradeCategoryType filterType in categoryFilter)
 				{
-					Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().ClearShipUpgradeCategory((int)t2);
+					Singleton<SaveTypeAccess>.Instance.GetCampaignData().GetData().ClearShipUpgradeCategory((int)filterType);
 				}
 				twoStateButton.GetComponent<AlertNotificationDisplay>().ShowAlert(false);
 			};
