@@ -194,28 +194,9 @@ public class ShipEnvironmentalControlSystem : MonoBehaviour
         {
             ShipRoomAtmosphere atmosphere = room.GetAtmosphere();
 
-            List<ShipRoomAtmosphere> existingIsland = null;
             // Islands are rebuilt every frame from the doors that are open now, and breached rooms
             // are left out of them.
-            foreach (List<ShipRoomAtmosphere> roomGroup in m_unbreachedAtmosphereIslands)
-            {
-                if (roomGroup.Contains(atmosphere))
-                {
-                    existingIsland = roomGroup;
-                }
-            }
-            if (atmosphere.IsBreached())
-            {
-                if (existingIsland != null)
-                {
-                    existingIsland.Remove(atmosphere);
-                    if (existingIsland.Count == 0)
-                    {
-                        m_unbreachedAtmosphereIslands.Remove(existingIsland);
-                    }
-                }
-            }
-            else if (existingIsland == null)
+            if (!atmosphere.IsBreached())
             {
                 List<ShipRoomAtmosphere> atmosphereIsland = null;
                 foreach (ShipRoomArea.ShipRoomConnection connectedRoom in room.GetConnectedRooms())
