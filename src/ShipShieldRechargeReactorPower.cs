@@ -66,9 +66,7 @@ public class ShipShieldRechargeReactorPower : ShipShieldRechargeSettingBase
             return 0.0f;
         }
 
-        // One unit maps to the min value and max units to the max, e.g. 3 of 5 units gives f = 2/4
-        // = 0.5. A reactor with one max unit uses the max value.
-        float f = m_reactorSystem.GetMaxUnits() > 1 ? (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1) : 1.0f;
+        float f = GetRechargeRateNormalised();
         return Mathf.Lerp(m_rechargeRateMinPower, m_rechargeRateMaxPower, f);
     }
 
@@ -85,6 +83,8 @@ public class ShipShieldRechargeReactorPower : ShipShieldRechargeSettingBase
             return 0.0f;
         }
 
+        // One unit maps to the min value and max units to the max, e.g. 3 of 5 units gives f = 2/4
+        // = 0.5. A reactor with one max unit uses the max value.
         float f = m_reactorSystem.GetMaxUnits() > 1 ? (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1) : 1.0f;
         return f;
     }
@@ -105,7 +105,7 @@ public class ShipShieldRechargeReactorPower : ShipShieldRechargeSettingBase
             return 0.0f;
         }
 
-        float f = m_reactorSystem.GetMaxUnits() > 1 ? (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1) : 1.0f;
+        float f = GetRechargeRateNormalised();
         return Mathf.Lerp(m_noHitRechargeTimeMinPower, m_noHitRechargeTimeMaxPower, f);
     }
 
@@ -133,7 +133,7 @@ public class ShipShieldRechargeReactorPower : ShipShieldRechargeSettingBase
             return 0.0f;
         }
 
-        float f = m_reactorSystem.GetMaxUnits() > 1 ? (float)(powerCount - 1) / (float)(m_reactorSystem.GetMaxUnits() - 1) : 1.0f;
+        float f = GetRechargeRateNormalised();
         return Mathf.Lerp(m_zeroHealthRechargeTimeMinPower, m_zeroHealthRechargeTimeMaxPower, f);
     }
 }
