@@ -214,13 +214,21 @@ public class ShipHazardsTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact]
-    public void AForcedUnreliableSystemOffersRepairAndBreaksWhenItsTimeRunsOut()
+    // A mission whose oxygen system can turn unreliable and breaks 2 s later, and the event that
+    // forces it, after one frame.
+    private MissionEventActionForceSystemUnreliable ForceUnreliableEvent(out Ship ship)
     {
-        Ship ship = LoadMission(s => s.System.Set("m_doReliability", true).Set("m_timeFromUnreliableToBreak", 2f));
+        ship = LoadMission(s => s.System.Set("m_doReliability", true).Set("m_timeFromUnreliableToBreak", 2f));
         MissionEventActionForceSystemUnreliable unreliable = null;
         EngineLoop.LoadObjects(() => unreliable = Host.Add<MissionEventActionForceSystemUnreliable>("ForceUnreliable").Set("m_chance", 1f));
         EngineLoop.Frame();
+        return unreliable;
+    }
+
+    [Fact]
+    public void AForcedUnreliableSystemOffersRepairAndBreaksWhenItsTimeRunsOut()
+    {
+        MissionEventActionForceSystemUnreliable unreliable = ForceUnreliableEvent(out Ship ship);
 
         // Landed at its station, no system can turn unreliable; in flight it can.
         unreliable.PerformAction();
@@ -244,10 +252,7 @@ public class ShipHazardsTests
     [Fact]
     public void AForcedUnreliableSystemBrokenByHitsIsNoLongerUnreliable()
     {
-        Ship ship = LoadMission(s => s.System.Set("m_doReliability", true).Set("m_timeFromUnreliableToBreak", 2f));
-        MissionEventActionForceSystemUnreliable unreliable = null;
-        EngineLoop.LoadObjects(() => unreliable = Host.Add<MissionEventActionForceSystemUnreliable>("ForceUnreliable").Set("m_chance", 1f));
-        EngineLoop.Frame();
+        MissionEventActionForceSystemUnreliable unreliable = ForceUnreliableEvent(out Ship ship);
         ship.Systems.GetMotionController().SetState(PlayerShipMotionControl.CurrentShipState.NormalFlight);
         unreliable.PerformAction();
         Assert.True(ship.System.IsUnreliable());
