@@ -32,6 +32,7 @@ public class ShipProjectileCurved : ShipProjectile
         base.SetUp(wd, startPos, direction, inheritedVelocity, damageMultiplier, damageTeam, fromCharacter, powerScaleNormalised);
         // Replaces the base damage information with the full damage and no secondary amount.
         m_damageInformation = new DamageInformation(DamageInformation.DamageType.InitialDoSplash, DamageInformation.DamageSource.ShipWeaponStandard, 15f, m_weaponDefinition.GetDamage() * m_damageMultiplier, 0f, damageTeam, m_weaponDefinition.GetEffectHintType(), fromCharacter);
+        m_damageInformation.SetMultipliers(m_weaponDefinition.GetDamageMultiplierShield(), m_weaponDefinition.GetDamageMultiplierHull(), m_weaponDefinition.GetDamageMultiplierArmour());
         m_offsetTransform.localPosition = Vector3.zero;
         // A random starting roll keeps shells from spinning in step with each other.
         m_rotateTransform.Rotate(Vector3.forward, Random.Range(0f, 360f), Space.Self);

@@ -55,6 +55,13 @@ public class WeaponsTests
         soundtrack.transform.SetParent(music, false);
         soundtrack.AddComponent<WingroveGroupInformation>();
         systems.AddComponent<PoolManager>();
+        MissionSetup.AddFlashCatalogue(systems);
+        CommonObjectPoolReferences effects = systems.AddComponent<CommonObjectPoolReferences>();
+        foreach (string fx in new[] { "m_fxEnergyVsHull", "m_fxProjectileVsHull", "m_fxEnergyVsShield", "m_fxProjectileVsShield", "m_fxExplosionExtraHuge",
+            "m_fxExplosionHuge", "m_fxExplosionLarge", "m_fxExplosionMed", "m_fxExplosionMegaWeapon", "m_fxExplosionPlasmaLance", "m_fxExplosionMissileImpact" })
+        {
+            effects.Set(fx, EngineLoop.NewPrefab(fx));
+        }
         systems.AddComponent<UIInteractionStack>();
         systems.AddComponent<RewiredEventGenerator>();
         systems.AddComponent<LanguageCatalogue>();
@@ -75,6 +82,15 @@ public class WeaponsTests
         return ScriptableObject.CreateInstance<WeaponDefinition>().Named("Cannon").Set("m_projectilePrefab", projectile)
             .Set("m_projectileMovementSpeed", 500f).Set("m_weaponFireMethod", WeaponDefinition.WeaponFireMethod.Projectile)
             .Set("m_fireDelay", 0.2f).Set("m_damage", 8f).Set("m_requiresPower", requiresPower).Set("m_fireAudioEvent", "CANNON_FIRE");
+    }
+
+    // A mortar: the cannon lobbing curved shells that do half their damage to armour.
+    private static WeaponDefinition Mortar()
+    {
+        GameObject shell = EngineLoop.BuildPrefab("MortarShell", go => go.AddComponent<ShipProjectileCurved>()
+            .Set("m_effectScaler", go.AddComponent<ProjectileEffectScaler>().Set("m_brightnessMaterials", new Material[0]).Set("m_materialsToUpdate", new Renderer[0]))
+            .Set("m_rotateTransform", Host.Add<Transform>("Spin", go.transform)).Set("m_offsetTransform", Host.Add<Transform>("Rise", go.transform)));
+        return Cannon().Set("m_projectilePrefab", shell).Set("m_damageMultiplierArmour", 0.5f);
     }
 
     // The mission scene: the player ship at the origin with its front weapon station, the
@@ -221,10 +237,11 @@ public class WeaponsTests
 
     // An enemy fighter as its prefab holds it, with what weapons need of it: a tag it must be given
     // before turrets aim at it, and a hull collider of radius 6 on the enemy layer.
-    private static GameObject FighterPrefab(string name, GameObject marker, float health)
+    private static GameObject FighterPrefab(string name, GameObject marker, float health, System.Action<GameObject, DamageableFighterShipHull> extra = null)
     {
         return MissionSetup.FighterPrefab(name, health, (go, playlist, hull) =>
         {
+            extra?.Invoke(go, hull);
             TaggableItem tag = go.AddComponent<TaggableItem>().Set("m_taggableUIItemPrefab", marker).Set("m_initiallyTaggable", true);
             go.GetComponent<TargetIdentifier>().Set("m_requiresTag", true).Set("m_taggableItem", tag);
             go.layer = EnemyLayer;
@@ -297,6 +314,34 @@ public class WeaponsTests
         Assert.Equal(5, WingroveRoot.PostedEventNames.Count(e => e == "HULL_IMPACT"));
         Assert.True(EngineLoop.RunUntil(() => fighter == null, 120));
         Assert.Equal(0, TargetManager.Instance.GetNumActiveEnemies());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // An armoured fighter: 8 of plating, a little wider than its hull, over 40 of hull.
+    [Fact]
+    public void LobbedShellsDoTheWeaponsShareOfDamageToArmour()
+    {
+        GameObject fighterPrefab = FighterPrefab("Armoured", Marker(), 40f, (go, hull) =>
+        {
+            SphereCollider plating = Host.Add<SphereCollider>("Plating", go.transform);
+            plating.radius = 7f;
+            plating.gameObject.layer = EnemyLayer;
+            FlashManager flashes = plating.gameObject.AddComponent<FlashManager>().Set("m_renderers", new Renderer[0]);
+            plating.gameObject.AddComponent<HullArmourPlatingNonPlayerShip>().Set("m_startingHealth", 8f).Set("m_destroyableParts", new GameObject[0]).Set("m_localReparentablePositions", new Vector3[0])
+                .Set("m_flashManager", flashes).Set("m_damageFlash", plating.gameObject.AddComponent<DamageFlash>().Set("m_flashManager", flashes))
+                .Set("m_hitAudioEvent", "ARMOUR_IMPACT").Set("m_audioVoice", plating.gameObject.AddComponent<WingroveAudioVoice>()).Set("m_mainHullDamageable", hull);
+        });
+        LoadMission(Mortar(), OneWave(fighterPrefab));
+        Assert.True(EngineLoop.RunUntil(() => TargetManager.Instance.GetNumActiveEnemies() == 1, 120));
+        TargetIdentifier fighter = TargetManager.Instance.GetTargetList(TargetManager.TargetType.EnemyTeam)[0];
+        PressSpace();
+        Assert.True(EngineLoop.RunUntil(() => { LookAt(fighter); return fighter.IsTagged(); }, 60));
+        PressSpace();
+
+        // Two shells of 4 strip the plating; five of 8 then destroy the hull.
+        Assert.True(EngineLoop.RunUntil(() => fighter.GetComponent<DamageableFighterShipHull>().IsDestroyed(), 60 * 30));
+        Assert.Equal(2, WingroveRoot.PostedEventNames.Count(e => e == "ARMOUR_IMPACT"));
+        Assert.Equal(5, WingroveRoot.PostedEventNames.Count(e => e == "HULL_IMPACT"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
