@@ -202,7 +202,7 @@ public class CrewGearBrowserPanel : MonoBehaviour
                     SaveTypeAccess.Instance.GetCampaignData().GetData().ModifyCredits(-preset.m_item.GetPrice());
                 }
 
-                m_gearScreenController.GetCrewMemberData().GetEquipment().SetItem(preset.m_item, m_currentVariantIndex);
+                m_gearScreenController.GetCrewMemberData().GetEquipment().SetItem(preset.m_item, preset.m_variantIndex);
 
                 modifiedCrew = true;
             }
@@ -276,7 +276,7 @@ public class CrewGearBrowserPanel : MonoBehaviour
                         SaveTypeAccess.Instance.GetCampaignData().GetData().ModifyCredits(-preset.m_item.GetPrice());
                     }
 
-                    crew.GetEquipment().SetItem(preset.m_item, m_currentVariantIndex);
+                    crew.GetEquipment().SetItem(preset.m_item, preset.m_variantIndex);
 
                     modifiedCrew = true;
                 }

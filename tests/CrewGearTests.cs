@@ -60,7 +60,7 @@ public class CrewGearTests
         m_gear.Add(m_magBoots = Gear("CrewEquipment_Boots_Mag", GearType.Boots, 50, 2));
         m_heavyPreset = Asset<CrewEquipmentCataloguePreset>("Preset_Heavy").Set("m_presetItems", new[]
         {
-            new CrewEquipmentCataloguePreset.PresetItemVariantPair { m_item = m_helmet },
+            new CrewEquipmentCataloguePreset.PresetItemVariantPair { m_item = m_helmet, m_variantIndex = 1 },
             new CrewEquipmentCataloguePreset.PresetItemVariantPair { m_item = m_magBoots },
         });
         // Two bodies; the second has its own hair styles, the rest is shared.
@@ -506,6 +506,7 @@ public class CrewGearTests
         // Helmet 100 and boots 50 are paid; the cap taken off goes to stock.
         Click(m_presetEquipButton);
         Assert.Same(m_magBoots, captain.GetEquipment().GetItem(GearType.Boots));
+        Assert.Equal(1, captain.GetEquipment().GetVariantIndex(GearType.Headgear));
         Assert.Equal(350, Campaign.GetCredits());
         Assert.Equal(1, Campaign.GetNumberInStock(m_gear.Single(g => g.name == "CrewEquipment_Headgear_Cap")));
         // The captain already wears it, so for everyone only the engineer pays.
@@ -513,6 +514,7 @@ public class CrewGearTests
         Click(m_presetEquipAllButton);
         Assert.Equal(200, Campaign.GetCredits());
         Assert.All(Campaign.GetAllCrew(), c => Assert.Same(m_helmet, c.GetEquipment().GetItem(GearType.Headgear)));
+        Assert.All(Campaign.GetAllCrew(), c => Assert.Equal(1, c.GetEquipment().GetVariantIndex(GearType.Headgear)));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
