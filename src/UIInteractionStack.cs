@@ -502,9 +502,6 @@ public class UIInteractionStack : Singleton<UIInteractionStack> {
 	{
 		m_currentInteractionFiltersMouse.Add(filter);
 
-		// Called here regardless of the active stack; when the mouse stack is active, the filter
-		// receives OnEnterInputStack twice.
-		filter.OnEnterInputStack();
 		if(m_currentStack==m_currentInteractionFiltersMouse)
 		{
 			filter.OnEnterInputStack();

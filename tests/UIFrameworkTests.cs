@@ -399,10 +399,16 @@ public class UIFrameworkTests : System.IDisposable
     }
 
     /// Test spy: a filter at the bottom of the gamepad stack that logs the presses, repeats and
-    /// releases the stack hands it.
+    /// releases the stack hands it, and counts the times it is told it entered a stack.
     private class ButtonEventLog : UIInteractionFilter
     {
         public readonly List<string> Events = new List<string>();
+        public int Enters;
+
+        public override void OnEnterInputStack()
+        {
+            Enters++;
+        }
 
         public override UIInteractionStack.EventResponse SendButtonEvent(UIInteractionStack.ButtonInputEvent e)
         {
@@ -412,6 +418,27 @@ public class UIFrameworkTests : System.IDisposable
             }
             return UIInteractionStack.EventResponse.PassEventThrough;
         }
+    }
+
+    // A filter on the mouse stack hears it enter once, and only once the mouse is in use.
+    [Fact]
+    public void AFilterEntersTheMouseStackOnceAndOnlyWhileTheMouseIsInUse()
+    {
+        NewScene();
+        ButtonEventLog first = null, second = null;
+        EngineLoop.LoadObjects(() =>
+        {
+            AddInputSystems();
+            first = Host.Add<ButtonEventLog>("First").Set("m_autoAddRemoveMouse", true);
+        });
+        Assert.Equal(1, first.Enters);
+
+        UIInteractionStack.Instance.ChangeStack(false);
+        EngineLoop.LoadObjects(() => second = Host.Add<ButtonEventLog>("Second").Set("m_autoAddRemoveMouse", true));
+        Assert.Equal(0, second.Enters);
+        UIInteractionStack.Instance.ChangeStack(true);
+        Assert.Equal(new[] { 2, 1 }, new[] { first.Enters, second.Enters });
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
