@@ -3,8 +3,8 @@ using UnityEngine;
 public class BiasedRandom : MonoBehaviour {
 
     /// <summary>
-    /// With powMax 2 and uniform r in [0,1], luck 0 gives r^0.5, luck 0.5 gives r (uniform), and
-    /// luck 1 gives r^2. Luck outside 0..1 is clamped.
+    /// With powMax 2 and uniform r in [0,1], luck 0 gives r^2, luck 0.5 gives r (uniform), and
+    /// luck 1 gives r^0.5. Luck outside 0..1 is clamped.
     /// </summary>
     public float GetRandom01_OneIsGood(float currentLuck, float powMax)
     {
@@ -13,7 +13,7 @@ public class BiasedRandom : MonoBehaviour {
         float powMin = Mathf.Lerp(1, powMax, luckNormalised);
         powMax = Mathf.Lerp(powMax, 1, luckNormalised);
 
-        float pow = 1 * powMin / powMax;
+        float pow = 1 * powMax / powMin;
 
         return Mathf.Pow(Random.Range(0f, 1f), pow);
     }
