@@ -88,6 +88,17 @@ public static class MissionSetup
         return flashes;
     }
 
+    /// The pooled explosions and hit effects, each a plain prefab.
+    public static void AddPooledEffects(GameObject systems)
+    {
+        CommonObjectPoolReferences effects = systems.AddComponent<CommonObjectPoolReferences>();
+        foreach (string fx in new[] { "m_fxEnergyVsHull", "m_fxProjectileVsHull", "m_fxEnergyVsShield", "m_fxProjectileVsShield", "m_fxExplosionExtraHuge",
+            "m_fxExplosionHuge", "m_fxExplosionLarge", "m_fxExplosionMed", "m_fxExplosionMegaWeapon", "m_fxExplosionPlasmaLance", "m_fxExplosionMissileImpact" })
+        {
+            effects.Set(fx, EngineLoop.NewPrefab(fx));
+        }
+    }
+
     // ---- what the mission scene holds around the player's ship ----
 
     /// The ship spawner (of the given ship, with its cargo bay blocker), a crew spawner with no crew

@@ -43,15 +43,7 @@ public class OutpostsQueenAttacksTests
     // The lean mission scene, its boot systems with the pooled explosions and hit effects.
     private static ShipSystems LoadMission(MissionData mission)
     {
-        return MissionSetup.LeanMission(mission, systems =>
-        {
-            CommonObjectPoolReferences effects = systems.AddComponent<CommonObjectPoolReferences>();
-            foreach (string fx in new[] { "m_fxEnergyVsHull", "m_fxProjectileVsHull", "m_fxEnergyVsShield", "m_fxProjectileVsShield", "m_fxExplosionExtraHuge",
-                "m_fxExplosionHuge", "m_fxExplosionLarge", "m_fxExplosionMed", "m_fxExplosionMegaWeapon", "m_fxExplosionPlasmaLance", "m_fxExplosionMissileImpact" })
-            {
-                effects.Set(fx, EngineLoop.NewPrefab(fx));
-            }
-        });
+        return MissionSetup.LeanMission(mission, MissionSetup.AddPooledEffects);
     }
 
     // ---- The outpost and the queen ----

@@ -56,12 +56,7 @@ public class WeaponsTests
         soundtrack.AddComponent<WingroveGroupInformation>();
         systems.AddComponent<PoolManager>();
         MissionSetup.AddFlashCatalogue(systems);
-        CommonObjectPoolReferences effects = systems.AddComponent<CommonObjectPoolReferences>();
-        foreach (string fx in new[] { "m_fxEnergyVsHull", "m_fxProjectileVsHull", "m_fxEnergyVsShield", "m_fxProjectileVsShield", "m_fxExplosionExtraHuge",
-            "m_fxExplosionHuge", "m_fxExplosionLarge", "m_fxExplosionMed", "m_fxExplosionMegaWeapon", "m_fxExplosionPlasmaLance", "m_fxExplosionMissileImpact" })
-        {
-            effects.Set(fx, EngineLoop.NewPrefab(fx));
-        }
+        MissionSetup.AddPooledEffects(systems);
         systems.AddComponent<UIInteractionStack>();
         systems.AddComponent<RewiredEventGenerator>();
         systems.AddComponent<LanguageCatalogue>();
