@@ -398,8 +398,8 @@ public class UIFrameworkTests : System.IDisposable
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// Test spy: a filter at the bottom of the gamepad stack that logs the presses, repeats and
-    /// releases the stack hands it, and counts the times it is told it entered a stack.
+    /// Test spy: a filter at the bottom of a stack that logs the presses, repeats and releases the
+    /// stack hands it, and counts the times it is told it entered a stack.
     private class ButtonEventLog : UIInteractionFilter
     {
         public readonly List<string> Events = new List<string>();

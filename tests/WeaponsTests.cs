@@ -231,7 +231,7 @@ public class WeaponsTests
     }
 
     // An enemy fighter as its prefab holds it, with what weapons need of it: a tag it must be given
-    // before turrets aim at it, and a hull collider of radius 6 on the enemy layer.
+    // before turrets aim at it, and a hull collider of radius 6 on the enemy layer; extra adds more.
     private static GameObject FighterPrefab(string name, GameObject marker, float health, System.Action<GameObject, DamageableFighterShipHull> extra = null)
     {
         return MissionSetup.FighterPrefab(name, health, (go, playlist, hull) =>
